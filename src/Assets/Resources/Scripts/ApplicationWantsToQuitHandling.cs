@@ -1,0 +1,11 @@
+using NoxLibrary;
+using UnityEngine;
+
+public class ApplicationWantsToQuitHandling : MonoBehaviour
+{
+
+    private void Start()
+    {
+    }
+
+}

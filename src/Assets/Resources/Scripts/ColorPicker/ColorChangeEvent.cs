@@ -1,0 +1,5 @@
+using UnityEngine.Events;
+using UnityEngine;
+
+[System.Serializable]
+public class ColorChangedEvent : UnityEvent<Color> {};

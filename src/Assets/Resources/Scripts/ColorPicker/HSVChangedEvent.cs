@@ -1,0 +1,3 @@
+using UnityEngine.Events;
+
+public class HSVChangedEvent : UnityEvent<float, float, float> {}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MenuTag : MonoBehaviour
+{
+	public string menuID;
+}

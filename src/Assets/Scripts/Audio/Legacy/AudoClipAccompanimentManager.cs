@@ -1,0 +1,5 @@
+public class AudoClipAccompanimentManager : SingletonMB<AudoClipAccompanimentManager>
+{
+    public string audioTag;
+    public float increaseChance;
+}

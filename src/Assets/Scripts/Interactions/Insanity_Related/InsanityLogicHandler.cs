@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InsanitySystemHandler : MonoBehaviour
+{
+    public void EnableInsanitySystem()
+    {
+        SingletonMB<BaseInsanitySystem>.Instance.SetInsanitySystem(true);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ObjectiveSpawnHook : MonoBehaviour
+{
+    public void DisplayToUI()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RestrictHide : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RestrictUnHide : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

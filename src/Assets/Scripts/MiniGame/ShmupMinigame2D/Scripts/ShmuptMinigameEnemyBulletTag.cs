@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ShmupEnemyBulletTag : MonoBehaviour
+{
+    public void PlayerHit()
+    {
+        var inst = BaseMinigame.Instance as ShmupMinigame;
+        if (inst != null) inst.PlayerTakeDamage();
+    }
+}

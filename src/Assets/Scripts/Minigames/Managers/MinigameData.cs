@@ -1,0 +1,4 @@
+public class MinigameData
+{
+    public float currentScore;
+}

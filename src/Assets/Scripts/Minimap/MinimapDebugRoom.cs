@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MinimapDebugRoom : MonoBehaviour
+{
+    public string room;
+}

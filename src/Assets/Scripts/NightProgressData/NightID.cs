@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NightID : MonoBehaviour
+{
+    public string text = "";
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class NoiseMakerTag : MonoBehaviour {
+    public bool ignore;
+
+    void OnEnable() {
+    }
+}

@@ -1,0 +1,11 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HeartRateUtility : MonoBehaviour
+{
+    public static void Initialize()
+    {
+        SingletonMB<HeartRateSystem>.Instance.Initialize();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class VFXPlayerAssistant : MonoBehaviour {
+    void Start() {
+        
+    }
+
+    void Update() {
+        
+    }
+}

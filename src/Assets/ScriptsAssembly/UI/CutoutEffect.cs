@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class CutoutEffect : Image
+{
+    public override Material materialForRendering
+    {
+        get 
+        {
+            Material material = new Material(base.materialForRendering);
+            material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+            return material;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DoorData : MonoBehaviour
+{
+    public int ConnectionIndex;
+    public string ConnectedRoom;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HeartRatePlayerModule : MonoBehaviour
+{
+    public Oswald Oswald => GameManager.Instance?.Oswald;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using QuameVo.ExtensionMethods;
+	
+[ExecuteInEditMode]
+public class AutoScaleByColliderSize : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Rendering.Universal; 
+using Cinemachine;
+
+public class DynamicLayerTargeting : MonoBehaviour
+{
+}

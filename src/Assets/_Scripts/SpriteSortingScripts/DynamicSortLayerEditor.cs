@@ -1,0 +1,6 @@
+using UnityEngine;
+using QuameVo.ExtensionMethods;
+
+public class DynamicSortLayerEditor : MonoBehaviour
+{
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class DebugTextLogger : MonoBehaviour
+{
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InputBlockerCommands : MonoBehaviour
+{
+    public void EnableInputBlocker(bool flag)
+    {
+        GameObject.FindGameObjectWithTag("PlayerInputBlocker").GetComponent<InputBlocker>().enabled = flag;
+    }
+}

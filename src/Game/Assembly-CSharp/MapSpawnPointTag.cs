@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MapSpawnPointTag : SingletonMB<MapSpawnPointTag>
+{
+    protected override void Awake()
+    {
+        OnDuplicate = OnDuplicateBehavior.Override;
+
+        base.Awake();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CinematicRoom : SingletonMB<CinematicRoom>
+{
+   
+}

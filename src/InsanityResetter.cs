@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InsanityResetter : MonoBehaviour
+{
+    public void ResetInsanity()
+    {
+        SingletonMB<BaseInsanitySystem>.Instance.ResetInsanityRelatedOffsetsAndStuff();
+    }
+}

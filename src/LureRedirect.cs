@@ -1,0 +1,10 @@
+using ZALRIVAN;
+using UnityEngine;
+
+public class LureRedirect : SingletonMB<LureRedirect>
+{
+    public Vector3 GetPosition()
+    {
+        return transform.position;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FlashlightModifier : SingletonMB<FlashlightModifier>
+{
+    public bool ForceTopLayer = false;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NoiseSystemCleanWhenSceneChange : MonoBehaviour
+{
+   public void CleanNoiseSystem()
+   {
+      NoiseSystem.Instance.BonniePurified();
+   }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class QAShowColliderTag : MonoBehaviour
+{
+    public GameObject instantiated_mesh;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MenuNode : MonoBehaviour
+{
+    public void CloseMenu()
+    {
+
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
+using LazyMagic.LazyClasses;
+
+namespace ZALRIVAN.AI
+{
+    public class AIAction_IdleLookAround : AIAction
+    {
+        [SerializeField] protected int id = 19;
+
+        public AIAction_IdleLookAround(AI ai, float duration)
+        {
+            this.ai = ai;
+            this.timer = new Timer(duration, 1, false);
+        }
+
+
+        public override void Start()
+        {
+            ai.navmesh_agent.isStopped = true;
+            timer?.Reset();
+
+            ai.movement_delay.Expire();
+        }
+        public override void Execute()
+        {
+            if(timer?.Run() == false) { SetState(AIActionState.End); }
+        }
+
+        public override void End()
+        {
+            ai.target_room = string.Empty;
+        }
+    }
+}

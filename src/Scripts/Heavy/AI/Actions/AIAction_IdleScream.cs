@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
+using LazyMagic.LazyClasses;
+
+namespace ZALRIVAN.AI
+{
+    public class AIAction_IdleScream : AIAction
+    {
+        [SerializeField] protected int id = 15;
+
+
+        public AIAction_IdleScream(AI ai, float duration)
+        {
+            this.ai = ai;  
+            this.timer = new Timer(duration, 1, false);
+        }
+
+
+        public override void Start()
+        {
+            ai.navmesh_agent.isStopped = true;
+            timer?.Reset();
+
+            ai.movement_delay.Expire();
+        }
+        public override void Execute()
+        {
+            if(timer?.Run() == false) { SetState(AIActionState.End); }
+        }
+
+        public override void End()
+        {
+            ai.target_room = string.Empty;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZALRIVAN.AI
+{
+    public class PatrolPathContainer
+    {
+        public static PatrolPath GetPatrolPathData(string path_name)
+        {
+            return default(PatrolPath);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InactiveAtStart : MonoBehaviour
+{
+    void Start()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TextBoxUtilities : MonoBehaviour
+{
+    public void CloseTextBox()
+    {
+        SingletonMB<TextBox>.Instance?.Hide();
+    }
+}

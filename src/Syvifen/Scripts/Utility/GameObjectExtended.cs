@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameObjectExtended : MonoBehaviour
+{
+    public void Destroy()
+    {
+        UnityEngineExtensions.Destroy(gameObject);
+    }
+}

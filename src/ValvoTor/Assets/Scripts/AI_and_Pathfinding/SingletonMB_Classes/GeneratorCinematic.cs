@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GeneratorCinematic : SingletonMB<GeneratorCinematic>
+{
+    public bool IsActive;
+}

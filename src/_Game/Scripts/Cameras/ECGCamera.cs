@@ -1,0 +1,21 @@
+using QuameVo;
+using UnityEngine;
+
+public class ECGCamera : MonoBehaviour
+{
+    [SerializeField] Canvas CurrentCanvas;
+    private bool hasCinematic;
+    private float CGAval;
+    // Update is called once per frame
+    void Update()
+    {
+        CurrentCanvas.worldCamera = Camera.main;
+    }
+    void HandleIconVisibility()
+    {
+        CGAval = (AdventurePC.Instance == null) ? 0 : 1;
+
+        UnityEngine.Debug.LogError((object)hasCinematic);
+        gameObject.GetComponent<CanvasGroup>().alpha = CGAval;
+    }
+}

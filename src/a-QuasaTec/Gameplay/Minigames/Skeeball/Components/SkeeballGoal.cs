@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SkeeballGoal : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
