@@ -1,12 +1,9 @@
 using System;
 using ZALRIVAN;
 using ZALRIVAN.AI;
-using ZALRIVAN.AI.Animatronics;
-using FNAF.Minigames;
 using Logic;
 using UnityEngine;
 using UnityEngine.AI;
-using InteractableObject;
 
 public class AIControllerUtility : MonoBehaviour
 {

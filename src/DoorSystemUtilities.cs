@@ -1,5 +1,4 @@
 using ZALRIVAN;
-using FNAF.InteractableObject;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,5 @@
 using Audio;
 using Cinemachine;
-using FNAF.CutscenePlayer;
 using AudioSystem = Audio.System;
 using MoreLinq.Extensions;
 using MPAPI;
@@ -11,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TextBox;
-using Trigger;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
@@ -19,16 +17,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Newtonsoft.Json.Converters;
 using ZALRIVAN;
-using InteractiveObjects;
-using FNAF.SkinsAndCrew;
-using FNAF.Menu;
-using FNAF.Instructions;
-using InteractiveObjects.Generator;
 using PhoneDirectory;
 using UI.HUD;
-using FNAF.UI;
 using Ui;
-using AI;
 using static JumpStateDebug;
 
 public class GameSave

@@ -1,4 +1,3 @@
-using InteractionFlags;
 using UnityEngine;
 
 public class TableGameTiming : HidingGameTiming

@@ -1,5 +1,4 @@
 using ZALRIVAN;
-using Scripts.AI;
 using UnityEngine;
 using UnityEngine.Serialization;
 

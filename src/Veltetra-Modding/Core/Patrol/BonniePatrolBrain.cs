@@ -1,6 +1,3 @@
-using FNAF.EndoSkeletons;
-using FNAF.RN.AI.PatrolMachine;
-using FNAF.RN.AI.Helpers;
 using ZALRIVAN.AI;
 using IkigaiHelper;
 using Log = Veltetra.Core.Plugin.Utils.Log;
