@@ -1,0 +1,37 @@
+// The game's own missing type: the character the player controls; there is one at a time (Instance), set in its Awake.
+using UnityEngine;
+
+public class AdventurePC : AdventureCharacter
+{
+    public static AdventurePC Instance { get; private set; }
+
+    protected virtual void Awake()
+    {
+        Instance = this;
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (Instance == this)
+            Instance = null;
+    }
+
+    /// <summary>Interacts with the nearest enabled interactable within reach; true when one was used.</summary>
+    public bool InteractWithClosest(float reach = 0.5f)
+    {
+        AdventureInteractable closest = null;
+        float best = reach;
+        foreach (AdventureInteractable interactable in adventureInteractables)
+        {
+            if (!interactable || interactable == this || !interactable.isActiveAndEnabled || interactable.GetCurrentInteraction == null)
+                continue;
+            float distance = Vector3.Distance(Position, interactable.Position);
+            if (distance <= best)
+            {
+                best = distance;
+                closest = interactable;
+            }
+        }
+        return closest && InteractWith(closest);
+    }
+}
