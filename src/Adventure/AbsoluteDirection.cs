@@ -5,6 +5,9 @@ using UnityEngine;
 [Flags]
 public enum AbsoluteDirectionEnum
 {
+    // Right and Left are other names of East and West; declared first, so that ToString writes the compass names.
+    Right = 2,
+    Left = 8,
     None = 0,
     North = 1,
     East = 2,
@@ -13,9 +16,7 @@ public enum AbsoluteDirectionEnum
     NorthEast = North | East,
     SouthEast = South | East,
     SouthWest = South | West,
-    NorthWest = North | West,
-    Right = East,
-    Left = West
+    NorthWest = North | West
 }
 
 public enum AbsoluteDirectionType

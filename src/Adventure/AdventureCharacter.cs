@@ -64,7 +64,7 @@ public class AdventureCharacter : AdventureInteractable
             return;
         facingDirection = x > 0 ? AbsoluteDirectionEnum.East : AbsoluteDirectionEnum.West;
         if (customAnimator)
-            customAnimator.SetDirection(new AbsoluteDirection(facingDirection));
+            customAnimator.Direction = facingDirection.ToString();
     }
 
     /// <summary>Faces a direction given by name ("E", "W", "East"...).</summary>

@@ -1,6 +1,4 @@
-// The game's own missing type: the actions an AI can queue (AIActionInfo.actions), and the name `AI` that global-namespace callers use for ZALRIVAN.AI.
-global using AI = ZALRIVAN.AI;
-
+// The game's own missing type: the actions an AI can queue (AIActionInfo.actions).
 namespace ZALRIVAN.AI
 {
     public enum AIActions

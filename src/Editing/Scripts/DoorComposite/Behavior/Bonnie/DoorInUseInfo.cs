@@ -1,2 +1,7 @@
-// The game's own missing type, joined: the door an animatronic is using is the AI's DoorUseInfo (door, entering or leaving, external animation).
-global using DoorInUseInfo = ZALRIVAN.AI.AINavMeshManager.DoorUseInfo;
+// The game's own missing type: the door Bonnie is using, kept by DoorPersistenceManager; nothing of it is read yet.
+using System;
+
+[Serializable]
+public struct DoorInUseInfo
+{
+}
