@@ -82,7 +82,7 @@ public class AdventureInteractable : MonoBehaviour, IInteractable
         if (!customAnimator)
             return;
         customAnimator.SetAction(playOnceAnimation);
-        customAnimator.Enqueue(returnAnimation, customAnimator.FacingDirection);
+        customAnimator.Enqueue(returnAnimation);
     }
 
     /// <summary>Sets the animator's action unless it is already playing it.</summary>
