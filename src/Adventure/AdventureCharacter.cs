@@ -110,6 +110,17 @@ public class AdventureCharacter : AdventureInteractable
             SingletonMB<PlayerController>.Instance?.ClearMoveInput();
     }
 
+    /// <summary>Puts the character at a point at once, standing still; a point in its parent's space when not global.</summary>
+    public void SetPosition(Vector3 position, bool isGlobal = true)
+    {
+        TargetPosition = null;
+        Velocity = Vector3.zero;
+        if (isGlobal)
+            transform.position = position;
+        else
+            transform.localPosition = position;
+    }
+
     public void ClearVelocity()
     {
         Velocity = Vector3.zero;

@@ -16,17 +16,18 @@ public class AdventurePC : AdventureCharacter
             Instance = null;
     }
 
-    /// <summary>Interacts with the nearest enabled interactable within reach; true when one was used.</summary>
-    public bool InteractWithClosest(float reach = 0.5f)
+    /// <summary>Interacts with the nearest interactable that is near enough and has an interaction; true when one was used.</summary>
+    public bool InteractWithClosest()
     {
         AdventureInteractable closest = null;
-        float best = reach;
+        float best = float.MaxValue;
         foreach (AdventureInteractable interactable in adventureInteractables)
         {
-            if (!interactable || interactable == this || !interactable.isActiveAndEnabled || interactable.GetCurrentInteraction == null)
+            if (!interactable || interactable == this || !interactable.isActiveAndEnabled
+                || !interactable.IsInProximity || !interactable.ConditionsFulfilled)
                 continue;
             float distance = Vector3.Distance(Position, interactable.Position);
-            if (distance <= best)
+            if (distance < best)
             {
                 best = distance;
                 closest = interactable;

@@ -12,6 +12,11 @@ public class AdventureInteractable : MonoBehaviour, IInteractable
     [SerializeField] protected SpriteRenderer spriteRenderer;
     [SerializeField] protected Sprite portrait;
     [SerializeField] protected List<Interaction> interactions = new List<Interaction>();
+    [Tooltip("How near the player must be to interact; 0 leaves it to the proximity trigger.")]
+    [SerializeField] protected float interactionRange = 0.5f;
+    [SerializeField] protected ProximityTrigger proximityTrigger;
+    [SerializeField] protected bool isDoor;
+    [SerializeField] protected InteractionIcon.IconType iconType = InteractionIcon.IconType.Interact;
 
     /// <summary>The name that interactions' conditions and rewards use for this object: its scene and its name.</summary>
     public string Identifier => $"{gameObject.scene.name}/{gameObject.name}";
@@ -23,6 +28,21 @@ public class AdventureInteractable : MonoBehaviour, IInteractable
 
     /// <summary>The first interaction whose conditions are fulfilled, or null.</summary>
     public Interaction GetCurrentInteraction => interactions?.FirstOrDefault(i => i.ConditionsFulfilled);
+
+    /// <summary>Whether an interaction's conditions are met now.</summary>
+    public bool ConditionsFulfilled => GetCurrentInteraction != null;
+
+    /// <summary>Whether the player is near enough to interact: inside the proximity trigger, or within the interaction range.</summary>
+    public bool IsInProximity
+    {
+        get
+        {
+            if (proximityTrigger)
+                return proximityTrigger.IsInTrigger;
+            return AdventurePC.Instance && interactionRange > 0f
+                && Vector3.Distance(AdventurePC.Instance.Position, Position) <= interactionRange;
+        }
+    }
 
     public bool HasInteractedWith => GameSave.Current != null && GameSave.Current.InteractedObjects.Contains(Identifier);
 
@@ -62,7 +82,16 @@ public class AdventureInteractable : MonoBehaviour, IInteractable
 
     public virtual void UpdateState()
     {
-        IsInteractable = GetCurrentInteraction != null;
+        IsInteractable = ConditionsFulfilled;
+        UpdateInteractionIcon();
+    }
+
+    /// <summary>Shows this object's icon over it while an interaction is available, the locked icon otherwise.</summary>
+    public void UpdateInteractionIcon()
+    {
+        InteractionIcon icon = GetComponentInChildren<InteractionIcon>(true);
+        if (icon)
+            icon.CurrentIconType = ConditionsFulfilled ? iconType : InteractionIcon.IconType.Locked;
     }
 
     /// <summary>Marks this object as interacted with and runs its current interaction.</summary>
