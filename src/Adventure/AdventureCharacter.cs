@@ -89,10 +89,13 @@ public class AdventureCharacter : AdventureInteractable
             SafeSetAction(CorrectedAction(animMoving));
     }
 
-    /// <summary>Walks toward a point, a step each physics frame, until it is reached.</summary>
+    /// <summary>Heads for a point: the character walks straight at it, and stops once it gets there.</summary>
     public virtual void MoveTowardsPosition(Vector3 targetPos)
     {
         TargetPosition = targetPos;
+        Vector3 offset = targetPos - transform.position;
+        offset.y = 0f;
+        Move(offset, MoveSpeed);
     }
 
     public virtual void Stop()
@@ -156,6 +159,7 @@ public class AdventureCharacter : AdventureInteractable
     {
     }
 
+    /// <summary>Stops the character once it has come to the point it was heading for.</summary>
     protected virtual void FixedUpdate()
     {
         if (!TargetPosition.HasValue)
@@ -163,15 +167,7 @@ public class AdventureCharacter : AdventureInteractable
 
         Vector3 offset = TargetPosition.Value - transform.position;
         offset.y = 0f;
-        float step = MoveSpeed * Time.fixedDeltaTime;
-        if (offset.magnitude <= step)
-        {
-            transform.position = new Vector3(TargetPosition.Value.x, transform.position.y, TargetPosition.Value.z);
+        if (offset.magnitude <= MoveSpeed * Time.fixedDeltaTime)
             Stop();
-        }
-        else
-        {
-            Move(offset, MoveSpeed);
-        }
     }
 }

@@ -71,6 +71,10 @@ public class AdventureInteractable : MonoBehaviour, IInteractable
 
     protected virtual void OnEnable()
     {
+        if (!customAnimator)
+            customAnimator = GetComponentInChildren<CustomAnimator>();
+        if (!spriteRenderer)
+            spriteRenderer = customAnimator ? customAnimator.GetSpriteRenderer : GetComponentInChildren<SpriteRenderer>();
         if (!adventureInteractables.Contains(this))
             adventureInteractables.Add(this);
     }
