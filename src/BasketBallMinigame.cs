@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using MoreMountains.Tools;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using NoxLibrary;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using DG.Tweening;
 using UnityEngine;
 
 using Random = UnityEngine.Random;

@@ -1,7 +1,6 @@
 using ZALRIVAN;
 using Logic.Speech;
 using UnityEngine;
-using UnityText2Speech;
 
 /// <summary>
 /// Specialized methods, member fields and properties for GameObjects that appear during the gameplay.

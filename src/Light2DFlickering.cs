@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering.Universal;
 using LazyMagic.LazyClasses;
-using DG.Tweening;
 using System;
 
 public class Light2DFlickering : MonoBehaviour

@@ -1,8 +1,6 @@
 using LazyMagic;
 using LazyMagic.LazyClasses;
-using MoreMountains.FeedbacksForThirdParty;
 using MoreMountains.Feedbacks;
-using MoreMountains.Tools;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

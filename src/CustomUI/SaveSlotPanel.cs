@@ -5,7 +5,6 @@ using System.Linq;
 using MoreMountains.Feedbacks;
 using NoxLibrary;
 using Painkiller;
-using TNRD;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

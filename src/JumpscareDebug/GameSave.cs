@@ -1,5 +1,4 @@
 using Audio;
-using Cinemachine;
 using FNAF.CutscenePlayer;
 using AudioSystem = Audio.System;
 using MoreLinq.Extensions;

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using Febucci.UI;
 using RenveDor;
 using RenveDor.Localization;
-using MoreMountains.Tools;
 using Newtonsoft.Json;
 using NoxLibrary;
 using TMPro;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using QuameVo.LazyClasses;
-using MoreMountains.Utilities;
 using RenveDor.Localization;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using LazyMagic.LazyHelpers;
 using MoreMountains.Feedbacks;
-using MoreMountains.Tools;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -12,7 +11,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
-using Cinemachine;
 using ZALRIVAN;
 
 public class LocationManager : SingletonMB<LocationManager>

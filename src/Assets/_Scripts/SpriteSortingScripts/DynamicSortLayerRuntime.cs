@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
-using Cinemachine;
 using QuameVo.ExtensionMethods;
 
 [ExecuteInEditMode]

@@ -1,4 +1,3 @@
-using AllIn1SpriteShader;
 using ZALRIVAN.AI;
 using System.Linq;
 using UnityEngine;

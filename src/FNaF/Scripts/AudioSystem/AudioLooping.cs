@@ -1,4 +1,3 @@
-using UnityAtoms;
 using UnityEngine;
 
 public class AudioLooping : SingletonMB<AudioLooping>

@@ -1,6 +1,5 @@
 using ZALRIVAN.AI;
 using System.Collections.Generic;
-using UnityAtoms;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using static ZALRIVAN.AI.AIActions;

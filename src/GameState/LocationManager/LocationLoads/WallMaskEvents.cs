@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine;
-using DigitalRuby.LightningBolt;
 using UnityEngine.Rendering.Universal;
 
 public class WallMaskEvents : MonoBehaviour

@@ -1,5 +1,4 @@
 using System;
-using Cinemachine;
 using LazyMagic.LazyHelpers;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using Cinemachine;
 using QuameVo.LazyHelpers;
 using TMPro;
 using UnityEngine;

@@ -8,7 +8,6 @@ using System.Linq;
 using QuameVo;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
-using Cinemachine;
 using Action = System.Action;
 
 public class InventorySlider : SingletonMB<InventorySlider> {

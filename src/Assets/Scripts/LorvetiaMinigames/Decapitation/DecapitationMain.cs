@@ -1,17 +1,12 @@
 #region
 
 using System;
-using Cinemachine;
 using Febucci.UI;
-using Febucci.UI.Core;
-using Febucci.UI.Core.Parsing;
-using Febucci.UI.Effects;
 using LazyMagic.LazyClasses;
 using LazyMagic.LazyHelpers;
 using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Pathfinding;
 using SpeechGenerationSystem;
 using TMPro;
 using UnityEngine;
@@ -20,8 +15,6 @@ using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
-using VInspector;
-using AudioType = Febucci.UI.Core.AudioType;
 
 #endregion
 

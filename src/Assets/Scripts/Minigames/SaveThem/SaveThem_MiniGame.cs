@@ -1,4 +1,3 @@
-using LTGUI.EZT;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using LazyMagic.LazyClasses;
-using Animancer;
 
 public class SpaceShooter_Ai : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Cinemachine.Utility;
 using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,5 +1,3 @@
-using Cinemachine;
-using Coffee.UIExtensions;
 using ZALRIVAN.AI;
 using LazyMagic.LazyClasses;
 using TMPro;

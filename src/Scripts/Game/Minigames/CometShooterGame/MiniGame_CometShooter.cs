@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Cinemachine.Utility;
-using MoreMountains.Tools;
 using NoxLibrary;
 using STROKE;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine;
 using ZALRIVAN;
 using ZALRIVAN.AI;
 using LazyMagic.LazyClasses;
-using NavMeshPlus.Components;
 using NoxLibrary;
 using Random = UnityEngine.Random;
 using NoxLibrary.NoxDevs.Achievements;

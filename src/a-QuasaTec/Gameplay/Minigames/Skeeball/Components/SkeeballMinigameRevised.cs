@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using RotaryHeart.Lib.SerializableDictionary;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

@@ -1,0 +1,16 @@
+// Stand-in for the Unity UI Extensions package: UILineRenderer and UIParticleSystem, UI graphics that only
+// draw, so they keep what is set and show nothing.
+namespace UnityEngine.UI.Extensions
+{
+    public class UILineRenderer : MonoBehaviour
+    {
+        [SerializeField] Vector2[] m_points = new Vector2[0];
+
+        public Vector2[] Points { get => m_points; set => m_points = value; }
+    }
+
+    public class UIParticleSystem : MonoBehaviour
+    {
+        public void StartParticleEmission() { }
+    }
+}
