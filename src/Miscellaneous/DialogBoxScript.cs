@@ -10,7 +10,6 @@ using RenveDor.Localization;
 using Newtonsoft.Json;
 using NoxLibrary;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using ZALRIVAN.AI;
 using LazyMagic.LazyClasses;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;

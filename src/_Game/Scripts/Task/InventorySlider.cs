@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using TMPro;
 using System.Collections.Generic;
-using Unity.VisualScripting;
 using static UnityEngine.UI.Image;
 using System.Linq;
 using QuameVo;

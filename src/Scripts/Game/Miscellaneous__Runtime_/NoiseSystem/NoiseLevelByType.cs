@@ -6,7 +6,6 @@ using System.Linq;
 using NoxLibrary;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.UI;
-using Unity.VisualScripting;
 
 [CreateAssetMenu(fileName = "Noise Level Database", menuName = "ScriptableObject Singleton/Noise Level Database")]
 public class NoiseLevelByType : SingletonSO<NoiseLevelByType>

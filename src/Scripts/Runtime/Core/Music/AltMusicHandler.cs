@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using MoreMountains.Feedbacks;
 using System.Collections;
 using TMPro; 
-using Unity.VisualScripting;
 
 public class AltMusicHandler : MonoBehaviour
 {

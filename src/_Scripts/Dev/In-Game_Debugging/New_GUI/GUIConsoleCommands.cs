@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine.UI;
 
 public class GUIConsoleCommands : MonoBehaviour

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
-using Unity.VisualScripting;
 using TMPro;
 using MoreMountains.Feedbacks;
 using RenveDor;
