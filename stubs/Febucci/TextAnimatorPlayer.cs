@@ -2,6 +2,7 @@
 // text component beside it and shows one more character every few hundredths of a second (unscaled), raising
 // onCharacterVisible for each and onTextShowed once all are shown; rich-text tags show at once.
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -74,8 +75,9 @@ namespace Febucci.UI
         {
             foreach (var component in GetComponents<Component>())
             {
-                var property = component.GetType().GetProperty(member, BindingFlags.Public | BindingFlags.Instance);
-                if (property == null || !property.CanWrite || property.PropertyType != value.GetType()) continue;
+                var property = component.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(p => p.Name == member && p.CanWrite && p.PropertyType == value.GetType());
+                if (property == null) continue;
                 property.SetValue(component, value);
                 return;
             }

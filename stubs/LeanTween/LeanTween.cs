@@ -247,8 +247,8 @@ public static class LeanTween
     static PropertyInfo ColorProperty(Component c)
     {
         if (!(c is Renderer) && !IsGraphic(c.GetType())) return null;
-        var p = c.GetType().GetProperty("color", BindingFlags.Public | BindingFlags.Instance);
-        return p != null && p.PropertyType == typeof(Color) && p.CanRead && p.CanWrite ? p : null;
+        return c.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(p => p.Name == "color" && p.PropertyType == typeof(Color) && p.CanRead && p.CanWrite);
     }
 
     static bool IsGraphic(Type type)
