@@ -10,7 +10,7 @@ using ReferenceGrouping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TextBox;
+using static TextBox;
 using Trigger;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -24,14 +24,14 @@ using FNAF.SkinsAndCrew;
 using FNAF.Menu;
 using FNAF.Instructions;
 using InteractiveObjects.Generator;
-using PhoneDirectory;
+using static PhoneDirectory;
 using UI.HUD;
 using FNAF.UI;
 using Ui;
 using AI;
 using static JumpStateDebug;
 
-public class GameSave
+public partial class GameSave
 {
     public static GameSave Current
     {

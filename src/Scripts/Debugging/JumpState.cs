@@ -1,4 +1,3 @@
-using GameSettings;
 using JumpStateDebug;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,7 @@
 namespace ZALRIVAN
 {
 	using System.Linq;
-	using GameSave;
+	using static GameSave;
 	using UnityEngine;
 
 	public static class PatrolPathHelper

@@ -3,7 +3,7 @@ namespace ZALRIVAN
 	using System;
 	using System.Linq;
 	using ZALRIVAN.AI;
-	using GameSave;
+	using static GameSave;
 	using UnityEngine;
 	using UnityEngine.AI;
 

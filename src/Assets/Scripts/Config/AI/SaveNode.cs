@@ -1,7 +1,7 @@
 namespace ZALRIVAN
 {
 	using System;
-	using GameSave;
+	using static GameSave;
 	using UnityEngine;
 
 	[Serializable]
