@@ -43,7 +43,6 @@ public class GameInput : SingletonMB<GameInput>
     [SerializeField] PlayerInput playerInput;
 
     readonly List<(InputAction action, Action<InputAction.CallbackContext> handler)> subscriptions = new List<(InputAction, Action<InputAction.CallbackContext>)>();
-    string lastControlScheme;
 
     public static PlayerInput GetPlayerInput => Instance ? Instance.playerInput : null;
 
@@ -101,7 +100,9 @@ public class GameInput : SingletonMB<GameInput>
 
     void OnEnable()
     {
-        if (!playerInput || playerInput.actions == null) return;
+        if (!playerInput) return;
+        playerInput.onControlsChanged += OnControlsChanged;
+        if (playerInput.actions == null) return;
         foreach (KeyMap key in Enum.GetValues(typeof(KeyMap)))
         {
             InputAction action = playerInput.actions.FindAction(key.ToString(), false);
@@ -113,11 +114,11 @@ public class GameInput : SingletonMB<GameInput>
             action.canceled += handler;
             subscriptions.Add((action, handler));
         }
-        lastControlScheme = CurrentControlScheme;
     }
 
     void OnDisable()
     {
+        if (playerInput) playerInput.onControlsChanged -= OnControlsChanged;
         foreach (var (action, handler) in subscriptions)
         {
             action.started -= handler;
@@ -127,12 +128,9 @@ public class GameInput : SingletonMB<GameInput>
         subscriptions.Clear();
     }
 
-    // The PlayerInput switches scheme when another device is used; the handles hear of it on the next frame.
-    void Update()
+    // The PlayerInput switched to another scheme, on the use of another device.
+    void OnControlsChanged(PlayerInput input)
     {
-        string scheme = CurrentControlScheme;
-        if (scheme == lastControlScheme) return;
-        lastControlScheme = scheme;
         foreach (var handle in controlsChangedHandles.ToArray())
             if (controlsChangedHandles.Contains(handle)) handle.OnControlsChanged();
     }

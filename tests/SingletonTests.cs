@@ -1,0 +1,32 @@
+using UnityEngine;
+using Xunit;
+
+// SingletonMB keeps one live instance; a second one is rejected unless it is told to take over.
+public class SingletonTests : GameTest
+{
+    [Fact]
+    public void SecondInstanceIsRejectedAndTheFirstStays()
+    {
+        var first = new GameObject("First").AddComponent<TestSingleton>();
+        var second = new GameObject("Second").AddComponent<TestSingleton>();
+        Host.Frame(0.02f);
+        Assert.Same(first, SingletonMB<TestSingleton>.Instance);
+        Assert.True(second == null);
+
+        Object.Destroy(first.gameObject);
+        Host.Frame(0.02f);
+        Assert.Null(SingletonMB<TestSingleton>.Instance);
+        Assert.NotNull(SingletonMB<TestSingleton>.GetOrCreateInstance());
+    }
+
+    [Fact]
+    public void OverridingInstanceTakesOver()
+    {
+        var first = new GameObject("First").AddComponent<MapSpawnPointTag>();
+        var second = new GameObject("Second").AddComponent<MapSpawnPointTag>();
+        Assert.Same(second, SingletonMB<MapSpawnPointTag>.Instance);
+        Assert.True(first != null);
+    }
+
+    public class TestSingleton : SingletonMB<TestSingleton> { }
+}
