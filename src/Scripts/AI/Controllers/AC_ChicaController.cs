@@ -14,7 +14,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Random = System.Random;
 using static GlobalSave;
-using static OldSaveHelper;
 
 public class ChicaController : AnimatronicController<ChicaController>
 {
