@@ -1,4 +1,5 @@
-// The game's singleton ScriptableObject: SingletonSO<T>.Instance is the asset of type T loaded from Resources under T's name.
+// The game's singleton ScriptableObject: SingletonSO<T>.Instance is the asset of type T loaded from Resources under T's name
+// (src/Resources/<T>.json), or the one loaded or made before it.
 using UnityEngine;
 
 public abstract class SingletonSO<T> : ScriptableObject where T : ScriptableObject
@@ -14,5 +15,17 @@ public abstract class SingletonSO<T> : ScriptableObject where T : ScriptableObje
                 s_Instance = Resources.Load<T>(typeof(T).Name);
             return s_Instance;
         }
+    }
+
+    protected virtual void Awake()
+    {
+        if (s_Instance == null && this is T self)
+            s_Instance = self;
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (ReferenceEquals(s_Instance, this))
+            s_Instance = null;
     }
 }
