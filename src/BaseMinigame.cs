@@ -4,7 +4,6 @@ using NoxLibrary.Sound;
 using MoreMountains.Feedbacks;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.Experimental.Rendering.Universal;
 using TMPro;
 using UnityEngine.SceneManagement;
 using NoxLibrary.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.UI;
 
 public class MinimapLogo : MonoBehaviour

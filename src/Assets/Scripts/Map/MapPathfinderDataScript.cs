@@ -2,7 +2,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Schema;
 using UnityEngine;
-using UnityEngine.SocialPlatforms.Impl;
 
 [System.Serializable] 
 public struct NodeData

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using UnityEngine.Networking;
 using TMPro;
 using System.Linq;
 using RenveDor.Localization;

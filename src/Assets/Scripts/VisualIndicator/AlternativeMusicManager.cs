@@ -10,7 +10,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using UnityEngine.XR;
 
 public class AlternativeMusicManager : SingletonMB<AlternativeMusicManager>
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.Events;
-using UnityEngine.Assertions;
 
 public class TargetProximityTrigger : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System;
 using MoreMountains.Feedbacks;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Utilities;
-using UnityEngine.Animations;
 using UnityEngine.Events;
 using System.Linq;
 

@@ -19,7 +19,6 @@ using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Video;
 using VInspector;
 using AudioType = Febucci.UI.Core.AudioType;
 

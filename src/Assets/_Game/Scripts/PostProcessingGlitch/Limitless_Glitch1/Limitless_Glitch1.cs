@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.Experimental.Rendering;
 using UnityEngine.Rendering.Universal;
 
 [VolumeComponentMenu("Limitless Glitch/Glitch10")]
