@@ -52,7 +52,13 @@ namespace UnityEngine.AI
     // The off-mesh links of the scene (doors); straight paths never take one.
     public class OffMeshLink : Behaviour
     {
+        public Transform startTransform { get; set; }
         public Transform endTransform { get; set; }
+    }
+
+    public struct OffMeshLinkData
+    {
+        public OffMeshLink offMeshLink => null;
     }
 
     public class NavMeshAgent : Behaviour
@@ -70,6 +76,7 @@ namespace UnityEngine.AI
         public bool isOnNavMesh => isActiveAndEnabled;
         public bool hasPath => m_HasPath;
         public bool isOnOffMeshLink => false;
+        public OffMeshLinkData nextOffMeshLinkData => default;
 
         public NavMeshPath path
         {
