@@ -14,7 +14,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        Vector3 m_Velocity;
+        [NonSerialized] Vector3 m_Velocity;
         float m_Mass = 1f;
         [NonSerialized] internal Vector3? m_MoveTo;
 
@@ -22,7 +22,7 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        public Vector3 angularVelocity { get; set; }
+        [field: NonSerialized] public Vector3 angularVelocity { get; set; }
 
         public Vector3 velocity
         {
@@ -81,7 +81,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal Vector2? m_MoveTo;
 
-        public Vector2 velocity { get; set; }
+        [field: NonSerialized] public Vector2 velocity { get; set; }
         public float gravityScale { get; set; } = 1f;
 
         public Vector2 position

@@ -37,7 +37,7 @@ namespace UnityEngine.Playables
 
         public bool playOnAwake { get; set; } = true;
         public double duration { get; set; }
-        public double time { get; set; }
+        [field: NonSerialized] public double time { get; set; }
 
         public PlayableGraph playableGraph => new PlayableGraph { m_Director = this };
 
