@@ -1,4 +1,3 @@
-using Coffee.UIExtensions;
 using NoxLibrary;
 using NoxLibrary.Sound;
 using MoreMountains.Feedbacks;
@@ -7,7 +6,6 @@ using UnityEngine.InputSystem;
 using TMPro;
 using UnityEngine.SceneManagement;
 using NoxLibrary.UI;
-using Cinemachine;
 using UnityEngine.Events;
 using LazyMagic;
 
