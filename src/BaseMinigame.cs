@@ -1,13 +1,11 @@
 using Coffee.UIExtensions;
 using NoxLibrary;
-using NoxLibrary.Sound;
 using MoreMountains.Feedbacks;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Experimental.Rendering.Universal;
 using TMPro;
 using UnityEngine.SceneManagement;
-using NoxLibrary.UI;
 using Cinemachine;
 using UnityEngine.Events;
 using LazyMagic;

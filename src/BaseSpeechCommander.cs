@@ -1,4 +1,3 @@
-using SpeechGenerationSystem;
 using System.Text;
 using UnityEngine;
 using Logic.Speech;

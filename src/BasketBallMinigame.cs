@@ -4,7 +4,6 @@ using MoreMountains.Tools;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using NoxLibrary;
-using NoxLibrary.Sound;
 using TMPro;
 using LazyMagic;
 using LazyMagic.LazyClasses;

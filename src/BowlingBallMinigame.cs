@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using NoxLibrary;
-using NoxLibrary.Sound;
 using TMPro;
 using LazyMagic;
 using LazyMagic.LazyClasses;

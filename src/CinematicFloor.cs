@@ -1,4 +1,4 @@
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LazyMagic.LazyInternals;
 
 
 public class TimescaleControl : MonoBehaviour

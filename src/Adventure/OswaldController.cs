@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Linq;
 using LazyMagic.LazyClasses;
-using LazyMagic.Source;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
-using UnityEngineExtensions;
 
 public class OswaldController : PlayerController
 {

@@ -5,7 +5,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using MoreMountains.Feedbacks;
 
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 
 [System.Serializable]
 public class RoadCrossingGameData : MinigameData
@@ -71,7 +71,7 @@ public class MiniGame_RoadCrossing : Minigame_PointsArcadeGame<RoadCrossingGameD
     public bool canMove = true;
     public Vector2 lastMoveDir = new Vector2();
 
-    private QuameVo.LazyClasses.Timer _MiniGameTimer = null;
+    private LazyMagic.LazyClasses.Timer _MiniGameTimer = null;
     Coroutine LevelProcessing;
     public static MiniGame_RoadCrossing instance = null;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using RenveDor.Localization;
 using UnityEngine;
 using UnityEngine.SceneManagement;

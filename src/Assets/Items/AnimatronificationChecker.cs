@@ -1,4 +1,3 @@
-using MuralArt;
 using Puzzles;
 using Souvenirs;
 using System.Collections.Generic;

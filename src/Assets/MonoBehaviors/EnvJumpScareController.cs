@@ -1,5 +1,4 @@
 using System.Collections;
-using LazyMagic.LazyEditor;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,4 +1,3 @@
-using NoxCore.Scripts.MonoBehaviors;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.InputSystem;

@@ -1,5 +1,4 @@
-using QuameVo.Spatial;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using Newtonsoft.Json.Linq;
 using NoxLibrary;
 using System;
@@ -11,7 +10,6 @@ using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using QuameVo.MicroServices;
 
 
 /// <summary>

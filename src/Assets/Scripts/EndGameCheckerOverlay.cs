@@ -1,4 +1,3 @@
-using QuameVo.MicroServices;
 using UnityEngine;
 
 public class EndGameCheckerOverlay : MonoBehaviour

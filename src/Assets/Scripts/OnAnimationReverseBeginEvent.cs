@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using SerializableCollections;
 using UnityEngine;
 using UnityEngine.Events;
 using Debug = UnityEngine.Debug;

@@ -6,7 +6,6 @@ using ZALRIVAN;
 using LazyMagic.LazyClasses;
 using UnityEngine;
 using UnityEngine.AI;
-using NavigationAgent = LazyMagic.NavBases.NavigationAgent;
 
 public class PurpleBonnieController : SingletonMB<PurpleBonnieController>, IAnimatronicController
 {

@@ -1,6 +1,6 @@
 using ZALRIVAN;
 using ZALRIVAN.AI;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using System;
 using System.Collections;
 using System.Collections.Generic;

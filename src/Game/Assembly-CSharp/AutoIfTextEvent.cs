@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using NoxCore;
 using TMPro;
 
 public class AutoIfTextEvent : MonoBehaviour

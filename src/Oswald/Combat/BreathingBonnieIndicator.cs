@@ -1,8 +1,8 @@
 using System.Collections;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine;
 using UnityEngine.UI;
-using Timer = QuameVo.LazyClasses.Timer;
+using Timer = LazyMagic.LazyClasses.Timer;
 
 public class BreathingBonnieIndicator : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -21,7 +21,7 @@ public class BreathingSystem : SingletonMB<BreathingSystem>
     [SerializeField] private bool isProcessingHoldBreath = false, isInExhaleSequence, isInBreathingSequence;
 
     public const float MAX_HOLD_THRESHOLD = 5.5f, GASP_DURATION = 2f, INHALE_SEQUENCE_DURATION = 0.5f, EXHALE_SEQUENCE_DURATION = 0.5f;
-    private QuameVo.LazyClasses.Timer holdBreathTimer = new(MAX_HOLD_THRESHOLD, 1, false);
+    private LazyMagic.LazyClasses.Timer holdBreathTimer = new(MAX_HOLD_THRESHOLD, 1, false);
     public float HoldTime => holdBreathTimer.elapsedSeconds;
 
     [field: SerializeField] public bool isInInhaleSequence { get; private set; }

@@ -1,4 +1,4 @@
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using NoxLibrary;
 using UnityEngine;
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using QuameVo.LazyClasses;
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyClasses;
+using LazyMagic.LazyHelpers;
 
 public class ObstacleSpawner : MonoBehaviour
 {

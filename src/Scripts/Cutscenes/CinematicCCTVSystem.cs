@@ -1,4 +1,4 @@
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

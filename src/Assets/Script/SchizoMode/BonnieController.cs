@@ -8,7 +8,6 @@ using LazyMagic.LazyClasses;
 using MoreLinq.Extensions;
 using Newtonsoft.Json;
 using NoxLibrary;
-using SpeechGenerationSystem;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using MoreMountains.Utilities;
 using RenveDor.Localization;
 using UnityEngine.InputSystem;

@@ -1,4 +1,3 @@
-using MuralArt;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using LazyMagic.LazyClasses;
-using CalleDex.Bonnie;
-using CalleDex.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

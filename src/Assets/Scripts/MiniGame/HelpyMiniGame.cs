@@ -1,7 +1,5 @@
 using System.Collections;
 using LazyMagic.LazyClasses;
-using CalleDex.Bonnie;
-using CalleDex.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

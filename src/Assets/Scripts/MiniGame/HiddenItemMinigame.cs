@@ -1,7 +1,5 @@
-using QuameVo.CollectionMethods;
-using QuameVo.LazyClasses;
-using QuameVo.LazyHelpers;
-using QuameVo.LazyHelpers.Extensions;
+using LazyMagic.LazyClasses;
+using LazyMagic.LazyHelpers;
 using RenveDor.Localization;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,7 +72,7 @@ public class HiddenItemMinigame : BaseMinigame
     private Vector3 Velocity;
     private List<GameObject> ObjectsWithinClickRange;
 
-    QuameVo.LazyClasses.Timer Timer;
+    LazyMagic.LazyClasses.Timer Timer;
 
     bool GoalAchieved = false;
 

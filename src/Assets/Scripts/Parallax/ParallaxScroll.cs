@@ -1,4 +1,3 @@
-using QuameVo.Utilities;
 using NoxLibrary;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using NoxCore;
 using UnityEngine;
 using UnityEngine.Events;
 

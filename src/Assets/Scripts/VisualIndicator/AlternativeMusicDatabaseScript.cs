@@ -1,4 +1,3 @@
-using LazyMagic.LazyEditor;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -2,7 +2,6 @@ using LazyMagic.LazyClasses;
 using LDAssets.Serializables.v2_2;
 using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
-using NoxCore.Scripts.MonoBehaviors;
 using NoxLibrary;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using NoxLibrary.Extension;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuameVo.ExtensionMethods;
 	
 [ExecuteInEditMode]
 public class AutoScaleByColliderSize : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuameVo.ExtensionMethods;
 
 public class DynamicSortLayerEditor : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using Cinemachine;
-using QuameVo.ExtensionMethods;
 
 [ExecuteInEditMode]
 [RequireComponent(typeof(SpriteRenderer))]

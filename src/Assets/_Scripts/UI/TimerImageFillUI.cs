@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine.Events;
 
 public class TimerImageFillUI : Image

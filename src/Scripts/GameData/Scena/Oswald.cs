@@ -1,7 +1,6 @@
 using EasyUnityInternals;
 using ZALRIVAN;
 using ZALRIVAN.AI;
-using Lazy;
 using LazyMagic.LazyClasses;
 using MoreLinq;
 using System;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.AI;
-
-using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -2,8 +2,6 @@ using Newtonsoft.Json;
 using UnityEngine.Events;
 using UnityEngine;
 using UnityEngine.AI;
-
-using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
-
-using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -1,5 +1,5 @@
 using Cinemachine;
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyHelpers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;

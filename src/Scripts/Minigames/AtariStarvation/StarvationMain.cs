@@ -1,5 +1,5 @@
-using QuameVo.LazyClasses;
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyClasses;
+using LazyMagic.LazyHelpers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -5,7 +5,7 @@ using UnityEngine.InputSystem;
 using RPGItems;
 using System.Linq;
 using UnityEngine.Events;
-using QuameVo;
+using LazyMagic;
 
 
 public class InventoryListPanel : SingletonInputListener<InventoryListPanel>

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine.SceneManagement;
-using VelvaLor.MathHelpers;
 
 public class GameOverScreen : MonoBehaviour
 {

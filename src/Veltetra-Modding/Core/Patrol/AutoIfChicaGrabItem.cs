@@ -3,7 +3,6 @@ using MoreMountains.Feedbacks;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using Log = Veltetra.Core.Plugin.Utils.Log;
 
 public class AutoIfChicaGrabItem : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using FNAF.RN.AI.PatrolMachine;
 using FNAF.RN.AI.Helpers;
 using ZALRIVAN.AI;
 using IkigaiHelper;
-using Log = Veltetra.Core.Plugin.Utils.Log;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 
 public class ECGCamera : MonoBehaviour

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using QuameVo;
-using QuameVo.LazyExtensions;
+using LazyMagic;
+using LazyMagic.LazyExtensions;
 using UnityEngine.Events;
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Unity.VisualScripting;
 using static UnityEngine.UI.Image;
 using System.Linq;
-using QuameVo;
+using LazyMagic;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Cinemachine;

@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using QuameVo.LazyClasses;
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyClasses;
+using LazyMagic.LazyHelpers;
 using MoreMountains.Feedbacks;
 using NoxLibrary;
 using UnityEngine;

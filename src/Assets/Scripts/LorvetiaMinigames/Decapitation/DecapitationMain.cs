@@ -12,7 +12,6 @@ using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Pathfinding;
-using SpeechGenerationSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

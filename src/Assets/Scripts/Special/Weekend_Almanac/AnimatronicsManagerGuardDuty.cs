@@ -1,5 +1,4 @@
 using System;
-using NoxLibrary.NoxDevs;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System.Collections;
-using NoxLibrary.NoxDevs;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,4 +1,3 @@
-using NoxLibrary.NoxDevs;
 using UnityEngine;
 using UnityEngine.Events;
 

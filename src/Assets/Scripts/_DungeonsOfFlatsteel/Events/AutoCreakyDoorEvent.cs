@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyHelpers;
 
 public class AutoCreakyDoorEvent : MonoBehaviour
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
 using UnityEngine.Events;
-using QuameVo.Property;
+using LazyMagic.LazyHelpers;
 
 
 public class CreakyDoorMinigame : BaseMinigame

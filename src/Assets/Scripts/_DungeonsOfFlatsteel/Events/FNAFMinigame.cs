@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine.InputSystem;
 
 public class FNAFMinigame :  BaseMinigame

@@ -1,5 +1,4 @@
 using NoxLibrary;
-using NoxLibrary.Utils;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,5 @@
-using QuameVo;
-using QuameVo.Property.Attributes;
+using LazyMagic;
+using LazyMagic.Property.Attributes;
 using NoxLibrary;
 using System;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using React.Singletons;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Events;
@@ -23,7 +22,7 @@ public class SplashScreen : SingletonInputListener<SplashScreen>
     #region CURRENT
 
     public string CurrentAnimation;
-    LazyClasses.Timer DelayInput;
+    LazyMagic.LazyClasses.Timer DelayInput;
     bool IsEnding;
 
     public override int Priority => 500000;
@@ -35,7 +34,7 @@ public class SplashScreen : SingletonInputListener<SplashScreen>
         RichPresenceManager.Set_MainMenu();
         Debug.Log("RICH PRESENCE: MAIN MENU");
 
-        DelayInput = new LazyClasses.Timer(initialDelay, 1f, false);
+        DelayInput = new LazyMagic.LazyClasses.Timer(initialDelay, 1f, false);
         DelayInput.ResetAndSimulateRun();
 
         if (Animator)

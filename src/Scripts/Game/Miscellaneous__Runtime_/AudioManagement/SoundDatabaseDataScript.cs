@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using NoxLibrary;
-using QuameVo;
+using LazyMagic;
 
 [CreateAssetMenu(fileName = "Sound Database", menuName = "Scriptable Object/Sound Database")]
 public class SoundDatabaseDataScript : SingletonSO<SoundDatabaseDataScript>

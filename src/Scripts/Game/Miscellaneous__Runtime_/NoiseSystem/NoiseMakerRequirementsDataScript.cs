@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using QuameVo;
+using LazyMagic;
 
 [CreateAssetMenu(fileName = "Noise Maker Requirements", menuName = "Scriptable Object Singleton/Noise Maker Requirement")]
 public class NoiseMakerRequirementsDataScript : SingletonSO<NoiseMakerRequirementsDataScript>

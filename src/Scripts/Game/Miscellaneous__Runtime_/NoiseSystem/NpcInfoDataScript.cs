@@ -1,10 +1,10 @@
 using System;
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 using UnityEngine.Serialization;
 
 #region Attributes
-using QuameVo.Property.Attributes;
+using LazyMagic.Property.Attributes;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using QuameVo.Property.Attributes;
+using LazyMagic.Property.Attributes;
 using Object = UnityEngine.Object;
 #if UNITY_EDITOR
 using UnityEditor;

@@ -1,4 +1,4 @@
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "Recorded Scene Database", menuName = "Database/Recorded Scene Database")]

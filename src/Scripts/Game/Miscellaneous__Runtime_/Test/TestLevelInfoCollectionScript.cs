@@ -1,5 +1,5 @@
 using System.Linq;
-using QuameVo;
+using LazyMagic;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.AI;
-
-using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Minigame.Arcade;
 using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
-using NoxCore;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering.Universal;

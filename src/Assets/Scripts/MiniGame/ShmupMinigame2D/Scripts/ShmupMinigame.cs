@@ -1,5 +1,5 @@
-using QuameVo.Extesions;
-using QuameVo.LazyClasses;
+using LazyMagic.Extesions;
+using LazyMagic.LazyClasses;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
@@ -52,7 +52,7 @@ public class ShmupMinigame : BaseMinigame
 
     protected virtual void Start()
     {
-        if (!IsDebugMode) EVENT_IDENTIFIER = QuameVo.LazyHelpers.StringHelperMethods.Combine(LocationManager.Instance.LocationPrefix, "Event_ShmupMinigame", '_');
+        if (!IsDebugMode) EVENT_IDENTIFIER = LazyMagic.LazyHelpers.StringHelperMethods.Combine(LocationManager.Instance.LocationPrefix, "Event_ShmupMinigame", '_');
         allowInput = true;
         timer = new Timer(60);
         invulnerability = new Timer(invulDuration);

@@ -6,7 +6,6 @@ using LazyMagic.LazyClasses;
 using NavMeshPlus.Components;
 using NoxLibrary;
 using Random = UnityEngine.Random;
-using NoxLibrary.NoxDevs.Achievements;
 using UnityEngine.AI;
 
 public abstract class AnimatronicController<T> : SingletonMB<T>, IAnimatronicController where T : MonoBehaviour {

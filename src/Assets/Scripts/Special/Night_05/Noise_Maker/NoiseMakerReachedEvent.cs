@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NoxLibrary.NoxDevs;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NoxCore;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

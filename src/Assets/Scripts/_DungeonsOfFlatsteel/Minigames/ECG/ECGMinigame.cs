@@ -17,7 +17,7 @@ using UnityEngine.Events;
 		StrummingLong
 	}
 
-    public QuameVo.LazyClasses.Timer ComposeInterval = new QuameVo.LazyClasses.Timer(0.8f);
+    public LazyMagic.LazyClasses.Timer ComposeInterval = new LazyMagic.LazyClasses.Timer(0.8f);
 
     public HeartGenerator[] HeartFactories;
     public bool IsComposing;

@@ -2,7 +2,7 @@ using System;
 
 using System.Collections.Generic;
 using System.Linq;
-using QuameVo.Property.Attributes;
+using LazyMagic.Property.Attributes;
 using UnityEngine;
 
 /// <summary>

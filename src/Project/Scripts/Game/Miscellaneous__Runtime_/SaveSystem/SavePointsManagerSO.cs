@@ -1,4 +1,4 @@
-using QuameVo;
+using LazyMagic;
 using NoxLibrary;
 using System.Collections;
 using System.Collections.Generic;

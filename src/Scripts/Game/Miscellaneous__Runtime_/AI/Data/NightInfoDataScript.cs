@@ -1,11 +1,11 @@
 using System;
-using QuameVo;
+using LazyMagic;
 
 using UnityEngine;
 using UnityEngine.Serialization;
 
 #region Attributes
-using QuameVo.Property.Attributes;
+using LazyMagic.Property.Attributes;
 using NoxLibrary;
 
 #if UNITY_EDITOR

@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuameVo;
+using LazyMagic;
 using System.Runtime.CompilerServices;
 
 public class Billboard : MonoBehaviour

@@ -1,6 +1,6 @@
 using UnityEngine;
 using NoxLibrary;
-using QuameVo;
+using LazyMagic;
 
 /// <summary>
 /// A database that contains an array of z points for the scaling

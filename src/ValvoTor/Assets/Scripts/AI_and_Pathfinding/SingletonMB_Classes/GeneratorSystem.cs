@@ -1,5 +1,5 @@
 using System;
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using UnityEngine;
 using UnityEngine.Events;
 using RenveDor.Localization;

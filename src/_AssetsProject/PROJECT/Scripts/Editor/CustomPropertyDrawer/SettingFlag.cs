@@ -1,5 +1,5 @@
-using QuameVo;
-using QuameVo.Property.Attributes;
+using LazyMagic;
+using LazyMagic.Property.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

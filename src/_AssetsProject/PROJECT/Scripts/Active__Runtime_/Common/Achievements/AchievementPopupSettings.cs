@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using QuameVo;
+using LazyMagic;
 using NoxLibrary;
 
 [CreateAssetMenu(fileName = "Achievement Popup Settings", menuName = "Singleton Scriptable Object/Achievement Popup Settings")]

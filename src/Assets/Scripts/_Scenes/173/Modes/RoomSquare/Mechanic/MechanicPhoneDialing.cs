@@ -1,4 +1,4 @@
-using QuameVo.LazyClasses;
+using LazyMagic.LazyClasses;
 using RenveDor.Localization;
 using MoreMountains.Feedbacks;
 using System.Collections;
@@ -99,7 +99,7 @@ public class MechanicPhoneDialing: SingletonInputListener<MechanicPhoneDialing>
     int LevelCombinationDataIndex = 0;
     int InputFieldIndex = 0;
 
-    QuameVo.LazyClasses.Timer DelayToCall = new QuameVo.LazyClasses.Timer(3);
+    LazyMagic.LazyClasses.Timer DelayToCall = new LazyMagic.LazyClasses.Timer(3);
 
     PhoneDialing PlayerCombination;
     [SerializeField]
@@ -299,7 +299,7 @@ public class MechanicPhoneDialing: SingletonInputListener<MechanicPhoneDialing>
         MaskSelector.position = OutsidePoint.position;
     }
     private Vector2 moveInput = Vector2.zero;
-    private QuameVo.LazyClasses.Timer MoveCooldown = new QuameVo.LazyClasses.Timer(0.25f);
+    private LazyMagic.LazyClasses.Timer MoveCooldown = new LazyMagic.LazyClasses.Timer(0.25f);
 
     public override int Priority => 200000;
     public override bool DefaultInputConsumption => !HasActiveTextBox;

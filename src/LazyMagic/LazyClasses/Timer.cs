@@ -1,0 +1,83 @@
+// LazyMagic (the maker's own library, also named QuameVo): LazyClasses.Timer.
+// A countdown that its owner ticks: each Run() adds one frame's delta time (scaled, or unscaled when asked),
+// times the timer's speed, until maxSeconds is reached.
+using UnityEngine;
+
+namespace LazyMagic.LazyClasses
+{
+    public class Timer
+    {
+        float m_MaxSeconds;
+        float m_ElapsedSeconds;
+        float m_Speed;
+        bool m_UseUnscaled;
+        bool m_IsRunning;
+        readonly bool m_DisableAfterComplete;
+        bool m_Disabled;
+
+        public Timer() : this(0f) { }
+
+        // from: the speed (1 for real time, 0 to hold still). A timer that disables after complete stays expired
+        // for good once it has run out: resets no longer restart it.
+        public Timer(float maxSeconds, float from = 1f, bool UseUnscaledTime = false, bool disableAfterComplete = false)
+        {
+            m_MaxSeconds = Mathf.Max(0f, maxSeconds);
+            m_Speed = from;
+            m_UseUnscaled = UseUnscaledTime;
+            m_DisableAfterComplete = disableAfterComplete;
+        }
+
+        public float maxSeconds => m_MaxSeconds;
+        public float elapsedSeconds => m_ElapsedSeconds;
+        public float timeRemaining => m_MaxSeconds - m_ElapsedSeconds;
+        public float normalizedElapsed => m_MaxSeconds > 0f ? m_ElapsedSeconds / m_MaxSeconds : 1f;
+        public float speed => m_Speed;
+
+        // Expired once the elapsed time has reached the duration.
+        public bool isExpired => m_ElapsedSeconds >= m_MaxSeconds;
+
+        // Running from the Run that follows a reset (or from ResetAndSimulateRun) until the Run that finds it expired.
+        public bool isRunning => m_IsRunning;
+
+        // Advances the timer by this frame's time; true while it still runs, false once it has expired.
+        public bool Run()
+        {
+            if (!isExpired)
+            {
+                float delta = m_UseUnscaled ? Time.unscaledDeltaTime : Time.deltaTime;
+                m_ElapsedSeconds = Mathf.Min(m_MaxSeconds, m_ElapsedSeconds + delta * m_Speed);
+            }
+            m_IsRunning = !isExpired;
+            if (!m_IsRunning && m_DisableAfterComplete) m_Disabled = true;
+            return m_IsRunning;
+        }
+
+        // Back to zero; it runs again from the next Run.
+        public void Reset()
+        {
+            if (m_Disabled) return;
+            m_ElapsedSeconds = 0f;
+            m_IsRunning = false;
+        }
+
+        // Back to zero and already running, as if Run had just been called.
+        public void ResetAndSimulateRun()
+        {
+            if (m_Disabled) return;
+            m_ElapsedSeconds = 0f;
+            m_IsRunning = true;
+        }
+
+        // Jumps to the end: the next Run reports it expired.
+        public void Expire() => m_ElapsedSeconds = m_MaxSeconds;
+
+        public void SetElapsed(float seconds)
+        {
+            if (!m_Disabled) m_ElapsedSeconds = Mathf.Clamp(seconds, 0f, m_MaxSeconds);
+        }
+
+        public void SetSpeed(float speed) => m_Speed = speed;
+
+        public void SetUseUnscaled(bool useUnscaled) => m_UseUnscaled = useUnscaled;
+    }
+}
