@@ -1,4 +1,5 @@
-// The Nox framework: the developer console. Static methods marked [NoxCommand] are its commands; a typed line
+// The Nox framework: the developer console. Static methods marked [NoxCommand] (in the game or any assembly that
+// uses the console) are its commands; a typed line
 // "alias arg1 arg2" runs the command of that alias (or method name), its arguments converted to the parameters' types.
 using System;
 using System.Collections.Generic;
@@ -82,10 +83,15 @@ public static class NoxConsole
         {
             if (s_Commands != null) return s_Commands;
             s_Commands = new Dictionary<string, MethodInfo>();
-            foreach (Type type in typeof(NoxConsole).Assembly.GetTypes())
-                foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (method.GetCustomAttribute<NoxCommandAttribute>() is NoxCommandAttribute command)
-                        s_Commands[(string.IsNullOrEmpty(command.Alias) ? method.Name : command.Alias).ToLowerInvariant()] = method;
+            Assembly console = typeof(NoxConsole).Assembly;
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly != console && !assembly.GetReferencedAssemblies().Any(name => name.FullName == console.FullName)) continue;
+                foreach (Type type in assembly.GetTypes())
+                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (method.GetCustomAttribute<NoxCommandAttribute>() is NoxCommandAttribute command)
+                            s_Commands[(string.IsNullOrEmpty(command.Alias) ? method.Name : command.Alias).ToLowerInvariant()] = method;
+            }
             return s_Commands;
         }
     }

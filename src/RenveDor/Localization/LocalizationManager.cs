@@ -12,9 +12,10 @@ namespace RenveDor.Localization
         const string TableResource = "Localization";
         const string DefaultLanguage = "English";
 
-        static LocalizationTable s_Table;
         static string s_Language;
         static Dictionary<string, string> s_Strings;
+        static LocalizationTable s_StringsTable;
+        static string s_StringsLanguage;
 
         // Raised after the language has changed, for texts to localize again.
         public static event Action LANGUAGE_CHANGED_EVENT;
@@ -25,8 +26,9 @@ namespace RenveDor.Localization
             get
             {
                 var names = new List<string>();
-                if (Table != null)
-                    foreach (var language in Table.languages) names.Add(language.name);
+                var table = Table;
+                if (table != null)
+                    foreach (var language in table.languages) names.Add(language.name);
                 if (names.Count == 0) names.Add(DefaultLanguage);
                 return names;
             }
@@ -46,30 +48,21 @@ namespace RenveDor.Localization
         {
             if (!Languages.Contains(language)) yield break;
             s_Language = language;
-            s_Strings = null;
             LANGUAGE_CHANGED_EVENT?.Invoke();
         }
 
-        static LocalizationTable Table
-        {
-            get
-            {
-                if (s_Table == null)
-                {
-                    s_Table = Resources.Load<LocalizationTable>(TableResource);
-                    s_Strings = null;
-                }
-                return s_Table;
-            }
-        }
+        // The table is looked up each time (Resources keeps it once loaded); the strings follow table and language.
+        static LocalizationTable Table => Resources.Load<LocalizationTable>(TableResource);
 
         static Dictionary<string, string> Strings
         {
             get
             {
                 var table = Table;
-                if (s_Strings != null) return s_Strings;
+                if (s_Strings != null && ReferenceEquals(table, s_StringsTable) && s_StringsLanguage == Language) return s_Strings;
                 s_Strings = new Dictionary<string, string>();
+                s_StringsTable = table;
+                s_StringsLanguage = Language;
                 if (table != null)
                     foreach (var language in table.languages)
                         if (language.name == Language)

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using RenveDor.Localization;
+using UnityEngine;
+using Xunit;
+
+// RenveDor's LocalizationManager reads the translations of the current language from the Localization table.
+public class LocalizationTests : GameTest
+{
+    static LocalizationTable Table()
+    {
+        var table = ScriptableObject.CreateInstance<LocalizationTable>();
+        table.languages.Add(new LocalizationTable.LanguageTable { name = "English" });
+        var japanese = new LocalizationTable.LanguageTable { name = "日本語" };
+        japanese.entries.Add(new LocalizationTable.Entry { key = "On", value = "オン" });
+        table.languages.Add(japanese);
+        return table;
+    }
+
+    static void Run(System.Collections.IEnumerator routine)
+    {
+        while (routine.MoveNext()) { }
+    }
+
+    [Fact]
+    public void GetTranslatesIntoTheCurrentLanguageAndKeepsUnknownTexts()
+    {
+        Host.AddResource("Localization", Table());
+        Assert.Equal(new List<string> { "English", "日本語" }, LocalizationManager.Languages);
+        Run(LocalizationManager.SetLanguage("English"));
+        Assert.Equal("On", LocalizationManager.Get("On"));
+
+        int changes = 0;
+        System.Action changed = () => changes++;
+        LocalizationManager.LANGUAGE_CHANGED_EVENT += changed;
+        Run(LocalizationManager.SetLanguage("日本語"));
+        LocalizationManager.LANGUAGE_CHANGED_EVENT -= changed;
+
+        Assert.Equal(1, changes);
+        Assert.Equal("日本語", LocalizationManager.Language);
+        Assert.Equal("オン", LocalizationManager.Get("On"));
+        Assert.Equal("Off", LocalizationManager.Get("Off"));
+        Assert.Null(LocalizationManager.Get(null));
+
+        Run(LocalizationManager.SetLanguage("Klingon"));
+        Assert.Equal("日本語", LocalizationManager.Language);
+        Run(LocalizationManager.SetLanguage("English"));
+    }
+}
