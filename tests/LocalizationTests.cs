@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using RenveDor.Localization;
 using UnityEngine;
 using Xunit;
@@ -16,6 +18,23 @@ public class LocalizationTests : GameTest
         return table;
     }
 
+    [Fact]
+    public void TheShippedTableReadsIntoTheType()
+    {
+        string folder = AppContext.BaseDirectory;
+        while (folder != null && !File.Exists(Path.Combine(folder, "src", "Resources", "Localization.json"))) folder = Path.GetDirectoryName(folder);
+        Assert.NotNull(folder);
+        var table = ScriptableObject.CreateInstance<LocalizationTable>();
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(folder, "src", "Resources", "Localization.json")), table);
+        Host.AddResource("Localization", table);
+
+        Assert.Equal("English", LocalizationManager.Languages[0]);
+        Run(LocalizationManager.SetLanguage("日本語"));
+        Assert.Equal("オン", LocalizationManager.Get("On"));
+        Run(LocalizationManager.SetLanguage("English"));
+        Assert.Equal("On", LocalizationManager.Get("On"));
+    }
+
     static void Run(System.Collections.IEnumerator routine)
     {
         while (routine.MoveNext()) { }
@@ -30,7 +49,7 @@ public class LocalizationTests : GameTest
         Assert.Equal("On", LocalizationManager.Get("On"));
 
         int changes = 0;
-        System.Action changed = () => changes++;
+        Action changed = () => changes++;
         LocalizationManager.LANGUAGE_CHANGED_EVENT += changed;
         Run(LocalizationManager.SetLanguage("日本語"));
         LocalizationManager.LANGUAGE_CHANGED_EVENT -= changed;
