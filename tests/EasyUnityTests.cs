@@ -14,6 +14,7 @@ public class EasyUnityTests : GameTest
         int afterSeconds = 0, afterCondition = 0, afterRealTime = 0;
         bool ready = false;
         host.InvokeDelayed(1f, () => afterSeconds++);
+        host.StopCoroutine(host.InvokeDelayed(0.5f, () => afterSeconds += 10));
         host.InvokeDelayed(new WaitUntil(() => ready), () => afterCondition++);
         EasySingleton.GetInstance.InvokeDelayedUnscaled(1f, () => afterRealTime++);
 
