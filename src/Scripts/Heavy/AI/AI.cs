@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.AI;
+
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

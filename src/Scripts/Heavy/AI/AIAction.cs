@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using UnityEngine.Events;
 using UnityEngine;
 using UnityEngine.AI;
+
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
+
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
+
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -1,4 +1,5 @@
 using UnityEngine;
+
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI
