@@ -1,11 +1,9 @@
 using NoxLibrary;
-using NoxLibrary.Sound;
 using MoreMountains.Feedbacks;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using TMPro;
 using UnityEngine.SceneManagement;
-using NoxLibrary.UI;
 using UnityEngine.Events;
 using LazyMagic;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using NoxLibrary;
-using NoxLibrary.Sound;
 using TMPro;
 using LazyMagic;
 using LazyMagic.LazyClasses;

@@ -1,4 +1,4 @@
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyHelpers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;

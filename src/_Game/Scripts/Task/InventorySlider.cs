@@ -4,7 +4,7 @@ using TMPro;
 using System.Collections.Generic;
 using static UnityEngine.UI.Image;
 using System.Linq;
-using QuameVo;
+using LazyMagic;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Action = System.Action;

@@ -7,7 +7,6 @@ using LazyMagic.LazyHelpers;
 using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using SpeechGenerationSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -5,7 +5,6 @@ using ZALRIVAN.AI;
 using LazyMagic.LazyClasses;
 using NoxLibrary;
 using Random = UnityEngine.Random;
-using NoxLibrary.NoxDevs.Achievements;
 using UnityEngine.AI;
 
 public abstract class AnimatronicController<T> : SingletonMB<T>, IAnimatronicController where T : MonoBehaviour {
