@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.UI;
 using static UnityEngine.InputSystem.InputAction;
 using static GameInput;
 

@@ -1,6 +1,5 @@
 using MoreMountains.Tools;
 using UnityEngine;
-using static UnityEngine.EventSystems.EventTrigger;
 
 public class InteractableCommon : AdventureInteractable
 {

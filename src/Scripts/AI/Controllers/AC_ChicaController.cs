@@ -6,7 +6,6 @@ using ZALRIVAN;
 using LazyMagic;
 using LazyMagic.LazyClasses;
 using Newtonsoft.Json;
-using TMPro.Examples;
 
 using UnityEngine;
 using UnityEngine.AI;

@@ -5,7 +5,6 @@ using System.Linq;
 
 using NoxLibrary;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.UI;
 using Unity.VisualScripting;
 
 [CreateAssetMenu(fileName = "Noise Level Database", menuName = "ScriptableObject Singleton/Noise Level Database")]
