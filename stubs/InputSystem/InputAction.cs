@@ -100,13 +100,13 @@ namespace UnityEngine.InputSystem
         {
             this.name = name ?? "";
             this.type = type;
-            this.interactions = interactions;
+            m_Interactions = interactions;
             if (binding != null) AddBinding(binding);
         }
 
         public string name { get; }
         public InputActionType type { get; }
-        public string interactions { get; }
+        readonly string m_Interactions;
         public InputActionMap actionMap => m_Map;
         public IReadOnlyList<InputBinding> bindings => m_Bindings;
         public bool enabled => m_Enabled;
@@ -156,7 +156,6 @@ namespace UnityEngine.InputSystem
         public bool triggered => m_PerformFrame == Time.frameCount;
         public bool WasPressedThisFrame() => m_PressFrame == Time.frameCount;
         public bool WasReleasedThisFrame() => m_ReleaseFrame == Time.frameCount;
-        public bool WasPerformedThisFrame() => m_PerformFrame == Time.frameCount;
 
         // Driving (InputHost). A value at rest (false, 0, zero vector) releases the action.
 
@@ -226,7 +225,7 @@ namespace UnityEngine.InputSystem
         // The interaction that a binding (or else the action) names, e.g. "Hold(duration=1)".
         internal IInputInteraction InteractionOf(InputBinding binding)
         {
-            string spec = !string.IsNullOrEmpty(binding.interactions) ? binding.interactions : interactions;
+            string spec = !string.IsNullOrEmpty(binding.interactions) ? binding.interactions : m_Interactions;
             if (string.IsNullOrEmpty(spec)) return null;
             string first = spec.Split(',')[0].Trim();
             int paren = first.IndexOf('(');

@@ -21,7 +21,6 @@ namespace UnityEngine.InputSystem
         public string layout { get; }
         public InputDevice device => m_Device;
         public string path => m_Device == null || m_Device == this ? "/" + name : m_Device.path + "/" + name;
-        public string displayName => DisplayName(name);
 
         // Whether the control is actuated past a button's press point.
         public bool IsPressed() => InputValue.IsPressed(m_Value);

@@ -88,6 +88,9 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
 
         public static bool IsRebinding { get; internal set; }
 
+        public InputActionReference actionReference { get => m_Action; set => m_Action = value; }
+        public int bindingIndex { get => m_BindingIndex; set => m_BindingIndex = value; }
+
         // The action is disabled until a button is pressed on a device; its binding then points at that button.
         public void StartInteractiveRebind()
         {

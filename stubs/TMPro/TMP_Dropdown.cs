@@ -37,7 +37,6 @@ namespace TMPro
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] TMP_Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
         [SerializeField] OptionDataList m_Options = new OptionDataList();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
@@ -65,11 +64,6 @@ namespace TMPro
         {
             OptionData data = m_Value >= 0 && m_Value < options.Count ? options[m_Value] : null;
             if (m_CaptionText != null) m_CaptionText.text = data?.text ?? "";
-            if (m_CaptionImage != null)
-            {
-                m_CaptionImage.sprite = data?.image;
-                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
-            }
         }
 
         public void AddOptions(List<string> options)
@@ -102,8 +96,7 @@ namespace TMPro
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class SelectionEvent : UnityEvent<string> { }
 
-        [SerializeField] TMP_Text m_TextComponent;
-        [SerializeField] protected string m_Text = "";
+        [SerializeField] string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] SubmitEvent m_OnSubmit = new SubmitEvent();
@@ -127,7 +120,6 @@ namespace TMPro
                 value = value ?? "";
                 if (m_Text == value) return;
                 m_Text = value;
-                if (m_TextComponent != null) m_TextComponent.text = value;
                 m_OnValueChanged.Invoke(m_Text);
             }
         }

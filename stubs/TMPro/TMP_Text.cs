@@ -34,19 +34,19 @@ namespace TMPro
             @"<(/?)(b|i|u|s|color|size|sprite|link|alpha|mark|font|font-weight|material|align|br|voffset|cspace|mspace|indent|line-height|line-indent|lowercase|uppercase|allcaps|smallcaps|margin|nobr|noparse|page|pos|rotate|space|style|sub|sup|width|gradient)((=|\s)[^<>]*)?>",
             RegexOptions.IgnoreCase);
 
-        [SerializeField] protected string m_text = "";
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected TMP_SpriteAsset m_spriteAsset;
-        [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected float m_fontSizeMin = 18f;
-        [SerializeField] protected float m_fontSizeMax = 72f;
-        [SerializeField] protected bool m_enableAutoSizing;
-        [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
-        [SerializeField] protected float m_characterSpacing;
-        [SerializeField] protected float m_lineSpacing;
-        [SerializeField] protected float m_wordSpacing;
-        [SerializeField] protected bool m_isRichText = true;
-        [SerializeField] protected int m_maxVisibleCharacters = 99999;
+        [SerializeField] string m_text = "";
+        [SerializeField] TMP_FontAsset m_fontAsset;
+        [SerializeField] TMP_SpriteAsset m_spriteAsset;
+        [SerializeField] float m_fontSize = 36f;
+        [SerializeField] float m_fontSizeMin = 18f;
+        [SerializeField] float m_fontSizeMax = 72f;
+        [SerializeField] bool m_enableAutoSizing;
+        [SerializeField] FontStyles m_fontStyle = FontStyles.Normal;
+        [SerializeField] float m_characterSpacing;
+        [SerializeField] float m_lineSpacing;
+        [SerializeField] float m_wordSpacing;
+        [SerializeField] bool m_isRichText = true;
+        [SerializeField] int m_maxVisibleCharacters = 99999;
 
         [NonSerialized] TMP_TextInfo m_textInfo;
         [NonSerialized] string m_parsedFrom;

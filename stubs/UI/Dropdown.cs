@@ -1,7 +1,6 @@
 // Stand-in for Unity's UI package: the legacy Dropdown, a list of options and the chosen one.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {

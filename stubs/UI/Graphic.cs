@@ -22,7 +22,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] protected Material m_Material;
+        [SerializeField] Material m_Material;
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
 
@@ -64,7 +64,9 @@ namespace UnityEngine.UI
 
         internal override void EngineUpdate()
         {
-            if (m_Fading) StepFade(m_FadeUnscaled ? Time.unscaledDeltaTime : Time.deltaTime);
+            if (!m_Fading) return;
+            if (!isActiveAndEnabled) m_Fading = false;
+            else StepFade(m_FadeUnscaled ? Time.unscaledDeltaTime : Time.deltaTime);
         }
 
         void StepFade(float dt)

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UI package: Image, RawImage and the legacy Text. They keep what is set on them; nothing is drawn.
-using UnityEngine.EventSystems;
-
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
@@ -18,7 +16,7 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        [SerializeField] protected string m_Text = "";
+        [SerializeField] string m_Text = "";
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
     }

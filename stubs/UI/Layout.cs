@@ -38,7 +38,7 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : LayoutGroup
     {
-        [SerializeField] protected float m_Spacing;
+        [SerializeField] float m_Spacing;
 
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
 
@@ -57,12 +57,13 @@ namespace UnityEngine.UI
     {
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
 
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
-        [SerializeField] protected int m_ConstraintCount = 2;
+        [SerializeField] Vector2 m_CellSize = new Vector2(100f, 100f);
+        [SerializeField] Vector2 m_Spacing = Vector2.zero;
+        [SerializeField] Constraint m_Constraint = Constraint.Flexible;
+        [SerializeField] int m_ConstraintCount = 2;
 
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
+        public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
         public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
 
         internal override void Arrange()

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [SerializeField] RectTransform m_Content;
@@ -26,7 +27,17 @@ namespace UnityEngine.UI
         public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
-        public Scrollbar verticalScrollbar => m_VerticalScrollbar;
+        public Scrollbar verticalScrollbar
+        {
+            get => m_VerticalScrollbar;
+            set
+            {
+                Listen(m_VerticalScrollbar, OnVerticalScrollbar, false);
+                m_VerticalScrollbar = value;
+                Listen(m_VerticalScrollbar, OnVerticalScrollbar, isActiveAndEnabled);
+                UpdateScrollbars();
+            }
+        }
 
         public Vector2 normalizedPosition
         {

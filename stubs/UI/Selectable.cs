@@ -23,6 +23,7 @@ namespace UnityEngine.UI
     }
 
     [DisallowMultipleComponent]
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
@@ -134,14 +135,14 @@ namespace UnityEngine.UI
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] bool m_WholeNumbers;
-        [SerializeField] protected float m_Value;
+        [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
+        public virtual float value { get => m_Value; set => Set(value, true); }
 
         public float normalizedValue
         {
@@ -151,7 +152,7 @@ namespace UnityEngine.UI
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
-        protected virtual void Set(float input, bool sendCallback)
+        void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
             if (m_WholeNumbers) v = Mathf.Round(v);
@@ -175,7 +176,7 @@ namespace UnityEngine.UI
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
-        protected virtual void Set(float input, bool sendCallback)
+        void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp01(input);
             if (m_Value == v) return;
