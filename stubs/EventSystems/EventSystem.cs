@@ -11,7 +11,6 @@ namespace UnityEngine.EventSystems
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() => isActiveAndEnabled;
     }
@@ -69,7 +68,7 @@ namespace UnityEngine.EventSystems
         }
 
         // A handler runs only while its behaviour is enabled, as with ExecuteEvents.
-        internal static void Call<T>(T handler, Action<T> call)
+        static void Call<T>(T handler, Action<T> call)
         {
             if (handler is Behaviour b && !b.isActiveAndEnabled) return;
             try { call(handler); }

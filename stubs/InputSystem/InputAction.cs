@@ -88,6 +88,7 @@ namespace UnityEngine.InputSystem
 
         internal readonly List<InputBinding> m_Bindings = new List<InputBinding>();
         internal InputActionMap m_Map;
+        readonly string m_Interactions;
         bool m_Enabled;
         InputActionPhase m_Phase = InputActionPhase.Disabled;
         object m_Value;
@@ -106,7 +107,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public InputActionType type { get; }
-        readonly string m_Interactions;
         public InputActionMap actionMap => m_Map;
         public IReadOnlyList<InputBinding> bindings => m_Bindings;
         public bool enabled => m_Enabled;
@@ -157,25 +157,28 @@ namespace UnityEngine.InputSystem
         public bool WasPressedThisFrame() => m_PressFrame == Time.frameCount;
         public bool WasReleasedThisFrame() => m_ReleaseFrame == Time.frameCount;
 
-        // Driving (InputHost). A value at rest (false, 0, zero vector) releases the action.
+        // Driving (InputHost). A value at rest (false, 0, zero vector; a button below its press point) releases the
+        // action; a value action is performed again each time its value changes.
 
         internal void Press(object value, InputControl control, IInputInteraction interaction)
         {
             if (!m_Enabled) return;
-            if (!InputValue.IsActuated(value)) { Release(); return; }
+            if (!(type == InputActionType.Button ? InputValue.IsPressed(value) : InputValue.IsActuated(value))) { Release(); return; }
             m_Value = value;
             m_ActiveControl = control;
-            if (type == InputActionType.PassThrough) { Raise(InputActionPhase.Performed); m_Phase = InputActionPhase.Performed; return; }
-            if (m_Phase == InputActionPhase.Waiting)
+            if (type == InputActionType.PassThrough) Raise(InputActionPhase.Performed);
+            else if (m_Phase == InputActionPhase.Waiting)
             {
                 m_Interaction = interaction;
                 m_StartTime = Time.realtimeSinceStartup;
                 m_PressFrame = InputSystem.EventFrame;
                 Raise(InputActionPhase.Started);
+                if (!m_Enabled || m_Phase != InputActionPhase.Started) return;
                 if (m_Interaction is HoldInteraction) InputSystem.s_Holding.Add(this);
                 else Raise(InputActionPhase.Performed);
             }
-            else if (m_Phase == InputActionPhase.Performed && !(m_Interaction is HoldInteraction)) Raise(InputActionPhase.Performed);
+            else if (m_Phase == InputActionPhase.Performed && type == InputActionType.Value && !(m_Interaction is HoldInteraction))
+                Raise(InputActionPhase.Performed);
         }
 
         internal void Release()
