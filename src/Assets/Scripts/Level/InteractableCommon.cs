@@ -1,4 +1,3 @@
-using MoreMountains.Tools;
 using UnityEngine;
 
 public class InteractableCommon : AdventureInteractable
