@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using MoreMountains.Tools;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using NoxLibrary;
-using NoxLibrary.Sound;
 using TMPro;
 using LazyMagic;
 using LazyMagic.LazyClasses;

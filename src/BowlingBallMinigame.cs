@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
-using MoreMountains.Tools;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using NoxLibrary;
-using NoxLibrary.Sound;
 using TMPro;
 using LazyMagic;
 using LazyMagic.LazyClasses;

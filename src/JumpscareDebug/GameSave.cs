@@ -1,5 +1,4 @@
 using Audio;
-using Cinemachine;
 using AudioSystem = Audio.System;
 using MoreLinq.Extensions;
 using MPAPI;
@@ -9,7 +8,7 @@ using ReferenceGrouping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TextBox;
+using static TextBox;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
@@ -17,12 +16,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Newtonsoft.Json.Converters;
 using ZALRIVAN;
-using PhoneDirectory;
+using static PhoneDirectory;
 using UI.HUD;
 using Ui;
 using static JumpStateDebug;
 
-public class GameSave
+public partial class GameSave
 {
     public static GameSave Current
     {

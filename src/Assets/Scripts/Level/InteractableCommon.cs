@@ -1,6 +1,4 @@
-using MoreMountains.Tools;
 using UnityEngine;
-using static UnityEngine.EventSystems.EventTrigger;
 
 public class InteractableCommon : AdventureInteractable
 {

@@ -6,7 +6,6 @@ using ZALRIVAN;
 using LazyMagic;
 using LazyMagic.LazyClasses;
 using Newtonsoft.Json;
-using TMPro.Examples;
 
 using UnityEngine;
 using UnityEngine.AI;
@@ -14,7 +13,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Random = System.Random;
 using static GlobalSave;
-using static OldSaveHelper;
 
 public class ChicaController : AnimatronicController<ChicaController>
 {

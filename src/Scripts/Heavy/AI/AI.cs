@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.AI;
 
-using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine;
 using UnityEngine.AI;
 
-using LUC = NoxLibrary.Utilities.Core.LogUtilityCore;
 using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI

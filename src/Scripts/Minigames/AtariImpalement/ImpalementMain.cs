@@ -1,5 +1,4 @@
-using Cinemachine;
-using QuameVo.LazyHelpers;
+using LazyMagic.LazyHelpers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -1,6 +1,5 @@
 using ZALRIVAN.AI;
 using IkigaiHelper;
-using Log = Veltetra.Core.Plugin.Utils.Log;
 using System.Collections.Generic;
 using UnityEngine;
 

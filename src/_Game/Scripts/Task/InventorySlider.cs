@@ -2,13 +2,11 @@ using UnityEngine;
 using System.Collections;
 using TMPro;
 using System.Collections.Generic;
-using Unity.VisualScripting;
 using static UnityEngine.UI.Image;
 using System.Linq;
-using QuameVo;
+using LazyMagic;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
-using Cinemachine;
 using Action = System.Action;
 
 public class InventorySlider : SingletonMB<InventorySlider> {

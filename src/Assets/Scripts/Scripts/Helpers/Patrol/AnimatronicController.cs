@@ -3,10 +3,8 @@ using UnityEngine;
 using ZALRIVAN;
 using ZALRIVAN.AI;
 using LazyMagic.LazyClasses;
-using NavMeshPlus.Components;
 using NoxLibrary;
 using Random = UnityEngine.Random;
-using NoxLibrary.NoxDevs.Achievements;
 using UnityEngine.AI;
 
 public abstract class AnimatronicController<T> : SingletonMB<T>, IAnimatronicController where T : MonoBehaviour {
