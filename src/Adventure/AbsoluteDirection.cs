@@ -111,6 +111,11 @@ public struct AbsoluteDirection : IEquatable<AbsoluteDirection>
 
     public static explicit operator AbsoluteDirectionEnum(AbsoluteDirection direction) => direction.ToEnum();
 
+    /// <summary>A direction's name reads as the direction, and a direction writes as its name, where animators take one for the other.</summary>
+    public static implicit operator AbsoluteDirection(string name) => new AbsoluteDirection(name);
+
+    public static implicit operator string(AbsoluteDirection direction) => direction.ToString();
+
     public static bool operator ==(AbsoluteDirection a, AbsoluteDirection b) => a.vector == b.vector;
 
     public static bool operator !=(AbsoluteDirection a, AbsoluteDirection b) => a.vector != b.vector;
