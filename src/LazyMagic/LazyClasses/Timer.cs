@@ -12,19 +12,15 @@ namespace LazyMagic.LazyClasses
         float m_Speed;
         bool m_UseUnscaled;
         bool m_IsRunning;
-        readonly bool m_DisableAfterComplete;
-        bool m_Disabled;
 
         public Timer() : this(0f) { }
 
-        // from: the speed (1 for real time, 0 to hold still). A timer that disables after complete stays expired
-        // for good once it has run out: resets no longer restart it.
+        // from: the speed (1 for real time, 0 to hold still).
         public Timer(float maxSeconds, float from = 1f, bool UseUnscaledTime = false, bool disableAfterComplete = false)
         {
             m_MaxSeconds = Mathf.Max(0f, maxSeconds);
             m_Speed = from;
             m_UseUnscaled = UseUnscaledTime;
-            m_DisableAfterComplete = disableAfterComplete;
         }
 
         public float maxSeconds => m_MaxSeconds;
@@ -48,14 +44,12 @@ namespace LazyMagic.LazyClasses
                 m_ElapsedSeconds = Mathf.Min(m_MaxSeconds, m_ElapsedSeconds + delta * m_Speed);
             }
             m_IsRunning = !isExpired;
-            if (!m_IsRunning && m_DisableAfterComplete) m_Disabled = true;
             return m_IsRunning;
         }
 
         // Back to zero; it runs again from the next Run.
         public void Reset()
         {
-            if (m_Disabled) return;
             m_ElapsedSeconds = 0f;
             m_IsRunning = false;
         }
@@ -63,7 +57,6 @@ namespace LazyMagic.LazyClasses
         // Back to zero and already running, as if Run had just been called.
         public void ResetAndSimulateRun()
         {
-            if (m_Disabled) return;
             m_ElapsedSeconds = 0f;
             m_IsRunning = true;
         }
@@ -73,7 +66,7 @@ namespace LazyMagic.LazyClasses
 
         public void SetElapsed(float seconds)
         {
-            if (!m_Disabled) m_ElapsedSeconds = Mathf.Clamp(seconds, 0f, m_MaxSeconds);
+            m_ElapsedSeconds = Mathf.Clamp(seconds, 0f, m_MaxSeconds);
         }
 
         public void SetSpeed(float speed) => m_Speed = speed;
