@@ -1,5 +1,4 @@
 using UnityEngine;
-using FNAF.Minigames;
 using ZALRIVAN;
 
 public class MinigameUtility : MonoBehaviour

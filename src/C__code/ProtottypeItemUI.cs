@@ -1,4 +1,3 @@
-using FNAFModding;
 using System;
 using TMPro;
 using UnityEngine;

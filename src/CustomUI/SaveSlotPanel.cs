@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MoreMountains.Feedbacks;
 using NoxLibrary;
-using Painkiller;
 using TNRD;
 using UnityEngine;
 using UnityEngine.Events;

@@ -3,14 +3,11 @@ using Cinemachine;
 using FNAF.CutscenePlayer;
 using AudioSystem = Audio.System;
 using MoreLinq.Extensions;
-using MPAPI;
 using Newtonsoft.Json;
 using NoxLibrary;
-using ReferenceGrouping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TextBox;
 using Trigger;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -20,16 +17,10 @@ using UnityEngine.UI;
 using Newtonsoft.Json.Converters;
 using ZALRIVAN;
 using InteractiveObjects;
-using FNAF.SkinsAndCrew;
-using FNAF.Menu;
-using FNAF.Instructions;
 using InteractiveObjects.Generator;
-using PhoneDirectory;
-using UI.HUD;
-using FNAF.UI;
-using Ui;
+using static PhoneDirectory;
 using AI;
-using static JumpStateDebug;
+using JumpStateDebug;
 
 public class GameSave
 {

@@ -1,6 +1,4 @@
 using MuralArt;
-using Puzzles;
-using Souvenirs;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

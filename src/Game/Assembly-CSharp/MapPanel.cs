@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using Explicit.Systems.MapPanel;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Serialization;

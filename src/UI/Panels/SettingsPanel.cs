@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using NewLegacy;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

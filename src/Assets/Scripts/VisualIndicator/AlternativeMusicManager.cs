@@ -1,5 +1,4 @@
 using LazyMagic.LazyClasses;
-using LDAssets.Serializables.v2_2;
 using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
 using NoxCore.Scripts.MonoBehaviors;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
-using RPGItems;
 using System.Linq;
 using UnityEngine.Events;
 using QuameVo;

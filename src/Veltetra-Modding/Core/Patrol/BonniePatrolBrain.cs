@@ -2,7 +2,6 @@ using FNAF.EndoSkeletons;
 using FNAF.RN.AI.PatrolMachine;
 using FNAF.RN.AI.Helpers;
 using ZALRIVAN.AI;
-using IkigaiHelper;
 using Log = Veltetra.Core.Plugin.Utils.Log;
 using System.Collections.Generic;
 using UnityEngine;

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Interaction;
+using static Interaction;
 
 using static Subtitle;
 public class PhoneGuyController : MonoBehaviour

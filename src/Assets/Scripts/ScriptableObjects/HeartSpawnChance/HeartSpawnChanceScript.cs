@@ -1,5 +1,5 @@
 using UnityEngine;
-using HidingMinigame;
+using static HidingMinigame;
 
 [CreateAssetMenu(fileName = "HeartSpawnChanceData", menuName = "Scriptable Object Singleton/Heart Spawn Chance")]
 public class HeartSpawnChanceScript : SingletonSO<HeartSpawnChanceScript>

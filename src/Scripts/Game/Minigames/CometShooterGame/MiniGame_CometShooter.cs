@@ -5,7 +5,6 @@ using System.Linq;
 using Cinemachine.Utility;
 using MoreMountains.Tools;
 using NoxLibrary;
-using STROKE;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Minigame.Arcade;
 using MoreMountains.Feedbacks;
 using Newtonsoft.Json;
 using NoxCore;
