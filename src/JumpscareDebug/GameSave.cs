@@ -8,6 +8,7 @@ using NoxLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static TextBox;
 using Trigger;
 using UnityEngine;
 using UnityEngine.InputSystem;
