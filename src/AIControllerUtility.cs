@@ -2,6 +2,7 @@ using System;
 using ZALRIVAN;
 using ZALRIVAN.AI;
 using ZALRIVAN.AI.Animatronics;
+using FNAF.Minigames;
 using Logic;
 using UnityEngine;
 using UnityEngine.AI;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using FNAF.Minigames;
 using ZALRIVAN;
 
 public class MinigameUtility : MonoBehaviour
