@@ -18,5 +18,11 @@ public class ExplicitHorizontalNavigation : MonoBehaviour
 
     private Timer delayTimer;
 
-    public Timer DelayTimer => delayTimer ??= new Timer(navigationDelaySeconds, 1f, false);
+    // Counts on unscaled time, so that it also runs in the pause menu; the SelectionManager resets it on each press.
+    public Timer DelayTimer => delayTimer ??= new Timer(navigationDelaySeconds, 1f, true);
+
+    private void Update()
+    {
+        DelayTimer.Run();
+    }
 }
