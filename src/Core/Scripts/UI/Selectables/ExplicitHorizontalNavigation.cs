@@ -18,8 +18,19 @@ public class ExplicitHorizontalNavigation : MonoBehaviour
 
     private Timer delayTimer;
 
-    // Counts on unscaled time, so that it also runs in the pause menu; the SelectionManager resets it on each press.
-    public Timer DelayTimer => delayTimer ??= new Timer(navigationDelaySeconds, 1f, true);
+    // Counts on unscaled time, so that it also runs in the pause menu; starts expired, and the SelectionManager resets it on each press.
+    public Timer DelayTimer
+    {
+        get
+        {
+            if (delayTimer == null)
+            {
+                delayTimer = new Timer(navigationDelaySeconds, 1f, true);
+                delayTimer.Expire();
+            }
+            return delayTimer;
+        }
+    }
 
     private void Update()
     {
