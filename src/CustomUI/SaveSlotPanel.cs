@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MoreMountains.Feedbacks;
 using NoxLibrary;
-using Painkiller;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

@@ -2,10 +2,8 @@ using Audio;
 using FNAF.CutscenePlayer;
 using AudioSystem = Audio.System;
 using MoreLinq.Extensions;
-using MPAPI;
 using Newtonsoft.Json;
 using NoxLibrary;
-using ReferenceGrouping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,16 +17,10 @@ using UnityEngine.UI;
 using Newtonsoft.Json.Converters;
 using ZALRIVAN;
 using InteractiveObjects;
-using FNAF.SkinsAndCrew;
-using FNAF.Menu;
-using FNAF.Instructions;
 using InteractiveObjects.Generator;
 using static PhoneDirectory;
-using UI.HUD;
-using FNAF.UI;
-using Ui;
 using AI;
-using static JumpStateDebug;
+using JumpStateDebug;
 
 public partial class GameSave
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using NoxLibrary;
-using STROKE;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
