@@ -1,10 +1,8 @@
 using Audio;
 using AudioSystem = Audio.System;
 using MoreLinq.Extensions;
-using MPAPI;
 using Newtonsoft.Json;
 using NoxLibrary;
-using ReferenceGrouping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,9 +15,7 @@ using UnityEngine.UI;
 using Newtonsoft.Json.Converters;
 using ZALRIVAN;
 using static PhoneDirectory;
-using UI.HUD;
-using Ui;
-using static JumpStateDebug;
+using JumpStateDebug;
 
 public partial class GameSave
 {

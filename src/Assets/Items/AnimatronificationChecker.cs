@@ -1,5 +1,3 @@
-using Puzzles;
-using Souvenirs;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

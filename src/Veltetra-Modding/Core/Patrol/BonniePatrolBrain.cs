@@ -1,5 +1,4 @@
 using ZALRIVAN.AI;
-using IkigaiHelper;
 using System.Collections.Generic;
 using UnityEngine;
 
