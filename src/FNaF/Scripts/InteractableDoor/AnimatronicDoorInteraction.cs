@@ -54,7 +54,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.GetCurrentAction == TryingToUseDoor &&isOpeningDoor==true)
+        if (SingletonMB<BonnieController>.Instance.GetCurrentAction == TryingToUseDoor &&isOpeningDoor==true)
         {
             UnlockDoorImmediately();
         }
@@ -65,9 +65,9 @@ public class AnimatronicDoorInteraction : MonoBehaviour
                 closestDoorsToBonnie = new List<InteractableDoor>();
                 for (int i = 0; i < SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors.Length; i++)
                 {
-                    if (SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom == SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.m_nextRoom ||
-             SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom == SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.GetTargetRoom ||
-             SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom == SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom)
+                    if (SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom == SingletonMB<BonnieController>.Instance.m_nextRoom ||
+             SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom == SingletonMB<BonnieController>.Instance.GetTargetRoom ||
+             SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom == SingletonMB<BonnieController>.Instance.CurrentRoom)
                     {
                         closestDoorToBonnie = SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i];
 
@@ -126,8 +126,8 @@ public class AnimatronicDoorInteraction : MonoBehaviour
 
     private bool IsCurtainDoor()
     {
-        if (((SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom.Contains("Dining Area") && SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.m_nextRoom.Contains("Backstage"))) ||
-            ((SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.m_nextRoom.Contains("Dining Area") && SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom.Contains("Backstage"))))
+        if (((SingletonMB<BonnieController>.Instance.CurrentRoom.Contains("Dining Area") && SingletonMB<BonnieController>.Instance.m_nextRoom.Contains("Backstage"))) ||
+            ((SingletonMB<BonnieController>.Instance.m_nextRoom.Contains("Dining Area") && SingletonMB<BonnieController>.Instance.CurrentRoom.Contains("Backstage"))))
         {
             return true;
         }
@@ -138,8 +138,8 @@ public class AnimatronicDoorInteraction : MonoBehaviour
     {
         if (SceneManager.GetActiveScene().name.Contains("OSH_Night"))
         {
-            if ((SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom == "Hallway 1 Night" && SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.m_nextRoom.Contains("Attic")) ||
-           ((SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.m_nextRoom == "Hallway 1 Night" && SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom.Contains("Attic"))))
+            if ((SingletonMB<BonnieController>.Instance.CurrentRoom == "Hallway 1 Night" && SingletonMB<BonnieController>.Instance.m_nextRoom.Contains("Attic")) ||
+           ((SingletonMB<BonnieController>.Instance.m_nextRoom == "Hallway 1 Night" && SingletonMB<BonnieController>.Instance.CurrentRoom.Contains("Attic"))))
             {
                 return true;
             }
@@ -149,7 +149,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
 
     private bool CanPlayOnSpecificEvent()
     {
-        if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentDoor.doorUsed.MinimapExploredID == "EntranceToArcadePast")
+        if (SingletonMB<BonnieController>.Instance.CurrentDoor.doorUsed.MinimapExploredID == "EntranceToArcadePast")
         {
             if (SceneManager.GetActiveScene().name.Contains("PIZ_Night3") || SceneManager.GetActiveScene().name.Contains("PIZ_Night4") || SceneManager.GetActiveScene().name.Contains("PIZ_Night5"))
             {
@@ -160,7 +160,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
                 return true;
             }
                 }
-                else if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentDoor.doorUsed.MinimapExploredID == "PartyRoomToPartyHallwayPast")
+                else if (SingletonMB<BonnieController>.Instance.CurrentDoor.doorUsed.MinimapExploredID == "PartyRoomToPartyHallwayPast")
         {
             if (SceneManager.GetActiveScene().name.Contains("Episode2"))
             {
@@ -176,7 +176,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
 
     private bool TryPlayDoorSFX()
     {
-        var useddoor = SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentDoor.doorUsed;
+        var useddoor = SingletonMB<BonnieController>.Instance.CurrentDoor.doorUsed;
         if (useddoor)
         {
             if (useddoor.enterAnimType == InteractableDoor.EnterAnimType.PullCord || useddoor.enterAnimType == InteractableDoor.EnterAnimType.Curtain)
@@ -241,12 +241,12 @@ public class AnimatronicDoorInteraction : MonoBehaviour
         {
             door.isBonnieComing = false;
         }
-        if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentDoor.doorUsed != null)
+        if (SingletonMB<BonnieController>.Instance.CurrentDoor.doorUsed != null)
         {
-            closestDoorToBonnie = SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentDoor.doorUsed;
+            closestDoorToBonnie = SingletonMB<BonnieController>.Instance.CurrentDoor.doorUsed;
 
         }
-        else if (SingletonMB<DynamicDoorSoundPos>.Instance != null && Oswald.CurrentRoom != SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom && SceneManager.GetActiveScene().name.Contains("OSH_Night"))
+        else if (SingletonMB<DynamicDoorSoundPos>.Instance != null && Oswald.CurrentRoom != SingletonMB<BonnieController>.Instance.CurrentRoom && SceneManager.GetActiveScene().name.Contains("OSH_Night"))
         {
             if (SingletonMB<DynamicDoorSoundPos>.Instance.IsAdjacent())
             {
@@ -277,7 +277,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
         for (int i = 0; i < SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors.Length; i++)
         {
             
-            if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom || SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.m_nextRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom)
+            if (SingletonMB<BonnieController>.Instance.CurrentRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom || SingletonMB<BonnieController>.Instance.m_nextRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom)
             {
                 closestDoorToBonnie = SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i];
                 closestDoorsToBonnie.Add(SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i]);
@@ -292,7 +292,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
         {
             foreach (var room in SingletonMB<NavMeshLocations>.Instance.doorLoc)
             {
-                if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.GetSpringBonnie.currentRoom.Contains(room.gameObject.name))
+                if (SingletonMB<BonnieController>.Instance.GetSpringBonnie.currentRoom.Contains(room.gameObject.name))
                 {
                     BonnieCurrentRoomVisibleDoors = new List<DoorData>(room.GetComponentsInChildren<DoorData>());
                     foreach (var door in BonnieCurrentRoomVisibleDoors)
@@ -300,7 +300,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
                         if (door.ConnectedRoom == SingletonMB<LocationManager>.Instance.CurrentRoomName)
                         {
                             closestDoorToOswald = door;
-                            dist = Vector3.Distance(SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.GetSpringBonnie.Position, closestDoorToOswald.transform.position);
+                            dist = Vector3.Distance(SingletonMB<BonnieController>.Instance.GetSpringBonnie.Position, closestDoorToOswald.transform.position);
 
                             dynamicVolume = (1f - Mathf.Clamp01(dist / maxDist));
                             dynamicVolume = Mathf.Clamp(dynamicVolume, 0.02f, dynamicVolumeLimit);
@@ -325,7 +325,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
             {
                 door.isBonnieComing = false;
             }
-            if (SingletonMB<ZALRIVAN.AI.BonnieController>.Instance.CurrentDoor.doorUsed != null && TryPlayDoorSFX())
+            if (SingletonMB<BonnieController>.Instance.CurrentDoor.doorUsed != null && TryPlayDoorSFX())
             {
                 if (!IsAtticDoor())
                 {
@@ -417,8 +417,8 @@ public class AnimatronicDoorInteraction : MonoBehaviour
 
         private bool IsCurtainChica()
         {
-            if (((SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.CurrentRoom.Contains("Dining Area") && SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.m_nextRoom.Contains("Backstage"))) ||
-                ((SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.m_nextRoom.Contains("Dining Area") && SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.CurrentRoom.Contains("Backstage"))))
+            if (((SingletonMB<ChicaController>.Instance.CurrentRoom.Contains("Dining Area") && SingletonMB<ChicaController>.Instance.m_nextRoom.Contains("Backstage"))) ||
+                ((SingletonMB<ChicaController>.Instance.m_nextRoom.Contains("Dining Area") && SingletonMB<ChicaController>.Instance.CurrentRoom.Contains("Backstage"))))
             {
                 return true;
             }
@@ -429,7 +429,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
         {
             foreach (var room in SingletonMB<NavMeshLocations>.Instance.doorLoc)
             {
-                if (SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.CurrentRoom.Contains(room.gameObject.name))
+                if (SingletonMB<ChicaController>.Instance.CurrentRoom.Contains(room.gameObject.name))
                 {
                     ChicaCurrentRoomVisibleDoors = new List<DoorData>(room.GetComponentsInChildren<DoorData>());
                     foreach (var door in ChicaCurrentRoomVisibleDoors)
@@ -437,7 +437,7 @@ public class AnimatronicDoorInteraction : MonoBehaviour
                         if (door.ConnectedRoom == SingletonMB<LocationManager>.Instance.CurrentRoomName && NoiseSystem.ChicaIsNear())
                         {
                             closestDoorToOswaldByChica = door;
-                            dist = Vector3.Distance(SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.transform.position, closestDoorToOswaldByChica.transform.position);
+                            dist = Vector3.Distance(SingletonMB<ChicaController>.Instance.transform.position, closestDoorToOswaldByChica.transform.position);
 
                             dynamicVolume = (1f - Mathf.Clamp01(dist / maxDist));
                             dynamicVolume = Mathf.Clamp(dynamicVolume, 0.06f, dynamicVolumeLimit);
@@ -463,14 +463,14 @@ public class AnimatronicDoorInteraction : MonoBehaviour
         }
         RegisterDoorsChica();
             float shutDelay = 1f;
-        if (SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.CurrentDoor.doorUsed == null)
+        if (SingletonMB<ChicaController>.Instance.CurrentDoor.doorUsed == null)
         {
             for (int i = 0; i < SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors.Length; i++)
             {
 
                 if (Chica.CurrentRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom ||
-                    SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.m_nextRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom ||
-                    SingletonMB<ZALRIVAN.AI.ChicaController>.Instance.GetTargetRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom)
+                    SingletonMB<ChicaController>.Instance.m_nextRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom ||
+                    SingletonMB<ChicaController>.Instance.GetTargetRoom == SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i].ConnectedRoom)
                 {
                     closestDoorToChica = SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i];
                     closestDoorsToChica.Add(SingletonMB<LocationManager>.Instance.VisibleRoom.InteractableDoors[i]);

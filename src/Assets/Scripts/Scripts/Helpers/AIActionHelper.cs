@@ -1,4 +1,5 @@
 using ZALRIVAN;
+using AI = ZALRIVAN.AI;
 
 public static class AIActionHelper {
     public static AIActionInfo GetEndOfAction(this AI.AIActions action, float awareness = 4f) {

@@ -4,6 +4,8 @@ using LazyMagic.LazyClasses;
 
 namespace ZALRIVAN.AI
 {
+    using Debug = UnityEngine.Debug;
+
     public class AIAction_HideInHidingSpot : AIAction
     {
         [SerializeField] protected int id = 0;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ZALRIVAN;
+using AI = ZALRIVAN.AI;
 using ZALRIVAN.AI;
 using LazyMagic.LazyClasses;
 using NoxLibrary;

@@ -1,4 +1,5 @@
 using ZALRIVAN;
+using AI = ZALRIVAN.AI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
