@@ -54,6 +54,13 @@ namespace UnityEngine
             return index;
         }
 
+        public void RemoveKey(int index)
+        {
+            var list = new System.Collections.Generic.List<Keyframe>(keys);
+            list.RemoveAt(index);
+            keys = list.ToArray();
+        }
+
         public float Evaluate(float time)
         {
             if (keys == null || keys.Length == 0) return 0f;

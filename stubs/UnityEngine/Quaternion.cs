@@ -214,6 +214,41 @@ namespace UnityEngine
             return m;
         }
 
+        // Gauss-Jordan elimination; a singular matrix gives the zero matrix.
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                var a = (float[])V.Clone();
+                var inv = new Matrix4x4().V.Clone() as float[];
+                for (int column = 0; column < 4; column++)
+                {
+                    int pivot = column;
+                    for (int row = column + 1; row < 4; row++)
+                        if (Mathf.Abs(a[column * 4 + row]) > Mathf.Abs(a[column * 4 + pivot])) pivot = row;
+                    if (Mathf.Abs(a[column * 4 + pivot]) < 1E-12f) return new Matrix4x4 { values = new float[16] };
+                    for (int k = 0; k < 4; k++)
+                    {
+                        (a[k * 4 + column], a[k * 4 + pivot]) = (a[k * 4 + pivot], a[k * 4 + column]);
+                        (inv[k * 4 + column], inv[k * 4 + pivot]) = (inv[k * 4 + pivot], inv[k * 4 + column]);
+                    }
+                    float scale = 1f / a[column * 4 + column];
+                    for (int k = 0; k < 4; k++) { a[k * 4 + column] *= scale; inv[k * 4 + column] *= scale; }
+                    for (int row = 0; row < 4; row++)
+                    {
+                        if (row == column) continue;
+                        float factor = a[column * 4 + row];
+                        for (int k = 0; k < 4; k++)
+                        {
+                            a[k * 4 + row] -= factor * a[k * 4 + column];
+                            inv[k * 4 + row] -= factor * inv[k * 4 + column];
+                        }
+                    }
+                }
+                return new Matrix4x4 { values = inv };
+            }
+        }
+
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
             this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3],

@@ -48,6 +48,8 @@ namespace UnityEngine
             ? Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale)
             : m_Parent.localToWorldMatrix * Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
 
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
         public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { this.localPosition = localPosition; this.localRotation = localRotation; }
         public void GetPositionAndRotation(out Vector3 position, out Quaternion rotation) { position = this.position; rotation = this.rotation; }

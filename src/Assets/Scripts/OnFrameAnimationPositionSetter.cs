@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.PlayerLoop;
 using UnityEngine.UIElements;
 
 public class OnFrameAnimationPositionSetter : MonoBehaviour

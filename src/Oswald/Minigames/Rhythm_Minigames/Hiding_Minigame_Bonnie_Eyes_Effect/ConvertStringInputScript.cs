@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
-using Input = UnityEngine.Input;
 using UnityEngine.InputSystem;
 using RenveDor.Localization;
 
