@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Animator. Nothing is animated and there is no state graph: it keeps its
-// parameters, Play sets the current state, and the state's normalized time advances each frame by the length
-// of the controller's clip named as the state (one second where no clip is known).
+// parameters, starts in the controller's first clip, Play sets the current state, and the state's normalized time
+// advances each frame by the length of the controller's clip named as the state (one second where no clip is
+// known); the clip's events are sent to the GameObject's scripts as their times pass.
 using System;
 using System.Collections.Generic;
 
@@ -90,10 +91,29 @@ namespace UnityEngine
 
         public void Update(float deltaTime)
         {
+            if (m_State.m_Name == null) PlayDefaultState();
             if (m_State.m_Name == null) return;
             AnimationClip clip = runtimeAnimatorController?.FindClip(m_State.m_Name);
             float length = clip != null && clip.length > 0f ? clip.length : UnknownClipLength;
+            float from = m_State.m_NormalizedTime * length;
             m_State.m_NormalizedTime += deltaTime * speed / length;
+            if (clip == null) return;
+            float to = m_State.m_NormalizedTime * length;
+            string state = m_State.m_Name;
+            foreach (var evt in clip.events)
+            {
+                bool passed = from <= evt.time && (evt.time < to || evt.time >= length && to >= length && from < length);
+                if (!passed) continue;
+                gameObject.SendMessage(evt.functionName, evt.stringParameter, SendMessageOptions.DontRequireReceiver);
+                if (m_State.m_Name != state) break;
+            }
+        }
+
+        // The controller's entry state: its first clip.
+        void PlayDefaultState()
+        {
+            var clips = runtimeAnimatorController?.animationClips;
+            if (clips != null && clips.Length > 0 && clips[0] != null) Play(clips[0].name);
         }
 
         internal override bool Ticks => true;
@@ -106,6 +126,7 @@ namespace UnityEngine
         internal override void OnEngineEnabledChanged(bool enabled)
         {
             if (!enabled && !keepAnimatorStateOnDisable) Rebind();
+            if (enabled && m_State.m_Name == null) PlayDefaultState();
         }
     }
 }
