@@ -1,3 +1,4 @@
+global using MiniGameState = BaseMinigame.MiniGameState;
 using NoxLibrary;
 using MoreMountains.Feedbacks;
 using UnityEngine;
@@ -66,7 +67,8 @@ public class BaseMinigame : SingletonInputListener<BaseMinigame>
         Paused,
         Success,
         Failure,
-        PlayerDeath
+        PlayerDeath,
+        Inactive = NotActive, Start = NotActive, Loading = NotActive, OffScreen = NotActive
     }
 
     public enum ScoreType
@@ -159,7 +161,7 @@ public class BaseMinigame : SingletonInputListener<BaseMinigame>
         previousRoom = "";
     }
 
-    protected void MinigameSuccess(bool isArcade)
+    protected void MinigameSuccess(bool isArcade = true)
     {
         registerWin(isArcade);
 
@@ -167,7 +169,7 @@ public class BaseMinigame : SingletonInputListener<BaseMinigame>
         QuestObjectiveExporter.TryAddToList(JumpStateDebug.PopulateType.TasksCompleted, EVENT_IDENTIFIER);
     }
 
-    protected void MinigameFailure(bool isArcade)
+    protected void MinigameFailure(bool isArcade = true)
     {
         registerLoss(isArcade);
     }
@@ -205,7 +207,7 @@ public class BaseMinigame : SingletonInputListener<BaseMinigame>
         return points;
     }
 
-    protected void registerWin(bool arcade)
+    protected void registerWin(bool arcade = true)
     {
         ActiveMinigameSuccess = true;
         hasWon = true;

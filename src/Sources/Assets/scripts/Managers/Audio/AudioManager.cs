@@ -956,7 +956,7 @@ public class AudioManager : SingletonMB<AudioManager>
         return SettingsSave.Current.GetInt("saveThemAltMusic", 0) == 1;
     }
 
-    public void SlideyPiecesAltMusic(bool isAltMusic)
+    public void SlideyPiecesAltMusic(bool isAltMusic = true)
     {
         SettingsSave.Current.SetInt("slideyPiecesAltMusic", isAltMusic ? 1 : 0);
     }
