@@ -1,4 +1,3 @@
-global using MiniGameState = BaseMinigame.MiniGameState;
 using NoxLibrary;
 using MoreMountains.Feedbacks;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using MiniGameState = BaseMinigame.MiniGameState;
 
 public class HatMiniGame_Cannon : MonoBehaviour
 { 
