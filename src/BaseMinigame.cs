@@ -75,6 +75,12 @@ public class BaseMinigame : SingletonInputListener<BaseMinigame>
         Points
     }
 
+    // The score types by what they are for: a binary score is all or nothing.
+    public static class ScorePurpose
+    {
+        public const ScoreType AllOrNothing = ScoreType.Binary;
+    }
+
     protected override void Awake()
     {
         base.Awake();

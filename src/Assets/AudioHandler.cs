@@ -4,6 +4,7 @@ using TMPro;
 
 public class AudioHandler : MonoBehaviour
 {
+    public const string ALT_MUSIC = "AltMusic";
     #region VARIABLES 
     public Slider MasterSlider;
     public Slider MusicSlider;

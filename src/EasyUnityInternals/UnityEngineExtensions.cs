@@ -2,7 +2,10 @@
 // destroy, RectTransform sizes, component and hierarchy lookups.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
 public static class UnityEngineExtensions
@@ -60,6 +63,14 @@ public static class UnityEngineExtensions
     public static bool HasComponent<T>(this GameObject gameObject) => gameObject.TryGetComponent(out T _);
 
     public static bool HasComponent<T>(this Component component) => component.gameObject.HasComponent<T>();
+
+    public static bool HasComponentInChildren<T>(this Component component) => component.TryGetComponentInChildren(out T _);
+
+    public static int GetSiblingIndex(this Component component) => component.transform.GetSiblingIndex();
+
+    // The components of the type (a class or an interface) on the scene's objects, inactive ones included.
+    public static IEnumerable<Component> FindObjectsWithInterface(this Scene scene, Type type)
+        => scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren(type, true));
 
     // The first T on the object or its children, inactive ones included.
     public static bool TryGetComponentInChildren<T>(this GameObject gameObject, out T found)

@@ -734,7 +734,7 @@ public class PauseMenu : SingletonMB<PauseMenu>
         StartCoroutine(TogglePauseGame(PanelToInitialize, ClosePhone));
     }
 
-    public void ReadyDelayCall(float Length)
+    public void ReadyDelayCall(float Length = 0.05f)
     {
         if (_ReadyDelayCo != null)
         {

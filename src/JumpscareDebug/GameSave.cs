@@ -1,5 +1,3 @@
-using Audio;
-using AudioSystem = Audio.System;
 using MoreLinq.Extensions;
 using Newtonsoft.Json;
 using NoxLibrary;

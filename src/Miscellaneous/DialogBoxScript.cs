@@ -454,7 +454,7 @@ public class TextBox : SingletonInputListener<TextBox>
             GetComponent<CanvasGroup>().alpha = val;
     }
 
-    public static void Show(Message dialogueElement, bool allowAutoSkip = true, bool CallPromptDisable = true)
+    public static void Show(Message dialogueElement, bool allowAutoSkip = true, bool hasChoice = true)
     {
         if (dialogueElement != null)
         {

@@ -42,6 +42,8 @@ namespace NoxLibrary
             return false;
         }
 
+        public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
+
         public static IEnumerable<string> SelectToString<T>(this IEnumerable<T> source) => source.Select(item => item?.ToString());
     }
 }

@@ -14,5 +14,13 @@ namespace NoxLibrary
                 path.Insert(0, parent.name + "/");
             return gameObject.scene.name + ":" + path;
         }
+
+        // Whether the transform or one of its parents bears the name, as Transform.IsChildOf does for a transform.
+        public static bool IsChildOf(this Transform transform, string name)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.name == name) return true;
+            return false;
+        }
     }
 }

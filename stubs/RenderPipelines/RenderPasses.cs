@@ -20,6 +20,13 @@ namespace UnityEngine.Rendering
 
     public class CommandBuffer
     {
+        public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer, FilterMode filter, RenderTextureFormat format) { }
+    }
+
+    public static class CoreUtils
+    {
+        // A material for the named shader; no shader is loaded, so it keeps only the name and its properties.
+        public static Material CreateEngineMaterial(string shaderPath) => new Material { name = shaderPath };
     }
 
     public static class CommandBufferPool
@@ -72,6 +79,8 @@ namespace UnityEngine.Rendering.Universal
     public abstract class ScriptableRenderPass
     {
         public RenderPassEvent renderPassEvent { get; set; }
+
+        public virtual void Configure(CommandBuffer cmd, RenderTextureDescriptor cameraTextureDescriptor) { }
 
         public abstract void Execute(ScriptableRenderContext context, ref RenderingData renderingData);
 

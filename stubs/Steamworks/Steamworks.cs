@@ -71,6 +71,11 @@ namespace Steamworks
         public static void CancelAuthTicket(HAuthTicket hAuthTicket) { }
     }
 
+    public static class SteamFriends
+    {
+        public static bool SetRichPresence(string pchKey, string pchValue) => false;
+    }
+
     public static class SteamUserStats
     {
         public static bool RequestCurrentStats() => false;

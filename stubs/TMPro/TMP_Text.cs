@@ -72,7 +72,7 @@ namespace TMPro
             set { Color c = color; c.a = value; color = c; }
         }
 
-        public void SetText(string sourceText) => text = sourceText;
+        public void SetText(string sourceText, bool syncTextInputBox = true) => text = sourceText;
 
         // The text as shown: rich-text tags taken out, a line break for <br>, one character for a sprite.
         public string GetParsedText()

@@ -155,7 +155,7 @@ public class GameManager : SingletonMB<GameManager>
                 global::Oswald.CleanInteractables();
 
                
-                ((SingletonMB<PlayerController>.Instance as OswaldController).SetProcess(false));
+                (SingletonMB<PlayerController>.Instance as OswaldController).SetProcess(false);
                 if (SingletonMB<GameManager>.Instance.TestCrawling)
                 {
                         SingletonMB<GameManager>.Instance.SpringBonnie.GetCustomAnimator.Enqueue("default_crawlinggraboswaldidle");
@@ -247,7 +247,7 @@ public class GameManager : SingletonMB<GameManager>
 
     #region STATIC METHODS
 
-    public static void StartNewGame(int difficulty)
+    public static void StartNewGame(int difficulty = 0)
     {
         Oswald.CanBeChased = true;
         BonnieController.Captured = -1;

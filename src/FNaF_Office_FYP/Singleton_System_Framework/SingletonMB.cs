@@ -14,7 +14,8 @@ public abstract class SingletonMB<T> : MonoBehaviour where T : MonoBehaviour
     // Set in a subclass's Awake before base.Awake() runs.
     protected OnDuplicateBehavior OnDuplicate { get; set; }
 
-    // The live instance; before its Awake has run, the first active one in the loaded scenes.
+    // The live instance; before its Awake has run, the first active one in the loaded scenes. A subclass may
+    // take the place itself (or give it up with null), e.g. when it is enabled.
     public static T Instance
     {
         get
@@ -23,6 +24,7 @@ public abstract class SingletonMB<T> : MonoBehaviour where T : MonoBehaviour
                 s_Instance = FindObjectOfType<T>();
             return s_Instance;
         }
+        protected set => s_Instance = value;
     }
 
     public static T GetOrCreateInstance()
@@ -41,6 +43,14 @@ public abstract class SingletonMB<T> : MonoBehaviour where T : MonoBehaviour
             return;
         }
         s_Instance = this as T;
+    }
+
+    // Destroys this instance's object, e.g. when its scene is left, and gives up the place.
+    protected void OnDestroyInstance()
+    {
+        if (ReferenceEquals(s_Instance, this))
+            s_Instance = null;
+        Destroy(gameObject);
     }
 
     protected virtual void OnDestroy()

@@ -43,6 +43,8 @@ public class MixedAudioClip
     public void PlayLoop(Transform container, AudioMixerGroup group, float volume, bool randomStart)
         => PlayLoop(container, SourcePosition(container), group, volume, randomStart);
 
+    public void PlayLoop(Transform container) => PlayLoop(container, null, Volume, false);
+
     public void StopLoop() => StopPlaying();
 
     float Volume => Mix ? Mix.Volume : 1f;

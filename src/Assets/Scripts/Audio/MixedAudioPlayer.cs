@@ -527,7 +527,7 @@ public class MixedAudioPlayer : MonoBehaviour
 		}
 	}
 	
-	public void SlowDestroyActiveSound(float seconds)
+	public void SlowDestroyActiveSound(float seconds = 1f)
 	{
 		if (mixedAudio.PlayingSource)
 		{

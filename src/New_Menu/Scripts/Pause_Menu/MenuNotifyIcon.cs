@@ -28,7 +28,7 @@ public class MenuNotifyIcon : MonoBehaviour
     }
 
     public static System.Action<PauseMenu.PausePanels, bool> OnAnyToggle;
-    public static void ToggleShow(PauseMenu.PausePanels pausePanel, bool flag)
+    public static void ToggleShow(PauseMenu.PausePanels pausePanel, bool flag = false)
     {
         if (!notifyIcons.TryAdd(pausePanel, new NotifyIconToggle() { notifyIcon = null, show = flag }))
         {

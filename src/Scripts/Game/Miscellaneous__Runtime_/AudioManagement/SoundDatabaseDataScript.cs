@@ -16,7 +16,7 @@ public class SoundDatabaseDataScript : SingletonSO<SoundDatabaseDataScript>
   public static AudioClipCollectionScript GetMusicCollection => Instance?.GameMusicCollection ?? null;
 
   // in case while needed, this is how to get audio without play
-  public static bool TryGetAudioByType(AudioDatabaseType type, string Identifier, out AudioClip clip, PlayMode acquisitionMode)
+  public static bool TryGetAudioByType(AudioDatabaseType type, string Identifier, out AudioClip clip, PlayMode acquisitionMode = PlayMode.SingleFirst)
   {
     clip = null;
     if (!Instance)
