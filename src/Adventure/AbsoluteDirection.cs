@@ -37,7 +37,26 @@ public struct AbsoluteDirection : IEquatable<AbsoluteDirection>
     public static AbsoluteDirection West => new AbsoluteDirection(AbsoluteDirectionEnum.West);
 
     /// <summary>Unit steps on each axis: x east (+) or west (-), y north (+) or south (-).</summary>
-    public Vector2Int GetVector => vector;
+    public DirectionVector GetVector => new DirectionVector(vector.x, vector.y);
+
+    /// <summary>A direction's unit steps; the game reads them as a Vector2Int, a Vector2 or a Vector3 (x, y, 0).</summary>
+    public struct DirectionVector
+    {
+        public readonly int x;
+        public readonly int y;
+
+        public DirectionVector(int x, int y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public static implicit operator Vector2Int(DirectionVector v) => new Vector2Int(v.x, v.y);
+
+        public static implicit operator Vector2(DirectionVector v) => new Vector2(v.x, v.y);
+
+        public static implicit operator Vector3(DirectionVector v) => new Vector3(v.x, v.y, 0f);
+    }
 
     /// <summary>East or west by the sign of x; none when x is zero.</summary>
     public AbsoluteDirection(float x) : this(x, 0f, AbsoluteDirectionType.Cardinal)

@@ -5,6 +5,15 @@ public class AdventurePC : AdventureCharacter
 {
     public static AdventurePC Instance { get; private set; }
 
+    /// <summary>Scales the walking speed, e.g. slower along a wall; 1 is normal.</summary>
+    public float _MovementSpeedMultiplier = 1f;
+
+    public override float MoveSpeed
+    {
+        get => base.MoveSpeed * _MovementSpeedMultiplier;
+        set => base.MoveSpeed = value;
+    }
+
     protected virtual void Awake()
     {
         Instance = this;

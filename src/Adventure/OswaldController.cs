@@ -47,7 +47,7 @@ public class OswaldController : PlayerController
 
     public static event System.Action OnFlashlightButtonPressed;
 
-    public void ToggleForceCantMove(bool value)
+    public override void ToggleForceCantMove(bool value)
     {
         forceCantMove = value;
     }

@@ -14,6 +14,7 @@ public class SpringBonnie : AnimatronicNPC
     [SerializeField, Range(0,100)] private float voFrequencyPercentage = 50;
 
     [SerializeField] private float chaseSpeed;
+    [SerializeField, Tooltip("How near Bonnie has to get to catch Oswald.")] private float maxDistance = 0.5f;
     [SerializeField] private float searchSpeed;
     [SerializeField] private float patrolSpeed;
 
@@ -126,6 +127,7 @@ public class SpringBonnie : AnimatronicNPC
     public override string MoveAnimName { get => animMoving; set => animMoving = value; }
 
     public float ChaseSpeed => chaseSpeed;
+    public float MaxDistance => maxDistance;
     public float SearchSpeed => searchSpeed;
     public float PatrolSpeed => patrolSpeed;
     public string IdleAnimName => animIdle;

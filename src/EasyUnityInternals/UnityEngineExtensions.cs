@@ -97,9 +97,20 @@ public static class UnityEngineExtensions
         to.localScale = from.localScale;
     }
 
+    // Copies the box's shape and trigger flag onto another box collider.
+    public static void CopyValuesTo(this BoxCollider from, BoxCollider to)
+    {
+        to.center = from.center;
+        to.size = from.size;
+        to.isTrigger = from.isTrigger;
+    }
+
     public static bool Includes(this LayerMask mask, int layer) => (mask.value & (1 << layer)) != 0;
 
     public static bool Approximately(this float value, float other) => Mathf.Approximately(value, other);
+
+    // The middle of the box's bottom edge on the XY plane.
+    public static Vector3 GetBottomCenter(this Bounds bounds) => new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
 
     public static Vector3 MultiplyIndividually(this Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 

@@ -230,7 +230,7 @@ public partial class GameSave
         return phoneContacts.Count;
     }
 
-    public IEnumerable<(string, string, bool)> GetPhoneContacts()
+    public IEnumerable<(string number, string name, bool isWorking)> GetPhoneContacts()
     {
         return phoneContacts.Select(kvp => (kvp.Key, kvp.Value.Name, kvp.Value.IsWorking));
     }

@@ -42,6 +42,9 @@ namespace NoxLibrary
             return false;
         }
 
+        // True when there is no element.
+        public static bool Empty<T>(this IEnumerable<T> source) => !source.Any();
+
         public static IEnumerable<string> SelectToString<T>(this IEnumerable<T> source) => source.Select(item => item?.ToString());
     }
 }

@@ -1,4 +1,5 @@
 // The Nox framework (NoxLibrary): names in the scene hierarchy.
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -13,6 +14,22 @@ namespace NoxLibrary
             for (Transform parent = gameObject.transform.parent; parent != null; parent = parent.parent)
                 path.Insert(0, parent.name + "/");
             return gameObject.scene.name + ":" + path;
+        }
+
+        // The nearest descendant at any depth named so, or reached by the path ("Body/Holes") from one; null when none.
+        public static Transform FindDeepChild(this Transform parent, string name)
+        {
+            var pending = new Queue<Transform>();
+            pending.Enqueue(parent);
+            while (pending.Count > 0)
+            {
+                Transform current = pending.Dequeue();
+                Transform found = current.Find(name);
+                if (found != null) return found;
+                for (int i = 0; i < current.childCount; i++)
+                    pending.Enqueue(current.GetChild(i));
+            }
+            return null;
         }
     }
 }

@@ -20,6 +20,10 @@ public class SerializableList<T> : IEnumerable<T>
         set => list[index] = value;
     }
 
+    public void Add(T item) => list.Add(item);
+
+    public void Clear() => list.Clear();
+
     // The first item that matches, or default.
     public T Find(Predicate<T> match) => list.Find(match);
 

@@ -21,7 +21,8 @@ namespace UnityEngine
         public HeaderAttribute(string header) { this.header = header; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    // The game also puts a tooltip on a method (AIControllerUtility).
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method)]
     public class TooltipAttribute : PropertyAttribute
     {
         public readonly string tooltip;

@@ -90,7 +90,7 @@ public class VisualIndicator : SingletonMB<VisualIndicator>
         _pingAlpha -= Time.deltaTime;
     }
 
-    public void Ping(Vector3 audioPosition, int noiseType, bool overridePingPriority = false)
+    public void Ping(Vector3 audioPosition, int noiseType = 0, bool overridePingPriority = false)
     {
         if (!BonnieController.Instance.GetSpringBonnie.gameObject.activeInHierarchy && noiseType == 0) return;
         if (_pingAlpha > 0f && !overridePingPriority) return;

@@ -39,7 +39,8 @@ public class CustomAnimator : MonoBehaviour
     // Callbacks by action, the action's first direction, and frame; they run when that frame of the action is shown.
     public Dictionary<(string, AbsoluteDirection, int), Action> FrameEvents = new Dictionary<(string, AbsoluteDirection, int), Action>();
 
-    public Queue<string> ActionQueue { get; } = new Queue<string>();
+    // Actions to play next, each with the facing it is played in (null: the current one).
+    public Queue<(string action, AbsoluteDirection? direction)> ActionQueue { get; } = new Queue<(string, AbsoluteDirection?)>();
 
     string action;
     int frame;
@@ -125,11 +126,20 @@ public class CustomAnimator : MonoBehaviour
         UpdateSprite();
     }
 
-    // Plays the action after the ones queued before it; at once when nothing is playing.
-    public void Enqueue(string next)
+    // Turns to the facing, then plays the action.
+    public void SetAction(string newAction, AbsoluteDirection direction)
     {
-        if (!IsPlaying || string.IsNullOrEmpty(Action)) SetAction(next);
-        else ActionQueue.Enqueue(next);
+        Initialize();
+        facing = direction;
+        SetAction(newAction);
+    }
+
+    // Plays the action, in the given facing if any, after the ones queued before it; at once when nothing is playing.
+    public void Enqueue(string next, AbsoluteDirection? direction = null)
+    {
+        if (IsPlaying && !string.IsNullOrEmpty(Action)) ActionQueue.Enqueue((next, direction));
+        else if (direction.HasValue) SetAction(next, direction.Value);
+        else SetAction(next);
     }
 
     public void EnqueueMultiple(string[] next)
@@ -210,6 +220,10 @@ public class CustomAnimator : MonoBehaviour
         if (onSpecificActionOver.TryGetValue(finished, out UnityEvent over))
             over?.Invoke();
         if (!IsPlaying && ActionQueue.Count > 0)
-            SetAction(ActionQueue.Dequeue());
+        {
+            (string next, AbsoluteDirection? direction) = ActionQueue.Dequeue();
+            if (direction.HasValue) SetAction(next, direction.Value);
+            else SetAction(next);
+        }
     }
 }

@@ -19,11 +19,26 @@ public class DirectionalAudioSystem : SingletonMB<DirectionalAudioSystem>
 
     public static bool IsValid() => SingletonMB<LocationManager>.Instance && (SingletonMB<LocationManager>.Instance.VisibleRoom || SingletonMB<CinematicRoom>.Instance);
 
-    public static bool TryCreateSound(Vector3 position, AudioClip clip, SND_ATTR attributes = SND_ATTR.ATTR_NONE, AudioMix mix = null, bool isMusic = false) =>
-        TryCreateSound(position, clip, out _, attributes, mix, null, isMusic);
+    public static bool TryCreateSound(Vector3 position, AudioClip clip, SND_ATTR attr = SND_ATTR.ATTR_NONE, AudioMix mix = null, bool isMusic = false, bool doRespawn = true) =>
+        TryCreateSound(position, clip, out var src, attr, mix, null, isMusic) && KeepOrDropOnHide(src, doRespawn);
 
-    public static bool TryCreateSoundDynamic(AnimationCurve dynVolCurve, Vector3 position, AudioClip clip, SND_ATTR attributes = SND_ATTR.ATTR_NONE, AudioMix mix = null, int? audioOffset = null, bool isMusic = false) =>
-        TryCreateSoundDynamic(dynVolCurve, position, clip, out _, attributes, mix, audioOffset, isMusic);
+    public static bool TryCreateSoundDynamic(AnimationCurve dynVolCurve, Vector3 position, AudioClip clip, SND_ATTR attr = SND_ATTR.ATTR_NONE, AudioMix mix = null, int? audioOffset = null, bool isMusic = false, bool doRespawn = true) =>
+        TryCreateSoundDynamic(dynVolCurve, position, clip, out var src, attr, mix, audioOffset, isMusic) && KeepOrDropOnHide(src, doRespawn);
+
+    // A sound lives in the visible room and resumes when that room is shown again; one that must not respawn is ended when its room is hidden.
+    private static bool KeepOrDropOnHide(ManagedAudioSource source, bool doRespawn)
+    {
+        if (doRespawn) return true;
+        System.Action<ManagedAudioSource.AudioDestroyInfo> end = null;
+        end = _ =>
+        {
+            source.OnDisableEvent -= end;
+            source.AudioSrc.Stop();
+            source.Lifetime?.Expire();
+        };
+        source.OnDisableEvent += end;
+        return true;
+    }
 
     /// <summary> Spawn directional audio based on the position and LocationManager's current VisibleRoom using a raycast. \nMUST BE CALLED WITHIN COROUTINE IF LIFETIME OR TIMESAMPLES ARE EXPLICITLY SET!</summary>
     /// <returns> True if the clip should exist in the room the player is currently in and plays the clip.<br/> False if the game object fails to spawn, raycast fails or it spawns an audio source in another room.</returns>
@@ -361,6 +376,20 @@ public class DirectionalAudioSystem : SingletonMB<DirectionalAudioSystem>
         }
 
         return null;
+    }
+
+    // A sound heard in 3D space (full spatial blend) when spatialBlend3D is true, else flat as the spawns above. The flag is
+    // nullable so that a plain bool in that place still means doLoop.
+    public static ManagedAudioSource SpawnAudio(Vector3 location, AudioClip clip, bool? spatialBlend3D, AudioMix mix) =>
+        SetSpatialBlend(SpawnAudio(location, clip, false, mix), spatialBlend3D == true);
+
+    public static ManagedAudioSource SpawnAudioDynamic(AnimationCurve dynVolCurve, Vector3 location, AudioClip clip, bool? spatialBlend3D, AudioMix mix) =>
+        SetSpatialBlend(SpawnAudioDynamic(dynVolCurve, location, clip, false, mix), spatialBlend3D == true);
+
+    private static ManagedAudioSource SetSpatialBlend(ManagedAudioSource source, bool blend3D)
+    {
+        if (source) source.AudioSrc.spatialBlend = blend3D ? 1f : 0f;
+        return source;
     }
 
     public static ManagedAudioSource SpawnAudioDynamic2DSP(AnimationCurve dynVolCurve, Vector3 location, AudioClip clip, 

@@ -807,7 +807,7 @@ public class GameManager : SingletonMB<GameManager>
     /// Spawns the Player in world.
     /// </summary>
     /// <param name="location">Vector3 position</param>
-    public static void SpawnPlayerAt(Vector3 location, AbsoluteDirectionEnum direction = AbsoluteDirectionEnum.None, bool EnableGameObject = true)
+    public static void SpawnPlayerAt(Vector3 location, AbsoluteDirectionEnum moveDirection = AbsoluteDirectionEnum.None, bool EnableGameObject = true)
     {
         StringBuilder message = new StringBuilder();
         if (Physics.Raycast(location, Vector3.down, out var hit, 5f, 1 << LayerMask.NameToLayer("Floor")))
@@ -818,9 +818,9 @@ public class GameManager : SingletonMB<GameManager>
         SingletonMB<GameManager>.Instance.Oswald.SetPosition(location);
         message.Append( "[GameManager] Spawning player at " + (location).ToString() );
 
-        if (direction != AbsoluteDirectionEnum.None)
+        if (moveDirection != AbsoluteDirectionEnum.None)
         {
-            SingletonMB<GameManager>.Instance.Oswald.SetFacingDirection((AbsoluteDirection)direction);
+            SingletonMB<GameManager>.Instance.Oswald.SetFacingDirection((AbsoluteDirection)moveDirection);
             message.Append( " facing towards " + SingletonMB<GameManager>.Instance.Oswald.FacingDirection.ToString() );
         }
 

@@ -7,4 +7,7 @@ public static class LocationManagerCommands
         if (LocationManager.Instance)
             LocationManager.Instance.SetNextLevel(level);
     }
+
+    // Turns every room's lights of the current location on or off.
+    public static void SetAllLights(bool flag) => LocationManager.SetAllLights(flag);
 }

@@ -16,7 +16,8 @@ public class InteractionIcon : MonoBehaviour
         Special,
         HidingSpot,
         NoiseMaker,
-        Quest
+        Quest,
+        Standard
     }
 
     #region Variables

@@ -17,6 +17,10 @@ public class PlayerController : SingletonInputListener<PlayerController>
     /// <summary>Clears the move input value.</summary>
     public virtual void ClearMoveInput() => MoveInput = default;
 
+    bool cantMove;
+    /// <summary>While true, the move input moves nobody.</summary>
+    public virtual void ToggleForceCantMove(bool value) => cantMove = value;
+
     protected virtual void Update()
     {
         if (AdventurePC.Instance)
@@ -24,7 +28,7 @@ public class PlayerController : SingletonInputListener<PlayerController>
             if (!AdventurePC.Instance.CanMove)
                 MoveInput = default;
 
-            else if (MoveInput != default)
+            else if (MoveInput != default && !cantMove)
             {
                 Vector2 inputVector = MoveInput.GetVector;
                 Vector3 movement = new(inputVector.x, 0, inputVector.y);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AchievementHook : MonoBehaviour
 {
-    public static void SetAchievementAcquired(string achievementName, int amount)
+    public static void SetAchievementAcquired(string achievementName, int amount = 1)
     {
         if (SingletonSO<AchievementDatabaseScript>.Instance.TryGetAchievement(achievementName, out var achievement))
             SetAchievementAcquired(achievement, amount);

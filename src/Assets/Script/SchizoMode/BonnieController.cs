@@ -163,6 +163,9 @@ public class BonnieController : AnimatronicController<BonnieController>
     public void SetState(BonnieState newState, bool strict = true) =>
         SetState(newState, strict, null);
 
+    // The strict flag under the name the noise system gives it (nullable, so that a plain bool still takes the one above).
+    public void SetState(BonnieState newState, bool? shouldLock) => SetState(newState, shouldLock ?? true);
+
     private void SetState(BonnieState newState, bool strict, params ZALRIVAN.AIActionInfo[] actions) =>
         base.SetState(ConvertToAnimatronic(newState), strict, actions);
     protected override void OnStateChangeBegin(AnimatronicState newState)

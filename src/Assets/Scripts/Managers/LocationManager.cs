@@ -1146,7 +1146,7 @@ public class LocationManager : SingletonMB<LocationManager>
 		SceneManager.SetActiveScene(room.gameObject.scene);
 		LoadSpawnedItems(room.gameObject);
 
-		if (VisibleRoom.RoomPersistentNoiseHandler && NoiseSystem.PersistentNoiseAudioInfo.DefaultMode != PlayMode.StopAll)
+		if (VisibleRoom.RoomPersistentNoiseHandler && NoiseSystem.PersistentNoiseAudioInfo.DefaultMode != PersistentNoiseAudio.Mode.StopAll)
 		{
 			VisibleRoom.RoomPersistentNoiseHandler?.TryCreatePersistentNoise(NoiseSystem.PersistentNoiseAudioInfo, NoiseSystem.PersistentNoiseAudioInfo.DefaultMode);
 		}

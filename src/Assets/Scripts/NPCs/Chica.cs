@@ -309,7 +309,7 @@ public class Chica : AnimatronicNPC
         return isVoPlaying = val;
     }
 
-    public void PlayVO(float _distance, float _distancetoTrigger)
+    public void PlayVO(float _distance, float _distancetoTrigger = 2.5f)
     {
         if (!canPlayVO)
         {

@@ -79,7 +79,7 @@ public class InteractableHidingSpot : InteractableCommon
 
     [SerializeField] VFXPlayer m_specialAnimation;
     public SpecialAnimType SpecialAnimationType;
-    public enum SpecialAnimType { SingleReversible, EnterExit, EnterOnly, ExitOnly, Events }
+    public enum SpecialAnimType { SingleReversible, EnterExit, EnterOnly, ExitOnly, Events, Randomized }
 
     public string EnterAnimString;
     public string EnterAnimStringAlt;

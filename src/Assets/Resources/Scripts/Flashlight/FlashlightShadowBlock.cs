@@ -74,7 +74,7 @@ public class FlashlightShadowBlock : MonoBehaviour
 
             yield return new WaitForSeconds(Time.deltaTime);
         }
-        while (SingletonMB<GameManager>.Instance.Oswald.CurrentFlaslightState != LightbulbState.EMPTY);
+        while (SingletonMB<GameManager>.Instance.Oswald.CurrentFlaslightState != Oswald.FlashlightState.Unequipped);
     }
 
 

@@ -10,7 +10,8 @@ public struct PersistentNoiseAudio
     {
         Activation,
         Loop,
-        Deactivation
+        Deactivation,
+        StopAll
     }
 
     public Mode DefaultMode;

@@ -234,7 +234,7 @@ public abstract class AnimatronicController<T> : SingletonMB<T>, IAnimatronicCon
     /// <summary>
     /// Patrol decision that will keep the patrol getting generated.
     /// </summary>
-    protected virtual void AIPostPatrolDecision_KeepPatrolling(bool blind) {
+    protected virtual void AIPostPatrolDecision_KeepPatrolling(bool blind = false) {
         GeneratedPatrolPath.WaypointEndResultTypes hasReachedInitialEnd =
             m_generatedPatrolPath.TrySetTargetToNextRoom();
 

@@ -403,9 +403,9 @@ public Vector3 SnakeStyleDrifting(bool isMoving, float velocityX = 0f, float vel
     {
         _p_currentRoom = newRoom;
     }
-    public void SetSpawnedFlag(bool a)
+    public void SetSpawnedFlag(bool isSpawned)
     {
-        _alreadySpawnedFakeBonnie = a;
+        _alreadySpawnedFakeBonnie = isSpawned;
     }
 
     public void DriftOswald(Vector2 dpad_dir)
