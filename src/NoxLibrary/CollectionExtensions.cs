@@ -44,6 +44,9 @@ namespace NoxLibrary
 
         public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
 
+        // True when there is no element.
+        public static bool Empty<T>(this IEnumerable<T> source) => !source.Any();
+
         public static IEnumerable<string> SelectToString<T>(this IEnumerable<T> source) => source.Select(item => item?.ToString());
     }
 }
