@@ -637,6 +637,7 @@ public class NoiseSystem : SingletonMB<NoiseSystem>
             noisyRoom = room;
             UpdateLuringState();
             NoisePosition = position;
+            SingletonMB<BonnieController>.Instance.ForceUpdateNoiseTargetRoomAndPosition();
             CheckAlertedBonnie();
             return true;
         }

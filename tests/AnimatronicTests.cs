@@ -1,0 +1,369 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Audio;
+using Xunit;
+using Xunit.Abstractions;
+using ZALRIVAN;
+using ZALRIVAN.AI;
+
+// The animatronics' jobs on a night at the pizzeria: three rooms in a row (Stage, Kitchen, Storage), Oswald, Spring Bonnie and her controller.
+public class AnimatronicTests : GameTest
+{
+    readonly List<string> errors = new List<string>();
+    readonly ITestOutputHelper output;
+
+    protected GameManager Game;
+    protected BonnieController Bonnie;
+    protected SpringBonnie Spring;
+    protected Oswald Player;
+    protected LocationManager Location;
+    protected NoiseSystem Noise;
+    protected GameObject Jumpscare;
+    protected Dictionary<string, Transform> Rooms = new Dictionary<string, Transform>();
+
+    public AnimatronicTests(ITestOutputHelper output)
+    {
+        this.output = output;
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string condition, string stack, LogType type)
+    {
+        if (type == LogType.Exception) errors.Add(condition + "\n" + stack);
+    }
+
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        base.Dispose();
+    }
+
+    // Fills the serialized fields that a loaded scene never leaves null: arrays, lists and [Serializable] classes.
+    static T Loaded<T>(T target, int depth = 0) where T : class
+    {
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(target) != null || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                Type ft = f.FieldType;
+                if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                else if (depth < 4 && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(target, Loaded(Activator.CreateInstance(ft), depth + 1));
+            }
+        return target;
+    }
+
+    static T Add<T>(GameObject go) where T : Component => Loaded(go.AddComponent<T>());
+
+    static T Asset<T>() where T : ScriptableObject => Loaded(ScriptableObject.CreateInstance<T>());
+
+    // A sound of the scene: a player with its clip's mix.
+    static MixedAudioPlayer Sound(string name)
+    {
+        var player = Add<MixedAudioPlayer>(new GameObject(name));
+        player.mixedAudio.Mix = Asset<AudioMix>();
+        return player;
+    }
+
+    Transform Room(string name, float x)
+    {
+        var room = new GameObject(name);
+        room.layer = LayerMask.NameToLayer("Room");
+        room.transform.position = new Vector3(x, 0f, 0f);
+        var box = room.AddComponent<BoxCollider>();
+        box.size = new Vector3(10f, 1f, 10f);
+        box.isTrigger = true;
+        Rooms[name] = room.transform;
+        return room.transform;
+    }
+
+    // The night's scene, loaded as the game loads it, with the objects it holds.
+    protected void Build()
+    {
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("test");
+        GameManager.StartNewGame();
+        BonnieController.OnChaseEvent.RemoveAllListeners();
+        BonnieController.OnLureEvent.RemoveAllListeners();
+        Host.SetScenes(scene => BuildScene(), "PIZ_Night2_Pizzeria(Past)");
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Host.Frames(2, 0.02f);
+    }
+
+    void BuildScene()
+    {
+
+        var mixers = Asset<AudioMixerReferenceScript>();
+        Set(mixers, "MainMixer", new AudioMixer());
+        Set(mixers, "SFXGroup", new AudioMixerGroup());
+        Host.AddResource("AudioMixerReferenceScript", mixers);
+        Host.AddResource("LevelInfoCollectionScript", Asset<LevelInfoCollectionScript>());
+        Host.AddResource("AI_Data/LockedDoors/FreddyNight1", Asset<LockedDoorsSO>());
+
+        Host.AddResource("InteractableDoorShakeSO", Asset<InteractableDoorShakeSO>());
+        Jumpscare = Host.Prefab("GameOverJumpscare");
+        Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
+        var prefabs = Asset<PrefabCollectionScript>();
+        var entryType = typeof(PrefabCollectionScript).GetNestedType("PrefabData", BindingFlags.NonPublic);
+        object entry = Activator.CreateInstance(entryType);
+        var reference = new UnityEngine.AddressableAssets.AssetReference();
+        Set(reference, "m_AssetGUID", "Prefabs/GameOverJumpscare");
+        entryType.GetField("name").SetValue(entry, "GameOverJumpscare");
+        entryType.GetField("assetRef").SetValue(entry, reference);
+        var entries = Array.CreateInstance(entryType, 1);
+        entries.SetValue(entry, 0);
+        Set(prefabs, "PrefabDataCollection", entries);
+        Host.AddResource("PrefabCollectionScript", prefabs);
+
+        Room("Office Past", 40f);
+        var stage = Room("Stage Past", 0f);
+        var kitchen = Room("Kitchen Past", 10f);
+        var storage = Room("Storage Past", 20f);
+
+        var essentials = new GameObject("SceneEssentials");
+        var faderObject = new GameObject("SceneFader");
+        faderObject.transform.SetParent(essentials.transform);
+        faderObject.SetActive(false);
+        faderObject.AddComponent<SceneFader>().enabled = false;
+        faderObject.SetActive(true);
+
+        var locations = new GameObject("NavMesh");
+        locations.SetActive(false);
+        var nav = Add<NavMeshLocations>(locations);
+        Set(nav, "OffMeshLinkContainer", new GameObject("Links"));
+        Set(nav, "adjacentRoomInfoList", new[]
+        {
+            new NavMeshLocations.AdjacentRoomsInfo { Current = stage, Adjacent = new[] { kitchen } },
+            new NavMeshLocations.AdjacentRoomsInfo { Current = kitchen, Adjacent = new[] { stage, storage } },
+            new NavMeshLocations.AdjacentRoomsInfo { Current = storage, Adjacent = new[] { kitchen } },
+        });
+        locations.SetActive(true);
+
+        Location = Add<LocationManager>(new GameObject("LocationManager"));
+        var objectives = new GameObject("Objectives");
+        objectives.SetActive(false);
+        Set(Add<ObjectiveSystem>(objectives), "textRef", objectives.AddComponent<TMPro.TextMeshProUGUI>());
+        objectives.SetActive(true);
+        Add<AudioManager>(new GameObject("AudioManager"));
+        Add<DirectionalAudioSystem>(new GameObject("DirectionalAudio"));
+        Add<BaseInsanitySystem>(new GameObject("Insanity"));
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        camera.tag = "MainCamera";
+        var textBox = new GameObject("TextBox");
+        textBox.SetActive(false);
+        textBox.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
+        new GameObject("Text").AddComponent<Febucci.UI.TextAnimatorPlayer>().transform.SetParent(textBox.transform);
+        Add<TextBox>(textBox);
+        textBox.SetActive(true);
+        Noise = Add<NoiseSystem>(new GameObject("NoiseSystem"));
+        Set(Noise, "chaseEffect", Add<ChaseEffectManager>(new GameObject("ChaseEffect")));
+
+        var oswaldObject = new GameObject("Oswald");
+        oswaldObject.SetActive(false);
+        Player = Add<Oswald>(oswaldObject);
+        Set(Player, "customAnimator", Add<CustomAnimator>(oswaldObject));
+        Set(Player, "spriteRenderer", oswaldObject.AddComponent<SpriteRenderer>());
+        Set(Player, "navigationAgent", oswaldObject.AddComponent<NavMeshAgent>());
+        Set(Player, "normalCollider", oswaldObject.AddComponent<BoxCollider>());
+        Set(Player, "phasedCollider", oswaldObject.AddComponent<SphereCollider>());
+        Set(Player, "LadderCollider", new GameObject("Ladder"));
+        var flashlight = Add<FlashlightManager>(new GameObject("Flashlight"));
+        flashlight.Flashlight = flashlight.gameObject;
+        Set(Player, "m_flashlightManager", flashlight);
+        Set(Player, "runTrails", new GameObject("Trails").AddComponent<ParticleSystem>());
+        oswaldObject.AddComponent<OswaldController>().enabled = false;
+        oswaldObject.SetActive(true);
+
+        var bonnieObject = new GameObject("Spring Bonnie");
+        bonnieObject.SetActive(false);
+        var agent = bonnieObject.AddComponent<NavMeshAgent>();
+        var sprite = new GameObject("Sprite");
+        sprite.transform.SetParent(bonnieObject.transform);
+        var renderer = sprite.AddComponent<SpriteRenderer>();
+        var animator = Add<CustomAnimator>(sprite);
+        Set(animator, "spriteRenderer", renderer);
+        Spring = Add<SpringBonnie>(bonnieObject);
+        Set(Spring, "navigationAgent", agent);
+        Set(Spring, "customAnimator", animator);
+        Set(Spring, "spriteRenderer", renderer);
+        foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveChaseSFX", "wheezingSFX", "luredMusic", "sameRoomMusic", "scaryTone" })
+            Set(Spring, name, Sound(name));
+        foreach (var name in new[] { "sameRoomFootsteps", "generatorOffSameRoomFootsteps", "otherRoomFootsteps" })
+        {
+            Set(Spring, name, Add<FootstepNPC>(Sound(name).gameObject));
+        }
+        foreach (var name in new[] { "screamSFX", "screamMuffledSFX", "laughSFX", "laughtMuffledSFX", "searchSFX" })
+            Set(Spring, name, Add<AudioClipRandomizer>(new GameObject(name)));
+        Set(Spring, "doorInteraction", Add<AnimatronicDoorInteraction>(new GameObject("Door Interaction")));
+
+        Bonnie = Add<BonnieController>(new GameObject("BonnieController"));
+        Set(Bonnie, "chase_music", "Chase");
+
+        var gameObject = new GameObject("GameManager");
+        gameObject.SetActive(false);
+        Game = Add<GameManager>(gameObject);
+        Set(Game, "m_oswald", Player);
+        Set(Game, "m_locationManager", Location);
+        Set(Game, "m_springBonnie", Spring);
+        Set(Game, "m_bonnieController", Bonnie);
+        Set(Game, "m_acceptableCaptureRange", 0.3f);
+        Set(Game, "m_hud", new GameObject("HUD"));
+        Set(Game, "m_pauseMenu", new GameObject("Pause"));
+        gameObject.SetActive(true);
+    }
+
+    static AISettingScript.AIBehaviourByStates.AIActionGroup Actions(params AIActionInfo[] actions) => new AISettingScript.AIBehaviourByStates.AIActionGroup
+    {
+        ActionClusters = new[] { new AISettingScript.AIBehaviourByStates.AIActions { chance = 1f, Behaviours = actions } }
+    };
+
+    // The player is in a room: the room the location shows, and the one the floor under Oswald names.
+    protected void PlayerIn(string room, Vector3 position)
+    {
+        Player.Position = position;
+        var shown = new GameObject(room);
+        shown.SetActive(false);
+        shown.AddComponent<Room>().enabled = false;
+        shown.SetActive(true);
+        Set(Location, "currentRoom", shown.GetComponent<Room>());
+        Set(Location, "visibleRoom", shown.GetComponent<Room>());
+        Set(Location, "currentRoomName", room);
+        Set(Location, "visibleRoomName", room);
+    }
+
+    // The night's data as the location loads it, then the location runs the animatronics' controllers.
+    protected void StartNight(params string[] bonniePath)
+    {
+        var night = Asset<NightInfoDataScript>();
+        night.prefixData = "PIZ_Night2";
+        night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(bonniePath) });
+        Set(Location, "currentNightConfig", night);
+        Set(Location, "currentLocationConfig", Asset<LocationConfigScript>());
+
+        var settings = Asset<AISettingScript>();
+        var setting = new AISettingScript.AISetting { Name = "Default" };
+        setting.Normal.PatrolSpeed = 4f;
+        setting.Normal.SearchSpeed = 4f;
+        setting.Normal.ChaseSpeedNormal = 3f;
+        setting.Normal.BehaviourStates.Patrol = Actions(AIActions.GoToTargetRoom.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f), AIActions.PatrolRoomDone.GetEndOfAction());
+        setting.Normal.BehaviourStates.Idle = Actions(AIActions.Idle.GetDuration(2f), AIActions.PatrolRoomDone.GetEndOfAction());
+        setting.Normal.BehaviourStates.Lured = Actions(AIActions.GoToNoise.GetEndOfAction(), AIActions.PurifyNoise.GetEndOfAction());
+        setting.Normal.BehaviourStates.Chase = Actions(AIActions.IdleScream.GetDuration(0.5f), AIActions.GoToPlayer.GetEndOfAction());
+        setting.Normal.BehaviourStates.Search = Actions(AIActions.GoToNearHidingSpot.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f));
+        setting.Normal.BehaviourStates.Alerted = Actions(AIActions.Alerted.GetDuration(1f), AIActions.GoToPlayer.GetEndOfAction());
+        settings.Settings = new[] { setting };
+        Assert.True(settings.TryAcquireDefaultSettings(out var loaded));
+        Bonnie.UpdateSettings(loaded);
+
+        Bonnie.EnableAI();
+        Assert.True(Bonnie.TryRun());
+    }
+
+    protected void Run(float seconds, Func<bool> until = null)
+    {
+        string last = null;
+        for (float t = 0f; t < seconds && !(until?.Invoke() ?? false); t += 0.05f)
+        {
+            Host.Frame(0.05f);
+            string k = $"{Bonnie.CurrentAnimatronicState} {Bonnie.GetCurrentAction} {Bonnie.CurrentRoom} {GameManager.IsOswaldCaptured} {Oswald.CurrentRoom}";
+            if (k != last) output.WriteLine($"{t:F2} {k} {Spring.Position} {Bonnie.GetTargetRoom}");
+            last = k;
+        }
+    }
+
+    protected List<string> RoomsVisited(float seconds)
+    {
+        var visited = new List<string>();
+        Run(seconds, () =>
+        {
+            if (Bonnie.CurrentRoom != visited.LastOrDefault()) visited.Add(Bonnie.CurrentRoom);
+            return false;
+        });
+        return visited;
+    }
+
+    [Fact]
+    public void BonniePatrolsFromRoomToRoomPreferringTheOneSheHasNotSeen()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+
+        Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Storage Past", "Kitchen Past" }, RoomsVisited(12f));
+        Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void NoiseLuresBonnieToItThenSheGoesBackToPatrolling()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        int lured = 0;
+        BonnieController.OnLureEvent.AddListener(() => lured++);
+        Run(0.2f);
+
+        Noise.AddNoise(100f);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal(1, lured);
+        Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+        PlayerIn("Storage Past", new Vector3(22f, 0f, 0f));
+
+        Run(10f, () => Bonnie.IsPatrollingMode);
+        Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Equal(0f, Vector3.Distance(Spring.Position, new Vector3(12f, 0f, 3f)), 1);
+        Assert.Equal("", Noise.NoisyRoom);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void BonnieSeesOswaldChasesAndCatchesHimAndTheJumpscareComes()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(7f, 0f, 2f));
+        int chased = 0, jumpscares = 0;
+        BonnieController.OnChaseEvent.AddListener(() => chased++);
+        GameManager.OnJumpscare = () => jumpscares++;
+        StartNight("Stage Past");
+        Run(2f, () => Bonnie.IsChasingMode);
+        Assert.True(Bonnie.IsChasingMode);
+        Assert.Equal(1, chased);
+        Assert.True(SingletonMB<AudioManager>.Instance.IsChaseMusic("Chase"));
+
+        Run(5f, () => GameManager.IsOswaldCaptured);
+        Assert.True(GameManager.IsOswaldCaptured);
+        Assert.False(Bonnie.enabled);
+        Assert.Equal("default_graboswald", Spring.StopAnimName);
+        Host.Frame(0.05f);
+        Assert.Equal(1, jumpscares);
+        Assert.NotNull(GameObject.Find("GameOverJumpscare(Clone)"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void OswaldHidesFromTheChaseAndBonnieGivesUpOnceTheHidingGameIsWon()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(7f, 0f, 2f));
+        StartNight("Stage Past");
+        Run(2f, () => Bonnie.IsChasingMode);
+        Assert.True(Bonnie.IsChasingMode);
+
+        Player.SetHidden();
+        Run(3f, () => Bonnie.IsSearchingMode);
+        Assert.True(Bonnie.IsSearchingMode);
+        Assert.False(GameManager.IsOswaldCaptured);
+
+        Bonnie.EndSearching();
+        Run(3f, () => Bonnie.IsPatrollingMode);
+        Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Contains(AIActions.GoToTargetRoom, Bonnie.QueuedActions.Select(a => a.actions));
+        Assert.Empty(errors);
+    }
+}
