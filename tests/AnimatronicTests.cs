@@ -77,6 +77,7 @@ public class AnimatronicTests : GameTest
         room.layer = LayerMask.NameToLayer("Room");
         room.transform.position = new Vector3(x, 0f, 0f);
         var box = room.AddComponent<BoxCollider>();
+        box.center = new Vector3(0f, -1f, 0f);
         box.size = new Vector3(10f, 1f, 10f);
         box.isTrigger = true;
         Rooms[name] = room.transform;
@@ -135,7 +136,14 @@ public class AnimatronicTests : GameTest
         var locations = new GameObject("NavMesh");
         locations.SetActive(false);
         var nav = Add<NavMeshLocations>(locations);
-        Set(nav, "OffMeshLinkContainer", new GameObject("Links"));
+        var links = new GameObject("Links");
+        var door = new GameObject("Link: Stage Past <=> Kitchen Past").AddComponent<OffMeshLink>();
+        door.transform.SetParent(links.transform);
+        door.startTransform = new GameObject("Stage side").transform;
+        door.startTransform.position = new Vector3(4.5f, 0f, 0f);
+        door.endTransform = new GameObject("Kitchen side").transform;
+        door.endTransform.position = new Vector3(5.5f, 0f, 0f);
+        Set(nav, "OffMeshLinkContainer", links);
         Set(nav, "adjacentRoomInfoList", new[]
         {
             new NavMeshLocations.AdjacentRoomsInfo { Current = stage, Adjacent = new[] { kitchen } },
@@ -294,8 +302,30 @@ public class AnimatronicTests : GameTest
         PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
         StartNight("Stage Past");
 
-        Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Storage Past", "Kitchen Past" }, RoomsVisited(12f));
+        Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Storage Past", "Kitchen Past" }, RoomsVisited(16f));
         Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void BonnieWaitsAtTheDoorThenComesThroughIt()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+
+        Run(3f, () => Bonnie.IsAtDoor);
+        Assert.Equal(AIActions.TryingToUseDoor, Bonnie.GetCurrentAction);
+        Assert.Equal("Kitchen Past", Bonnie.m_nextRoom);
+        Assert.Equal(4.5f, Spring.Position.x, 2);
+        Run(1.5f);
+        Assert.Equal(4.5f, Spring.Position.x, 2);
+        Assert.Equal("Stage Past", Bonnie.CurrentRoom);
+
+        Run(1f, () => Bonnie.CurrentRoom == "Kitchen Past");
+        Assert.Equal("Kitchen Past", Bonnie.CurrentRoom);
+        Assert.False(Bonnie.IsAtDoor);
+        Assert.True(Spring.Position.x >= 5.5f);
         Assert.Empty(errors);
     }
 
@@ -326,7 +356,7 @@ public class AnimatronicTests : GameTest
     public void BonnieSeesOswaldChasesAndCatchesHimAndTheJumpscareComes()
     {
         Build();
-        PlayerIn("Kitchen Past", new Vector3(7f, 0f, 2f));
+        PlayerIn("Stage Past", new Vector3(4.5f, 0f, 2.5f));
         int chased = 0, jumpscares = 0;
         BonnieController.OnChaseEvent.AddListener(() => chased++);
         GameManager.OnJumpscare = () => jumpscares++;
@@ -350,7 +380,7 @@ public class AnimatronicTests : GameTest
     public void OswaldHidesFromTheChaseAndBonnieGivesUpOnceTheHidingGameIsWon()
     {
         Build();
-        PlayerIn("Kitchen Past", new Vector3(7f, 0f, 2f));
+        PlayerIn("Stage Past", new Vector3(4.5f, 0f, 2.5f));
         StartNight("Stage Past");
         Run(2f, () => Bonnie.IsChasingMode);
         Assert.True(Bonnie.IsChasingMode);
