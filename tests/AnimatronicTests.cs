@@ -19,6 +19,8 @@ public class AnimatronicTests : GameTest
 
     protected GameManager Game;
     protected BonnieController Bonnie;
+    protected ChicaController ChicaAI;
+    protected Chica Chica;
     protected SpringBonnie Spring;
     protected Oswald Player;
     protected LocationManager Location;
@@ -34,7 +36,7 @@ public class AnimatronicTests : GameTest
 
     void OnLog(string condition, string stack, LogType type)
     {
-        if (type == LogType.Exception) errors.Add(condition + "\n" + stack);
+        if (type == LogType.Exception) { errors.Add(condition); output.WriteLine(condition + "\n" + stack); }
     }
 
     public override void Dispose()
@@ -69,6 +71,24 @@ public class AnimatronicTests : GameTest
         var player = Add<MixedAudioPlayer>(new GameObject(name));
         player.mixedAudio.Mix = Asset<AudioMix>();
         return player;
+    }
+
+    // An animatronic's body: its agent, and its animator and sprite on a child.
+    static T Body<T>(string name, out CustomAnimator animator) where T : AnimatronicNPC
+    {
+        var body = new GameObject(name);
+        body.SetActive(false);
+        var agent = body.AddComponent<NavMeshAgent>();
+        var sprite = new GameObject("Sprite");
+        sprite.transform.SetParent(body.transform);
+        var renderer = sprite.AddComponent<SpriteRenderer>();
+        animator = Add<CustomAnimator>(sprite);
+        Set(animator, "spriteRenderer", renderer);
+        var npc = Add<T>(body);
+        Set(npc, "navigationAgent", agent);
+        Set(npc, "customAnimator", animator);
+        Set(npc, "spriteRenderer", renderer);
+        return npc;
     }
 
     Transform Room(string name, float x)
@@ -107,6 +127,7 @@ public class AnimatronicTests : GameTest
         Host.AddResource("AI_Data/LockedDoors/FreddyNight1", Asset<LockedDoorsSO>());
 
         Host.AddResource("InteractableDoorShakeSO", Asset<InteractableDoorShakeSO>());
+        Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
         var prefabs = Asset<PrefabCollectionScript>();
@@ -187,18 +208,7 @@ public class AnimatronicTests : GameTest
         oswaldObject.AddComponent<OswaldController>().enabled = false;
         oswaldObject.SetActive(true);
 
-        var bonnieObject = new GameObject("Spring Bonnie");
-        bonnieObject.SetActive(false);
-        var agent = bonnieObject.AddComponent<NavMeshAgent>();
-        var sprite = new GameObject("Sprite");
-        sprite.transform.SetParent(bonnieObject.transform);
-        var renderer = sprite.AddComponent<SpriteRenderer>();
-        var animator = Add<CustomAnimator>(sprite);
-        Set(animator, "spriteRenderer", renderer);
-        Spring = Add<SpringBonnie>(bonnieObject);
-        Set(Spring, "navigationAgent", agent);
-        Set(Spring, "customAnimator", animator);
-        Set(Spring, "spriteRenderer", renderer);
+        Spring = Body<SpringBonnie>("Spring Bonnie", out _);
         foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveChaseSFX", "wheezingSFX", "luredMusic", "sameRoomMusic", "scaryTone" })
             Set(Spring, name, Sound(name));
         foreach (var name in new[] { "sameRoomFootsteps", "generatorOffSameRoomFootsteps", "otherRoomFootsteps" })
@@ -212,6 +222,25 @@ public class AnimatronicTests : GameTest
         Bonnie = Add<BonnieController>(new GameObject("BonnieController"));
         Set(Bonnie, "chase_music", "Chase");
 
+        Chica = Body<Chica>("Chica", out var chicaAnimator);
+        foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveLuredSFX", "chicaGlitchSFX" })
+            Set(Chica, name, Sound(name));
+        Set(Chica, "walkSpeed", 3f);
+        Set(Chica, "animGlitching", "glitching");
+        Set(chicaAnimator, "actions", new List<CustomAnimator.AnimationAction> { new CustomAnimator.AnimationAction { name = "glitching", loop = false, framesPerSecond = 10f,
+            directions = new List<CustomAnimator.ActionDirection> { new CustomAnimator.ActionDirection { direction = "E", frames = new Sprite[10] } } } });
+        var paired = new SerializableDictionary<string, Chica.AIActionsContainer>();
+        paired.Add("glitching", new Chica.AIActionsContainer { actions = new[] { AIActions.CreateNoise } });
+        Set(Chica, "m_pairedActions", paired);
+        chicaAnimator.onAnyActionOver.AddListener(Chica.OnAnimationEnd);
+        ChicaAI = Add<ChicaController>(new GameObject("ChicaController"));
+        Set(ChicaAI, "Chica", Chica);
+        var ranges = new SerializableDictionary<ChicaState, float>();
+        ranges.Add(ChicaState.Patrolling, 4f);
+        ranges.Add(ChicaState.Idling, 4f);
+        ranges.Add(ChicaState.Hungry, 4f);
+        Set(ChicaAI, "m_detectRangeSet", ranges);
+
         var gameObject = new GameObject("GameManager");
         gameObject.SetActive(false);
         Game = Add<GameManager>(gameObject);
@@ -219,6 +248,8 @@ public class AnimatronicTests : GameTest
         Set(Game, "m_locationManager", Location);
         Set(Game, "m_springBonnie", Spring);
         Set(Game, "m_bonnieController", Bonnie);
+        Set(Game, "m_Chica", Chica);
+        Set(Game, "m_chicaController", ChicaAI);
         Set(Game, "m_acceptableCaptureRange", 0.3f);
         Set(Game, "m_hud", new GameObject("HUD"));
         Set(Game, "m_pauseMenu", new GameObject("Pause"));
@@ -245,13 +276,17 @@ public class AnimatronicTests : GameTest
     }
 
     // The night's data as the location loads it, then the location runs the animatronics' controllers.
-    protected void StartNight(params string[] bonniePath)
+    protected void StartNight(string bonnieRoom, string chicaRoom = null)
     {
         var night = Asset<NightInfoDataScript>();
         night.prefixData = "PIZ_Night2";
-        night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(bonniePath) });
+        night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(bonnieRoom) });
+        night.ConfiguredChicaPatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(chicaRoom ?? bonnieRoom) });
         Set(Location, "currentNightConfig", night);
-        Set(Location, "currentLocationConfig", Asset<LocationConfigScript>());
+        var location = Asset<LocationConfigScript>();
+        location.pathfindingData = Asset<MapPathfinderDataScript>();
+        Set(location.pathfindingData, "m_roomNames", Rooms.Keys.ToArray());
+        Set(Location, "currentLocationConfig", location);
 
         var settings = Asset<AISettingScript>();
         var setting = new AISettingScript.AISetting { Name = "Default" };
@@ -270,6 +305,9 @@ public class AnimatronicTests : GameTest
 
         Bonnie.EnableAI();
         Assert.True(Bonnie.TryRun());
+        if (chicaRoom == null) return;
+        ChicaAI.EnableAI();
+        Assert.True(ChicaAI.TryRun());
     }
 
     protected void Run(float seconds, Func<bool> until = null)
@@ -304,6 +342,28 @@ public class AnimatronicTests : GameTest
 
         Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Storage Past", "Kitchen Past" }, RoomsVisited(16f));
         Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ChicaScreamsAtOswaldAndHerNoiseDrawsBonnie()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(11f, 0f, 0.5f));
+        int screams = 0;
+        ChicaController.OnChicaScream.AddListener(() => screams++);
+        StartNight("Stage Past", "Kitchen Past");
+
+        Run(2f, () => ChicaAI.IsScreamingMode);
+        Assert.True(ChicaAI.IsScreamingMode);
+        Assert.Equal(1, screams);
+        Assert.Equal(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+        Assert.Equal(Chica.Position, NoiseSystem.NoisePosition);
+
+        Run(1.5f);
+        Assert.NotEqual(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
         Assert.Empty(errors);
     }
 
@@ -395,5 +455,81 @@ public class AnimatronicTests : GameTest
         Assert.True(Bonnie.IsPatrollingMode);
         Assert.Contains(AIActions.GoToTargetRoom, Bonnie.QueuedActions.Select(a => a.actions));
         Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void OnNightFourMovingWhileTheLightsAreBackSetsOffTheAlarmThatLuresBonnie()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        var body = Player.gameObject.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        int alarms = 0;
+        var alarmObject = new GameObject("Alarm");
+        alarmObject.SetActive(false);
+        var alarm = Add<PIZ_Night4_Alarm>(alarmObject);
+        Set(alarm, "OnAlarm", new UnityEngine.Events.UnityEvent());
+        ((UnityEngine.Events.UnityEvent)Get(alarm, "OnAlarm")).AddListener(() => alarms++);
+        var flicker = Add<PIZ_Night4_Flicker>(alarmObject);
+        Set(flicker, "Alarm", alarm);
+        Set(flicker, "active_duration", new FloatRange(2f, 2f));
+        Set(flicker, "inactive_duration", new FloatRange(1f, 1f));
+        alarmObject.SetActive(true);
+
+        Assert.True(PIZ_Night4_Flicker.IsInactive);
+        Assert.False(GameSave.Current.GetIsRoomLit("PIZ_Night2", "Kitchen Past"));
+        body.velocity = Vector3.forward;
+        Run(0.5f);
+        Assert.Equal(0, alarms);
+
+        body.velocity = Vector3.zero;
+        Run(2f, () => PIZ_Night4_Flicker.IsActive);
+        Assert.True(GameSave.Current.GetIsRoomLit("PIZ_Night2", "Kitchen Past"));
+        Run(0.5f);
+        Assert.Equal(0, alarms);
+
+        body.velocity = Vector3.forward;
+        Run(0.2f);
+        Assert.Equal(1, alarms);
+        Assert.Equal(90f, Noise.NoiseLevel, 1);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void EnvironmentJumpscareShowsWaitsPlaysItsAnimationAndEnds()
+    {
+        var go = new GameObject("Env Jumpscare");
+        go.SetActive(false);
+        var sprite = go.AddComponent<SpriteRenderer>();
+        sprite.enabled = false;
+        var animator = go.AddComponent<Animator>();
+        animator.enabled = false;
+        animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Scare", length = 1f } } };
+        var jumpscare = Add<EnvJumpScareController>(go);
+        Set(jumpscare, "_spriteRenderer", sprite);
+        Set(jumpscare, "_animator", animator);
+        Set(jumpscare, "_delay", 0.5f);
+        var heard = new List<string>();
+        jumpscare.OnTimerStart.AddListener(() => heard.Add("timer"));
+        jumpscare.OnAnimationStart.AddListener(() => heard.Add("start"));
+        jumpscare.OnAnimationEnd.AddListener(() => heard.Add("end"));
+        jumpscare.OnAnimationEnd.AddListener(jumpscare.DisableJumpscare);
+        go.SetActive(true);
+
+        jumpscare.PlayAnimation("Scare");
+        Assert.Equal(new[] { "timer" }, heard);
+        Assert.True(sprite.enabled);
+        Assert.False(animator.enabled);
+
+        Host.Frames(12, 0.05f);
+        Assert.Equal(new[] { "timer", "start" }, heard);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Scare"));
+
+        Host.Frames(20, 0.05f);
+        Assert.Equal(new[] { "timer", "start", "end" }, heard);
+        Assert.False(sprite.enabled);
+        Assert.False(animator.enabled);
     }
 }
