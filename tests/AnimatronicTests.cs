@@ -276,11 +276,13 @@ public class AnimatronicTests : GameTest
     }
 
     // The night's data as the location loads it, then the location runs the animatronics' controllers.
-    protected void StartNight(string bonnieRoom, string chicaRoom = null)
+    protected void StartNight(string bonnieRoom, string chicaRoom = null, AIPostPatrolDecision bonnieThen = AIPostPatrolDecision.KeepPatrolling)
     {
         var night = Asset<NightInfoDataScript>();
         night.prefixData = "PIZ_Night2";
-        night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(bonnieRoom) });
+        var bonniePath = PatrolPath.FromInitialPath(bonnieRoom);
+        bonniePath.IdealAction = bonnieThen;
+        night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = bonniePath });
         night.ConfiguredChicaPatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(chicaRoom ?? bonnieRoom) });
         Set(Location, "currentNightConfig", night);
         var location = Asset<LocationConfigScript>();
@@ -386,6 +388,60 @@ public class AnimatronicTests : GameTest
         Assert.Equal("Kitchen Past", Bonnie.CurrentRoom);
         Assert.False(Bonnie.IsAtDoor);
         Assert.True(Spring.Position.x >= 5.5f);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void BonniesPatrolNeverTakesALockedDoor()
+    {
+        Build();
+        var locked = Resources.Load<LockedDoorsSO>("AI_Data/LockedDoors/FreddyNight1");
+        var doorway = typeof(LockedDoorsSO).GetNestedType("Doorway", BindingFlags.NonPublic);
+        ((IList)Get(locked, "lockedDoors")).Add(Activator.CreateInstance(doorway, "Kitchen Past", "Storage Past"));
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+
+        Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Stage Past" }, RoomsVisited(16f));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void BonnieOnlyChasesAnOswaldInFrontOfHerAndInReach()
+    {
+        Build();
+        PlayerIn("Stage Past", new Vector3(-2f, 0f, 0f));
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        Run(3f);
+        Assert.True(Bonnie.IsIdleMode);
+
+        Player.Position = new Vector3(4.5f, 0f, 0f);
+        Run(1f);
+        Assert.True(Bonnie.IsIdleMode);
+
+        Player.Position = new Vector3(2f, 0f, 1f);
+        Run(0.1f);
+        Assert.True(Bonnie.IsChasingMode);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void NoiseLuresBonnieOnlyWhenLoudEnoughForHowNearSheIsAndFades()
+    {
+        Build();
+        PlayerIn("Storage Past", new Vector3(22f, 0f, 0f));
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        Run(0.2f);
+
+        Noise.AddNoise(100f);
+        Assert.Equal(90f, Noise.NoiseLevel, 1);
+        Assert.False(Bonnie.IsLuringMode);
+        Run(2f);
+        Assert.InRange(Noise.NoiseLevel, 90f - NoiseSystem.NOISE_PER_BAR * 1.2f, 90f - NoiseSystem.NOISE_PER_BAR * 0.8f);
+
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 0f));
+        Noise.AddNoise(1f);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal("Kitchen Past", Noise.NoisyRoom);
         Assert.Empty(errors);
     }
 
