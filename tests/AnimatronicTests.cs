@@ -187,7 +187,9 @@ public class AnimatronicTests : GameTest
         textBox.SetActive(false);
         textBox.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
         new GameObject("Text").AddComponent<Febucci.UI.TextAnimatorPlayer>().transform.SetParent(textBox.transform);
-        Add<TextBox>(textBox);
+        var content = new GameObject("Content");
+        content.SetActive(false);
+        Set(Add<TextBox>(textBox), "content", content);
         textBox.SetActive(true);
         Noise = Add<NoiseSystem>(new GameObject("NoiseSystem"));
         Set(Noise, "chaseEffect", Add<ChaseEffectManager>(new GameObject("ChaseEffect")));
@@ -262,7 +264,7 @@ public class AnimatronicTests : GameTest
     };
 
     // The player is in a room: the room the location shows, and the one the floor under Oswald names.
-    protected void PlayerIn(string room, Vector3 position)
+    protected Room PlayerIn(string room, Vector3 position)
     {
         Player.Position = position;
         var shown = new GameObject(room);
@@ -273,6 +275,7 @@ public class AnimatronicTests : GameTest
         Set(Location, "visibleRoom", shown.GetComponent<Room>());
         Set(Location, "currentRoomName", room);
         Set(Location, "visibleRoomName", room);
+        return shown.GetComponent<Room>();
     }
 
     // The night's data as the location loads it, then the location runs the animatronics' controllers.
@@ -587,5 +590,62 @@ public class AnimatronicTests : GameTest
         Assert.Equal(new[] { "timer", "start", "end" }, heard);
         Assert.False(sprite.enabled);
         Assert.False(animator.enabled);
+    }
+
+    [Fact]
+    public void OnNightFourFreddyPeeksThroughADoorOfOswaldsRoomThenLetsItBe()
+    {
+        Build();
+        var room = PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        var camera = new GameObject("Room Camera").AddComponent<Camera>();
+        camera.orthographicSize = 5f;
+        camera.transform.position = new Vector3(10f, 0f, -10f);
+        Set(room, "m_roomCamera", camera);
+        var doors = new GameObject("Doors");
+        Set(room, "m_doorsContainer", doors);
+        var doorObject = new GameObject("DoorTo: Storage Past");
+        doorObject.transform.SetParent(doors.transform);
+        doorObject.transform.position = new Vector3(14f, 0f, 0f);
+        var door = Add<InteractableDoor>(doorObject);
+        Set(door, "customAnimator", Add<VFXPlayer>(doorObject));
+        door.enterAnimFacing = InteractableDoor.EnterAnimFacing.E;
+        StartNight("Stage Past");
+        ((NightInfoDataScript)Get(Location, "currentNightConfig")).prefixData = "PIZ_Night4";
+        GameSave.Current.EventsCompleted.Add("OnEntryFirstTime");
+
+        var freddyObject = new GameObject("Freddy");
+        freddyObject.SetActive(false);
+        var freddy = Add<FreddyBlock>(freddyObject);
+        freddy.UseDebugValues = true;
+        freddy.PeekChance = 100f;
+        freddy.PeekDuration = 2f;
+        freddy.PeekMinInterval = freddy.PeekMaxInterval = 30f;
+        var peek = (FreddyBlock.AnimPlayerUtility)Get(freddy, "freddyEastDoorPeekAnim");
+        foreach (var part in new[] { "start", "loop", "end" })
+        {
+            var partObject = new GameObject(part);
+            partObject.SetActive(false);
+            Set(peek, part, partObject);
+        }
+        Set(peek, "vfxPlayerObj", Add<VFXPlayer>(new GameObject("Peek")));
+        var jumpscare = new GameObject("Jumpscare");
+        jumpscare.SetActive(false);
+        Set(freddy, "jumpscareSequence", jumpscare);
+        Set(freddy, "oswaldActor", new GameObject("Oswald Actor").transform);
+        Set(freddy, "freddyNotes", Sound("Notes"));
+        Set(Add<FreddyController>(freddyObject), "freddyBlockBehavior", freddy);
+        freddyObject.SetActive(true);
+        Run(0.1f);
+
+        Assert.True(SingletonMB<FreddyController>.Instance.TryRun());
+        Assert.True(door.IsUnusable);
+        Assert.True(((GameObject)Get(peek, "start")).activeSelf);
+        Assert.True(jumpscare.activeSelf);
+
+        Run(2.5f);
+        Assert.False(door.IsUnusable);
+        Assert.True(((GameObject)Get(peek, "end")).activeSelf);
+        Assert.False(jumpscare.activeSelf);
+        Assert.Empty(errors);
     }
 }
