@@ -109,6 +109,7 @@ public class AnimatronicTests : GameTest
     {
         GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("test");
         GameManager.StartNewGame();
+        SpringBonnie.CurrentRoom = Chica.CurrentRoom = null;
         BonnieController.OnChaseEvent.RemoveAllListeners();
         BonnieController.OnLureEvent.RemoveAllListeners();
         Host.SetScenes(scene => BuildScene(), "PIZ_Night2_Pizzeria(Past)");
