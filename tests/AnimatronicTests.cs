@@ -649,4 +649,55 @@ public class AnimatronicTests : GameTest
         Assert.False(jumpscare.activeSelf);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void PurpleBonnieHidesInOneOfTheRoomsSpotsAndLeavesWhenTheyGo()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        GameSave.Current.Difficulty_PurpleBonnieChance = 5;
+        var purpleObject = new GameObject("Purple Bonnie");
+        purpleObject.SetActive(false);
+        var purple = Add<PurpleBonnie>(purpleObject);
+        Set(purple, "navigationAgent", purpleObject.AddComponent<NavMeshAgent>());
+        Set(purple, "spriteRenderer", purpleObject.AddComponent<SpriteRenderer>());
+        var trigger = Add<ProximityTrigger>(new GameObject("Jumpscare Trigger"));
+        var hidingSprite = new GameObject("Hiding Sprite");
+        purple.m_jumpscareProximityTrigger = new[] { trigger };
+        purple.m_hidingSprite = new[] { hidingSprite };
+        purple.m_sprite = new[] { new GameObject("Sprite") };
+        var controller = Add<PurpleBonnieController>(new GameObject("PurpleBonnieController"));
+        controller.PurpleBonnie = purple;
+        Run(0.1f);
+        controller.EnableAI();
+        Assert.True(controller.TryRun());
+        Assert.True(controller.IsIdleMode);
+        Assert.False(trigger.enabled);
+
+        var table = new GameObject("Table");
+        var spotObject = new GameObject("Spot");
+        spotObject.transform.position = new Vector3(13f, 0f, 2f);
+        var spots = new GameObject("Spots");
+        spots.SetActive(false);
+        Set(Add<PurpleBonnieHidingSpotList>(spots), "m_Spots", new List<PurpleBonnieHidingSpot>
+        {
+            new PurpleBonnieHidingSpot { transform = spotObject.transform, originalObjects = new List<GameObject> { table } }
+        });
+        spots.SetActive(true);
+        Assert.True(controller.IsHidingMode);
+        Run(0.2f);
+        Assert.Equal(spotObject.transform.position, purple.Position);
+        Assert.False(table.activeSelf);
+        Assert.True(purpleObject.activeSelf);
+        Assert.True(trigger.enabled);
+        Assert.True(hidingSprite.activeSelf);
+
+        spots.SetActive(false);
+        Assert.True(controller.IsIdleMode);
+        Assert.True(table.activeSelf);
+        Assert.False(purpleObject.activeSelf);
+        Assert.False(trigger.enabled);
+        Assert.Empty(errors);
+    }
 }
