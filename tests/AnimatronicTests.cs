@@ -700,4 +700,46 @@ public class AnimatronicTests : GameTest
         Assert.False(trigger.enabled);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void AnNpcStopsToTalkWithOswaldThenRoamsAgain()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        var kidObject = new GameObject("Kid");
+        kidObject.SetActive(false);
+        var kid = Add<NPC>(kidObject);
+        Set(kid, "navigationAgent", kidObject.AddComponent<NavMeshAgent>());
+        Set(kid, "spriteRenderer", kidObject.AddComponent<SpriteRenderer>());
+        Set(kid, "customAnimator", Add<CustomAnimator>(kidObject));
+        Set(kid, "m_proximityTrigger", Add<ProximityTrigger>(new GameObject("Talk Trigger")));
+        Set(kid, "walkSpeed", 2f);
+        var controllerObject = new GameObject("Kid NPC");
+        var controller = Add<NPCController>(controllerObject);
+        controller.NPC = kid;
+        Set(kid, "nPCController", controller);
+        var npcs = Asset<NpcInfoDataScript>();
+        npcs.prefixData = "PIZ_Night2";
+        npcs.ConfiguredNPCPaths.Add(new PatrolPathNPCInformation { nPCName = "Kid NPC", patrolPaths = PatrolPath.FromInitialPath("Storage Past") });
+        Set(Location, "currentNpcConfig", npcs);
+        Run(0.1f);
+        controller.EnableAI();
+        Assert.True(controller.TryRun());
+        Run(0.2f);
+        Assert.Equal("Storage Past", controller.CurrentRoom);
+
+        kid.TryToTalk();
+        Assert.True(kid.IsTalking);
+        Assert.Equal(NPCState.Talking, controller.GetAIState());
+        Assert.Equal(AIActions.IdleWaitDialogue, controller.GetCurrentAction);
+        var where = kid.Position;
+        Run(3f);
+        Assert.Equal(where, kid.Position);
+
+        kid.TryToRoam();
+        Assert.False(kid.IsTalking);
+        Assert.True(controller.IsWonderingMode);
+        Assert.Empty(errors);
+    }
 }
