@@ -39,10 +39,12 @@ public class AnimatronicTests : GameTest
         if (type == LogType.Exception) { errors.Add(condition); output.WriteLine(condition + "\n" + stack); }
     }
 
+    // No job may end in an exception that the game's code logged.
     public override void Dispose()
     {
         Application.logMessageReceived -= OnLog;
-        base.Dispose();
+        try { Assert.Empty(errors); }
+        finally { base.Dispose(); }
     }
 
     // Fills the serialized fields that a loaded scene never leaves null: arrays, lists and [Serializable] classes.
@@ -119,7 +121,6 @@ public class AnimatronicTests : GameTest
 
     void BuildScene()
     {
-
         var mixers = Asset<AudioMixerReferenceScript>();
         Set(mixers, "MainMixer", new AudioMixer());
         Set(mixers, "SFXGroup", new AudioMixerGroup());
@@ -215,9 +216,7 @@ public class AnimatronicTests : GameTest
         foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveChaseSFX", "wheezingSFX", "luredMusic", "sameRoomMusic", "scaryTone" })
             Set(Spring, name, Sound(name));
         foreach (var name in new[] { "sameRoomFootsteps", "generatorOffSameRoomFootsteps", "otherRoomFootsteps" })
-        {
             Set(Spring, name, Add<FootstepNPC>(Sound(name).gameObject));
-        }
         foreach (var name in new[] { "screamSFX", "screamMuffledSFX", "laughSFX", "laughtMuffledSFX", "searchSFX" })
             Set(Spring, name, Add<AudioClipRandomizer>(new GameObject(name)));
         Set(Spring, "doorInteraction", Add<AnimatronicDoorInteraction>(new GameObject("Door Interaction")));
@@ -241,7 +240,6 @@ public class AnimatronicTests : GameTest
         var ranges = new SerializableDictionary<ChicaState, float>();
         ranges.Add(ChicaState.Patrolling, 4f);
         ranges.Add(ChicaState.Idling, 4f);
-        ranges.Add(ChicaState.Hungry, 4f);
         Set(ChicaAI, "m_detectRangeSet", ranges);
 
         var gameObject = new GameObject("GameManager");
@@ -316,16 +314,10 @@ public class AnimatronicTests : GameTest
         Assert.True(ChicaAI.TryRun());
     }
 
+    // Runs frames for a while, or until something holds.
     protected void Run(float seconds, Func<bool> until = null)
     {
-        string last = null;
-        for (float t = 0f; t < seconds && !(until?.Invoke() ?? false); t += 0.05f)
-        {
-            Host.Frame(0.05f);
-            string k = $"{Bonnie.CurrentAnimatronicState} {Bonnie.GetCurrentAction} {Bonnie.CurrentRoom} {GameManager.IsOswaldCaptured} {Oswald.CurrentRoom}";
-            if (k != last) output.WriteLine($"{t:F2} {k} {Spring.Position} {Bonnie.GetTargetRoom}");
-            last = k;
-        }
+        for (float t = 0f; t < seconds && !(until?.Invoke() ?? false); t += 0.05f) Host.Frame(0.05f);
     }
 
     protected List<string> RoomsVisited(float seconds)
@@ -348,7 +340,6 @@ public class AnimatronicTests : GameTest
 
         Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Storage Past", "Kitchen Past" }, RoomsVisited(16f));
         Assert.True(Bonnie.IsPatrollingMode);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -370,7 +361,6 @@ public class AnimatronicTests : GameTest
 
         Run(1.5f);
         Assert.NotEqual(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -392,7 +382,6 @@ public class AnimatronicTests : GameTest
         Assert.Equal("Kitchen Past", Bonnie.CurrentRoom);
         Assert.False(Bonnie.IsAtDoor);
         Assert.True(Spring.Position.x >= 5.5f);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -406,7 +395,6 @@ public class AnimatronicTests : GameTest
         StartNight("Stage Past");
 
         Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Stage Past" }, RoomsVisited(16f));
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -425,7 +413,6 @@ public class AnimatronicTests : GameTest
         Player.Position = new Vector3(2f, 0f, 1f);
         Run(0.1f);
         Assert.True(Bonnie.IsChasingMode);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -446,7 +433,6 @@ public class AnimatronicTests : GameTest
         Noise.AddNoise(1f);
         Assert.True(Bonnie.IsLuringMode);
         Assert.Equal("Kitchen Past", Noise.NoisyRoom);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -469,7 +455,6 @@ public class AnimatronicTests : GameTest
         Assert.True(Bonnie.IsPatrollingMode);
         Assert.Equal(0f, Vector3.Distance(Spring.Position, new Vector3(12f, 0f, 3f)), 1);
         Assert.Equal("", Noise.NoisyRoom);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -493,7 +478,6 @@ public class AnimatronicTests : GameTest
         Host.Frame(0.05f);
         Assert.Equal(1, jumpscares);
         Assert.NotNull(GameObject.Find("GameOverJumpscare(Clone)"));
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -514,7 +498,6 @@ public class AnimatronicTests : GameTest
         Run(3f, () => Bonnie.IsPatrollingMode);
         Assert.True(Bonnie.IsPatrollingMode);
         Assert.Contains(AIActions.GoToTargetRoom, Bonnie.QueuedActions.Select(a => a.actions));
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -535,6 +518,9 @@ public class AnimatronicTests : GameTest
         Set(flicker, "Alarm", alarm);
         Set(flicker, "active_duration", new FloatRange(2f, 2f));
         Set(flicker, "inactive_duration", new FloatRange(1f, 1f));
+        var darkRoom = Add<PIZ_Night4_DarkRoomJumpscare>(alarmObject);
+        int darkRoomScares = 0;
+        darkRoom.OnDarkRoomJumpscareMet.AddListener(() => darkRoomScares++);
         alarmObject.SetActive(true);
 
         Assert.True(PIZ_Night4_Flicker.IsInactive);
@@ -554,7 +540,12 @@ public class AnimatronicTests : GameTest
         Assert.Equal(1, alarms);
         Assert.Equal(90f, Noise.NoiseLevel, 1);
         Assert.True(Bonnie.IsLuringMode);
-        Assert.Empty(errors);
+        Assert.Equal(0, darkRoomScares);
+
+        Run(3f, () => PIZ_Night4_Flicker.IsInactive);
+        Host.Frame(0.05f);
+        Assert.Equal(2, PIZ_Night4_Flicker.FlickerCount);
+        Assert.Equal(1, darkRoomScares);
     }
 
     [Fact]
@@ -647,7 +638,6 @@ public class AnimatronicTests : GameTest
         Assert.False(door.IsUnusable);
         Assert.True(((GameObject)Get(peek, "end")).activeSelf);
         Assert.False(jumpscare.activeSelf);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -698,7 +688,6 @@ public class AnimatronicTests : GameTest
         Assert.True(table.activeSelf);
         Assert.False(purpleObject.activeSelf);
         Assert.False(trigger.enabled);
-        Assert.Empty(errors);
     }
 
     [Fact]
@@ -740,6 +729,5 @@ public class AnimatronicTests : GameTest
         kid.TryToRoam();
         Assert.False(kid.IsTalking);
         Assert.True(controller.IsWonderingMode);
-        Assert.Empty(errors);
     }
 }
