@@ -269,6 +269,7 @@ public class AnimatronicTests : GameTest
         var shown = new GameObject(room);
         shown.SetActive(false);
         shown.AddComponent<Room>().enabled = false;
+        shown.AddComponent<RoomPersistentNoiseHandler>();
         shown.SetActive(true);
         Set(Location, "currentRoom", shown.GetComponent<Room>());
         Set(Location, "visibleRoom", shown.GetComponent<Room>());
@@ -361,6 +362,52 @@ public class AnimatronicTests : GameTest
 
         Run(1.5f);
         Assert.NotEqual(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
+    }
+
+    [Fact]
+    public void BonnieIsLuredToANoiseMakerAndBreaksIt()
+    {
+        Build();
+        var levels = Asset<NoiseLevelByType>();
+        var levelType = typeof(NoiseLevelByType).GetNestedType("NoiseValue", BindingFlags.NonPublic);
+        object lure = Activator.CreateInstance(levelType);
+        levelType.GetField("name").SetValue(lure, NoiseType.Lure);
+        levelType.GetField("range").SetValue(lure, new FloatRange(100f, 100f));
+        var database = Array.CreateInstance(levelType, 1);
+        database.SetValue(lure, 0);
+        Set(levels, "NoiseDatabase", database);
+        Host.AddResource("NoiseLevelByType", levels);
+        GameSave.Current.Difficulty_BreakableNoiseMakers = true;
+        GameSave.Current.Difficulty_AvailableNoiseMakers.Add("Radio");
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        var radio = Add<AdventureInteractable>(new GameObject("Radio"));
+        radio.transform.position = new Vector3(13f, 0f, 4f);
+        var module = new GameObject("Noise").AddComponent<NoiseModule>();
+        module.transform.SetParent(radio.transform, false);
+        Set(module, "attachedTo", radio);
+        Set(module, "identifier", "Radio");
+        Set(module, "noiseType", NoiseType.Lure);
+        Set(module, "isPersistent", true);
+        Set(module, "useModuleAsPosition", true);
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        Run(0.2f);
+
+        module.EmitNoise();
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal(radio.Identifier, NoiseSystem.PersistentNoiseIdentifier);
+        Assert.Equal(module.transform.position, NoiseSystem.NoisePosition);
+        Assert.Single(Bonnie.NoiseMakerBreakObjects);
+        PlayerIn("Storage Past", new Vector3(22f, 0f, 0f));
+
+        Run(6f, () => Bonnie.GetCurrentAction == AIActions.NoiseMakerStomp);
+        Assert.Equal(AIActions.NoiseMakerStomp, Bonnie.GetCurrentAction);
+        Assert.Equal(0f, Vector3.Distance(Spring.Position, module.transform.position), 1);
+        Assert.False(NoiseSystem.IsPersistentNoiseIsActive);
+        Assert.DoesNotContain("Radio", GameSave.Current.Difficulty_AvailableNoiseMakers);
+        Assert.Empty(Bonnie.NoiseMakerBreakObjects);
+
+        Run(3f);
+        Assert.True(Bonnie.IsPatrollingMode);
     }
 
     [Fact]
