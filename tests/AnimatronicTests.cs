@@ -777,4 +777,33 @@ public class AnimatronicTests : GameTest
         Assert.False(kid.IsTalking);
         Assert.True(controller.IsWonderingMode);
     }
+
+    [Fact]
+    public void OnNightTwoLightingFreddysHeadInTheDarkKitchenSucceedsOnce()
+    {
+        Build();
+        var kitchen = PlayerIn("Kitchen Past", new Vector3(12f, 0f, 0f));
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        var qte = Add<PIZ_Night2_Kitchen_QTE_Specific>(new GameObject("Kitchen QTE"));
+        qte.Room = kitchen;
+        qte.FreddyHead = new GameObject("Freddy Head").transform;
+        qte.FreddyHead.position = new Vector3(14f, 0f, 0f);
+        int successes = 0;
+        qte.OnSuccessEvent.AddListener(() => successes++);
+        qte.SetPlayerEntered(true);
+        Player.CurrentFlaslightState = Oswald.FlashlightState.Equipped;
+        Player.FacingDirection = AbsoluteDirectionEnum.East;
+        Run(0.2f);
+        Assert.Equal(0, successes);
+
+        Location.SetRoomLit("Kitchen Past", false);
+        Player.FacingDirection = AbsoluteDirectionEnum.West;
+        Run(0.2f);
+        Assert.Equal(0, successes);
+
+        Player.FacingDirection = AbsoluteDirectionEnum.East;
+        Run(0.2f);
+        Assert.Equal(1, successes);
+        Assert.False(qte.enabled);
+    }
 }
