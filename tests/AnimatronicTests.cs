@@ -285,6 +285,7 @@ public class AnimatronicTests : GameTest
         night.prefixData = "PIZ_Night2";
         var bonniePath = PatrolPath.FromInitialPath(bonnieRoom);
         bonniePath.IdealAction = bonnieThen;
+        bonniePath.Identifier = "Start";
         night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = bonniePath });
         night.ConfiguredChicaPatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(chicaRoom ?? bonnieRoom) });
         Set(Location, "currentNightConfig", night);
@@ -407,6 +408,25 @@ public class AnimatronicTests : GameTest
         Assert.Empty(Bonnie.NoiseMakerBreakObjects);
 
         Run(3f);
+        Assert.True(Bonnie.IsPatrollingMode);
+    }
+
+    [Fact]
+    public void AStoryTriggerSendsBonnieToTheNightsNamedPatrolPath()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+        var watch = PatrolPath.FromInitialPath("Storage Past");
+        watch.Identifier = "Storage Watch";
+        LocationManager.LoadedNightConfig.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = watch });
+        Run(0.5f);
+        Assert.True(Spring.Position.x < 5f);
+
+        Add<AIControllerUtility>(new GameObject("Trigger")).SetTargetPathAndTeleport("storage watch");
+        Run(0.1f);
+        Assert.Equal(1, Bonnie.PatrolPathIndex);
+        Assert.Equal("Storage Past", Bonnie.CurrentRoom);
         Assert.True(Bonnie.IsPatrollingMode);
     }
 
