@@ -11,7 +11,8 @@ using Xunit.Abstractions;
 using ZALRIVAN;
 using ZALRIVAN.AI;
 
-// The animatronics' jobs on a night at the pizzeria: three rooms in a row (Stage, Kitchen, Storage), Oswald, Spring Bonnie and her controller.
+// The animatronics' and NPCs' jobs on a night at the pizzeria: three rooms in a row (Stage, Kitchen, Storage) with a door
+// between the first two, Oswald, Spring Bonnie and Chica with their controllers, the noise system and the game manager.
 public class AnimatronicTests : GameTest
 {
     readonly List<string> errors = new List<string>();
@@ -66,6 +67,17 @@ public class AnimatronicTests : GameTest
     static T Add<T>(GameObject go) where T : Component => Loaded(go.AddComponent<T>());
 
     static T Asset<T>() where T : ScriptableObject => Loaded(ScriptableObject.CreateInstance<T>());
+
+    // An asset's one-entry table of a private entry type, filled field by field (name, value, name, value...).
+    static Array Table<TOwner>(string entryType, params object[] fields)
+    {
+        var type = typeof(TOwner).GetNestedType(entryType, BindingFlags.NonPublic);
+        object entry = Activator.CreateInstance(type);
+        for (int i = 0; i < fields.Length; i += 2) type.GetField((string)fields[i]).SetValue(entry, fields[i + 1]);
+        var table = Array.CreateInstance(type, 1);
+        table.SetValue(entry, 0);
+        return table;
+    }
 
     // A sound of the scene: a player with its clip's mix.
     static MixedAudioPlayer Sound(string name)
@@ -133,15 +145,9 @@ public class AnimatronicTests : GameTest
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
         var prefabs = Asset<PrefabCollectionScript>();
-        var entryType = typeof(PrefabCollectionScript).GetNestedType("PrefabData", BindingFlags.NonPublic);
-        object entry = Activator.CreateInstance(entryType);
         var reference = new UnityEngine.AddressableAssets.AssetReference();
         Set(reference, "m_AssetGUID", "Prefabs/GameOverJumpscare");
-        entryType.GetField("name").SetValue(entry, "GameOverJumpscare");
-        entryType.GetField("assetRef").SetValue(entry, reference);
-        var entries = Array.CreateInstance(entryType, 1);
-        entries.SetValue(entry, 0);
-        Set(prefabs, "PrefabDataCollection", entries);
+        Set(prefabs, "PrefabDataCollection", Table<PrefabCollectionScript>("PrefabData", "name", "GameOverJumpscare", "assetRef", reference));
         Host.AddResource("PrefabCollectionScript", prefabs);
 
         Room("Office Past", 40f);
@@ -370,13 +376,7 @@ public class AnimatronicTests : GameTest
     {
         Build();
         var levels = Asset<NoiseLevelByType>();
-        var levelType = typeof(NoiseLevelByType).GetNestedType("NoiseValue", BindingFlags.NonPublic);
-        object lure = Activator.CreateInstance(levelType);
-        levelType.GetField("name").SetValue(lure, NoiseType.Lure);
-        levelType.GetField("range").SetValue(lure, new FloatRange(100f, 100f));
-        var database = Array.CreateInstance(levelType, 1);
-        database.SetValue(lure, 0);
-        Set(levels, "NoiseDatabase", database);
+        Set(levels, "NoiseDatabase", Table<NoiseLevelByType>("NoiseValue", "name", NoiseType.Lure, "range", new FloatRange(100f, 100f)));
         Host.AddResource("NoiseLevelByType", levels);
         GameSave.Current.Difficulty_BreakableNoiseMakers = true;
         GameSave.Current.Difficulty_AvailableNoiseMakers.Add("Radio");
