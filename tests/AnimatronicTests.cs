@@ -235,10 +235,16 @@ public class AnimatronicTests : GameTest
             Set(Chica, name, Sound(name));
         Set(Chica, "walkSpeed", 3f);
         Set(Chica, "animGlitching", "glitching");
-        Set(chicaAnimator, "actions", new List<CustomAnimator.AnimationAction> { new CustomAnimator.AnimationAction { name = "glitching", loop = false, framesPerSecond = 10f,
-            directions = new List<CustomAnimator.ActionDirection> { new CustomAnimator.ActionDirection { direction = "E", frames = new Sprite[10] } } } });
+        Set(Chica, "animIdleSearching", "searching");
+        Set(Chica, "animWalk", "walk");
         var paired = new SerializableDictionary<string, Chica.AIActionsContainer>();
+        var chicaActions = new List<CustomAnimator.AnimationAction>();
+        foreach (var anim in new[] { "walk", "glitching", "searching" })
+            chicaActions.Add(new CustomAnimator.AnimationAction { name = anim, loop = anim == "walk", framesPerSecond = 10f,
+                directions = new List<CustomAnimator.ActionDirection> { new CustomAnimator.ActionDirection { direction = "E", frames = new Sprite[10] } } });
         paired.Add("glitching", new Chica.AIActionsContainer { actions = new[] { AIActions.CreateNoise } });
+        paired.Add("searching", new Chica.AIActionsContainer { actions = new[] { AIActions.GrabLureItem } });
+        Set(chicaAnimator, "actions", chicaActions);
         Set(Chica, "m_pairedActions", paired);
         chicaAnimator.onAnyActionOver.AddListener(Chica.OnAnimationEnd);
         ChicaAI = Add<ChicaController>(new GameObject("ChicaController"));
@@ -369,6 +375,28 @@ public class AnimatronicTests : GameTest
 
         Run(1.5f);
         Assert.NotEqual(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
+    }
+
+    [Fact]
+    public void ChicaGoesForTheFoodSheIsLuredWithAndIsSatisfied()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past", "Kitchen Past", AIPostPatrolDecision.Idle);
+        Run(0.2f);
+        var food = new GameObject("Pizza");
+        food.transform.position = new Vector3(13f, 0f, 3f);
+
+        ChicaControllerUtility.LureAtGameObject(food);
+        Assert.True(ChicaAI.IsLuredMode);
+        Assert.Equal(AIActions.GotoLureItem, ChicaAI.GetCurrentAction);
+        Run(3f, () => ChicaAI.GetCurrentAction == AIActions.GrabLureItem);
+        Assert.Equal(0f, Vector3.Distance(Chica.Position, food.transform.position), 1);
+        Assert.Equal("searching", Chica.GetCustomAnimator.Action);
+
+        Run(8f, () => ChicaAI.IsSatisfiedMode);
+        Assert.True(ChicaAI.IsSatisfiedMode);
+        Assert.Null(ChicaAI.LuredPosition);
     }
 
     [Fact]
