@@ -1,28 +1,38 @@
+using System.Collections.Generic;
+using LazyMagic.LazyClasses;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-// The engine stand-in drives the game's own behaviours as Unity does.
+// The engine stand-in drives the game's own behaviours as Unity does: Awake when added, Start before the first
+// Update, Update each frame, and Start's coroutine resumed frame after frame.
 public class EngineTests : GameTest
 {
     [Fact]
-    public void FrameLoopRunsTheGamesUpdateAndCoroutines()
+    public void FrameLoopRunsAwakeStartUpdateAndACoroutine()
     {
-        var go = new GameObject("Rotator");
-        var target = new GameObject("Target").transform;
-        var rotate = Set(go.AddComponent<FakeRotateByScale>(), "target", target);
-        Set(rotate, "duration", 1f);
-        rotate.StartRotate();
-        Host.Frames(10, 0.05f);
-        Assert.Equal(Mathf.Cos(180f * Mathf.Deg2Rad), target.localScale.x, 3);
-
-        int fired = 0;
-        var chance = go.AddComponent<AutoEventChancePerSecond>();
-        Set(chance, "OnChanceSuccess", new UnityEvent());
-        ((UnityEvent)Get(chance, "OnChanceSuccess")).AddListener(() => fired++);
+        var go = new GameObject("Splash");
         go.SetActive(false);
-        Set(chance, "Chance", 1f);
+        var splash = go.AddComponent<SplashScreen>();
+        splash.Animations = new List<string> { "Logo", "Ballpit" };
+        splash.initialDelay = 0.5f;
+        int ended = 0;
+        splash.OnEnd = new UnityEvent();
+        splash.OnEnd.AddListener(() => ended++);
         go.SetActive(true);
-        Assert.Equal(1, fired);
+
+        Assert.Equal("Logo", splash.CurrentAnimation);
+        var delay = (Timer)Get(splash, "DelayInput");
+        Assert.True(delay.isRunning);
+
+        Host.Frames(20, 0.05f);
+        Assert.False(delay.isRunning);
+        Assert.Equal(0, ended);
+
+        splash.Ending();
+        Host.Frame(0.05f);
+        Assert.Equal(1, ended);
+        Host.Frames(5, 0.05f);
+        Assert.Equal(1, ended);
     }
 }
