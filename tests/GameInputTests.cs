@@ -1,74 +1,153 @@
-using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Samples.RebindUI;
 using Xunit;
 
-// GameInput hands each action of the PlayerInput to its listeners, highest priority first, until one consumes it.
+// The input layer: GameInput hands the PlayerInput's actions to the game's listeners by priority, the icons follow
+// the control scheme of the device last used, and rebound keys are kept in the settings.
 public class GameInputTests : GameTest
 {
-    sealed class SchemeHandle : IControlsChangedHandle
-    {
-        public int changes;
-        public void OnControlsChanged() => changes++;
-    }
-
-    static InputAction interact;
-
-    static GameInput MakeGameInput()
+    // The game's input object: a PlayerInput with the named actions, each on a key and a gamepad button.
+    internal static InputActionAsset MakeGameInput(params (string action, string key, string button)[] actions)
     {
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = asset.AddActionMap("Player");
-        interact = map.AddAction("Interact", InputActionType.Button);
-        interact.AddBinding("<Keyboard>/e", groups: "KeyboardMouse");
-        interact.AddBinding("<Gamepad>/buttonSouth", groups: "Gamepad");
+        foreach (var (name, key, button) in actions)
+        {
+            var action = map.AddAction(name, InputActionType.Button);
+            action.AddBinding("<Keyboard>/" + key, groups: "KeyboardMouse");
+            action.AddBinding("<Gamepad>/" + button, groups: "Gamepad");
+        }
         var go = new GameObject("GameInput");
         go.AddComponent<PlayerInput>().actions = asset;
-        return go.AddComponent<GameInput>();
+        go.AddComponent<GameInput>();
+        return asset;
+    }
+
+    static InputEvents Listener(GameInput.ReferencePriorities priority, bool consumes, UnityEvent interact)
+    {
+        var go = new GameObject("InputEvents");
+        go.SetActive(false);
+        var events = go.AddComponent<InputEvents>();
+        Set(events, "priority", priority);
+        Set(events, "inputConsumption", consumes);
+        Set(events, "onInteractInputPerformed", interact);
+        go.SetActive(true);
+        return events;
     }
 
     [Fact]
-    public void HigherPriorityIsAskedFirstAndConsumes()
+    public void AnInputGoesToTheHighestListenerAndStopsWhereItIsConsumed()
     {
-        MakeGameInput();
-        var heard = new List<string>();
-        bool uiConsumes = true;
-        System.Func<InputAction.CallbackContext, bool> player = ctx => { heard.Add("player " + ctx.phase); return false; };
-        System.Func<InputAction.CallbackContext, bool> ui = ctx => { heard.Add("ui " + ctx.phase); return uiConsumes; };
-        GameInput.Register(GameInput.KeyMap.Interact, 7000, player);
-        GameInput.Register(GameInput.KeyMap.Interact, 100000, ui);
+        var asset = MakeGameInput(("Interact", "e", "buttonSouth"));
+        int ui = 0, player = 0;
+        var uiEvent = new UnityEvent();
+        uiEvent.AddListener(() => ui++);
+        var playerEvent = new UnityEvent();
+        playerEvent.AddListener(() => player++);
+        Listener(GameInput.ReferencePriorities.Character, false, playerEvent);
+        var menu = Listener(GameInput.ReferencePriorities.UI, true, uiEvent);
 
-        InputHost.Press(interact);
-        Assert.Equal(new[] { "ui Started", "ui Performed" }, heard);
+        InputHost.Press(asset["Interact"]);
+        InputHost.Release(asset["Interact"]);
+        Assert.Equal((1, 0), (ui, player));
 
-        heard.Clear();
-        uiConsumes = false;
-        InputHost.Release(interact);
-        Assert.Equal(new[] { "ui Canceled", "player Canceled" }, heard);
+        menu.gameObject.SetActive(false);
+        InputHost.Press(asset["Interact"]);
+        InputHost.Release(asset["Interact"]);
+        Assert.Equal((1, 1), (ui, player));
 
-        heard.Clear();
-        GameInput.Deregister(GameInput.KeyMap.Interact, 100000, ui);
-        InputHost.Press(interact);
-        Assert.Equal(new[] { "player Started", "player Performed" }, heard);
-        GameInput.Deregister(GameInput.KeyMap.Interact, 7000, player);
+        Set(menu, "inputConsumption", false);
+        menu.gameObject.SetActive(true);
+        InputHost.Press(asset["Interact"]);
+        Assert.Equal((2, 2), (ui, player));
     }
 
     [Fact]
-    public void ControlSchemeChangesReachTheHandles()
+    public void IconsAndControlMapsFollowTheDeviceLastUsed()
     {
-        Assert.Equal("KeyboardMouse", GameInput.CurrentControlScheme);
-        var gameInput = MakeGameInput();
-        Assert.Same(gameInput, GameInput.Instance);
-        var handle = new SchemeHandle();
-        GameInput.Register(handle);
+        var asset = MakeGameInput(("Interact", "e", "buttonSouth"));
+        var icons = ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
+        var keyE = new DynamicInputIconDatabaseScript.IconData { ID = "E" };
+        keyE.SetSprite(new Sprite { name = "KeyE" });
+        var buttonA = new DynamicInputIconDatabaseScript.IconData { ID = "Button South" };
+        buttonA.SetSprite(new Sprite { name = "ButtonA" });
+        Set(icons, "KeyboardIcons", new[] { keyE });
+        Set(icons, "GamepadIcons", new[] { buttonA });
 
-        InputHost.Press(interact, bindingPath: "<Gamepad>/buttonSouth");
-        Assert.Equal("Gamepad", GameInput.CurrentControlScheme);
-        Assert.Equal(1, handle.changes);
+        var prompt = new GameObject("InteractPrompt");
+        prompt.SetActive(false);
+        var sprite = prompt.AddComponent<SpriteRenderer>();
+        var convert = prompt.AddComponent<ConvertButtonSpriteScript>();
+        Set(convert, "AssetReference", asset);
+        Set(convert, "TargetGameInput", GameInput.KeyMap.Interact);
+        prompt.SetActive(true);
 
-        GameInput.Deregister(handle);
-        InputHost.Release(interact);
-        InputHost.Press(interact, bindingPath: "<Keyboard>/e");
-        Assert.Equal("KeyboardMouse", GameInput.CurrentControlScheme);
-        Assert.Equal(1, handle.changes);
+        var keyboardMap = new GameObject("KeyboardMap");
+        var gamepadMap = new GameObject("XboxMap");
+        var maps = new GameObject("Controls");
+        maps.SetActive(false);
+        var handler = maps.AddComponent<ControlHandler>();
+        Set(handler, "KeyboardMap", keyboardMap);
+        Set(handler, "XboxMap", gamepadMap);
+        maps.SetActive(true);
+        Host.Frame(0.1f);
+
+        Assert.Equal("KeyE", sprite.sprite.name);
+        Assert.True(keyboardMap.activeSelf);
+        Assert.False(gamepadMap.activeSelf);
+
+        InputHost.Press(asset["Interact"], bindingPath: "<Gamepad>/buttonSouth");
+        InputHost.Release(asset["Interact"]);
+        Assert.Equal("ButtonA", sprite.sprite.name);
+        Assert.Equal(Vector3.one * 2, prompt.transform.localScale);
+        Assert.False(keyboardMap.activeSelf);
+        Assert.True(gamepadMap.activeSelf);
+
+        prompt.SetActive(false);
+        InputHost.Press(asset["Interact"], bindingPath: "<Keyboard>/e");
+        Assert.Equal("ButtonA", sprite.sprite.name);
+        Assert.True(keyboardMap.activeSelf);
+        prompt.SetActive(true);
+        Assert.Equal("KeyE", sprite.sprite.name);
+        Assert.Equal(Vector3.one, prompt.transform.localScale);
+    }
+
+    [Fact]
+    public void AReboundKeyIsKeptInTheSettingsAndWorksAfterARestart()
+    {
+        var asset = MakeGameInput(("Interact", "e", "buttonSouth"), ("Flashlight", "f", "buttonWest"));
+        var rebind = new GameObject("Rebind").AddComponent<RebindActionUI>();
+        rebind.actionReference = InputActionReference.Create(asset["Interact"]);
+        rebind.bindingIndex = 0;
+        var keeper = new GameObject("RebindSaveLoad").AddComponent<RebindSaveLoad>();
+        keeper.actions = asset;
+
+        rebind.StartInteractiveRebind();
+        InputHost.Press(asset["Flashlight"]);
+        InputHost.Release(asset["Flashlight"]);
+        Assert.Equal("F", asset["Interact"].GetBindingDisplayString(group: "KeyboardMouse"));
+        keeper.SaveRebinds();
+        Assert.True(GameLoader.TrySaveSettings());
+
+        // The next start: a fresh input object, and the settings read from their file.
+        Host.Reset();
+        Host.SetPersistentDataPath(Path.Combine(DataPath, "elsewhere"));
+        Host.SetPersistentDataPath(DataPath);
+        asset = MakeGameInput(("Interact", "e", "buttonSouth"));
+        keeper = new GameObject("RebindSaveLoad").AddComponent<RebindSaveLoad>();
+        keeper.actions = asset;
+        int interact = 0;
+        var interactEvent = new UnityEvent();
+        interactEvent.AddListener(() => interact++);
+        Listener(GameInput.ReferencePriorities.Character, true, interactEvent);
+
+        keeper.LoadRebinds();
+        InputHost.Press(asset["Interact"], bindingPath: "<Keyboard>/f");
+        Assert.Equal(1, interact);
+        Assert.Equal("F", asset["Interact"].GetBindingDisplayString(group: "KeyboardMouse"));
+        Assert.Equal("Button South", asset["Interact"].GetBindingDisplayString(group: "Gamepad"));
     }
 }

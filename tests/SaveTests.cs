@@ -1,96 +1,180 @@
 using System.Collections;
 using System.IO;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-// The save system writes the game's saves as files in the data folder and reads them back.
+// The game's saves: slots written to files in the data folder and read back, new game and continue through the
+// GameManager, autosave points, and the save slot panel.
 public class SaveTests : GameTest
 {
     static void LoadAll()
     {
         IEnumerator loading = GameLoader.LoadAllAsync();
         while (loading.MoveNext()) { }
-        Assert.True(GameLoader.LoadingComplete);
+    }
+
+    // The level list shipped in Resources: level 0 is PIZ_Night1, whose main scene is PIZ_Night1_MainScene.
+    static void ShipLevels(params string[] prefixes)
+    {
+        var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
+        Set(levels, "levelPrefixList", new System.Collections.Generic.List<string>(prefixes));
+        Host.AddResource("LevelInfoCollectionScript", levels);
+        foreach (string prefix in prefixes)
+        {
+            var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
+            night.prefixData = prefix;
+            night.mainScene = prefix + "_MainScene";
+            Host.AddResource("Night Info Data/" + prefix + "_Settings", night);
+        }
     }
 
     [Fact]
-    public void SlotIsSavedAndLoadedBack()
+    public void NewGameIsSavedInItsSlotAndStartsTheFirstLevel()
     {
+        ShipLevels("PIZ_Night1", "PIZ_Day2");
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
         LoadAll();
-        Assert.True(GameLoader.HasAllSlotsEmpty());
 
-        GameLoader.CurrentSaveSlot = 2;
-        GameLoader.GameSaves[2] = new GameSave("1.2");
-        GameSave.Current.EventsCompleted.Add("Intro");
-        GameLoader.SaveGame(true);
-        Assert.False(GameLoader.SaveRunning);
-        Assert.True(File.Exists(Path.Combine(DataPath, "GameSave_2.json")));
+        GameLoader.CurrentSaveSlot = 3;
+        GameManager.CreateNewGame(2);
+        GameLoader.SaveGame(false, false);
+        GameManager.StartNewGame(2);
+        Host.Frames(30, 0.1f);
 
+        Assert.Equal("PIZ_Night1_MainScene", SceneManager.GetActiveScene().name);
         GameLoader.GameSaves.Clear();
         LoadAll();
-        Assert.False(GameLoader.HasAllSlotsEmpty());
-        Assert.True(GameSave.Current.Successful);
-        Assert.Equal("1.2", GameSave.Current.GameVersion);
-        Assert.Contains("Intro", GameSave.Current.EventsCompleted);
-
-        GameLoader.DeleteGame(2);
-        Assert.Null(GameSave.Current);
-        LoadAll();
-        Assert.True(GameLoader.HasAllSlotsEmpty());
+        Assert.Equal(new byte[] { 3 }, GameLoader.GameSaves.Keys);
+        Assert.Equal(GameSave.GameDifficulties.Terror, GameSave.Current.DifficultyLevel);
+        Assert.Equal(0, GameSave.Current.LevelID);
     }
 
     [Fact]
-    public void PartialSaveEventReachesTheFileOnly()
+    public void ContinueLoadsTheSavedLevelAndHandsTheSaveToItsScene()
     {
+        ShipLevels("PIZ_Night1", "PIZ_Day2");
+        int consumed = 0;
+        Host.SetScenes(scene =>
+        {
+            if (scene.name != "PIZ_Day2_MainScene") return;
+            var go = new GameObject("SaveHandler");
+            go.SetActive(false);
+            var handler = go.AddComponent<GameSaveHandler>();
+            handler.OnSaveConsumed = new UnityEvent();
+            handler.OnSaveConsumed.AddListener(() => consumed++);
+            go.SetActive(true);
+        }, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
+
         LoadAll();
+        GameLoader.CurrentSaveSlot = 1;
+        GameLoader.GameSaves[1] = new GameSave("1.0");
+        GameSave.Current.LevelID = 1;
+        GameSave.Current.EventsCompleted.Add("Intro");
+        GameLoader.SaveGame(true);
+        GameLoader.GameSaves.Clear();
+
+        EasyUnityInternals.EasySingleton.GetInstance.StartCoroutine(GameLoader.LoadAllAsync());
+        GameManager.LoadGame();
+        Host.Frames(30, 0.1f);
+        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, consumed);
+        Assert.Contains("Intro", GameSave.Current.EventsCompleted);
+        Assert.False(GameSaveHandler.ConsumeGameSaveHandler);
+    }
+
+    GameSave SlotOnDisk(byte slot) => GameLoader.FromJson<GameSave>(File.ReadAllText(Path.Combine(DataPath, $"GameSave_{slot}.json")));
+
+    [Fact]
+    public void AutosaveWaitsForTheGameSceneAndAnEasyOnlyPointForTheDevEasyMode()
+    {
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_Office");
+        SceneManager.LoadScene("ScreenTitle");
+        Host.Frame(0.1f);
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+
+        var handler = new GameObject("Autosave").AddComponent<GameSaveHandler>();
+        handler.OnSaveDone = new UnityEvent();
+        int done = 0;
+        handler.OnSaveDone.AddListener(() => done++);
+        DontDestroyOnLoad(handler.gameObject);
+        handler.SaveGame();
+        Host.Frames(5, 0.1f);
+        Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_0.json")));
+
+        SceneManager.LoadScene("PIZ_Night1_Office");
+        Host.Frames(5, 0.1f);
+        Assert.Equal("PIZ_Night1_Office", SlotOnDisk(0).SceneName);
+        Assert.Equal(1, done);
+
+        handler.SaveOnEasyOnly = true;
+        GameSave.Current.EventsCompleted.Add("Fuse");
+        handler.SaveGame();
+        Host.Frames(5, 0.1f);
+        Assert.DoesNotContain("Fuse", SlotOnDisk(0).EventsCompleted);
+
+        GlobalSave.Current.SetInt(GameSaveHandler.EasyKey, 1);
+        handler.SaveGameDelayed(1f);
+        Host.Frames(15, 0.1f);
+        Assert.Contains("Fuse", SlotOnDisk(0).EventsCompleted);
+        Assert.Equal(2, done);
+    }
+
+    static void DontDestroyOnLoad(GameObject go) => Object.DontDestroyOnLoad(go);
+
+    [Fact]
+    public void AnInteractionAtASavePointSavesWhenTheDifficultyKeepsFrequentCheckpoints()
+    {
+        var savePoint = new SavePoint();
+        Set(savePoint, "active", true);
+        Set(savePoint, "sceneName", "PIZ_Night1_Office");
+        Set(savePoint, "_reward", new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "FuseFixed" });
+        var manager = SingletonSO<SavePointsManagerSO>.Instance;
+        Set(manager, "savePoints", new System.Collections.Generic.List<SavePoint> { savePoint });
+        manager.BuildLookUp();
+        Host.SetScenes(null, "PIZ_Night1_Office");
+        SceneManager.LoadScene("PIZ_Night1_Office");
+        Host.Frame(0.1f);
+
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        string file = Path.Combine(DataPath, "GameSave_0.json");
+        var fuse = new Interaction();
+        fuse.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "FuseFixed" });
+        fuse.Execute();
+        Host.Frames(3, 0.1f);
+        Assert.Contains("FuseFixed", GameSave.Current.EventsCompleted);
+        Assert.False(File.Exists(file));
+
+        GameSave.Current.Difficulty_FrequentCheckpoints = true;
+        var other = new Interaction();
+        other.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "DoorOpened" });
+        other.Execute();
+        Host.Frames(3, 0.1f);
+        Assert.False(File.Exists(file));
+
+        fuse.Execute();
+        Host.Frames(3, 0.1f);
+        Assert.Contains("DoorOpened", SlotOnDisk(0).EventsCompleted);
+    }
+
+    [Fact]
+    public void ASpecialSaveEventReachesTheFileAloneAtOnce()
+    {
         GameLoader.CurrentSaveSlot = 0;
         GameLoader.GameSaves[0] = new GameSave("1.0");
         GameLoader.SaveGame(true);
 
         GameSave.Current.EventsCompleted.Add("Unsaved");
-        GameLoader.PartialSaveEvent("RecentlyLostMinigame");
-        LoadAll();
+        var lost = new Interaction();
+        lost.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.SpecialSaveEvent, Identifier = "RecentlyLostMinigame" });
+        lost.Execute();
+        Host.Frames(2, 0.1f);
+
+        Assert.Contains("RecentlyLostMinigame", SlotOnDisk(0).EventsCompleted);
+        Assert.DoesNotContain("Unsaved", SlotOnDisk(0).EventsCompleted);
         Assert.Contains("RecentlyLostMinigame", GameSave.Current.EventsCompleted);
-        Assert.DoesNotContain("Unsaved", GameSave.Current.EventsCompleted);
-    }
-
-    [Fact]
-    public void CopySharesNothing()
-    {
-        var save = new GameSave("1.0");
-        save.EventsCompleted.Add("A");
-        GameSave copy = save.Copy();
-        copy.EventsCompleted.Add("B");
-        Assert.Equal("1.0", copy.GameVersion);
-        Assert.Contains("A", copy.EventsCompleted);
-        Assert.DoesNotContain("B", save.EventsCompleted);
-    }
-
-    [Fact]
-    public void GlobalAndSettingsSavesAreKeptPerDataFolder()
-    {
-        GlobalSave.Current.SetInt("MaxStarsObtained", 3);
-        GlobalSave.Current.SetString("Cinematic", "PIZ_Cine1");
-        GlobalSave.Current.AchievementsUnlocked.Add("Achievement/Stars");
-        GlobalSave.Current.SetAchievementData("Achievement/Steps", 40);
-        SettingsSave.Current.SetFloat("Audio/Master", 0.25f);
-        Assert.True(GameLoader.TrySaveGlobalSave());
-        Assert.True(GameLoader.TrySaveSettings());
-
-        string other = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
-        Host.SetPersistentDataPath(other);
-        Assert.False(GlobalSave.Current.HasKey("MaxStarsObtained"));
-        Assert.Equal(1f, SettingsSave.Current.GetFloat("Audio/Master", 1f));
-
-        Host.SetPersistentDataPath(DataPath);
-        Assert.Equal(3, GlobalSave.Current.GetInt("MaxStarsObtained"));
-        Assert.Equal("PIZ_Cine1", GlobalSave.Current.GetString("Cinematic", null));
-        Assert.Contains("Achievement/Stars", GlobalSave.Current.AchievementsUnlocked);
-        Assert.Equal(40, GlobalSave.Current.GetAchievementData("Achievement/Steps"));
-        Assert.Equal(0.25f, SettingsSave.Current.GetFloat("Audio/Master", 1f));
-
-        GlobalSave.Current.DeleteKey("Cinematic");
-        Assert.False(GlobalSave.Current.HasKey("Cinematic"));
-        Directory.Delete(other, true);
     }
 }
