@@ -1,74 +1,100 @@
-using NoxLibrary;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-// The Nox console finds [NoxCommand] methods by alias and converts the typed arguments.
+// The developer console: a typed line runs the game's [NoxCommand] of its alias with the arguments converted.
 public class NoxConsoleTests : GameTest
 {
-    static class Commands
-    {
-        public static int count;
-        public static float scale;
-        public static string label;
-        public static bool enabled;
+    readonly List<string> written = new List<string>();
 
-        [NoxCommand(Alias = "test-set", Description = "sets the test values")]
-        public static void Set(int newCount, float newScale, string newLabel, bool newEnabled = true)
+    public NoxConsoleTests()
+    {
+        Application.logMessageReceived += (text, stack, type) => written.Add(text);
+    }
+
+    public override void Dispose()
+    {
+        NoxCommandList.devMode = true;
+        GameManager.IsGodeMode = false;
+        NoxCommandHook.ConsumableEventHookFlag = false;
+        base.Dispose();
+    }
+
+    [Fact]
+    public void BackupCommandsKeepTheCurrentGameAndBringItBack()
+    {
+        var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
+        Set(levels, "levelPrefixList", new List<string> { "PIZ_Night1" });
+        var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
+        night.mainScene = "PIZ_Night1_MainScene";
+        Host.AddResource("Night Info Data/PIZ_Night1_Settings", night);
+        Host.SetScenes(null, "PIZ_Night1_MainScene");
+        Set(ScriptableObject.CreateInstance<AudioMixerReferenceScript>(), "MainMixer", new UnityEngine.Audio.AudioMixer());
+        new GameObject("GameManager").AddComponent<GameManager>().enabled = false; // a game is running
+        new GameObject("SaveLoadManager").AddComponent<SaveLoadManager>();
+        GameLoader.CurrentSaveSlot = 1;
+        GameLoader.GameSaves[1] = new GameSave("1.0");
+        GameSave.Current.EventsCompleted.Add("Intro");
+
+        Assert.True(NoxConsole.Execute("create-backup"));
+        Host.Frame(0.1f);
+        Assert.Equal(1, GameLoader.CurrentSaveSlot);
+        Assert.Contains("Intro", GameLoader.FromJson<GameSave>(File.ReadAllText(Path.Combine(DataPath, "GameSave_20.json"))).EventsCompleted);
+
+        GameSave.Current.EventsCompleted.Add("Generator");
+        Assert.True(NoxConsole.Execute("load-backup"));
+        Host.Frames(2, 0.1f);
+        Assert.Equal(1, GameLoader.CurrentSaveSlot);
+        Assert.DoesNotContain("Generator", GameSave.Current.EventsCompleted);
+        Assert.NotSame(GameLoader.GameSaves[20], GameSave.Current);
+        Assert.True(GameSaveHandler.ConsumeGameSaveHandler);
+        Assert.Equal("PIZ_Night1_MainScene", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void ReadyscareArmsTheNextJumpscareHookOnce()
+    {
+        int scares = 0;
+        GameObject Hook()
         {
-            count = newCount;
-            scale = newScale;
-            label = newLabel;
-            enabled = newEnabled;
-            NoxConsole.Write($"set {newCount}");
+            var go = new GameObject("JumpscareTrigger");
+            go.SetActive(false);
+            var hook = go.AddComponent<NoxCommandHook>();
+            hook.OnHookCalled = new UnityEvent();
+            hook.OnHookCalled.AddListener(() => scares++);
+            return go;
         }
+        var first = Hook();
+        var second = Hook();
 
-        [NoxCommand(Alias = "test-say")]
-        public static void Say(string text) => label = text;
+        Assert.True(NoxConsole.Execute("readyscare"));
+        Assert.Contains("[NoxConsole] A jumpscare trigger is ready.", written);
+        first.SetActive(true);
+        second.SetActive(true);
+        Assert.Equal(1, scares);
     }
 
     [Fact]
-    public void ALineRunsTheCommandOfItsAliasWithTypedArguments()
+    public void LinesThatDontFitOrComeOutsideDevModeChangeNothing()
     {
-        string written = null;
-        Application.logMessageReceived += (text, stack, type) => written = text;
-
-        Assert.True(NoxConsole.Execute("TEST-SET 7 2.5 lamp false"));
-        Assert.Equal(7, Commands.count);
-        Assert.Equal(2.5f, Commands.scale);
-        Assert.Equal("lamp", Commands.label);
-        Assert.False(Commands.enabled);
-        Assert.Contains("set 7", written);
-
-        Assert.True(NoxConsole.Execute("test-set 1 0.5 door"));
-        Assert.True(Commands.enabled);
-    }
-
-    [Fact]
-    public void ArgumentsThatDontFitAreRefused()
-    {
-        Commands.count = 0;
-        Assert.False(NoxConsole.Execute("test-set seven 1 x"));
-        Assert.False(NoxConsole.Execute("test-set 3"));
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("1.0");
+        Assert.False(NoxConsole.Execute("brightness bright"));
+        Assert.False(NoxConsole.Execute("setdiff"));
         Assert.False(NoxConsole.Execute("no-such-command"));
-        Assert.Equal(0, Commands.count);
-    }
+        Assert.Equal(GameSave.GameDifficulties.Creepy, GameSave.Current.DifficultyLevel);
 
-    [Fact]
-    public void AStringParameterTakesTheRestOfTheLineOrNothing()
-    {
-        Assert.True(NoxConsole.Execute("test-say hello there"));
-        Assert.Equal("hello there", Commands.label);
-        Assert.True(NoxConsole.Execute("test-say"));
-        Assert.Equal(string.Empty, Commands.label);
-    }
+        NoxCommandList.devMode = false;
+        Assert.True(NoxConsole.Execute("godmode"));
+        Assert.False(GameManager.IsGodeMode);
+        Assert.Contains("[NoxConsole] Not a valid command", written);
 
-    [Fact]
-    public void ATriggerIsReadOnce()
-    {
-        var trigger = new Trigger(false);
-        Assert.False(trigger.Get());
-        trigger.Set();
-        Assert.True(trigger.Get());
-        Assert.False(trigger.Get());
+        Assert.True(NoxConsole.Execute("IAMLAZYAF"));
+        Assert.True(NoxConsole.Execute("godmode"));
+        Assert.True(GameManager.IsGodeMode);
+        Assert.True(NoxConsole.Execute("setinteract Party-Hat on"));
+        Assert.Contains("Party Hat", GameSave.Current.InteractedObjects);
     }
 }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -176,5 +177,76 @@ public class SaveTests : GameTest
         Assert.Contains("RecentlyLostMinigame", SlotOnDisk(0).EventsCompleted);
         Assert.DoesNotContain("Unsaved", SlotOnDisk(0).EventsCompleted);
         Assert.Contains("RecentlyLostMinigame", GameSave.Current.EventsCompleted);
+    }
+
+    [Fact]
+    public void TheSaveSlotPanelListsTheNewestSaveFirstAndDeletesTheChosenOne()
+    {
+        var input = GameInputTests.MakeGameInput(("Select", "enter", "buttonSouth"), ("DeleteSave", "delete", "buttonNorth"));
+        for (byte slot = 0; slot < 3; slot += 2)
+        {
+            var save = new GameSave("1.0") { Successful = true, SaveDate = new System.DateTime(2024, 1, 1 + slot) };
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, $"GameSave_{slot}.json"), GameLoader.ToJson(save));
+        }
+
+        var root = new GameObject("SaveSlotPanel");
+        root.SetActive(false);
+        var selection = new GameObject("Selection").AddComponent<SelectionManager>();
+        selection.OnSelectionChanged = new UnityEvent<UnityEngine.UI.Selectable>();
+        var content = new GameObject("Content", typeof(RectTransform));
+        content.transform.SetParent(root.transform);
+        var panel = root.AddComponent<SaveSlotPanel>();
+        var items = new SaveSlotItem[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var button = new GameObject("SaveButton" + i).AddComponent<UnityEngine.UI.Button>();
+            button.transform.SetParent(content.transform);
+            items[i] = Set(button.gameObject.AddComponent<SaveSlotItem>(), "saveSlotNumber", i);
+            SaveSlotItem item = items[i];
+            button.onClick.AddListener(() => panel.SetSelectedButton(item));
+        }
+        GameObject Child(string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(root.transform);
+            go.SetActive(false);
+            return go;
+        }
+        Set(panel, "selectionManager", selection);
+        Set(panel, "SaveSlotButtons", items);
+        Set(panel, "contentPanel", (RectTransform)content.transform);
+        Set(panel, "panel", root);
+        Set(panel, "deletePrompt", Child("DeletePrompt"));
+        var deleteHint = Child("DeleteButtonPrompt");
+        Set(panel, "deleteButtonPrompt", deleteHint);
+        Set(panel, "customDifficultyPreview", Child("CustomDifficultyPreview"));
+        Set(panel, "customDifficultyPreviewButtonPrompt", Child("CustomDifficultyPreviewButtonPrompt"));
+        root.SetActive(true);
+        Host.Frames(10, 0.1f);
+
+        Assert.Equal(new[] { "SaveButton2", "SaveButton0", "SaveButton1" },
+            new[] { content.transform.GetChild(0).name, content.transform.GetChild(1).name, content.transform.GetChild(2).name });
+        Assert.Same(items[2].gameObject, selection.Selected.gameObject);
+        Assert.True(deleteHint.activeSelf);
+        Assert.True(panel.HasSaveInfo(0));
+        Assert.False(panel.HasSaveInfo(1));
+
+        void Delete()
+        {
+            InputHost.Press(input["DeleteSave"]);
+            InputHost.Release(input["DeleteSave"]);
+            InputHost.Press(input["Select"]);
+            InputHost.Release(input["Select"]);
+            Host.Frames(5, 0.1f);
+        }
+        Delete();
+        Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_2.json")));
+        Assert.True(root.activeSelf);
+        Assert.Same(items[0].gameObject, selection.Selected.gameObject);
+        Assert.False(panel.HasSaveInfo(2));
+
+        Delete();
+        Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_0.json")));
+        Assert.False(root.activeSelf);
     }
 }
