@@ -26,11 +26,7 @@ public class NoxConsoleTests : GameTest
     [Fact]
     public void BackupCommandsKeepTheCurrentGameAndBringItBack()
     {
-        var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
-        Set(levels, "levelPrefixList", new List<string> { "PIZ_Night1" });
-        var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
-        night.mainScene = "PIZ_Night1_MainScene";
-        Host.AddResource("Night Info Data/PIZ_Night1_Settings", night);
+        SaveTests.ShipLevels("PIZ_Night1");
         Host.SetScenes(null, "PIZ_Night1_MainScene");
         Set(ScriptableObject.CreateInstance<AudioMixerReferenceScript>(), "MainMixer", new UnityEngine.Audio.AudioMixer());
         new GameObject("GameManager").AddComponent<GameManager>().enabled = false; // a game is running
@@ -52,6 +48,29 @@ public class NoxConsoleTests : GameTest
         Assert.NotSame(GameLoader.GameSaves[20], GameSave.Current);
         Assert.True(GameSaveHandler.ConsumeGameSaveHandler);
         Assert.Equal("PIZ_Night1_MainScene", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void LoadStartsANewGameAtTheNamedLevel()
+    {
+        SaveTests.ShipLevels("PIZ_Night1", "PIZ_Day2");
+        Host.SetScenes(null, "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
+        new GameObject("SaveLoadManager").AddComponent<SaveLoadManager>();
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        GameSave.Current.EventsCompleted.Add("Intro");
+
+        Assert.True(NoxConsole.Execute("load piz day 2"));
+        Host.Frames(2, 0.1f);
+        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        GameSave saved = GameLoader.FromJson<GameSave>(File.ReadAllText(Path.Combine(DataPath, "GameSave_0.json")));
+        Assert.Equal(("Day", "2", 1), (saved.TimePrefix, saved.DayNumber, saved.LevelID));
+        Assert.Empty(saved.EventsCompleted);
+
+        Assert.True(NoxConsole.Execute("loadpiz 9"));
+        Host.Frames(2, 0.1f);
+        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("6", GameSave.Current.DayNumber);
     }
 
     [Fact]

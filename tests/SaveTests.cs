@@ -17,7 +17,7 @@ public class SaveTests : GameTest
     }
 
     // The level list shipped in Resources: level 0 is PIZ_Night1, whose main scene is PIZ_Night1_MainScene.
-    static void ShipLevels(params string[] prefixes)
+    internal static void ShipLevels(params string[] prefixes)
     {
         var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
         Set(levels, "levelPrefixList", new System.Collections.Generic.List<string>(prefixes));
