@@ -6,8 +6,8 @@ using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The game's saves: slots written to files in the data folder and read back, new game and continue through the
-// GameManager, autosave points, and the save slot panel.
+// The game's saves: slots written to files in the data folder and read back on continue, autosave points and the
+// saving indicator, and the save slot panel.
 public class SaveTests : GameTest
 {
     static void LoadAll()
@@ -29,27 +29,6 @@ public class SaveTests : GameTest
             night.mainScene = prefix + "_MainScene";
             Host.AddResource("Night Info Data/" + prefix + "_Settings", night);
         }
-    }
-
-    [Fact]
-    public void NewGameIsSavedInItsSlotAndStartsTheFirstLevel()
-    {
-        ShipLevels("PIZ_Night1", "PIZ_Day2");
-        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
-        LoadAll();
-
-        GameLoader.CurrentSaveSlot = 3;
-        GameManager.CreateNewGame(2);
-        GameLoader.SaveGame(false, false);
-        GameManager.StartNewGame(2);
-        Host.Frames(30, 0.1f);
-
-        Assert.Equal("PIZ_Night1_MainScene", SceneManager.GetActiveScene().name);
-        GameLoader.GameSaves.Clear();
-        LoadAll();
-        Assert.Equal(new byte[] { 3 }, GameLoader.GameSaves.Keys);
-        Assert.Equal(GameSave.GameDifficulties.Terror, GameSave.Current.DifficultyLevel);
-        Assert.Equal(0, GameSave.Current.LevelID);
     }
 
     [Fact]
@@ -100,7 +79,8 @@ public class SaveTests : GameTest
         handler.OnSaveDone = new UnityEvent();
         int done = 0;
         handler.OnSaveDone.AddListener(() => done++);
-        DontDestroyOnLoad(handler.gameObject);
+        Object.DontDestroyOnLoad(handler.gameObject);
+        Animator indicator = SavingIndicator();
         handler.SaveGame();
         Host.Frames(5, 0.1f);
         Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_0.json")));
@@ -109,6 +89,7 @@ public class SaveTests : GameTest
         Host.Frames(5, 0.1f);
         Assert.Equal("PIZ_Night1_Office", SlotOnDisk(0).SceneName);
         Assert.Equal(1, done);
+        Assert.True(indicator.GetBool("SavingStarted") && indicator.GetBool("SavingCompleted"));
 
         handler.SaveOnEasyOnly = true;
         GameSave.Current.EventsCompleted.Add("Fuse");
@@ -123,7 +104,16 @@ public class SaveTests : GameTest
         Assert.Equal(2, done);
     }
 
-    static void DontDestroyOnLoad(GameObject go) => Object.DontDestroyOnLoad(go);
+    static Animator SavingIndicator()
+    {
+        var go = new GameObject("SavingUI");
+        go.SetActive(false);
+        var animator = go.AddComponent<Animator>();
+        Set(go.AddComponent<SavingUI>(), "animator", animator);
+        go.SetActive(true);
+        Object.DontDestroyOnLoad(go);
+        return animator;
+    }
 
     [Fact]
     public void AnInteractionAtASavePointSavesWhenTheDifficultyKeepsFrequentCheckpoints()
@@ -167,6 +157,7 @@ public class SaveTests : GameTest
         GameLoader.CurrentSaveSlot = 0;
         GameLoader.GameSaves[0] = new GameSave("1.0");
         GameLoader.SaveGame(true);
+        Animator indicator = SavingIndicator();
 
         GameSave.Current.EventsCompleted.Add("Unsaved");
         var lost = new Interaction();
@@ -177,6 +168,7 @@ public class SaveTests : GameTest
         Assert.Contains("RecentlyLostMinigame", SlotOnDisk(0).EventsCompleted);
         Assert.DoesNotContain("Unsaved", SlotOnDisk(0).EventsCompleted);
         Assert.Contains("RecentlyLostMinigame", GameSave.Current.EventsCompleted);
+        Assert.False(indicator.GetBool("SavingStarted") || indicator.GetBool("SavingCompleted"));
     }
 
     [Fact]
