@@ -139,6 +139,28 @@ namespace UnityEngine
             return type.IsDefined(typeof(SerializableAttribute), false) || type.IsValueType && type.Assembly == typeof(Object).Assembly;
         }
 
+        // Unity's serializer never leaves a serialized field of the game's empty: a string is "", an array or a list
+        // is empty, a [Serializable] class (a UnityEvent…) is a new one. A new component or asset gets them so.
+        internal static void FillSerializedDefaults(object target, int depth = 0)
+        {
+            if (depth > 5) return;
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (f.DeclaringType.Assembly == typeof(Object).Assembly || f.GetValue(target) != null) continue;
+                Type type = f.FieldType;
+                object value = null;
+                if (type == typeof(string)) value = "";
+                else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
+                else if (type.IsClass && !typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && IsSerializable(type)
+                         && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    value = Activator.CreateInstance(type, true);
+                    if (!(value is System.Collections.IList) && !(value is UnityEventBase)) FillSerializedDefaults(value, depth + 1);
+                }
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
         {
             foreach (var f in SerializedFields(from.GetType()))

@@ -138,6 +138,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component component)
         {
+            Cloner.FillSerializedDefaults(component);
             if (component is MonoBehaviour mb) behaviours.Add(mb);
             if (component.Ticks) tickers.Add(component);
             if (component.gameObject.activeInHierarchy) Activate(component);

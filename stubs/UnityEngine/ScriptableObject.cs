@@ -14,6 +14,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = type.Name;
+            Cloner.FillSerializedDefaults(so);
             fill?.Invoke(so);
             PlayerLoop.Register(so);
             PlayerLoop.Message(so, "Awake");
