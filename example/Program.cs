@@ -149,7 +149,6 @@ public static class Program
         splash.Animations = new System.Collections.Generic.List<string> { logo };
         Wire.Set(splash, "BRANELORLogoReveal", logoAudio);
         var gotoScene = go.AddComponent<GotoScene>();
-        splash.OnEnd = new UnityEngine.Events.UnityEvent();
         splash.OnEnd.AddListener(() => gotoScene.LoadScene(TitleScene));
         go.SetActive(true);
     }
@@ -199,7 +198,6 @@ public static class Program
             if (i == 0) selection.Selected = button;
             previous = button;
         }
-        selection.OnSelectionChanged = new UnityEngine.Events.UnityEvent<Selectable>();
         selection.OnSelectionChanged.AddListener(title.OnSelectableChanged);
 
         Wire.Set(title, "selectionManager", selection);
@@ -211,7 +209,6 @@ public static class Program
         onAnyKey.AddListener(() => menu.SetActive(true));
         onAnyKey.AddListener(() => animator.Play(appear.name));
         Wire.Set(title, "OnAnyKey", onAnyKey);
-        Wire.Set(title, "OnContinueEvent", new UnityEngine.Events.UnityEvent());
         canvas.SetActive(true);
     }
 }
