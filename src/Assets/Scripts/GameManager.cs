@@ -249,6 +249,7 @@ public class GameManager : SingletonMB<GameManager>
 
     public static void StartNewGame(int difficulty = 0)
     {
+        CreateNewGame(difficulty);
         Oswald.CanBeChased = true;
         BonnieController.Captured = -1;
         NoiseSystem.ResetStaticPersistentNoiseValues();

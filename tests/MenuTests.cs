@@ -1,0 +1,496 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.Audio;
+using UnityEngine.InputSystem;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.Universal;
+using UnityEngine.UI;
+using Xunit;
+
+// The menus: the title screen's buttons, the settings, the pause menu, the extras, the difficulty choice, accessibility.
+public class MenuTests : GameTest
+{
+    readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
+    readonly AudioMixer mixer = new AudioMixer();
+    readonly List<string> exceptions = new List<string>();
+
+    void OnLog(string message, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception) exceptions.Add(message + "\n" + stackTrace);
+    }
+
+    // A job runs through without an exception in any script.
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        base.Dispose();
+        Assert.Empty(exceptions);
+    }
+
+    public MenuTests()
+    {
+        Application.logMessageReceived += OnLog;
+        var mixerReference = ScriptableObject.CreateInstance<AudioMixerReferenceScript>();
+        Set(mixerReference, "MainMixer", mixer);
+        Host.AddResource("AudioMixerReferenceScript", mixerReference);
+
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = asset.AddActionMap("Player");
+        foreach (var name in new[] { "Select", "Cancel", "Pause", "Reset", "TabNext", "TabPrevious" })
+            actions[name] = map.AddAction(name, InputActionType.Button);
+        foreach (var name in new[] { "Move", "UINavigation" })
+            actions[name] = map.AddAction(name, InputActionType.Value);
+        var go = new GameObject("GameInput");
+        go.AddComponent<PlayerInput>().actions = asset;
+        go.AddComponent<GameInput>();
+    }
+
+    void Press(string action, object value = null) => InputHost.Press(actions[action], value);
+    void Release(string action) => InputHost.Release(actions[action]);
+    void Tap(string action, object value = null) { Press(action, value); Release(action); }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    // Gives each engine part that a component's scene fills in (a slider, a text, a child object, an event…) and that
+    // isn't set yet its own child object or empty value; references to the game's own scripts are wired by hand.
+    static T Fill<T>(T c) where T : Component
+    {
+        for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(c) is object v && !(v is Object o && !o)) continue;
+                Type type = f.FieldType == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : f.FieldType;
+                if (type.Assembly != typeof(Object).Assembly || type.IsAbstract || type.IsArray) continue;
+                object value;
+                if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+                {
+                    var go = new GameObject(f.Name, typeof(RectTransform));
+                    go.transform.SetParent(c.transform, false);
+                    value = type == typeof(GameObject) ? go : type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
+                }
+                else if (typeof(ScriptableObject).IsAssignableFrom(type)) value = ScriptableObject.CreateInstance(type);
+                else if (typeof(Object).IsAssignableFrom(type)) continue;
+                else value = Activator.CreateInstance(type);
+                f.SetValue(c, value);
+            }
+        return c;
+    }
+
+    static void Chain(params Selectable[] items)
+    {
+        for (int i = 0; i < items.Length; i++)
+            items[i].navigation = new Navigation
+            {
+                mode = Navigation.Mode.Explicit,
+                selectOnUp = items[(i + items.Length - 1) % items.Length],
+                selectOnDown = items[(i + 1) % items.Length],
+            };
+    }
+
+    // The title scene: the menu's buttons wired to the TitleScreen's actions, as the scene's onClick lists are.
+    sealed class Title
+    {
+        public TitleScreen screen;
+        public SelectionManager selection;
+        public Button newGame, continueGame, credits, exit;
+    }
+
+    Title BuildTitle()
+    {
+        var t = new Title();
+        var canvas = new GameObject("Canvas", typeof(RectTransform));
+        canvas.SetActive(false);
+        var menu = new GameObject("Menu", typeof(RectTransform));
+        menu.transform.SetParent(canvas.transform, false);
+        t.newGame = Child<Button>(menu, "NewGame");
+        t.continueGame = Child<Button>(menu, "Continue");
+        t.credits = Child<Button>(menu, "Credits");
+        t.exit = Child<Button>(menu, "Exit");
+        Chain(t.newGame, t.continueGame, t.credits, t.exit);
+
+        t.selection = canvas.AddComponent<SelectionManager>();
+        t.selection.Selected = t.newGame;
+        t.selection.OnSelectionChanged = new UnityEngine.Events.UnityEvent<Selectable>();
+        t.screen = canvas.AddComponent<TitleScreen>();
+        Set(t.screen, "selectionManager", t.selection);
+        Set(t.screen, "HighlightImage", Child<Image>(canvas, "HighlightImage").rectTransform);
+        Set(t.screen, "OnContinueEvent", new UnityEngine.Events.UnityEvent());
+        t.selection.OnSelectionChanged.AddListener(t.screen.OnSelectableChanged);
+        t.newGame.onClick.AddListener(t.screen.OnNewGame);
+        t.continueGame.onClick.AddListener(t.screen.OnContinue);
+        t.credits.onClick.AddListener(t.screen.OnCredit);
+        t.exit.onClick.AddListener(t.screen.OnExit);
+        canvas.SetActive(true);
+        return t;
+    }
+
+    // The speedrun timer that the first scene keeps across scenes.
+    static SpeedrunTimerMB SpeedrunTimer()
+    {
+        var go = new GameObject("SpeedrunTimer", typeof(RectTransform));
+        go.SetActive(false);
+        var checkpoint = Host.Prefab("Checkpoint", typeof(RectTransform), typeof(SpeedrunChekpoint));
+        Set(checkpoint.GetComponent<SpeedrunChekpoint>(), "levelText", Child<TMPro.TextMeshProUGUI>(checkpoint, "Level"));
+        Set(checkpoint.GetComponent<SpeedrunChekpoint>(), "timeText", Child<TMPro.TextMeshProUGUI>(checkpoint, "Time"));
+        var timer = go.AddComponent<SpeedrunTimerMB>();
+        Set(timer, "display", new GameObject("Display"));
+        Set(timer, "totalText", Child<TMPro.TextMeshProUGUI>(go, "Total"));
+        Set(timer, "checkpointPrefab", checkpoint.GetComponent<SpeedrunChekpoint>());
+        Set(timer, "checkpointParent", Child<RectTransform>(go, "Checkpoints"));
+        go.SetActive(true);
+        return timer;
+    }
+
+    // The settings panel as its prefab holds it: a content per tab, a row per setting. The rows outside the menus'
+    // own settings (font, contrast, sprite size, hints, QTE, speaker mode) sit in the accessibility tab.
+    sealed class Settings
+    {
+        public GameObject root, prompt, resetPrompt;
+        public SettingsPanel panel;
+        public SettingsConfirmEvent confirm;
+        public SelectionManager selection;
+        public ResolutionHandler resolution;
+        public ScreenModeHandler screenMode;
+        public ScreenBrightnessExtender brightness;
+        public AudioHandler audio;
+        public LanguageHandler language;
+        public AccessibilityHandler accessibility;
+        public Selectable resolutionRow, screenModeRow, languageRow;
+        public VolumeProfile brightnessVolume;
+    }
+
+    static Selectable Row(GameObject parent, string name, UnityEngine.Events.UnityAction left, UnityEngine.Events.UnityAction right)
+    {
+        var row = Child<Selectable>(parent, name);
+        var arrows = Fill(row.gameObject.AddComponent<ExplicitHorizontalNavigation>());
+        arrows.OnLeftEvent.AddListener(left);
+        arrows.OnRightEvent.AddListener(right);
+        return row;
+    }
+
+    Settings BuildSettings(int tab = 0)
+    {
+        var s = new Settings();
+        var globalSettings = ScriptableObject.CreateInstance<GlobalSettingsScriptable>();
+        s.brightnessVolume = ScriptableObject.CreateInstance<VolumeProfile>();
+        s.brightnessVolume.Add<LiftGammaGain>();
+        Set(globalSettings, "AffectedVolumes", new[] { s.brightnessVolume });
+        Host.AddResource("GlobalSettingsScriptable", globalSettings);
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        new GameObject("FontLoader").AddComponent<FontLoader>();
+
+        s.root = new GameObject("Settings", typeof(RectTransform));
+        s.root.SetActive(false);
+        var graphics = Child<RectTransform>(s.root, "Graphics").gameObject;
+        var audio = Child<RectTransform>(s.root, "Audio").gameObject;
+        var access = Child<RectTransform>(s.root, "Accessibility").gameObject;
+        s.prompt = new GameObject("SavePrompt");
+        s.resetPrompt = new GameObject("ResetPrompt");
+        s.prompt.transform.SetParent(s.root.transform);
+        s.resetPrompt.transform.SetParent(s.root.transform);
+        s.prompt.SetActive(false);
+        s.resetPrompt.SetActive(false);
+
+        s.resolution = Fill(Child<ResolutionHandler>(graphics, "Resolution"));
+        s.screenMode = Fill(Child<ScreenModeHandler>(graphics, "ScreenMode"));
+        s.brightness = Fill(Child<ScreenBrightnessExtender>(graphics, "Brightness"));
+        s.resolutionRow = Row(graphics, "ResolutionRow", s.resolution.ChangeResolutionDown, s.resolution.ChangeResolutionUp);
+        s.screenModeRow = Row(graphics, "ScreenModeRow", s.screenMode.Previous, s.screenMode.Next);
+        Chain(s.resolutionRow, s.screenModeRow, s.brightness.brightnessSlider);
+        s.audio = Fill(Child<AudioHandler>(audio, "AudioHandler"));
+        Chain(s.audio.MasterSlider, s.audio.MusicSlider, s.audio.SFXSlider);
+
+        var fonts = Fill(Child<FontManager>(access, "Fonts"));
+        s.accessibility = Fill(Child<AccessibilityHandler>(access, "AccessibilityHandler"));
+        s.language = Fill(Child<LanguageHandler>(access, "Language"));
+        s.language.AccessibilityHandler = s.accessibility;
+        s.languageRow = Row(access, "LanguageRow", s.language.Previous, s.language.Next);
+        Set(s.accessibility, "fontManager", fonts);
+        Set(s.accessibility, "languageHandler", s.language);
+        Set(s.accessibility, "navigationFix", Child<AutoUINavigationFix>(access, "Rows"));
+
+        s.selection = s.root.AddComponent<SelectionManager>();
+        Fill(s.selection).Selected = s.resolutionRow;
+        s.confirm = Fill(Child<SettingsConfirmEvent>(s.root, "Confirm"));
+        s.confirm.confirmationPrompt = s.prompt;
+        s.confirm.resolutionHandler = s.resolution;
+        s.confirm.screenModeHandler = s.screenMode;
+        s.confirm.brightnessHandler = s.brightness;
+        s.confirm.languageHandler = s.language;
+        s.confirm.audioHandler = s.audio;
+        s.confirm.accessibilityHandler = s.accessibility;
+        s.confirm.fontHandler = fonts;
+        s.confirm.contrastHandler = Fill(Child<ContrastHandler>(access, "Contrast"));
+        s.confirm.spriteSizeManager = Fill(Child<SpriteSizeManager>(access, "SpriteSize"));
+        s.confirm.hintRate = Fill(Child<HintRate>(access, "Hints"));
+        s.confirm.qteMode = Fill(Child<QTEMode>(access, "QTE"));
+        s.confirm.audioModeToggle = Fill(Child<AudioModeToggle>(access, "SpeakerMode"));
+        var rebinds = Child<RebindSaveLoad>(s.root, "Rebinds");
+        rebinds.actions = GameInput.GetPlayerInput.actions;
+        s.confirm.rebindHandlers = new[] { rebinds };
+
+        s.panel = s.root.AddComponent<SettingsPanel>();
+        Set(s.panel, "selectionManager", s.selection);
+        Set(s.panel, "settingConfirmEvent", s.confirm);
+        Set(s.panel, "resetToDefaultPanel", s.resetPrompt);
+        Set(s.panel, "saveToDefaultPanel", s.prompt);
+        Set(s.panel, "graphicsContent", graphics);
+        Set(s.panel, "audioContent", audio);
+        Set(s.panel, "acessibilityContent", access);
+        Set(s.panel, "graphicsDefaultSelect", s.resolutionRow);
+        Set(s.panel, "audioDefaultSelect", s.audio.MasterSlider);
+        Set(s.panel, "accessibilityDefaultSelect", s.languageRow);
+        Set(s.panel, "audioHandler", s.audio);
+        Set(s.panel, "accessibilityHandler", s.accessibility);
+        Set(s.panel, "screenBrightness", s.brightness);
+        Set(s.panel, "screenMode", s.screenMode);
+        Set(s.panel, "screenResolution", s.resolution);
+        Set(s.panel, "tabCount", 4);
+        Set(s.panel, "tabIndex", tab);
+        Set(s.panel, "audioSliderSpeed", 0.1f);
+        Fill(s.panel);
+        var init = Fill(s.root.AddComponent<SettingsInitializer>()); // the rows show the saved settings once they're applied
+        var initialized = (UnityEngine.Events.UnityEvent)Get(init, "OnSettingsInitialized");
+        initialized.AddListener(s.resolution.Initialize);
+        initialized.AddListener(s.screenMode.Initialize);
+        initialized.AddListener(s.language.Initialize);
+        Set(s.confirm, "settingsCanvasGroup", Get(s.panel, "settingsCanvasGroup"));
+        Set(s.confirm, "settingsRayCastBlocker", Get(s.panel, "settingsRayCastBlocker"));
+        return s;
+    }
+
+    // Opens the panel, as the menu's Settings button does, and waits until it takes input.
+    static void Open(Settings s)
+    {
+        s.root.SetActive(true);
+        Host.Frames(20, 0.02f);
+    }
+
+    static float Decibels(AudioMixer mixer, string name) => mixer.GetFloat(name, out float value) ? value : float.NaN;
+
+    [Fact]
+    public void SettingsChangedAreSavedAndAppliedWhenConfirmed()
+    {
+        var s = BuildSettings();
+        Open(s);
+        Assert.Same(s.resolutionRow, s.selection.Selected);
+        Assert.Equal("1920x1080", s.resolution.Text.text);
+
+        Tap("Move", new Vector2(1, 0)); // resolution one step up
+        Tap("Move", new Vector2(0, -1));
+        Tap("Move", new Vector2(1, 0)); // borderless to windowed
+        Tap("Move", new Vector2(0, -1));
+        Tap("Move", new Vector2(1, 0)); // brightness up
+        Tap("TabNext");
+        Assert.Same(s.audio.MasterSlider, s.selection.Selected);
+        Tap("Move", new Vector2(-1, 0)); // master volume down
+        Tap("Move", new Vector2(-1, 0));
+
+        Tap("Cancel"); // leaving with changes asks to save them
+        Host.Frame(0.02f);
+        Assert.True(s.prompt.activeSelf);
+        Assert.True(s.root.activeSelf);
+        Tap("Select");
+        Host.Frame(0.02f);
+
+        Assert.False(s.prompt.activeSelf);
+        Assert.False(s.root.activeSelf);
+        var saved = GameLoader.FromJson<SettingsSave>(System.IO.File.ReadAllText(SettingsSave.FilePath));
+        Assert.Equal("2560x1440", saved.GetString(FNAFSettings.GRAPHICS_KEY + "ScreenResolution", null));
+        Assert.Equal("Windowed", saved.GetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", null));
+        Assert.Equal(0.2f, saved.GetFloat(FNAFSettings.GRAPHICS_KEY + "ScreenBrightness", 0), 3);
+        Assert.Equal(0.8f, saved.GetFloat(FNAFSettings.AUDIO_KEY + "Master", 0), 3);
+        Assert.Equal((2560, 1440), (Screen.width, Screen.height));
+        Assert.Equal(VolumeConversion.LinearToDecibel(0.8f), Decibels(mixer, "MasterVolume"), 3);
+        s.brightnessVolume.TryGet(out LiftGammaGain gamma);
+        Assert.Equal(0.2f, gamma.gamma.value.w, 3);
+    }
+
+    [Fact]
+    public void SettingsChangesAreRevertedWhenNotSaved()
+    {
+        var s = BuildSettings();
+        Open(s);
+        Tap("Move", new Vector2(-1, 0)); // resolution one step down
+        Tap("TabNext");
+        Tap("Move", new Vector2(-1, 0));
+        Assert.Equal("1600x900", s.resolution.Text.text);
+        Assert.Equal(0.9f, s.audio.MasterSlider.value, 3);
+
+        Tap("Cancel");
+        Host.Frame(0.02f);
+        Tap("Cancel"); // the prompt's "no": back to the saved settings, the panel stays open
+        Host.Frame(0.02f);
+        Assert.False(s.prompt.activeSelf);
+        Assert.True(s.root.activeSelf);
+        Assert.Equal("1920x1080", s.resolution.Text.text);
+        Assert.Equal(1f, s.audio.MasterSlider.value, 3);
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
+
+        Tap("Cancel"); // nothing changed now: the panel closes at once
+        Host.Frame(0.02f);
+        Assert.False(s.prompt.activeSelf);
+        Assert.False(s.root.activeSelf);
+    }
+
+    [Fact]
+    public void SavedSettingsApplyAtStartAndResetToTheDefaults()
+    {
+        SettingsSave.Current.SetString(FNAFSettings.GRAPHICS_KEY + "ScreenResolution", "1280x720");
+        SettingsSave.Current.SetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", "Fullscreen");
+        SettingsSave.Current.SetFloat(FNAFSettings.GRAPHICS_KEY + "ScreenBrightness", 0.5f);
+        SettingsSave.Current.SetFloat(FNAFSettings.AUDIO_KEY + "Music", 0.5f);
+        var s = BuildSettings();
+        Open(s);
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
+        Assert.Equal(VolumeConversion.LinearToDecibel(0.5f), Decibels(mixer, "MusicVolume"), 3);
+        Assert.Equal("1280x720", s.resolution.Text.text);
+        Assert.Equal((int)FNAFSettings.ScreenModeEnum.Fullscreen, s.screenMode.index);
+        Assert.Equal(0.5f, s.brightness.brightnessSlider.value, 3);
+
+        Tap("Reset");
+        Assert.True(s.resetPrompt.activeSelf);
+        Tap("Select");
+        Host.Frame(0.02f);
+        Assert.False(s.root.activeSelf);
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
+        Assert.Equal("Borderless", SettingsSave.Current.GetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", null));
+        Assert.Equal(0.1f, SettingsSave.Current.GetFloat(FNAFSettings.GRAPHICS_KEY + "ScreenBrightness", 0), 3);
+        Assert.Equal(0.5f, SettingsSave.Current.GetFloat(FNAFSettings.AUDIO_KEY + "Music", 0), 3); // another tab's settings stay
+    }
+
+    static void LevelData(params string[] mainScenes)
+    {
+        var collection = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
+        var prefixes = new List<string>();
+        for (int i = 0; i < mainScenes.Length; i++)
+        {
+            var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
+            night.mainScene = mainScenes[i];
+            Host.AddResource("Night Info Data/PIZ_Night" + (i + 1) + "_Settings", night);
+            prefixes.Add("PIZ_Night" + (i + 1));
+        }
+        Set(collection, "levelPrefixList", prefixes);
+        Host.AddResource("LevelInfoCollectionScript", collection);
+    }
+
+    [Fact]
+    public void NewGameStartsAFreshGameInTheFirstLevel()
+    {
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_MainScene");
+        LevelData("PIZ_Night1_MainScene");
+        var title = BuildTitle();
+        Host.Frames(3, 0.02f);
+        title.screen.SetReady();
+        Assert.Same(title.newGame, title.selection.Selected);
+
+        Tap("Select");
+        Assert.NotNull(GameSave.Current);
+        Assert.Equal(GameSave.GameDifficulties.Creepy, GameSave.Current.DifficultyLevel);
+        Host.Frames(110, 0.02f);
+        Assert.Equal("PIZ_Night1_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void NavigationMovesTheSelectionAndRepeatsWhileHeld()
+    {
+        var title = BuildTitle();
+        Host.Frames(20, 0.02f); // past the first confirmation prompt's lock on navigation
+        var highlight = (RectTransform)Get(title.screen, "HighlightImage");
+        title.exit.transform.position = new Vector3(0, -300, 0);
+
+        Press("UINavigation", new Vector2(0, 1));
+        Assert.Same(title.exit, title.selection.Selected);
+        Assert.Equal(new Vector3(0, -300, 0), highlight.position);
+        Host.Frames(30, 0.02f); // held past half a second: one more step each tenth
+        Assert.Same(title.credits, title.selection.Selected);
+        Host.Frames(5, 0.02f);
+        Assert.Same(title.continueGame, title.selection.Selected);
+        Release("UINavigation");
+        Host.Frames(20, 0.02f);
+        Assert.Same(title.continueGame, title.selection.Selected);
+
+        title.credits.interactable = false; // a button that can't be used isn't selected
+        Tap("UINavigation", new Vector2(0, -1));
+        Assert.Same(title.continueGame, title.selection.Selected);
+        title.selection.Selected.transform.parent.gameObject.SetActive(false); // the menu is hidden: input is eaten
+        title.credits.interactable = true;
+        Tap("UINavigation", new Vector2(0, -1));
+        Assert.Same(title.continueGame, title.selection.Selected);
+    }
+
+    [Fact]
+    public void ContinueLoadsTheSavedGameOnlyWhenThereIsOne()
+    {
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Night2_MainScene");
+        LevelData("PIZ_Night1_MainScene", "PIZ_Night2_MainScene");
+        SpeedrunTimer();
+        GameLoader.CurrentSaveSlot = 1;
+        var title = BuildTitle();
+        Host.Frames(3, 0.02f);
+        title.screen.SetReady();
+        title.selection.Select(title.continueGame);
+
+        Tap("Select"); // no save yet: nothing happens, and the button can be pressed again
+        Host.Frames(110, 0.02f);
+        Assert.Equal("Untitled", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+        GameLoader.GameSaves[1] = new GameSave("1.0") { LevelID = 1 };
+        GameLoader.SaveGame(true);
+        Tap("Select");
+        Host.Frames(110, 0.02f);
+        Assert.Equal("PIZ_Night2_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.True(GameSaveHandler.ConsumeGameSaveHandler);
+    }
+
+    [Fact]
+    public void CreditsFadeOutToTheCreditsSceneOnce()
+    {
+        Host.SetScenes(null, "ScreenTitle", "CreditsScene");
+        var title = BuildTitle();
+        var fade = title.screen.gameObject.AddComponent<CanvasGroup>();
+        fade.alpha = 0;
+        Set(title.screen, "CanvasGroup", fade);
+        Host.Frames(3, 0.02f);
+        title.screen.SetReady();
+        title.selection.Select(title.credits);
+
+        int loads = 0;
+        UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> loaded = (s, m) => loads++;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += loaded;
+        Tap("Select");
+        Host.Frames(25, 0.02f);
+        Assert.InRange(fade.alpha, 0.4f, 0.6f);
+        Tap("Select"); // a second press while leaving does nothing
+        Host.Frames(60, 0.02f);
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= loaded;
+        Assert.Equal("CreditsScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(1, loads);
+    }
+
+    [Fact]
+    public void ExitQuitsTheGameAfterClearingTheCinematicFlag()
+    {
+        var title = BuildTitle();
+        GlobalSave.Current.SetInt("Cinematic", 1);
+        Host.Frames(3, 0.02f);
+        title.screen.SetReady();
+        title.selection.Select(title.exit);
+
+        Tap("Select");
+        Assert.False(GlobalSave.Current.HasKey("Cinematic"));
+        Host.Frames(15, 0.02f);
+        Assert.Null(GameInput.Instance);
+        Assert.False(Application.isQuitting);
+        Host.Frames(40, 0.02f);
+        Assert.True(Application.isQuitting);
+    }
+}
