@@ -27,7 +27,7 @@ public class MenuTests : GameTest
     {
         Application.logMessageReceived -= OnLog;
         base.Dispose();
-        Assert.Empty(exceptions);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
     }
 
     public MenuTests()
@@ -184,8 +184,13 @@ public class MenuTests : GameTest
         s.brightnessVolume.Add<LiftGammaGain>();
         Set(globalSettings, "AffectedVolumes", new[] { s.brightnessVolume });
         Host.AddResource("GlobalSettingsScriptable", globalSettings);
-        new GameObject("AudioManager").AddComponent<AudioManager>();
+        new GameObject("AudioManager").AddComponent<AudioManager>(); // the managers that the first scene keeps
         new GameObject("FontLoader").AddComponent<FontLoader>();
+        new GameObject("SpriteSizeLoader").AddComponent<SpriteSizeLoader>();
+        var qte = new GameObject("QTEModeLoader");
+        qte.SetActive(false);
+        Set(qte.AddComponent<QTEModeLoader>(), "qteModeSettings", ScriptableObject.CreateInstance<QTEModeSettings>());
+        qte.SetActive(true);
 
         s.root = new GameObject("Settings", typeof(RectTransform));
         s.root.SetActive(false);
@@ -365,6 +370,33 @@ public class MenuTests : GameTest
         Assert.Equal("Borderless", SettingsSave.Current.GetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", null));
         Assert.Equal(0.1f, SettingsSave.Current.GetFloat(FNAFSettings.GRAPHICS_KEY + "ScreenBrightness", 0), 3);
         Assert.Equal(0.5f, SettingsSave.Current.GetFloat(FNAFSettings.AUDIO_KEY + "Music", 0), 3); // another tab's settings stay
+    }
+
+    [Fact]
+    public void LanguageSwitchesAtOnceAndIsRevertedWhenNotSaved()
+    {
+        var table = ScriptableObject.CreateInstance<RenveDor.Localization.LocalizationTable>();
+        foreach (var name in new[] { "English", "Français", "Deutsch", "Italiano", "Español", "Português", "日本語" })
+            table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = name });
+        Host.AddResource("Localization", table);
+        var s = BuildSettings(tab: 3);
+        var dyslexicFont = Child<Button>(s.accessibility.gameObject, "DyslexicFont").gameObject;
+        Set(s.accessibility, "optionsToDisableIfDifferentFont", new List<GameObject> { dyslexicFont });
+        Open(s);
+        Assert.Same(s.languageRow, s.selection.Selected);
+        Assert.Equal("English", s.language.Text.text);
+
+        Tap("Move", new Vector2(-1, 0)); // from the first language round to the last
+        Assert.Equal("日本語", RenveDor.Localization.LocalizationManager.Language);
+        Assert.Equal("日本語", s.language.Text.text);
+        Assert.False(dyslexicFont.activeSelf); // the language's own font has no dyslexic style
+
+        Tap("Cancel");
+        Host.Frame(0.02f);
+        Tap("Cancel");
+        Host.Frame(0.02f);
+        Assert.Equal("English", RenveDor.Localization.LocalizationManager.Language);
+        Assert.Equal("English", s.language.Text.text);
     }
 
     static void LevelData(params string[] mainScenes)
