@@ -214,7 +214,7 @@ public class MenuTests : GameTest
         Chain(s.audio.MasterSlider, s.audio.MusicSlider, s.audio.SFXSlider);
 
         var fonts = Fill(Child<FontManager>(access, "Fonts"));
-        s.accessibility = Fill(Child<AccessibilityHandler>(access, "AccessibilityHandler"));
+        s.accessibility = Fill(Child<AccessibilityHandler>(s.root, "AccessibilityHandler")); // kept loaded whatever the tab
         s.language = Fill(Child<LanguageHandler>(access, "Language"));
         s.language.AccessibilityHandler = s.accessibility;
         s.languageRow = Row(access, "LanguageRow", s.language.Previous, s.language.Next);
@@ -397,6 +397,126 @@ public class MenuTests : GameTest
         Host.Frame(0.02f);
         Assert.Equal("English", RenveDor.Localization.LocalizationManager.Language);
         Assert.Equal("English", s.language.Text.text);
+    }
+
+    // A level's essentials that the pause menu works with: the game, its save, the scene fader, the text box, the timer.
+    static void Level()
+    {
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        var oswald = new GameObject("Oswald");
+        oswald.SetActive(false);
+        var game = new GameObject("GameManager").AddComponent<GameManager>();
+        Set(game, "m_oswald", oswald.AddComponent<Oswald>());
+        game.enabled = false; // its level isn't built: it holds the player and the pause tag only
+        var textBox = Child<RectTransform>(new GameObject("DialogueCanvas", typeof(Canvas)), "TextBox").gameObject;
+        textBox.SetActive(false);
+        Child<Febucci.UI.TextAnimatorPlayer>(textBox, "Text");
+        Fill(textBox.AddComponent<TextBox>());
+        textBox.SetActive(true);
+        SpeedrunTimer();
+    }
+
+    static PauseMenu.PausePanelData Tab(GameObject menu, string name)
+    {
+        var button = Child<Animator>(menu, name + "Tab");
+        button.gameObject.AddComponent<Image>();
+        button.gameObject.AddComponent<PauseMenuButtonSelected>();
+        button.gameObject.AddComponent<ButtonPointerEvent>();
+        Child<RectTransform>(button.gameObject, "Label");
+        Child<RectTransform>(Child<RectTransform>(button.gameObject, "Lock").gameObject, "Icon");
+        var panel = Child<RectTransform>(menu, name).gameObject;
+        panel.SetActive(false);
+        return new PauseMenu.PausePanelData { panel = panel, panelButton = button };
+    }
+
+    // The pause menu of a level: its tabs, and the system tab's options (settings, achievements, main menu, exit).
+    PauseMenu BuildPauseMenu(GameObject settings)
+    {
+        var go = new GameObject("PauseMenu", typeof(RectTransform));
+        go.SetActive(false);
+        go.AddComponent<Animator>().enabled = false;
+        var menu = go.AddComponent<PauseMenu>();
+        var pausePanel = Child<RectTransform>(go, "Panel").gameObject;
+        pausePanel.SetActive(false);
+        Set(menu, "_PausePanel", new PauseMenu.PausePanelData { panel = pausePanel });
+        foreach (var tab in new[] { "_InventoryPanel", "_MapPanel", "_SketchPanel", "_SettingsPanel", "_LogBook", "_Questlog" })
+            Set(menu, tab, Tab(pausePanel, tab.Trim('_')));
+        var inventory = Child<Button>(go, "InventoryButton");
+        inventory.gameObject.AddComponent<ButtonPointerEvent>();
+        Set(menu, "inventoryTabButton", inventory);
+        settings.transform.SetParent(pausePanel.transform, false);
+        Set(menu, "_Settings", settings.transform);
+        var options = new List<RectTransform>();
+        var simulators = new List<SelectUISimulator>();
+        foreach (var option in new[] { "Settings", "Achievements", "MainMenu", "Exit" })
+        {
+            options.Add(Child<RectTransform>(pausePanel, option));
+            simulators.Add(options[^1].gameObject.AddComponent<SelectUISimulator>());
+        }
+        Set(menu, "_AlternativePanels", options);
+        Set(menu, "_AlternativePanelsSelectSimulator", simulators);
+        Fill(menu);
+        foreach (var prompt in new[] { "_Achievements", "_ExitToMainMenuPrompt", "_ExitGamePrompt" })
+            ((RectTransform)Get(menu, prompt)).gameObject.SetActive(false);
+        go.SetActive(true);
+
+        var fader = new GameObject("SceneFader", typeof(RectTransform));
+        fader.transform.SetParent(new GameObject("SceneEssentials").transform);
+        fader.SetActive(false);
+        Set(fader.AddComponent<SceneFader>(), "maskTransform", Child<Image>(fader, "Mask").rectTransform);
+        fader.SetActive(true);
+        return menu;
+    }
+
+    [Fact]
+    public void PauseFreezesTheGameAndOpensTheSettingsFromTheSystemTab()
+    {
+        Level();
+        var s = BuildSettings();
+        var menu = BuildPauseMenu(s.root);
+        int pauses = 0, unpauses = 0;
+        menu.OnPause += () => pauses++;
+        menu.OnUnPause += () => unpauses++;
+        Host.Frames(130, 0.02f); // the menu takes input two seconds into the level
+        Assert.False(menu.PausePanelActive);
+
+        Tap("Pause");
+        Host.Frame(0.02f);
+        Assert.True(menu.PausePanelActive);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(VolumeConversion.LinearToDecibel(0), Decibels(mixer, "GameplaySFXVolume"));
+        Assert.True(pauses > 0);
+        var systemTab = ((PauseMenu.PausePanelData)Get(menu, "_SettingsPanel")).panel;
+        Assert.True(systemTab.activeSelf);
+        Assert.Equal(0, Get(menu, "_SelectedAlternatePanel"));
+
+        Host.Frames(10, 0.02f);
+        Tap("Move", new Vector2(0, -1));
+        Host.Frames(10, 0.02f);
+        Tap("Move", new Vector2(0, 1));
+        Host.Frames(10, 0.02f);
+        Tap("Move", new Vector2(0, 1)); // round from the first option to the last
+        Assert.Equal(3, Get(menu, "_SelectedAlternatePanel"));
+        Host.Frames(10, 0.02f);
+        Tap("Move", new Vector2(0, -1));
+        Host.Frames(10, 0.02f);
+        Tap("Select");
+        Assert.True(s.root.activeSelf);
+        Assert.False(systemTab.activeSelf);
+
+        Host.Frames(25, 0.02f);
+        Tap("Cancel"); // nothing changed: the settings close back to the system tab
+        Host.Frame(0.02f);
+        Assert.False(s.root.activeSelf);
+        Assert.True(menu.PausePanelActive);
+
+        Host.Frames(10, 0.02f);
+        Tap("Pause");
+        Assert.Equal(1f, Time.timeScale);
+        Host.Frames(25, 0.02f); // the panel's closing animation
+        Assert.False(menu.PausePanelActive);
+        Assert.Equal(1, unpauses);
     }
 
     static void LevelData(params string[] mainScenes)
