@@ -519,6 +519,55 @@ public class MenuTests : GameTest
         Assert.Equal(1, unpauses);
     }
 
+    [Fact]
+    public void FinishingTheGameUnlocksWhatWasSeenInTheExtras()
+    {
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        var extrasButton = new GameObject("ExtrasButton").AddComponent<ExtraMenuDataTransfer>();
+        extrasButton.CheckIfGameIsCompletedBefore(); // the title shows the extras once the game has been finished
+        Assert.False(extrasButton.gameObject.activeSelf);
+
+        var unlocks = ScriptableObject.CreateInstance<ExtraMenuScriptableObject>();
+        unlocks.minigamesEvents.AddRange(new[] { "HatMinigame", "SkeeBall" });
+        unlocks.jumpscaresEvents.AddRange(new[] { "Bonnie", "Chica" });
+        new GameObject("ExtraMenuManager").AddComponent<ExtraMenuManager>().EMSO = unlocks;
+        new GameObject("Jumpscare").AddComponent<ExtraMenuJumpScareRecord>().RecordJumpscare("Bonnie");
+        GameSave.Current.EventsCompleted.Add("HatMinigame");
+        new GameObject("Ending").AddComponent<ExtraMenuDataTransfer>().CallTransferExtraDataToPlayerPrefs();
+        extrasButton = new GameObject("ExtrasButton").AddComponent<ExtraMenuDataTransfer>();
+        extrasButton.CheckIfGameIsCompletedBefore();
+        Assert.True(extrasButton.gameObject.activeSelf);
+
+        var shown = new List<string>();
+        var extras = new GameObject("Extras");
+        extras.SetActive(false);
+        var minigames = new List<MiniGameEvent>();
+        var jumpscares = new List<JumpscareEvent>();
+        foreach (var name in new[] { "HatMinigame", "SkeeBall", "Bonnie", "Chica" })
+        {
+            var success = new UnityEngine.Events.UnityEvent();
+            var fail = new UnityEngine.Events.UnityEvent();
+            success.AddListener(() => shown.Add(name));
+            fail.AddListener(() => shown.Add("locked " + name));
+            if (name.EndsWith("Minigame") || name == "SkeeBall")
+                minigames.Add(new MiniGameEvent { identifier = name, onEventSuccess = success, onEventFail = fail });
+            else
+                jumpscares.Add(new JumpscareEvent { identifier = name, title = name + "!", spriteSheet = name.ToLower() + "_jumpscare", onEventSuccess = success, onEventFail = fail });
+        }
+        Set(extras.AddComponent<ExtrasMiniGameChecker>(), "miniGameEvents", minigames);
+        var checker = Fill(extras.AddComponent<ExtrasJumpscareChecker>());
+        Set(checker, "jumpscareEvents", jumpscares);
+        var player = Child<VFXPlayer>(extras, "Player");
+        Set(checker, "VFXPlayer", player);
+        extras.SetActive(true);
+        Host.Frame(0.02f);
+
+        Assert.Equal(new[] { "HatMinigame", "locked SkeeBall", "Bonnie", "locked Chica" }, shown);
+        Assert.Equal("bonnie_jumpscare", player.Action);
+        Assert.Equal("Bonnie!", ((TMPro.TextMeshProUGUI)Get(checker, "jumpscareTitle")).text);
+    }
+
     static void LevelData(params string[] mainScenes)
     {
         var collection = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();

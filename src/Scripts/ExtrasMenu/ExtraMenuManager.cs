@@ -40,7 +40,7 @@ public class ExtraMenuManager : SingletonMB<ExtraMenuManager>
         {
             if (GlobalSave.Current.HasInt($"{JUMPSCARES_PREFIX}/{item}"))
             {
-                GlobalSave.Current.SetInt($"{item}", 1);
+                GlobalSave.Current.SetInt($"{JUMPSCARES_PREFIX_MAIN}/{item}", 1);
             }
         }
     }
