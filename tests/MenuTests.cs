@@ -568,6 +568,104 @@ public class MenuTests : GameTest
         Assert.Equal("Bonnie!", ((TMPro.TextMeshProUGUI)Get(checker, "jumpscareTitle")).text);
     }
 
+    static T RowItem<T>(GameObject panel, string name) where T : Component
+    {
+        var row = Child<Button>(panel, name + "Row").gameObject;
+        return Child<T>(Child<RectTransform>(row, "Box").gameObject, name);
+    }
+
+    // The difficulty screen of a new game, before the post-game difficulties are unlocked.
+    CustomDifficultyUI BuildDifficultyScreen(out GameObject prompt)
+    {
+        var root = new GameObject("Difficulty", typeof(RectTransform));
+        root.SetActive(false);
+        var selection = Fill(root.AddComponent<SelectionManager>());
+        var ui = root.AddComponent<CustomDifficultyUI>();
+        var simple = Child<RectTransform>(root, "DifficultyPanel").gameObject;
+        var advanced = Child<RectTransform>(root, "AdvancedPanel").gameObject;
+        advanced.SetActive(false);
+        var names = new[] { "Creepy", "Frightening", "Terrifying", "Nightmare" };
+        var buttons = new List<Button>();
+        var presets = new List<CustomDifficultySettingScriptableObject>();
+        for (int i = 0; i < 4; i++)
+        {
+            int index = i;
+            buttons.Add(Child<Button>(simple, names[i]));
+            Fill(buttons[i].gameObject.AddComponent<ExplicitSelectEvents>());
+            ((UnityEngine.Events.UnityEvent)Get(buttons[i].GetComponent<ExplicitSelectEvents>(), "onSelected")).AddListener(() => ui.ChangePickedDifficulty(index));
+            presets.Add(ScriptableObject.CreateInstance<CustomDifficultySettingScriptableObject>());
+            presets[i].customDifficulty = (GameSave.CustomDifficulties)i;
+            presets[i].springBonnieAggression = 2 + 3 * i;
+            presets[i].minigameDifficulty = Math.Min(3, 1 + i);
+            presets[i].availableHidingSpots = new[] { "Lockers_1", "Lockers_2", "Vents_1", "Vents_2" }[..(4 - i)];
+            presets[i].availableNoiseMakers = new[] { "Office_1", "Office_2", "Fuse_1" }[..(3 - i)];
+        }
+        selection.Selected = buttons[0];
+        Set(ui, "selectionManager", selection);
+        Set(ui, "difficultyPanel", simple);
+        Set(ui, "advancedPanel", advanced);
+        Set(ui, "difficultyButtons", buttons);
+        Set(ui, "customDifficultySettings", presets.ToArray());
+        foreach (var slider in new[] { "springBonnieAggression", "chicaAggression", "purpleBonnieChance", "freddyChance" })
+        {
+            var item = RowItem<Slider>(advanced, slider);
+            item.maxValue = 10;
+            item.wholeNumbers = true;
+            Set(ui, slider, item);
+        }
+        foreach (var text in new[] { "hidingMinigameDifficultyText", "frequentCheckpointsText", "batteryQualityText", "permaDeathText", "noiseMakerBreakableText", "hidingSpotsText", "noiseMakersText" })
+            Set(ui, text, RowItem<TMPro.TextMeshProUGUI>(advanced, text));
+        var header = Child<RectTransform>(root, "Header").gameObject;
+        Set(ui, "difficultyButton", Child<Button>(header, "DifficultyTab"));
+        Set(ui, "advancedButton", Child<Button>(header, "AdvancedTab"));
+        Set(ui, "startButton", Child<Button>(root, "Start"));
+        foreach (var button in root.GetComponentsInChildren<Button>(true)) button.gameObject.AddComponent<Animator>();
+        Set(ui, "hideAndNoisePanels", new List<GameObject>());
+        Set(ui, "customDifficultyTexts", new List<CustomDifficultyUI.CustomDifficultyText>());
+        Fill(ui);
+        prompt = (GameObject)Get(ui, "confirmationPrompt");
+        prompt.SetActive(false);
+        root.SetActive(true);
+        return ui;
+    }
+
+    [Fact]
+    public void PickedDifficultyIsConfirmedIntoTheNewGamesSave()
+    {
+        Host.SetScenes(null, "ScreenTitle");
+        GameLoader.CurrentSaveSlot = 3;
+        GameLoader.GameSaves[3] = new GameSave("1.0");
+        var ui = BuildDifficultyScreen(out var prompt);
+        Host.Frames(20, 0.02f);
+
+        Tap("TabNext"); // the advanced settings are a post-game unlock
+        Assert.False(((GameObject)Get(ui, "advancedPanel")).activeSelf);
+        Host.Frames(10, 0.02f);
+        Tap("Move", new Vector2(0, -1));
+        Host.Frames(10, 0.02f);
+        Tap("Select");
+        Assert.True(prompt.activeSelf);
+        Host.Frames(10, 0.02f);
+        Tap("Cancel");
+        Assert.False(prompt.activeSelf);
+        Host.Frames(10, 0.02f);
+        Tap("Select");
+        Host.Frames(10, 0.02f);
+        Tap("Select");
+
+        var saved = GameLoader.FromJson<GameSave>(System.IO.File.ReadAllText(System.IO.Path.Combine(DataPath, "GameSave_3.json")));
+        Assert.Equal(5, saved.Difficulty_SpringBonnieAggression); // the Frightening preset
+        Assert.Equal(2, saved.Difficulty_HidingMinigames);
+        Assert.False(saved.Difficulty_GoodBattery);
+        Assert.Equal(new[] { "Lockers_1", "Lockers_2", "Vents_1" }, saved.Difficulty_AvailableHidingSpots); // "High": as many as Frightening has
+        Assert.Equal(GameSave.CustomDifficulties.Frightening, saved.Difficulty_Level); // 5·3 + 2·5 + 15 + 13·2 + 19 − 3·2 − 2 = 77
+
+        Host.Frames(10, 0.02f);
+        Tap("Cancel"); // done: the screen takes no more input
+        Host.Frame(0.02f);
+        Assert.Equal("Untitled", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
     static void LevelData(params string[] mainScenes)
     {
         var collection = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
