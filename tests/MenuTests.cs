@@ -666,6 +666,47 @@ public class MenuTests : GameTest
         Assert.Equal("Untitled", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
+    [Fact]
+    public void AccessibilityOptionsAreSavedAndResetToTheDefaults()
+    {
+        var s = BuildSettings(tab: 3);
+        var access = s.languageRow.transform.parent.gameObject;
+        var a = s.accessibility;
+        var speech = Row(access, "SpeakDialogue", a.ToggleTTSDialogue, a.ToggleTTSDialogue);
+        var volume = Row(access, "SpeechVolume", a.DecreaseTTSVolume, a.IncreaseTTSVolume);
+        var noise = Row(access, "WorldNoise", a.ToggleWorldNoise, a.ToggleWorldNoise);
+        Chain(s.languageRow, speech, volume, noise);
+        int saves = 0;
+        Action saved = () => saves++;
+        AccessibilityHandler.OnSettingsSaved += saved;
+        Open(s);
+
+        foreach (float x in new[] { 1f, -1f, 1f })
+        {
+            Tap("Move", new Vector2(0, -1));
+            Tap("Move", new Vector2(x, 0));
+        }
+        Assert.Equal("On", ((TMPro.TextMeshProUGUI)Get(a, "_TTSDialogueText")).text);
+        Assert.Equal(VolumeConversion.LinearToDecibel(1 - 0.0435f), Decibels(mixer, "SGSVolume"), 3);
+        Tap("Cancel");
+        Host.Frame(0.02f);
+        Tap("Select");
+        Assert.Equal(1, SettingsSave.Current.GetInt(AccessibilityHandler.TTS_DIALOGUE_KEY, 0));
+        Assert.Equal(1 - 0.0435f, SettingsSave.Current.GetFloat(AccessibilityHandler.TTS_VOLUME_KEY, 0), 3);
+        Assert.Equal(1, SettingsSave.Current.GetInt("WorldNoiseIndicator", 0));
+        Assert.False(s.root.activeSelf);
+
+        Open(s);
+        Tap("Reset");
+        Tap("Select");
+        AccessibilityHandler.OnSettingsSaved -= saved;
+        Assert.Equal(0, SettingsSave.Current.GetInt(AccessibilityHandler.TTS_DIALOGUE_KEY, 1));
+        Assert.Equal(1f, SettingsSave.Current.GetFloat(AccessibilityHandler.TTS_VOLUME_KEY, 0), 3);
+        Assert.Equal(0, SettingsSave.Current.GetInt("WorldNoiseIndicator", 1));
+        Assert.Equal("Off", ((TMPro.TextMeshProUGUI)Get(a, "_TTSDialogueText")).text);
+        Assert.True(saves >= 2);
+    }
+
     static void LevelData(params string[] mainScenes)
     {
         var collection = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
