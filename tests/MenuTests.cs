@@ -707,6 +707,69 @@ public class MenuTests : GameTest
         Assert.True(saves >= 2);
     }
 
+    [Fact]
+    public void CancelBacksOutOfTheJumpscareViewerThenLeavesTheExtras()
+    {
+        var root = new GameObject("Extras", typeof(RectTransform));
+        root.SetActive(false);
+        var selection = Fill(Child<SelectionManager>(root, "Selection"));
+        var extras = root.AddComponent<ExtrasPanel>();
+        Set(extras, "selectionManager", selection);
+        Fill(extras);
+        var viewer = Child<Button>((GameObject)Get(extras, "jumpscarePanel"), "Arrows");
+        var jumpscareTab = (Button)Get(extras, "jumpscareButton");
+        Chain(viewer, jumpscareTab);
+        selection.Selected = viewer;
+        ((GameObject)Get(extras, "pointerBlocker")).SetActive(false); // the player is in the jumpscare viewer
+        int backs = 0;
+        ((UnityEngine.Events.UnityEvent)Get(extras, "OnBackEvent")).AddListener(() => backs++);
+        root.SetActive(true);
+        Host.Frames(20, 0.02f);
+
+        Tap("Move", new Vector2(0, 1)); // no way up or down out of the viewer
+        Assert.Same(viewer, selection.Selected);
+        Tap("Cancel");
+        Assert.Same(jumpscareTab, selection.Selected);
+        Assert.True(((GameObject)Get(extras, "pointerBlocker")).activeSelf);
+        Assert.True(root.activeSelf);
+        Tap("Cancel");
+        Assert.False(root.activeSelf);
+        Assert.False(((GameObject)Get(extras, "jumpscarePanel")).activeSelf);
+        Assert.Equal(2, backs);
+    }
+
+    [Fact]
+    public void SettingRowsWrapAroundAndBadValuesFallBack()
+    {
+        var s = BuildSettings();
+        Open(s);
+        s.resolution.Text.text = "1280x720";
+        s.resolution.ChangeResolutionDown();
+        Assert.Equal("3840x2160", s.resolution.Text.text);
+        s.resolution.Text.text = "800x600"; // not in the list: up goes to the first
+        s.resolution.ChangeResolutionUp();
+        Assert.Equal("1280x720", s.resolution.Text.text);
+        s.screenMode.index = (int)FNAFSettings.ScreenModeEnum.Fullscreen;
+        s.screenMode.Previous();
+        Assert.Equal("Windowed", s.screenMode.Text.text);
+
+        Screen.SetResolution(1280, 720, FullScreenMode.Windowed);
+        SettingsSave.Current.SetString(FNAFSettings.GRAPHICS_KEY + "ScreenResolution", "big");
+        FNAFSettings.Run();
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
+
+        var difficulty = Fill(new GameObject("Difficulty", typeof(RectTransform)).AddComponent<DifficultyHandler>());
+        difficulty.Initialize();
+        difficulty.ChangeDifficultyDown();
+        Assert.Equal("Nightmare", ((TMPro.TMP_Text)Get(difficulty, "Text")).text);
+        difficulty.SaveSettings();
+        Assert.Equal(AdventureDifficulty.Hard, FNAFSettings.CurrentDifficulty());
+        difficulty.ChangeDifficultyUp();
+        Assert.Equal("Normal", ((TMPro.TMP_Text)Get(difficulty, "Text")).text);
+        Assert.False(FNAFSettings.TrySetDifficulty((AdventureDifficulty)7));
+        Assert.Equal(AdventureDifficulty.Hard, FNAFSettings.CurrentDifficulty());
+    }
+
     static void LevelData(params string[] mainScenes)
     {
         var collection = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
