@@ -154,8 +154,6 @@ public class MenuTests : GameTest
     sealed class Settings
     {
         public GameObject root, prompt, resetPrompt;
-        public SettingsPanel panel;
-        public SettingsConfirmEvent confirm;
         public SelectionManager selection;
         public ResolutionHandler resolution;
         public ScreenModeHandler screenMode;
@@ -163,7 +161,7 @@ public class MenuTests : GameTest
         public AudioHandler audio;
         public LanguageHandler language;
         public AccessibilityHandler accessibility;
-        public Selectable resolutionRow, screenModeRow, languageRow;
+        public Selectable resolutionRow, languageRow;
         public VolumeProfile brightnessVolume;
     }
 
@@ -208,8 +206,7 @@ public class MenuTests : GameTest
         s.screenMode = Fill(Child<ScreenModeHandler>(graphics, "ScreenMode"));
         s.brightness = Fill(Child<ScreenBrightnessExtender>(graphics, "Brightness"));
         s.resolutionRow = Row(graphics, "ResolutionRow", s.resolution.ChangeResolutionDown, s.resolution.ChangeResolutionUp);
-        s.screenModeRow = Row(graphics, "ScreenModeRow", s.screenMode.Previous, s.screenMode.Next);
-        Chain(s.resolutionRow, s.screenModeRow, s.brightness.brightnessSlider);
+        Chain(s.resolutionRow, Row(graphics, "ScreenModeRow", s.screenMode.Previous, s.screenMode.Next), s.brightness.brightnessSlider);
         s.audio = Fill(Child<AudioHandler>(audio, "AudioHandler"));
         Chain(s.audio.MasterSlider, s.audio.MusicSlider, s.audio.SFXSlider);
 
@@ -224,51 +221,51 @@ public class MenuTests : GameTest
 
         s.selection = s.root.AddComponent<SelectionManager>();
         Fill(s.selection).Selected = s.resolutionRow;
-        s.confirm = Fill(Child<SettingsConfirmEvent>(s.root, "Confirm"));
-        s.confirm.confirmationPrompt = s.prompt;
-        s.confirm.resolutionHandler = s.resolution;
-        s.confirm.screenModeHandler = s.screenMode;
-        s.confirm.brightnessHandler = s.brightness;
-        s.confirm.languageHandler = s.language;
-        s.confirm.audioHandler = s.audio;
-        s.confirm.accessibilityHandler = s.accessibility;
-        s.confirm.fontHandler = fonts;
-        s.confirm.contrastHandler = Fill(Child<ContrastHandler>(access, "Contrast"));
-        s.confirm.spriteSizeManager = Fill(Child<SpriteSizeManager>(access, "SpriteSize"));
-        s.confirm.hintRate = Fill(Child<HintRate>(access, "Hints"));
-        s.confirm.qteMode = Fill(Child<QTEMode>(access, "QTE"));
-        s.confirm.audioModeToggle = Fill(Child<AudioModeToggle>(access, "SpeakerMode"));
+        var confirm = Fill(Child<SettingsConfirmEvent>(s.root, "Confirm"));
+        confirm.confirmationPrompt = s.prompt;
+        confirm.resolutionHandler = s.resolution;
+        confirm.screenModeHandler = s.screenMode;
+        confirm.brightnessHandler = s.brightness;
+        confirm.languageHandler = s.language;
+        confirm.audioHandler = s.audio;
+        confirm.accessibilityHandler = s.accessibility;
+        confirm.fontHandler = fonts;
+        confirm.contrastHandler = Fill(Child<ContrastHandler>(access, "Contrast"));
+        confirm.spriteSizeManager = Fill(Child<SpriteSizeManager>(access, "SpriteSize"));
+        confirm.hintRate = Fill(Child<HintRate>(access, "Hints"));
+        confirm.qteMode = Fill(Child<QTEMode>(access, "QTE"));
+        confirm.audioModeToggle = Fill(Child<AudioModeToggle>(access, "SpeakerMode"));
         var rebinds = Child<RebindSaveLoad>(s.root, "Rebinds");
         rebinds.actions = GameInput.GetPlayerInput.actions;
-        s.confirm.rebindHandlers = new[] { rebinds };
+        confirm.rebindHandlers = new[] { rebinds };
 
-        s.panel = s.root.AddComponent<SettingsPanel>();
-        Set(s.panel, "selectionManager", s.selection);
-        Set(s.panel, "settingConfirmEvent", s.confirm);
-        Set(s.panel, "resetToDefaultPanel", s.resetPrompt);
-        Set(s.panel, "saveToDefaultPanel", s.prompt);
-        Set(s.panel, "graphicsContent", graphics);
-        Set(s.panel, "audioContent", audio);
-        Set(s.panel, "acessibilityContent", access);
-        Set(s.panel, "graphicsDefaultSelect", s.resolutionRow);
-        Set(s.panel, "audioDefaultSelect", s.audio.MasterSlider);
-        Set(s.panel, "accessibilityDefaultSelect", s.languageRow);
-        Set(s.panel, "audioHandler", s.audio);
-        Set(s.panel, "accessibilityHandler", s.accessibility);
-        Set(s.panel, "screenBrightness", s.brightness);
-        Set(s.panel, "screenMode", s.screenMode);
-        Set(s.panel, "screenResolution", s.resolution);
-        Set(s.panel, "tabCount", 4);
-        Set(s.panel, "tabIndex", tab);
-        Set(s.panel, "audioSliderSpeed", 0.1f);
-        Fill(s.panel);
+        var panel = s.root.AddComponent<SettingsPanel>();
+        Set(panel, "selectionManager", s.selection);
+        Set(panel, "settingConfirmEvent", confirm);
+        Set(panel, "resetToDefaultPanel", s.resetPrompt);
+        Set(panel, "saveToDefaultPanel", s.prompt);
+        Set(panel, "graphicsContent", graphics);
+        Set(panel, "audioContent", audio);
+        Set(panel, "acessibilityContent", access);
+        Set(panel, "graphicsDefaultSelect", s.resolutionRow);
+        Set(panel, "audioDefaultSelect", s.audio.MasterSlider);
+        Set(panel, "accessibilityDefaultSelect", s.languageRow);
+        Set(panel, "audioHandler", s.audio);
+        Set(panel, "accessibilityHandler", s.accessibility);
+        Set(panel, "screenBrightness", s.brightness);
+        Set(panel, "screenMode", s.screenMode);
+        Set(panel, "screenResolution", s.resolution);
+        Set(panel, "tabCount", 4);
+        Set(panel, "tabIndex", tab);
+        Set(panel, "audioSliderSpeed", 0.1f);
+        Fill(panel);
         var init = Fill(s.root.AddComponent<SettingsInitializer>()); // the rows show the saved settings once they're applied
         var initialized = (UnityEngine.Events.UnityEvent)Get(init, "OnSettingsInitialized");
         initialized.AddListener(s.resolution.Initialize);
         initialized.AddListener(s.screenMode.Initialize);
         initialized.AddListener(s.language.Initialize);
-        Set(s.confirm, "settingsCanvasGroup", Get(s.panel, "settingsCanvasGroup"));
-        Set(s.confirm, "settingsRayCastBlocker", Get(s.panel, "settingsRayCastBlocker"));
+        Set(confirm, "settingsCanvasGroup", Get(panel, "settingsCanvasGroup"));
+        Set(confirm, "settingsRayCastBlocker", Get(panel, "settingsRayCastBlocker"));
         return s;
     }
 
@@ -277,6 +274,11 @@ public class MenuTests : GameTest
     {
         s.root.SetActive(true);
         Host.Frames(20, 0.02f);
+    }
+
+    static void Run(System.Collections.IEnumerator routine)
+    {
+        while (routine.MoveNext()) { }
     }
 
     static float Decibels(AudioMixer mixer, string name) => mixer.GetFloat(name, out float value) ? value : float.NaN;
@@ -753,6 +755,19 @@ public class MenuTests : GameTest
         s.screenMode.Previous();
         Assert.Equal("Windowed", s.screenMode.Text.text);
 
+        var table = ScriptableObject.CreateInstance<RenveDor.Localization.LocalizationTable>();
+        table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = "English" });
+        table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = "日本語" });
+        table.languages[1].entries.Add(new RenveDor.Localization.LocalizationTable.Entry { key = "Fullscreen", value = "フルスクリーン" });
+        Host.AddResource("Localization", table);
+        Run(RenveDor.Localization.LocalizationManager.SetLanguage("日本語"));
+        SettingsSave.Current.SetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", "Fullscreen");
+        s.screenMode.Initialize(); // the saved mode, shown in the player's language
+        Assert.Equal("フルスクリーン", s.screenMode.Text.text);
+        Assert.Equal((int)FNAFSettings.ScreenModeEnum.Fullscreen, s.screenMode.index);
+        Run(RenveDor.Localization.LocalizationManager.SetLanguage("English"));
+        Assert.Equal("Fullscreen", s.screenMode.Text.text);
+
         Screen.SetResolution(1280, 720, FullScreenMode.Windowed);
         SettingsSave.Current.SetString(FNAFSettings.GRAPHICS_KEY + "ScreenResolution", "big");
         FNAFSettings.Run();
@@ -792,6 +807,8 @@ public class MenuTests : GameTest
         LevelData("PIZ_Night1_MainScene");
         var title = BuildTitle();
         Host.Frames(3, 0.02f);
+        Tap("Select"); // nothing before the title is ready, past its press-any-key splash
+        Assert.Null(GameSave.Current);
         title.screen.SetReady();
         Assert.Same(title.newGame, title.selection.Selected);
 

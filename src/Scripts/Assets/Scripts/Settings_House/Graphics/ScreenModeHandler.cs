@@ -13,7 +13,7 @@ public class ScreenModeHandler : MonoBehaviour
     {
         UpdateText();
         FNAFSettings.ScreenModeEnum screenMode;
-        if (System.Enum.TryParse(Text.text, true, out screenMode))
+        if (System.Enum.TryParse(SettingsSave.Current.GetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", FNAFSettings.ScreenModeEnum.Borderless.ToString()), true, out screenMode))
         {
             index = (int)screenMode;
         }
