@@ -472,7 +472,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void PauseFreezesTheGameAndOpensTheSettingsFromTheSystemTab()
+    public void PauseFreezesTheGameOpensTheSettingsResumesAndQuits()
     {
         Level();
         var s = BuildSettings();
@@ -494,11 +494,7 @@ public class MenuTests : GameTest
         Assert.Equal(0, Get(menu, "_SelectedAlternatePanel"));
 
         Host.Frames(10, 0.02f);
-        Tap("Move", new Vector2(0, -1));
-        Host.Frames(10, 0.02f);
-        Tap("Move", new Vector2(0, 1));
-        Host.Frames(10, 0.02f);
-        Tap("Move", new Vector2(0, 1)); // round from the first option to the last
+        Tap("Move", new Vector2(0, 1)); // round from the first option to the last, and back
         Assert.Equal(3, Get(menu, "_SelectedAlternatePanel"));
         Host.Frames(10, 0.02f);
         Tap("Move", new Vector2(0, -1));
@@ -519,6 +515,16 @@ public class MenuTests : GameTest
         Host.Frames(25, 0.02f); // the panel's closing animation
         Assert.False(menu.PausePanelActive);
         Assert.Equal(1, unpauses);
+
+        Tap("Pause");
+        Host.Frames(10, 0.02f);
+        Tap("Move", new Vector2(0, 1));
+        Host.Frames(10, 0.02f);
+        Tap("Select");
+        Assert.True(((RectTransform)Get(menu, "_ExitGamePrompt")).gameObject.activeSelf);
+        menu.ExitGameCall(); // the prompt's "yes"
+        Host.Frame(0.02f);
+        Assert.True(Application.isQuitting);
     }
 
     [Fact]
