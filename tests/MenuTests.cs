@@ -381,6 +381,7 @@ public class MenuTests : GameTest
         foreach (var name in new[] { "English", "Français", "Deutsch", "Italiano", "Español", "Português", "日本語" })
             table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = name });
         Host.AddResource("Localization", table);
+        Run(RenveDor.Localization.LocalizationManager.SetLanguage("English"));
         var s = BuildSettings(tab: 3);
         var dyslexicFont = Child<Button>(s.accessibility.gameObject, "DyslexicFont").gameObject;
         Set(s.accessibility, "optionsToDisableIfDifferentFont", new List<GameObject> { dyslexicFont });
