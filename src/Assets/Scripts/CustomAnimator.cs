@@ -200,30 +200,35 @@ public class CustomAnimator : MonoBehaviour
                 frame = next;
                 UpdateSprite();
             }
-            else if (Loops)
-            {
-                frame = PlayInReverse ? count - 1 : 0;
-                UpdateSprite();
-            }
             else
             {
-                ActionOver(animation.name);
+                ActionOver(animation.name, count);
             }
         }
     }
 
-    // The action has shown its last frame: its end events run, then the next queued action plays, or the animator stops.
-    void ActionOver(string finished)
+    // The action has shown its last frame (a looping one, each time round): its end events run; unless a listener
+    // played another action or held this one (IsPlaying off), the next queued action plays, or a looping one starts
+    // again, or the animator stops.
+    void ActionOver(string finished, int count)
     {
-        IsPlaying = false;
         onAnyActionOver?.Invoke(finished);
         if (onSpecificActionOver.TryGetValue(finished, out UnityEvent over))
             over?.Invoke();
-        if (!IsPlaying && ActionQueue.Count > 0)
+        if (Action != finished || !IsPlaying)
+            return;
+        if (ActionQueue.Count > 0)
         {
             (string next, AbsoluteDirection? direction) = ActionQueue.Dequeue();
             if (direction.HasValue) SetAction(next, direction.Value);
             else SetAction(next);
         }
+        else if (Loops)
+        {
+            frame = PlayInReverse ? count - 1 : 0;
+            UpdateSprite();
+        }
+        else
+            IsPlaying = false;
     }
 }

@@ -1,0 +1,301 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+// The player and the world of the adventure: Oswald walks and runs from the input, talks and interacts,
+// hides, goes through doors into the next room, and the quick-time events, insanity and noise around him.
+public class WorldTests : GameTest
+{
+    readonly List<string> errors = new List<string>();
+    InputAction move, interact, run, flashlight;
+    Oswald oswald;
+    OswaldController controller;
+    TextBox textBox;
+
+    public WorldTests()
+    {
+        Application.logMessageReceived += OnLog;
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+    }
+
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        base.Dispose();
+    }
+
+    void OnLog(string message, string stack, LogType type)
+    {
+        if (type == LogType.Exception || type == LogType.Error)
+        {
+            string entry = message + " " + string.Join(" | ", stack.Split('\n').Where(l => l.Contains(" in ")).Take(3).Select(l => l.Trim()));
+            if (!errors.Contains(entry)) errors.Add(entry);
+        }
+    }
+
+    static CustomAnimator.AnimationAction Action(string name, int frames, bool loop, float fps = 10f)
+    {
+        var row = new CustomAnimator.ActionDirection { direction = "E", frames = new Sprite[frames] };
+        return new CustomAnimator.AnimationAction { name = name, framesPerSecond = fps, loop = loop, directions = { row } };
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // The night's data as the game ships it: the level list, the night, its location and the animatronics' settings.
+    static void ShipNight()
+    {
+        var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
+        Set(levels, "levelPrefixList", new List<string> { "OSH_Night1" });
+        var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
+        night.name = "OSH_Night1_Settings";
+        night.prefixData = "OSH_Night1";
+        night.transitionScene = "Transition";
+        night.navMeshScene = "OSH_NavMesh";
+        night.playerStartRoomName = "OSH_Kitchen";
+        night.HasDisabledBonnie = true;
+        night.playerSettings.FlashlightsAlllowed = true;
+        Host.AddResource("Night Info Data/OSH_Night1_Settings", night);
+        Set(ScriptableObject.CreateInstance<AudioMixerReferenceScript>(), "MainMixer", new UnityEngine.Audio.AudioMixer());
+        var ai = ScriptableObject.CreateInstance<AISettingScript>();
+        ai.Settings = new[] { new AISettingScript.AISetting { Name = "Default" } };
+    }
+
+    static LocationConfigScript Location()
+    {
+        var paths = ScriptableObject.CreateInstance<MapPathfinderDataScript>();
+        Set(paths, "m_nodes", new[] { "Kitchen", "Hallway" });
+        Set(paths, "m_roomNames", new[] { "Kitchen", "Hallway" });
+        Set(paths, "m_levelGraphData", new[]
+        {
+            new NodeData { name = "Kitchen", distances = new[] { new DistanceToNode { name = "Kitchen" }, new DistanceToNode { name = "Hallway", value = 1 } } },
+            new NodeData { name = "Hallway", distances = new[] { new DistanceToNode { name = "Kitchen", value = 1 }, new DistanceToNode { name = "Hallway" } } },
+        });
+        var location = ScriptableObject.CreateInstance<LocationConfigScript>();
+        location.locationMapShort = "OSH";
+        location.pathfindingData = paths;
+        return location;
+    }
+
+    // The main scene's player, input and managers, set up as the scene has them.
+    void BuildMain()
+    {
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = asset.AddActionMap("Player");
+        move = map.AddAction("Move", InputActionType.Value);
+        move.AddBinding("<Gamepad>/leftStick");
+        interact = map.AddAction("Interact", InputActionType.Button);
+        interact.AddBinding("<Keyboard>/e");
+        run = map.AddAction("Run", InputActionType.Button);
+        run.AddBinding("<Keyboard>/shift");
+        flashlight = map.AddAction("Flashlight", InputActionType.Button);
+        flashlight.AddBinding("<Keyboard>/f");
+        var input = new GameObject("GameInput");
+        input.AddComponent<PlayerInput>().actions = asset;
+        input.AddComponent<GameInput>();
+
+        var essentials = new GameObject("SceneEssentials");
+        var pause = Child(essentials, "PauseMenu");
+        pause.SetActive(false);
+        pause.AddComponent<Animator>();
+        var pauseMenu = pause.AddComponent<PauseMenu>();
+        var panel = Child(pause, "Panel");
+        panel.SetActive(false);
+        Set(pauseMenu, "_PausePanel", new PauseMenu.PausePanelData { panel = panel });
+        var tab = Child(pause, "Tab");
+        tab.AddComponent<ButtonPointerEvent>();
+        Set(pauseMenu, "inventoryTabButton", tab.AddComponent<UnityEngine.UI.Button>());
+        pause.SetActive(true);
+        var canvas = Child(essentials, "Canvas");
+        canvas.AddComponent<Canvas>();
+        var box = Child(canvas, "TextBox");
+        box.SetActive(false);
+        textBox = box.AddComponent<TextBox>();
+        Set(textBox, "content", Child(box, "Content"));
+        Set(textBox, "continueButton", Child(box, "Continue"));
+        Set(textBox, "textBoxAnimator", box.AddComponent<Animator>());
+        var writer = Child(box, "Text");
+        Set(textBox, "messageTMP", writer.AddComponent<TMPro.TextMeshProUGUI>());
+        Set(textBox, "textAnimatorPlayer", writer.AddComponent<Febucci.UI.TextAnimatorPlayer>());
+        box.SetActive(true);
+        var fader = Child(essentials, "SceneFader");
+        fader.SetActive(false);
+        var sceneFader = fader.AddComponent<SceneFader>();
+        var mask = new GameObject("Mask", typeof(RectTransform));
+        mask.transform.SetParent(fader.transform, false);
+        mask.AddComponent<UnityEngine.UI.Image>();
+        Set(sceneFader, "maskTransform", mask.GetComponent<RectTransform>());
+        var blocker = fader.AddComponent<InputBlocker>();
+        blocker.enabled = false;
+        Set(sceneFader, "inputBlocker", blocker);
+        fader.SetActive(true);
+
+        var go = new GameObject("Oswald");
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>().useGravity = false;
+        var sprite = Child(go, "Sprite");
+        sprite.AddComponent<SpriteRenderer>();
+        var animator = sprite.AddComponent<CustomAnimator>();
+        Set(animator, "actions", new List<CustomAnimator.AnimationAction>
+        {
+            Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
+        });
+        var flashlightManager = go.AddComponent<FlashlightManager>();
+        flashlightManager.Flashlight = Child(go, "Flashlight");
+        oswald = go.AddComponent<Oswald>();
+        Set(oswald, "m_flashlightManager", flashlightManager);
+        Set(oswald, "navigationAgent", go.AddComponent<UnityEngine.AI.NavMeshAgent>());
+        Set(oswald, "normalCollider", go.AddComponent<BoxCollider>());
+        Set(oswald, "phasedCollider", Child(go, "Phased").AddComponent<BoxCollider>());
+        Set(oswald, "runTrails", go.AddComponent<ParticleSystem>());
+        Set(oswald, "_WallCheck", go.AddComponent<WallTypeCheck>());
+        oswald.LadderCollider = Child(go, "Ladder");
+        Set(oswald, "animStop", "idle");
+        Set(oswald, "animMoving", "walk");
+        Set(oswald, "moveSpeed", 1f);
+        Set(oswald, "m_runScale", 2f);
+        animator.onAnyActionOver.AddListener(oswald.OnActionOver);
+
+        var bonnieObject = new GameObject("SpringBonnie");
+        bonnieObject.SetActive(false);
+        var springBonnie = bonnieObject.AddComponent<SpringBonnie>();
+        Set(springBonnie, "customAnimator", bonnieObject.AddComponent<CustomAnimator>());
+        Set(springBonnie, "spriteRenderer", bonnieObject.AddComponent<SpriteRenderer>());
+        Set(springBonnie, "navigationAgent", bonnieObject.AddComponent<UnityEngine.AI.NavMeshAgent>());
+
+        var managers = new GameObject("Managers");
+        managers.SetActive(false);
+        var gameManager = managers.AddComponent<GameManager>();
+        Set(gameManager, "m_oswald", oswald);
+        Set(gameManager, "m_pauseMenu", pause);
+        Set(gameManager, "m_hud", Child(canvas, "HUD"));
+        var bonnie = managers.AddComponent<BonnieController>();
+        Set(gameManager, "m_bonnieController", bonnie);
+        Set(gameManager, "m_springBonnie", springBonnie);
+        var locationManager = managers.AddComponent<LocationManager>();
+        locationManager.SetLocationConfigs(new[] { Location() });
+        var insanity = managers.AddComponent<BaseInsanitySystem>();
+        Set(insanity, "_insanityLevels", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 1f), new Keyframe(0.5f, 2f), new Keyframe(0.75f, 3f)));
+        Set(insanity, "_pHeartRateIncrease", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 50f)));
+        managers.AddComponent<BreathingSystem>();
+        managers.AddComponent<BatterySystem>();
+        managers.AddComponent<DoorPersistenceManager>();
+        Set(managers.AddComponent<RunToggleLoader>(), "toggleSettings", ScriptableObject.CreateInstance<RunToggleSettings>());
+        controller = managers.AddComponent<OswaldController>();
+        managers.AddComponent<OswaldControllerFallback>();
+        managers.SetActive(true);
+        go.SetActive(true);
+    }
+
+    void BuildScene(UnityEngine.SceneManagement.Scene scene)
+    {
+        switch (scene.name)
+        {
+            case "Main": BuildMain(); break;
+            case "Transition":
+                var transition = new GameObject("Transition");
+                transition.SetActive(false);
+                transition.AddComponent<SetActiveSceneScript>();
+                var screen = transition.AddComponent<TransitionScreen>();
+                foreach (var text in new[] { "TextLocation", "TextNightNumber", "TextSaveLabel", "TextLocationGlitchT", "TextNightNumberGlitchT", "TextLocationGlitchB", "TextNightNumberGlitchB" })
+                    Set(screen, text, Child(transition, text).AddComponent<TMPro.TextMeshProUGUI>());
+                transition.SetActive(true);
+                break;
+            case "OSH_Kitchen": BuildRoom("Kitchen", "Hallway", 3f); break;
+            case "OSH_Hallway": BuildRoom("Hallway", "Kitchen", -3f); break;
+        }
+    }
+
+    // A room's scene: the room, its camera and spawn point, and a door at x to the other room.
+    void BuildRoom(string name, string other, float x)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        var room = go.AddComponent<Room>();
+        Set(room, "m_roomCamera", Child(go, "Camera").AddComponent<Camera>());
+        var spawn = Child(go, "Spawn");
+        spawn.transform.position = new Vector3(0.5f, 0f, 0.5f);
+        Set(room, "m_oswaldSpawnNode", spawn.transform);
+        var doors = Child(go, "Doors");
+        Set(room, "m_doorsContainer", doors);
+        var doorObject = Child(doors, "DoorTo: " + other);
+        doorObject.transform.position = new Vector3(x, 0f, 1f);
+        var door = doorObject.AddComponent<InteractableDoor>();
+        door.ConnectedRoom = other;
+        door.enterAnimFacing = x > 0 ? InteractableDoor.EnterAnimFacing.E : InteractableDoor.EnterAnimFacing.W;
+        var exit = Child(doorObject, "Exit");
+        exit.transform.position = new Vector3(x * 0.8f, 0f, 1f);
+        Set(door, "exitPointTransform", exit.transform);
+        Set(door, "exitDirection", x > 0 ? AbsoluteDirectionEnum.West : AbsoluteDirectionEnum.East);
+        door.DoorOpenAnimStartPosition = Child(doorObject, "Knob").transform;
+        door.DoorOpenAnimStartPosition.position = new Vector3(x * 0.9f, 0f, 1f);
+        var trigger = Child(doorObject, "Trigger").AddComponent<BoxProximityTrigger>();
+        trigger.SetLength(1f); trigger.SetWidth(1f); trigger.SetHeight(2f);
+        Set(door, "proximityTrigger", trigger);
+        door.GetInteractions.Add(new Interaction { FadeToScene = "OSH_" + other });
+        go.SetActive(true);
+    }
+
+    // The game starts the first night: the main scene loads, then the location's scenes and its start room.
+    void StartNight()
+    {
+        ShipNight();
+        Host.SetScenes(BuildScene, "Main", "Transition", "OSH_NavMesh", "OSH_Kitchen", "OSH_Hallway");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
+        Host.Frame(0.02f);
+    }
+
+    void AssertNoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
+
+    [Fact]
+    public void NightStartsWithOswaldAtTheSpawnPointOfItsFirstRoom()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+
+        AssertNoErrors();
+        Assert.Equal("OSH_Night1", LocationManager.LoadedNightConfig.prefixData);
+        Assert.Equal("Kitchen", LocationManager.Instance.CurrentRoomName);
+        Assert.Equal("OSH_Kitchen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(new Vector3(0.5f, 0f, 0.5f), oswald.Position);
+        Assert.True(oswald.gameObject.activeSelf);
+        Assert.True(GameSave.Current.GetExploredRoom("Kitchen"));
+    }
+
+    [Fact]
+    public void OswaldWalksWhereTheStickPointsRunsWhileRunIsHeldAndStopsWhenLetGo()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        Vector3 start = oswald.Position;
+
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(50, 0.02f);
+        Assert.Equal(-1.5f, oswald.Position.x - start.x, 1);
+        Assert.Equal(AbsoluteDirectionEnum.West, oswald.FacingDirection);
+        Assert.Equal("default_walk", oswald.GetCustomAnimator.Action);
+
+        InputHost.Press(run);
+        Host.Frames(10, 0.02f);
+        Assert.True(oswald.IsRunning);
+        Assert.Equal("default_run", oswald.GetCustomAnimator.Action);
+        float x = oswald.Position.x;
+        Host.Frames(50, 0.02f);
+        Assert.Equal(-3f, oswald.Position.x - x, 1);
+
+        InputHost.Release(run);
+        InputHost.Release(move);
+        Host.Frames(5, 0.02f);
+        Assert.False(oswald.IsRunning);
+        Assert.Equal(Vector3.zero, oswald.Velocity);
+        Assert.Equal("default_idle", oswald.GetCustomAnimator.Action);
+        AssertNoErrors();
+    }
+}
