@@ -62,8 +62,10 @@ public class WorldTests : GameTest
         night.playerStartRoomName = "OSH_Kitchen";
         night.HasDisabledBonnie = true;
         night.playerSettings.FlashlightsAlllowed = true;
+        night.playerSettings.OswaldUnlitRoomStumbleChanceIncrease = 100f;
         Host.AddResource("Night Info Data/OSH_Night1_Settings", night);
         Set(ScriptableObject.CreateInstance<AudioMixerReferenceScript>(), "MainMixer", new UnityEngine.Audio.AudioMixer());
+        ScriptableObject.CreateInstance<AchievementDatabaseScript>();
         var ai = ScriptableObject.CreateInstance<AISettingScript>();
         ai.Settings = new[] { new AISettingScript.AISetting { Name = "Default" } };
     }
@@ -146,6 +148,7 @@ public class WorldTests : GameTest
         Set(animator, "actions", new List<CustomAnimator.AnimationAction>
         {
             Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
+            Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
         });
         var flashlightManager = go.AddComponent<FlashlightManager>();
         flashlightManager.Flashlight = Child(go, "Flashlight");
@@ -297,5 +300,50 @@ public class WorldTests : GameTest
         Assert.Equal(Vector3.zero, oswald.Velocity);
         Assert.Equal("default_idle", oswald.GetCustomAnimator.Action);
         AssertNoErrors();
+    }
+
+    [Fact]
+    public void RunningIntoTheStickOverAndOverTripsOswaldWhoGetsUpAndWalksOn()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        InputHost.Press(run);
+        for (int i = 0; i < 5 && !oswald.IsStumbling; i++)
+        {
+            InputHost.Press(move, new Vector2(-1f, 0f));
+            Host.Frames(10, 0.02f);
+            InputHost.Release(move);
+            Host.Frame(0.02f);
+        }
+        Assert.Equal(Oswald.TripStates.Stumbling, oswald.TripState);
+        Assert.Equal("default_tripandfall", oswald.GetCustomAnimator.Action);
+        Assert.False(controller.process);
+
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        float x = oswald.Position.x;
+        Host.Frames(20, 0.02f);
+        Assert.Equal(x, oswald.Position.x);
+        Host.Frames(60, 0.02f);
+        Assert.False(oswald.IsStumbling);
+        Assert.True(controller.process);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void RunningInTheDarkTripsOswaldAtTheNightsChance()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        Random.InitState(7);
+        InputHost.Press(run);
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(100, 0.02f);
+        Assert.False(oswald.IsStumbling);
+
+        LocationManager.SetLight("Kitchen", false);
+        for (int i = 0; i < 100 && !oswald.IsStumbling; i++)
+            Host.Frame(0.02f);
+        AssertNoErrors();
+        Assert.True(oswald.IsStumbling);
     }
 }

@@ -75,17 +75,18 @@ public class AdventureCharacter : AdventureInteractable
 
     public void Move(Vector3 direction) => Move(direction, MoveSpeed);
 
-    /// <summary>Walks along a direction at a speed, playing the move action.</summary>
+    /// <summary>Walks along a direction at a speed; a character that stood still starts its move action.</summary>
     public virtual void Move(Vector3 dir, float speed)
     {
         if (!CanMove)
             return;
+        bool wasStill = Velocity == Vector3.zero;
         Vector3 step = dir.normalized * speed;
         step.x *= SPEED_SCALE_X;
         Velocity = step;
         if (dir.x != 0f)
             SetFacingDirection(new AbsoluteDirection(dir.x));
-        if (dir != Vector3.zero)
+        if (dir != Vector3.zero && wasStill)
             SafeSetAction(CorrectedAction(animMoving));
     }
 

@@ -1132,7 +1132,7 @@ public class Oswald : AdventurePC
         {
             ++attemptStumble;
 
-            if (guaranteeTrip || UnityEngine.Random.Range(1f, 100f) < minPercentStumbleByAttempt[Mathf.Clamp(attemptStumble - 1, 0, 5)])
+            if (guaranteeTrip || UnityEngine.Random.Range(1f, 100f) < minPercentStumbleByAttempt[Mathf.Clamp(attemptStumble - 1, 0, minAttemptsRequiredForStumble.Length - 1)])
             {
                 attemptStumble = 0;
                 guaranteeTrip = false;
