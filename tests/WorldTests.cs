@@ -127,6 +127,19 @@ public class WorldTests : GameTest
         Set(textBox, "messageTMP", writer.AddComponent<TMPro.TextMeshProUGUI>());
         Set(textBox, "textAnimatorPlayer", writer.AddComponent<Febucci.UI.TextAnimatorPlayer>());
         box.SetActive(true);
+        var hud = Child(canvas, "HUD");
+        hud.SetActive(false);
+        Set(hud.AddComponent<ObjectiveSystem>(), "textRef", Child(hud, "Objective").AddComponent<TMPro.TextMeshProUGUI>());
+        var slider = Child(hud, "Slider");
+        slider.SetActive(false);
+        var items = new GameObject("Items", typeof(RectTransform));
+        items.transform.SetParent(slider.transform, false);
+        slider.SetActive(true);
+        var inventorySlider = hud.AddComponent<InventorySlider>();
+        Set(inventorySlider, "_Slider", slider);
+        Set(inventorySlider, "_AllItemsParent", items.GetComponent<RectTransform>());
+        Set(inventorySlider, "allItemsLayoutGroup", items.AddComponent<UnityEngine.UI.HorizontalLayoutGroup>());
+        hud.SetActive(true);
         var fader = Child(essentials, "SceneFader");
         fader.SetActive(false);
         var sceneFader = fader.AddComponent<SceneFader>();
@@ -148,7 +161,7 @@ public class WorldTests : GameTest
         Set(animator, "actions", new List<CustomAnimator.AnimationAction>
         {
             Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
-            Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
+            Action("default_talk", 4, false), Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
         });
         var flashlightManager = go.AddComponent<FlashlightManager>();
         flashlightManager.Flashlight = Child(go, "Flashlight");
@@ -178,7 +191,7 @@ public class WorldTests : GameTest
         var gameManager = managers.AddComponent<GameManager>();
         Set(gameManager, "m_oswald", oswald);
         Set(gameManager, "m_pauseMenu", pause);
-        Set(gameManager, "m_hud", Child(canvas, "HUD"));
+        Set(gameManager, "m_hud", hud);
         var bonnie = managers.AddComponent<BonnieController>();
         Set(gameManager, "m_bonnieController", bonnie);
         Set(gameManager, "m_springBonnie", springBonnie);
@@ -243,7 +256,33 @@ public class WorldTests : GameTest
         trigger.SetLength(1f); trigger.SetWidth(1f); trigger.SetHeight(2f);
         Set(door, "proximityTrigger", trigger);
         door.GetInteractions.Add(new Interaction { FadeToScene = "OSH_" + other });
+        if (name == "Kitchen") BuildFridge(Child(go, "Fridge"));
         go.SetActive(true);
+    }
+
+    // The kitchen's fridge: Oswald looks in once and finds a battery, and has little to say after.
+    void BuildFridge(GameObject go)
+    {
+        go.transform.position = new Vector3(-1f, 0f, 0.5f);
+        var fridge = go.AddComponent<InteractableCommon>();
+        TextBox.Message Line(string text) => new TextBox.Message { speaker = oswald, text = text, onPlayEvent = new UnityEngine.Events.UnityEvent() };
+        fridge.GetInteractions.Add(new Interaction
+        {
+            Conditions = { new Interaction.Condition { Requires = Interaction.Condition.Type.EventCompleted, Identifier = "FridgeChecked", Not = true } },
+            Dialogue = { Line("A battery!"), Line("Better keep it.") },
+            Rewards = { new Interaction.Reward { Give = Interaction.Reward.Type.Item, Identifier = "Battery" },
+                        new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "FridgeChecked" } },
+        });
+        fridge.GetInteractions.Add(new Interaction { Dialogue = { Line("Nothing else.") } });
+        var managed = go.AddComponent<ManagedInteractable>();
+        managed.InteractionPrompt = Child(go, "Prompt");
+        var trigger = go.AddComponent<ProximityTrigger>();
+        trigger.triggerDistance = 0.6f;
+        Set(fridge, "proximityTrigger", trigger);
+        trigger.onTriggerEnter = new UnityEngine.Events.UnityEvent();
+        trigger.onTriggerEnter.AddListener(managed.InteractableInRange);
+        trigger.onTriggerExit = new UnityEngine.Events.UnityEvent();
+        trigger.onTriggerExit.AddListener(managed.InteractableOutOfRange);
     }
 
     // The game starts the first night: the main scene loads, then the location's scenes and its start room.
@@ -345,5 +384,50 @@ public class WorldTests : GameTest
             Host.Frame(0.02f);
         AssertNoErrors();
         Assert.True(oswald.IsStumbling);
+    }
+
+    void Tap(InputAction action)
+    {
+        InputHost.Press(action);
+        Host.Frame(0.02f);
+        InputHost.Release(action);
+        Host.Frame(0.02f);
+    }
+
+    [Fact]
+    public void TalkingToTheFridgeShowsItsLinesThenGivesItsRewardsOnce()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(35, 0.02f);
+        InputHost.Release(move);
+        Host.Frames(2, 0.02f);
+        Assert.Equal("Fridge", oswald.NearestInteractable.name);
+
+        Tap(interact);
+        Host.Frames(2, 0.02f);
+        Assert.True(textBox.IsInView);
+        Assert.Equal("default_talk", oswald.GetCustomAnimator.Action);
+        Tap(interact);
+        Assert.False(textBox.IsWriting);
+        Tap(interact);
+        Tap(interact);
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+        Assert.False(textBox.IsInView);
+        Assert.Equal(1, GameSave.Current.GetOwnedAmount("Battery"));
+        Assert.Contains("FridgeChecked", GameSave.Current.EventsCompleted);
+
+        Host.Frames(60, 0.02f);
+        Tap(interact);
+        Host.Frames(2, 0.02f);
+        Assert.True(textBox.IsInView);
+        Tap(interact);
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+        Assert.False(textBox.IsInView);
+        Assert.Equal(1, GameSave.Current.GetOwnedAmount("Battery"));
+        AssertNoErrors();
     }
 }

@@ -99,11 +99,15 @@ public class AdventureCharacter : AdventureInteractable
         Move(offset, MoveSpeed);
     }
 
+    /// <summary>Stands still; a character that was moving plays its stop action, one doing something else (talking) goes on.</summary>
     public virtual void Stop()
     {
+        bool wasMoving = Velocity != Vector3.zero || TargetPosition.HasValue
+            || (customAnimator && customAnimator.Action == CorrectedAction(animMoving));
         TargetPosition = null;
         Velocity = Vector3.zero;
-        SafeSetAction(CorrectedAction(animStop));
+        if (wasMoving)
+            SafeSetAction(CorrectedAction(animStop));
     }
 
     /// <summary>Stops; when asked, also forgets the player's held move input.</summary>
