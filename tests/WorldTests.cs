@@ -161,7 +161,7 @@ public class WorldTests : GameTest
         Set(animator, "actions", new List<CustomAnimator.AnimationAction>
         {
             Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
-            Action("default_talk", 4, false), Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
+            Action("default_talk", 4, false), Action("oswald_doorknobtransitionw", 4, false), Action("oswald_doorwalkinw", 4, true), Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
         });
         var flashlightManager = go.AddComponent<FlashlightManager>();
         flashlightManager.Flashlight = Child(go, "Flashlight");
@@ -178,6 +178,8 @@ public class WorldTests : GameTest
         Set(oswald, "moveSpeed", 1f);
         Set(oswald, "m_runScale", 2f);
         animator.onAnyActionOver.AddListener(oswald.OnActionOver);
+        animator.onSpecificActionOver["oswald_doorknobtransitionw"] = new UnityEngine.Events.UnityEvent();
+        animator.onSpecificActionOver["oswald_doorknobtransitionw"].AddListener(oswald.OnTurningDoorknobDone);
 
         var bonnieObject = new GameObject("SpringBonnie");
         bonnieObject.SetActive(false);
@@ -242,16 +244,17 @@ public class WorldTests : GameTest
         var doors = Child(go, "Doors");
         Set(room, "m_doorsContainer", doors);
         var doorObject = Child(doors, "DoorTo: " + other);
-        doorObject.transform.position = new Vector3(x, 0f, 1f);
+        doorObject.transform.position = new Vector3(x, 0f, 0.5f);
         var door = doorObject.AddComponent<InteractableDoor>();
         door.ConnectedRoom = other;
+        door.MinimapExploredID = name + " to " + other;
         door.enterAnimFacing = x > 0 ? InteractableDoor.EnterAnimFacing.E : InteractableDoor.EnterAnimFacing.W;
         var exit = Child(doorObject, "Exit");
-        exit.transform.position = new Vector3(x * 0.8f, 0f, 1f);
+        exit.transform.position = new Vector3(x * 0.8f, 0f, 0.5f);
         Set(door, "exitPointTransform", exit.transform);
         Set(door, "exitDirection", x > 0 ? AbsoluteDirectionEnum.West : AbsoluteDirectionEnum.East);
         door.DoorOpenAnimStartPosition = Child(doorObject, "Knob").transform;
-        door.DoorOpenAnimStartPosition.position = new Vector3(x * 0.9f, 0f, 1f);
+        door.DoorOpenAnimStartPosition.position = new Vector3(x * 0.9f, 0f, 0.5f);
         var trigger = Child(doorObject, "Trigger").AddComponent<BoxProximityTrigger>();
         trigger.SetLength(1f); trigger.SetWidth(1f); trigger.SetHeight(2f);
         Set(door, "proximityTrigger", trigger);
@@ -429,5 +432,40 @@ public class WorldTests : GameTest
         Assert.False(textBox.IsInView);
         Assert.Equal(1, GameSave.Current.GetOwnedAmount("Battery"));
         AssertNoErrors();
+    }
+
+    [Fact]
+    public void OswaldTriesALockedDoorThenGoesThroughItOnceUnlockedIntoTheLinkedDoorOfTheNextRoom()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        var door = Object.FindObjectOfType<InteractableDoor>();
+        door.Lock();
+        int locked = 0;
+        door.LockedEvent = new UnityEngine.Events.UnityEvent();
+        door.LockedEvent.AddListener(() => locked++);
+        InputHost.Press(move, new Vector2(1f, 0f));
+        Host.Frames(70, 0.02f);
+        InputHost.Release(move);
+        Tap(interact);
+        Host.Frames(10, 0.02f);
+        Assert.True(oswald.IsWalkingToDoorknob);
+        Assert.False(controller.process);
+        Host.Frames(30, 0.1f);
+        Assert.Equal(1, locked);
+        Assert.False(oswald.IsOpeningDoor);
+        Assert.True(controller.process);
+        Assert.Equal("Kitchen", LocationManager.Instance.CurrentRoomName);
+
+        door.Unlock();
+        Tap(interact);
+        Host.Frames(60, 0.1f);
+        AssertNoErrors();
+        Assert.Equal(1, locked);
+        Assert.Equal("Hallway", LocationManager.Instance.CurrentRoomName);
+        Assert.Equal("Kitchen", LocationManager.Instance.PreviousRoomName);
+        Assert.Equal(new Vector3(-2.4f, 0f, 0.5f), oswald.Position);
+        Assert.Equal(AbsoluteDirectionEnum.East, oswald.FacingDirection);
+        Assert.True(controller.process);
     }
 }

@@ -99,14 +99,12 @@ public class AdventureCharacter : AdventureInteractable
         Move(offset, MoveSpeed);
     }
 
-    /// <summary>Stands still; a character that was moving plays its stop action, one doing something else (talking) goes on.</summary>
+    /// <summary>Stands still and plays the stop action, unless the animator plays a one-off action (talking) with the one to return to queued.</summary>
     public virtual void Stop()
     {
-        bool wasMoving = Velocity != Vector3.zero || TargetPosition.HasValue
-            || (customAnimator && customAnimator.Action == CorrectedAction(animMoving));
         TargetPosition = null;
         Velocity = Vector3.zero;
-        if (wasMoving)
+        if (!customAnimator || customAnimator.ActionQueue.Count == 0)
             SafeSetAction(CorrectedAction(animStop));
     }
 
