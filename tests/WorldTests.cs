@@ -167,6 +167,7 @@ public class WorldTests : GameTest
         flashlightManager.Flashlight = Child(go, "Flashlight");
         oswald = go.AddComponent<Oswald>();
         Set(oswald, "m_flashlightManager", flashlightManager);
+        Set(oswald, "flashlightConesParent", Child(flashlightManager.Flashlight, "Cones"));
         Set(oswald, "navigationAgent", go.AddComponent<UnityEngine.AI.NavMeshAgent>());
         Set(oswald, "normalCollider", go.AddComponent<BoxCollider>());
         Set(oswald, "phasedCollider", Child(go, "Phased").AddComponent<BoxCollider>());
@@ -260,6 +261,15 @@ public class WorldTests : GameTest
         Set(door, "proximityTrigger", trigger);
         door.GetInteractions.Add(new Interaction { FadeToScene = "OSH_" + other });
         if (name == "Kitchen") BuildFridge(Child(go, "Fridge"));
+        if (name == "Kitchen") BuildCloset(Child(go, "Closet"));
+        var tracker = Child(go, "Tracker").AddComponent<OswaldTracker>();
+        Set(tracker, "Control", tracker.transform);
+        object limits = new OswaldTracker.VectorFollowProperty();
+        Set(limits, "lowerLimit", Child(go, "Lower").transform);
+        Set(limits, "upperLimit", Child(go, "Upper").transform);
+        Set(tracker, "FollowProperty", limits);
+        Set(tracker, "HeightProperty", limits);
+        Set(room, "m_oswaldTracker", tracker);
         go.SetActive(true);
     }
 
@@ -277,15 +287,42 @@ public class WorldTests : GameTest
                         new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "FridgeChecked" } },
         });
         fridge.GetInteractions.Add(new Interaction { Dialogue = { Line("Nothing else.") } });
-        var managed = go.AddComponent<ManagedInteractable>();
-        managed.InteractionPrompt = Child(go, "Prompt");
-        var trigger = go.AddComponent<ProximityTrigger>();
+        InRange(fridge);
+    }
+
+    // What makes an interactable usable from near it, as its prefab has: the managed prompt and the proximity trigger.
+    static void InRange(AdventureInteractable interactable)
+    {
+        var managed = interactable.gameObject.AddComponent<ManagedInteractable>();
+        managed.InteractionPrompt = Child(interactable.gameObject, "Prompt");
+        var trigger = interactable.gameObject.AddComponent<ProximityTrigger>();
         trigger.triggerDistance = 0.6f;
-        Set(fridge, "proximityTrigger", trigger);
+        Set(interactable, "proximityTrigger", trigger);
         trigger.onTriggerEnter = new UnityEngine.Events.UnityEvent();
         trigger.onTriggerEnter.AddListener(managed.InteractableInRange);
         trigger.onTriggerExit = new UnityEngine.Events.UnityEvent();
         trigger.onTriggerExit.AddListener(managed.InteractableOutOfRange);
+    }
+
+    // The kitchen's closet: Oswald is put away while he hides in it, and comes back when he climbs out.
+    static void BuildCloset(GameObject go)
+    {
+        go.transform.position = new Vector3(1.5f, 0f, 0.5f);
+        var closet = go.AddComponent<InteractableHidingSpot>();
+        var doors = Child(go, "Doors").AddComponent<VFXPlayer>();
+        Set(doors, "actions", new List<CustomAnimator.AnimationAction> { Action("closet_doors", 2, false) });
+        Set(closet, "m_specialAnimation", doors);
+        closet.SpecialAnimationType = InteractableHidingSpot.SpecialAnimType.Events;
+        closet.ExitPoint = Child(go, "Exit").transform;
+        var utility = go.AddComponent<AIControllerUtility>();
+        closet.OnEnterEvent = new UnityEngine.Events.UnityEvent();
+        closet.OnEnterEvent.AddListener(utility.SetPlayerInactive);
+        closet.OnEnterEvent.AddListener(closet.SetEventDone);
+        closet.OnExitEvent = new UnityEngine.Events.UnityEvent();
+        closet.OnExitEvent.AddListener(utility.SetPlayerActive);
+        closet.OnExitEvent.AddListener(closet.SetEventDone);
+        closet.GetInteractions.Add(new Interaction());
+        InRange(closet);
     }
 
     // The game starts the first night: the main scene loads, then the location's scenes and its start room.
@@ -467,5 +504,35 @@ public class WorldTests : GameTest
         Assert.Equal(new Vector3(-2.4f, 0f, 0.5f), oswald.Position);
         Assert.Equal(AbsoluteDirectionEnum.East, oswald.FacingDirection);
         Assert.True(controller.process);
+    }
+
+    [Fact]
+    public void OswaldHidesInTheClosetOutOfReachAndClimbsOutWithInteract()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        InputHost.Press(move, new Vector2(1f, 0f));
+        Host.Frames(25, 0.02f);
+        InputHost.Release(move);
+        Host.Frames(2, 0.02f);
+        Vector3 hidingAt = oswald.Position;
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+        Assert.True(oswald.IsHidden);
+        Assert.False(oswald.gameObject.activeSelf);
+        Assert.Equal(1f, GameSave.Current.Insanity);
+
+        InputHost.Press(move, new Vector2(1f, 0f));
+        Host.Frames(35, 0.1f);
+        InputHost.Release(move);
+        Assert.Equal(hidingAt, oswald.Position);
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+        Assert.False(oswald.IsHiding);
+        Assert.True(oswald.gameObject.activeSelf);
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(10, 0.02f);
+        Assert.True(oswald.Position.x < hidingAt.x);
+        AssertNoErrors();
     }
 }

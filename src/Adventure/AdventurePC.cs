@@ -1,4 +1,4 @@
-// The game's own missing type: the character the player controls; there is one at a time (Instance), set in its Awake.
+// The game's own missing type: the character the player controls; there is one at a time (Instance), while it is enabled.
 using UnityEngine;
 
 public class AdventurePC : AdventureCharacter
@@ -14,14 +14,17 @@ public class AdventurePC : AdventureCharacter
         set => base.MoveSpeed = value;
     }
 
-    protected virtual void Awake()
+    protected override void OnEnable()
     {
         Instance = this;
+        base.OnEnable();
     }
 
-    protected virtual void OnDestroy()
+    // A player character put away (while hidden, in a minigame) leaves the place empty: AdventurePC.Instance == false.
+    protected override void OnDisable()
     {
-        if (Instance == this)
+        base.OnDisable();
+        if (ReferenceEquals(Instance, this))
             Instance = null;
     }
 
