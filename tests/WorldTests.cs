@@ -10,6 +10,7 @@ public class WorldTests : GameTest
 {
     readonly List<string> errors = new List<string>();
     InputAction move, interact, run, flashlight;
+    InputActionAsset actions;
     Oswald oswald;
     OswaldController controller;
     TextBox textBox;
@@ -89,16 +90,16 @@ public class WorldTests : GameTest
     // The main scene's player, input and managers, set up as the scene has them.
     void BuildMain()
     {
-        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var asset = actions = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = asset.AddActionMap("Player");
         move = map.AddAction("Move", InputActionType.Value);
-        move.AddBinding("<Gamepad>/leftStick");
+        move.AddBinding("<Gamepad>/leftStick", groups: "Gamepad");
         interact = map.AddAction("Interact", InputActionType.Button);
-        interact.AddBinding("<Keyboard>/e");
+        interact.AddBinding("<Keyboard>/e", groups: "KeyboardMouse");
         run = map.AddAction("Run", InputActionType.Button);
-        run.AddBinding("<Keyboard>/shift");
+        run.AddBinding("<Keyboard>/shift", groups: "KeyboardMouse");
         flashlight = map.AddAction("Flashlight", InputActionType.Button);
-        flashlight.AddBinding("<Keyboard>/f");
+        flashlight.AddBinding("<Keyboard>/f", groups: "KeyboardMouse");
         var input = new GameObject("GameInput");
         input.AddComponent<PlayerInput>().actions = asset;
         input.AddComponent<GameInput>();
@@ -207,6 +208,10 @@ public class WorldTests : GameTest
         managers.AddComponent<BatterySystem>();
         managers.AddComponent<DoorPersistenceManager>();
         Set(managers.AddComponent<RunToggleLoader>(), "toggleSettings", ScriptableObject.CreateInstance<RunToggleSettings>());
+        var quickTime = managers.AddComponent<QuickTimeController>();
+        quickTime.OnQuickTimeStarted = new UnityEngine.Events.UnityEvent();
+        quickTime.OnQuickTimeEnded = new UnityEngine.Events.UnityEvent();
+        Set(managers.AddComponent<QTEModeLoader>(), "qteModeSettings", ScriptableObject.CreateInstance<QTEModeSettings>());
         controller = managers.AddComponent<OswaldController>();
         managers.AddComponent<OswaldControllerFallback>();
         managers.SetActive(true);
@@ -533,6 +538,76 @@ public class WorldTests : GameTest
         InputHost.Press(move, new Vector2(-1f, 0f));
         Host.Frames(10, 0.02f);
         Assert.True(oswald.Position.x < hidingAt.x);
+        AssertNoErrors();
+    }
+
+    // A quick-time event spawner in the room, with the event prefab the game spawns.
+    AutoQuickTimeEventSpawner Spawner(AutoQuickTimeEventSpawner.QTEType type, List<string> heard)
+    {
+        var prefab = Host.Prefab("QTE", typeof(AutoQuickTimeEvent));
+        var quickTimeEvent = prefab.GetComponent<AutoQuickTimeEvent>();
+        Set(quickTimeEvent, "AssetReference", actions);
+        Set(quickTimeEvent, "m_graphicTest", Child(prefab, "Prompt").AddComponent<ConvertStringInputScript>());
+        foreach (var e in new[] { "OnSuccess", "OnFailure", "OnPressed", "OnConsumed" })
+            Set(quickTimeEvent, e, new UnityEngine.Events.UnityEvent());
+        var go = new GameObject("Spawner");
+        go.SetActive(false);
+        var spawner = go.AddComponent<AutoQuickTimeEventSpawner>();
+        Set(spawner, "m_type", type);
+        Set(spawner, "m_prefab", quickTimeEvent);
+        Set(spawner, "m_buttons", new[] { GameInput.KeyMap.Interact });
+        Set(spawner, "m_smashData", new QuickTimeController.QTESmashData(2f, 0f, 10f, 5f, 1f, 1f, true, false, false));
+        spawner.OnSuccess = new UnityEngine.Events.UnityEvent();
+        spawner.OnSuccess.AddListener(() => heard.Add("success"));
+        spawner.OnFailure = new UnityEngine.Events.UnityEvent();
+        spawner.OnFailure.AddListener(() => heard.Add("failure"));
+        go.SetActive(true);
+        return spawner;
+    }
+
+    [Fact]
+    public void QuickTimeEventPassesOnItsButtonAndFailsOnAnotherOrWhenTimeRunsOut()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        var heard = new List<string>();
+        var spawner = Spawner(AutoQuickTimeEventSpawner.QTEType.Single, heard);
+
+        spawner.Spawn();
+        Tap(interact);
+        Host.Frames(3, 0.02f);
+        Assert.Equal(new[] { "success" }, heard);
+        Assert.False(textBox.IsInView);
+
+        spawner.Spawn();
+        Tap(run);
+        Host.Frames(3, 0.02f);
+        Assert.False(oswald.IsRunning);
+        spawner.Spawn();
+        Host.Frames(60, 0.02f);
+        Assert.Equal(new[] { "success", "failure", "failure" }, heard);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void SmashEventPassesOnceItsScoreIsHighEnoughBeforeItRunsOut()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        var heard = new List<string>();
+        var spawner = Spawner(AutoQuickTimeEventSpawner.QTEType.Smash, heard);
+
+        spawner.Spawn();
+        for (int i = 0; i < 3; i++)
+            Tap(interact);
+        Host.Frames(120, 0.02f);
+        Assert.Equal(new[] { "failure" }, heard);
+
+        spawner.Spawn();
+        for (int i = 0; i < 6 && heard.Count < 2; i++)
+            Tap(interact);
+        Host.Frames(3, 0.02f);
+        Assert.Equal(new[] { "failure", "success" }, heard);
         AssertNoErrors();
     }
 }
