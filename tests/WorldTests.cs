@@ -162,7 +162,7 @@ public class WorldTests : GameTest
         Set(animator, "actions", new List<CustomAnimator.AnimationAction>
         {
             Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
-            Action("default_talk", 4, false), Action("oswald_doorknobtransitionw", 4, false), Action("oswald_doorwalkinw", 4, true), Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
+            Action("default_talk", 4, false), Action("default_usingflashlight", 4, false), Action("oswald_doorknobtransitionw", 4, false), Action("oswald_doorwalkinw", 4, true), Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
         });
         var flashlightManager = go.AddComponent<FlashlightManager>();
         flashlightManager.Flashlight = Child(go, "Flashlight");
@@ -608,6 +608,31 @@ public class WorldTests : GameTest
             Tap(interact);
         Host.Frames(3, 0.02f);
         Assert.Equal(new[] { "failure", "success" }, heard);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheDarkRaisesInsanityEveryTenSecondsUntilTheFlashlightIsOn()
+    {
+        GameSave.Current.Insanity = 24f;
+        GameSave.Current.Battery = 100f;
+        StartNight();
+        Host.Frames(60, 0.1f);
+        Assert.Equal(InsanityLevels.NONE, BaseInsanitySystem.InsanityLevels);
+
+        LocationManager.SetLight("Kitchen", false);
+        Host.Frames(150, 0.1f);
+        Assert.Equal(26f, GameSave.Current.Insanity);
+        Assert.Equal(InsanityLevels.LOW, BaseInsanitySystem.InsanityLevels);
+
+        Tap(flashlight);
+        Host.Frames(10, 0.1f);
+        Assert.Equal(Oswald.FlashlightState.Equipped, oswald.CurrentFlaslightState);
+        Assert.True(oswald.Flashlight.activeSelf);
+        float battery = GameSave.Current.Battery;
+        Host.Frames(100, 0.1f);
+        Assert.Equal(26f, GameSave.Current.Insanity);
+        Assert.Equal(battery - 75f, GameSave.Current.Battery, 0);
         AssertNoErrors();
     }
 }
