@@ -208,6 +208,7 @@ public class WorldTests : GameTest
         managers.AddComponent<BatterySystem>();
         managers.AddComponent<DoorPersistenceManager>();
         Set(managers.AddComponent<RunToggleLoader>(), "toggleSettings", ScriptableObject.CreateInstance<RunToggleSettings>());
+        Set(managers.AddComponent<NoiseSystem>(), "chaseEffect", managers.AddComponent<ChaseEffectManager>());
         var quickTime = managers.AddComponent<QuickTimeController>();
         quickTime.OnQuickTimeStarted = new UnityEngine.Events.UnityEvent();
         quickTime.OnQuickTimeEnded = new UnityEngine.Events.UnityEvent();
@@ -633,6 +634,28 @@ public class WorldTests : GameTest
         Host.Frames(100, 0.1f);
         Assert.Equal(26f, GameSave.Current.Insanity);
         Assert.Equal(battery - 75f, GameSave.Current.Battery, 0);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void RunningFootstepsBuildUpNoiseThatFadesOnceOswaldStops()
+    {
+        StartNight();
+        Host.Frames(60, 0.1f);
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(20, 0.1f);
+        Assert.Equal(0f, NoiseSystem.Instance.NoiseLevel);
+
+        InputHost.Press(run);
+        Host.Frames(40, 0.1f);
+        InputHost.Release(move);
+        Host.Frame(0.1f);
+        float loud = NoiseSystem.Instance.NoiseLevel;
+        Assert.InRange(loud, 25f, 30f);
+        Host.Frames(5, 0.1f);
+        Assert.Equal(loud, NoiseSystem.Instance.NoiseLevel);
+        Host.Frames(25, 0.1f);
+        Assert.InRange(NoiseSystem.Instance.NoiseLevel, loud - 18f, loud - 15f);
         AssertNoErrors();
     }
 }
