@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Xunit;
 
@@ -41,6 +42,13 @@ public class WorldTests : GameTest
     {
         var row = new CustomAnimator.ActionDirection { direction = "E", frames = new Sprite[frames] };
         return new CustomAnimator.AnimationAction { name = name, framesPerSecond = fps, loop = loop, directions = { row } };
+    }
+
+    static UnityEvent Event(params UnityAction[] calls)
+    {
+        var e = new UnityEvent();
+        foreach (var call in calls) e.AddListener(call);
+        return e;
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -161,8 +169,9 @@ public class WorldTests : GameTest
         var animator = sprite.AddComponent<CustomAnimator>();
         Set(animator, "actions", new List<CustomAnimator.AnimationAction>
         {
-            Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
-            Action("default_talk", 4, false), Action("default_usingflashlight", 4, false), Action("oswald_doorknobtransitionw", 4, false), Action("oswald_doorwalkinw", 4, true), Action("default_tripandfall", 4, false), Action("default_standingup", 4, false),
+                Action("default_idle", 4, true), Action("default_walk", 8, true), Action("default_run", 6, true),
+            Action("default_talk", 4, false), Action("default_usingflashlight", 4, false), Action("default_tripandfall", 4, false),
+            Action("default_standingup", 4, false), Action("oswald_doorknobtransitionw", 4, false), Action("oswald_doorwalkinw", 4, true),
         });
         var flashlightManager = go.AddComponent<FlashlightManager>();
         flashlightManager.Flashlight = Child(go, "Flashlight");
@@ -180,8 +189,7 @@ public class WorldTests : GameTest
         Set(oswald, "moveSpeed", 1f);
         Set(oswald, "m_runScale", 2f);
         animator.onAnyActionOver.AddListener(oswald.OnActionOver);
-        animator.onSpecificActionOver["oswald_doorknobtransitionw"] = new UnityEngine.Events.UnityEvent();
-        animator.onSpecificActionOver["oswald_doorknobtransitionw"].AddListener(oswald.OnTurningDoorknobDone);
+        animator.onSpecificActionOver["oswald_doorknobtransitionw"] = Event(oswald.OnTurningDoorknobDone);
 
         var bonnieObject = new GameObject("SpringBonnie");
         bonnieObject.SetActive(false);
@@ -210,8 +218,8 @@ public class WorldTests : GameTest
         Set(managers.AddComponent<RunToggleLoader>(), "toggleSettings", ScriptableObject.CreateInstance<RunToggleSettings>());
         Set(managers.AddComponent<NoiseSystem>(), "chaseEffect", managers.AddComponent<ChaseEffectManager>());
         var quickTime = managers.AddComponent<QuickTimeController>();
-        quickTime.OnQuickTimeStarted = new UnityEngine.Events.UnityEvent();
-        quickTime.OnQuickTimeEnded = new UnityEngine.Events.UnityEvent();
+        quickTime.OnQuickTimeStarted = Event();
+        quickTime.OnQuickTimeEnded = Event();
         Set(managers.AddComponent<QTEModeLoader>(), "qteModeSettings", ScriptableObject.CreateInstance<QTEModeSettings>());
         controller = managers.AddComponent<OswaldController>();
         managers.AddComponent<OswaldControllerFallback>();
@@ -284,7 +292,7 @@ public class WorldTests : GameTest
     {
         go.transform.position = new Vector3(-1f, 0f, 0.5f);
         var fridge = go.AddComponent<InteractableCommon>();
-        TextBox.Message Line(string text) => new TextBox.Message { speaker = oswald, text = text, onPlayEvent = new UnityEngine.Events.UnityEvent() };
+        TextBox.Message Line(string text) => new TextBox.Message { speaker = oswald, text = text, onPlayEvent = new UnityEvent() };
         fridge.GetInteractions.Add(new Interaction
         {
             Conditions = { new Interaction.Condition { Requires = Interaction.Condition.Type.EventCompleted, Identifier = "FridgeChecked", Not = true } },
@@ -304,10 +312,8 @@ public class WorldTests : GameTest
         var trigger = interactable.gameObject.AddComponent<ProximityTrigger>();
         trigger.triggerDistance = 0.6f;
         Set(interactable, "proximityTrigger", trigger);
-        trigger.onTriggerEnter = new UnityEngine.Events.UnityEvent();
-        trigger.onTriggerEnter.AddListener(managed.InteractableInRange);
-        trigger.onTriggerExit = new UnityEngine.Events.UnityEvent();
-        trigger.onTriggerExit.AddListener(managed.InteractableOutOfRange);
+        trigger.onTriggerEnter = Event(managed.InteractableInRange);
+        trigger.onTriggerExit = Event(managed.InteractableOutOfRange);
     }
 
     // The kitchen's closet: Oswald is put away while he hides in it, and comes back when he climbs out.
@@ -321,12 +327,8 @@ public class WorldTests : GameTest
         closet.SpecialAnimationType = InteractableHidingSpot.SpecialAnimType.Events;
         closet.ExitPoint = Child(go, "Exit").transform;
         var utility = go.AddComponent<AIControllerUtility>();
-        closet.OnEnterEvent = new UnityEngine.Events.UnityEvent();
-        closet.OnEnterEvent.AddListener(utility.SetPlayerInactive);
-        closet.OnEnterEvent.AddListener(closet.SetEventDone);
-        closet.OnExitEvent = new UnityEngine.Events.UnityEvent();
-        closet.OnExitEvent.AddListener(utility.SetPlayerActive);
-        closet.OnExitEvent.AddListener(closet.SetEventDone);
+        closet.OnEnterEvent = Event(utility.SetPlayerInactive, closet.SetEventDone);
+        closet.OnExitEvent = Event(utility.SetPlayerActive, closet.SetEventDone);
         closet.GetInteractions.Add(new Interaction());
         InRange(closet);
     }
@@ -337,7 +339,7 @@ public class WorldTests : GameTest
         ShipNight();
         Host.SetScenes(BuildScene, "Main", "Transition", "OSH_NavMesh", "OSH_Kitchen", "OSH_Hallway");
         UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
-        Host.Frame(0.02f);
+        Host.Frames(61, 0.1f);
     }
 
     void AssertNoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
@@ -346,7 +348,6 @@ public class WorldTests : GameTest
     public void NightStartsWithOswaldAtTheSpawnPointOfItsFirstRoom()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
 
         AssertNoErrors();
         Assert.Equal("OSH_Night1", LocationManager.LoadedNightConfig.prefixData);
@@ -361,7 +362,6 @@ public class WorldTests : GameTest
     public void OswaldWalksWhereTheStickPointsRunsWhileRunIsHeldAndStopsWhenLetGo()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         Vector3 start = oswald.Position;
 
         InputHost.Press(move, new Vector2(-1f, 0f));
@@ -391,7 +391,6 @@ public class WorldTests : GameTest
     public void RunningIntoTheStickOverAndOverTripsOswaldWhoGetsUpAndWalksOn()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         InputHost.Press(run);
         for (int i = 0; i < 5 && !oswald.IsStumbling; i++)
         {
@@ -418,7 +417,6 @@ public class WorldTests : GameTest
     public void RunningInTheDarkTripsOswaldAtTheNightsChance()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         Random.InitState(7);
         InputHost.Press(run);
         InputHost.Press(move, new Vector2(-1f, 0f));
@@ -444,7 +442,6 @@ public class WorldTests : GameTest
     public void TalkingToTheFridgeShowsItsLinesThenGivesItsRewardsOnce()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         InputHost.Press(move, new Vector2(-1f, 0f));
         Host.Frames(35, 0.02f);
         InputHost.Release(move);
@@ -481,12 +478,10 @@ public class WorldTests : GameTest
     public void OswaldTriesALockedDoorThenGoesThroughItOnceUnlockedIntoTheLinkedDoorOfTheNextRoom()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         var door = Object.FindObjectOfType<InteractableDoor>();
         door.Lock();
         int locked = 0;
-        door.LockedEvent = new UnityEngine.Events.UnityEvent();
-        door.LockedEvent.AddListener(() => locked++);
+        door.LockedEvent = Event(() => locked++);
         InputHost.Press(move, new Vector2(1f, 0f));
         Host.Frames(70, 0.02f);
         InputHost.Release(move);
@@ -516,7 +511,6 @@ public class WorldTests : GameTest
     public void OswaldHidesInTheClosetOutOfReachAndClimbsOutWithInteract()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         InputHost.Press(move, new Vector2(1f, 0f));
         Host.Frames(25, 0.02f);
         InputHost.Release(move);
@@ -550,7 +544,7 @@ public class WorldTests : GameTest
         Set(quickTimeEvent, "AssetReference", actions);
         Set(quickTimeEvent, "m_graphicTest", Child(prefab, "Prompt").AddComponent<ConvertStringInputScript>());
         foreach (var e in new[] { "OnSuccess", "OnFailure", "OnPressed", "OnConsumed" })
-            Set(quickTimeEvent, e, new UnityEngine.Events.UnityEvent());
+            Set(quickTimeEvent, e, Event());
         var go = new GameObject("Spawner");
         go.SetActive(false);
         var spawner = go.AddComponent<AutoQuickTimeEventSpawner>();
@@ -558,10 +552,8 @@ public class WorldTests : GameTest
         Set(spawner, "m_prefab", quickTimeEvent);
         Set(spawner, "m_buttons", new[] { GameInput.KeyMap.Interact });
         Set(spawner, "m_smashData", new QuickTimeController.QTESmashData(2f, 0f, 10f, 5f, 1f, 1f, true, false, false));
-        spawner.OnSuccess = new UnityEngine.Events.UnityEvent();
-        spawner.OnSuccess.AddListener(() => heard.Add("success"));
-        spawner.OnFailure = new UnityEngine.Events.UnityEvent();
-        spawner.OnFailure.AddListener(() => heard.Add("failure"));
+        spawner.OnSuccess = Event(() => heard.Add("success"));
+        spawner.OnFailure = Event(() => heard.Add("failure"));
         go.SetActive(true);
         return spawner;
     }
@@ -570,7 +562,6 @@ public class WorldTests : GameTest
     public void QuickTimeEventPassesOnItsButtonAndFailsOnAnotherOrWhenTimeRunsOut()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         var heard = new List<string>();
         var spawner = Spawner(AutoQuickTimeEventSpawner.QTEType.Single, heard);
 
@@ -594,7 +585,6 @@ public class WorldTests : GameTest
     public void SmashEventPassesOnceItsScoreIsHighEnoughBeforeItRunsOut()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         var heard = new List<string>();
         var spawner = Spawner(AutoQuickTimeEventSpawner.QTEType.Smash, heard);
 
@@ -618,7 +608,6 @@ public class WorldTests : GameTest
         GameSave.Current.Insanity = 24f;
         GameSave.Current.Battery = 100f;
         StartNight();
-        Host.Frames(60, 0.1f);
         Assert.Equal(InsanityLevels.NONE, BaseInsanitySystem.InsanityLevels);
 
         LocationManager.SetLight("Kitchen", false);
@@ -641,7 +630,6 @@ public class WorldTests : GameTest
     public void RunningFootstepsBuildUpNoiseThatFadesOnceOswaldStops()
     {
         StartNight();
-        Host.Frames(60, 0.1f);
         InputHost.Press(move, new Vector2(-1f, 0f));
         Host.Frames(20, 0.1f);
         Assert.Equal(0f, NoiseSystem.Instance.NoiseLevel);
