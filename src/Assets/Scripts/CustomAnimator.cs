@@ -48,6 +48,7 @@ public class CustomAnimator : MonoBehaviour
     bool? loopOverride;
     AbsoluteDirection facing;
     bool initialized;
+    int actionsSet;
 
     public float Speed { get; set; } = 1f;
     public bool IsPlaying { get; set; } = true;
@@ -117,6 +118,7 @@ public class CustomAnimator : MonoBehaviour
     {
         Initialize();
         action = newAction;
+        actionsSet++;
         loopOverride = null;
         elapsed = 0f;
         frame = PlayInReverse ? Mathf.Max(CurrentFrameCount - 1, 0) : 0;
@@ -212,10 +214,11 @@ public class CustomAnimator : MonoBehaviour
     // again, or the animator stops.
     void ActionOver(string finished, int count)
     {
+        int set = actionsSet;
         onAnyActionOver?.Invoke(finished);
         if (onSpecificActionOver.TryGetValue(finished, out UnityEvent over))
             over?.Invoke();
-        if (Action != finished || !IsPlaying)
+        if (actionsSet != set || !IsPlaying)
             return;
         if (ActionQueue.Count > 0)
         {
