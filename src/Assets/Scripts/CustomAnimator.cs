@@ -48,6 +48,7 @@ public class CustomAnimator : MonoBehaviour
     bool? loopOverride;
     AbsoluteDirection facing;
     bool initialized;
+    int actionsSet;
 
     public float Speed { get; set; } = 1f;
     public bool IsPlaying { get; set; } = true;
@@ -117,6 +118,7 @@ public class CustomAnimator : MonoBehaviour
     {
         Initialize();
         action = newAction;
+        actionsSet++;
         loopOverride = null;
         elapsed = 0f;
         frame = PlayInReverse ? Mathf.Max(CurrentFrameCount - 1, 0) : 0;
@@ -200,30 +202,36 @@ public class CustomAnimator : MonoBehaviour
                 frame = next;
                 UpdateSprite();
             }
-            else if (Loops)
-            {
-                frame = PlayInReverse ? count - 1 : 0;
-                UpdateSprite();
-            }
             else
             {
-                ActionOver(animation.name);
+                ActionOver(animation.name, count);
             }
         }
     }
 
-    // The action has shown its last frame: its end events run, then the next queued action plays, or the animator stops.
-    void ActionOver(string finished)
+    // The action has shown its last frame (a looping one, each time round): its end events run; unless a listener
+    // played another action or held this one (IsPlaying off), the next queued action plays, or a looping one starts
+    // again, or the animator stops.
+    void ActionOver(string finished, int count)
     {
-        IsPlaying = false;
+        int set = actionsSet;
         onAnyActionOver?.Invoke(finished);
         if (onSpecificActionOver.TryGetValue(finished, out UnityEvent over))
             over?.Invoke();
-        if (!IsPlaying && ActionQueue.Count > 0)
+        if (actionsSet != set || !IsPlaying)
+            return;
+        if (ActionQueue.Count > 0)
         {
             (string next, AbsoluteDirection? direction) = ActionQueue.Dequeue();
             if (direction.HasValue) SetAction(next, direction.Value);
             else SetAction(next);
         }
+        else if (Loops)
+        {
+            frame = PlayInReverse ? count - 1 : 0;
+            UpdateSprite();
+        }
+        else
+            IsPlaying = false;
     }
 }
