@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+
+// The story minigames: each starts, takes the player's input through GameInput, plays its rule and ends in a win
+// or a loss that it hands on.
+public class StoryMinigameTests : GameTest
+{
+    readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
+
+    // The game's input dispatcher over an actions asset with the named actions (Move is a 2D value).
+    void MakeInput(params string[] names)
+    {
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = asset.AddActionMap("Player");
+        foreach (string name in names)
+            actions[name] = map.AddAction(name, name == "Move" ? InputActionType.Value : InputActionType.Button);
+        var go = new GameObject("GameInput");
+        go.AddComponent<PlayerInput>().actions = asset;
+        go.AddComponent<GameInput>();
+    }
+
+    void Press(string name, object value = null) => InputHost.Press(actions[name], value);
+    void Release(string name) => InputHost.Release(actions[name]);
+
+    // Scene objects are built inactive, given their fields, then woken as the scene loads.
+    static GameObject Inactive(string name, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static T Body<T>(string name, Vector3 at, string tag, bool trigger) where T : Component
+    {
+        var go = Inactive(name);
+        go.tag = tag;
+        go.transform.position = at;
+        go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(0.5f, 0.5f);
+        box.isTrigger = trigger;
+        return go.AddComponent<T>();
+    }
+
+    // Save Them: a 6 x 3 grid, the player at its left end, a child two cells on, the enemy at the far end.
+    SaveThem_MiniGame MakeSaveThem(int scoreNeeded, out GameObject child, out UnityEvent success, out UnityEvent failure, params Vector2Int[] walls)
+    {
+        MakeInput("Move", "Select", "Interact", "Pause", "Cancel");
+        var root = Inactive("SaveThem");
+        Inactive("Music", root.transform).AddComponent<PauseResume>().gameObject.SetActive(true);
+        var game = root.AddComponent<SaveThem_MiniGame>();
+        var origin = new GameObject("GridOrigin");
+        var player = Body<SpriteRenderer>("Player", new Vector3(0.5f, 0.5f), "Player", false);
+        var childMove = Body<GridPathfindingMovement>("Child", new Vector3(2.5f, 0.5f), "Child", true);
+        var saveChild = childMove.gameObject.AddComponent<SaveThem_Child>();
+        Set(saveChild, "manager", game);
+        Set(saveChild, "movement", childMove);
+        var enemy = Body<GridPathfindingMovement>("Enemy", new Vector3(5.5f, 2.5f), "Enemy", true);
+        Set(enemy.gameObject.AddComponent<SaveThem_Enemy>(), "manager", game);
+        Set(enemy.GetComponent<SaveThem_Enemy>(), "childTag", "Child");
+        var bar = new GameObject("AttackBar").AddComponent<Image>();
+        bar.transform.SetParent(new GameObject("AttackTimer").transform, false);
+        var endscreen = Inactive("Endscreen").AddComponent<MinigameEndscreenControl>();
+        Set(endscreen, "MyCanvasGroup", endscreen.gameObject.AddComponent<CanvasGroup>());
+        Set(endscreen, "MinigameManager", game);
+        success = new UnityEvent();
+        failure = new UnityEvent();
+        Set(game, "EndscreenControl", endscreen);
+        Set(game, "_GridWidth", 6);
+        Set(game, "_GridHeight", 3);
+        Set(game, "_GridCellSize", 1f);
+        Set(game, "_GridOrigin", origin);
+        Set(game, "_Player", player.transform);
+        Set(game, "_PlayerRb", player.GetComponent<Rigidbody2D>());
+        Set(game, "_PlayerSprite", player);
+        Set(game, "_MoveSpeed", 200f);
+        Set(game, "_ScoreNeeded", scoreNeeded);
+        Set(game, "_Enemy", enemy);
+        Set(game, "_AttackTimerBar", bar);
+        Set(game, "_TimeToKill", 1f);
+        Set(game, "_TotalChildren", 1);
+        Set(game, "_GameOverPanel", new GameObject("GameOver").AddComponent<CanvasGroup>());
+        Set(game, "_SuccessPanel", new GameObject("Success").AddComponent<CanvasGroup>());
+        Set(game, "_Footer", new GameObject("Footer").AddComponent<CanvasGroup>());
+        Set(game, "_SuccessText", new GameObject("SuccessText").AddComponent<TextMeshProUGUI>());
+        Set(game, "_FailureText", new GameObject("FailureText").AddComponent<TextMeshProUGUI>());
+        Set(game, "_SuccessMessage", "Saved");
+        Set(game, "_FailureMessage", "Lost");
+        Set(game, "_StopMusic", Inactive("StopMusic"));
+        Set(game, "_GameSuccess_Event", success);
+        Set(game, "_GameOver_Event", failure);
+        Set(game, "controlsUI", Inactive("Controls"));
+        var cells = new List<Grid_Cell>();
+        foreach (var wall in walls)
+        {
+            var cell = new GameObject("Cell").AddComponent<Grid_Cell>();
+            cell.SetCell(wall.x, wall.y);
+            cell.ChangeCellType(GridCellType.Wall);
+            cells.Add(cell);
+        }
+        Set(game, "_Cells", cells);
+        root.SetActive(true);
+        player.gameObject.SetActive(true);
+        childMove.gameObject.SetActive(true);
+        enemy.gameObject.SetActive(true);
+        child = childMove.gameObject;
+        return game;
+    }
+
+    [Fact]
+    public void SaveThemIsWonByLeadingTheChildOut()
+    {
+        // A full wall of cells shuts the enemy in: it finds no path and stays where it is.
+        var walls = new[] { new Vector2Int(4, 0), new Vector2Int(4, 1), new Vector2Int(4, 2) };
+        var game = MakeSaveThem(1, out var child, out var success, out _, walls);
+        int won = 0;
+        success.AddListener(() => won++);
+        Host.Frames(90, 1f / 60);
+        Assert.Equal(BaseMinigame.MiniGameState.NotActive, game.gameState);
+
+        Press("Select");
+        Release("Select");
+        Assert.Equal(BaseMinigame.MiniGameState.Active, game.gameState);
+
+        Press("Move", Vector2.right);
+        Host.Frames(30, 1f / 60);
+        Release("Move");
+        Assert.True(child.GetComponent<SaveThem_Child>().HasBeenPickedup);
+        Assert.Equal(1, (int)Get(game, "_Score"));
+        Assert.Equal(new Vector3(5.5f, 2.5f), ((GridPathfindingMovement)Get(game, "_Enemy")).transform.position);
+
+        game.ExitArea();
+        Host.Frames(5, 1f / 60);
+        Assert.Equal(BaseMinigame.MiniGameState.Success, game.gameState);
+        Assert.Equal(1, won);
+        Assert.True(BaseMinigame.getHasWon());
+    }
+
+    [Fact]
+    public void SaveThemIsLostWhenTheEnemyGoesAroundTheWallAndTakesTheChild()
+    {
+        var walls = new[] { new Vector2Int(4, 0), new Vector2Int(4, 1) };
+        var game = MakeSaveThem(1, out var child, out var success, out var failure, walls);
+        int lost = 0, won = 0;
+        failure.AddListener(() => lost++);
+        success.AddListener(() => won++);
+        Host.Frames(90, 1f / 60);
+        Press("Select");
+        Press("Move", Vector2.right);
+        Host.Frames(30, 1f / 60);
+        Release("Move");
+        Assert.True(child.GetComponent<SaveThem_Child>().HasBeenPickedup);
+
+        var enemy = ((GridPathfindingMovement)Get(game, "_Enemy")).transform;
+        float highest = 0f;
+        for (int i = 0; i < 300 && game.gameState == BaseMinigame.MiniGameState.Active; i++)
+        {
+            Host.Frame(1f / 60);
+            highest = Mathf.Max(highest, enemy.position.y);
+            Assert.False(enemy.position.x > 4f && enemy.position.x < 5f && enemy.position.y < 2f, "the enemy walked into a wall");
+        }
+
+        Assert.True(highest > 2f);
+        Assert.Equal(BaseMinigame.MiniGameState.Failure, game.gameState);
+        Host.Frames(2, 1f / 60);
+        Assert.True(child == null);
+        Assert.Equal(0, (int)Get(game, "_Score"));
+        Assert.Equal((1, 0), (lost, won));
+        Assert.False(BaseMinigame.getHasWon());
+    }
+}
