@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using EkgMinigame;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -11,6 +14,23 @@ using Xunit;
 public class StoryMinigameTests : GameTest
 {
     readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
+    Action<WaveType, CurrentWaveType> onEnter, onExit;
+
+    public override void Dispose()
+    {
+        CurrentWaveType.OnEnter -= onEnter;
+        CurrentWaveType.OnExit -= onExit;
+        base.Dispose();
+    }
+
+    // A value of a type that the scene holds serialized, its fields given by name.
+    static object Serialized(Type type, params (string field, object value)[] fields)
+    {
+        object value = Activator.CreateInstance(type, true);
+        foreach (var (field, v) in fields)
+            type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, v);
+        return value;
+    }
 
     // The game's input dispatcher over an actions asset with the named actions (Move is a 2D value).
     void MakeInput(params string[] names)
@@ -27,12 +47,12 @@ public class StoryMinigameTests : GameTest
     void Press(string name, object value = null) => InputHost.Press(actions[name], value);
     void Release(string name) => InputHost.Release(actions[name]);
 
-    // Scene objects are built inactive, given their fields, then woken as the scene loads.
+    // Scene objects are built under an inactive root, given their fields, then woken as the scene loads.
     static GameObject Inactive(string name, Transform parent = null)
     {
         var go = new GameObject(name);
-        go.SetActive(false);
         if (parent) go.transform.SetParent(parent, false);
+        else go.SetActive(false);
         return go;
     }
 
@@ -53,7 +73,7 @@ public class StoryMinigameTests : GameTest
     {
         MakeInput("Move", "Select", "Interact", "Pause", "Cancel");
         var root = Inactive("SaveThem");
-        Inactive("Music", root.transform).AddComponent<PauseResume>().gameObject.SetActive(true);
+        Inactive("Music", root.transform).AddComponent<PauseResume>();
         var game = root.AddComponent<SaveThem_MiniGame>();
         var origin = new GameObject("GridOrigin");
         var player = Body<SpriteRenderer>("Player", new Vector3(0.5f, 0.5f), "Player", false);
@@ -173,5 +193,141 @@ public class StoryMinigameTests : GameTest
         Assert.Equal(0, (int)Get(game, "_Score"));
         Assert.Equal((1, 0), (lost, won));
         Assert.False(BaseMinigame.getHasWon());
+    }
+
+    // The vent hiding game: a heart monitor whose wave scrolls past the heart at 100 units a second, a 50-wide
+    // bend (peak or valley) after each 50-wide flat; Bonnie passes once; two mistakes are allowed.
+    void MakeVentGame(out VentHidingMinigame vent, out GoalManager goal, out HidingGameTiming timing, out WaveManager waves, out UnityEvent won, out UnityEvent lost)
+    {
+        MakeInput("Move");
+        WaveBitSettings Bit(string name, WaveType? bend)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.position = new Vector3(10000f, 0f);
+            var bit = go.AddComponent<WaveBitSettings>();
+            Set(bit, "DefaultPoints", new[] { new Vector2(0f, 0f), new Vector2(25f, 1f), new Vector2(50f, 0f) });
+            bit.LineRenderer = go.AddComponent<UnityEngine.UI.Extensions.UILineRenderer>();
+            bit.MyTransform = (RectTransform)go.transform;
+            bit.Movement = go.AddComponent<WaveMover>();
+            Set(bit.Movement, "Bit", bit);
+            if (bend.HasValue)
+            {
+                bit.BendType = Set(go.AddComponent<CurrentWaveType>(), "m_type", bend.Value);
+                var box = go.AddComponent<BoxCollider2D>();
+                box.isTrigger = true;
+                box.offset = new Vector2(25f, 0f);
+                box.size = new Vector2(50f, 1000f);
+            }
+            return bit;
+        }
+
+        var root = Inactive("VentGame");
+        var spawner = Inactive("Wave", root.transform).AddComponent<WaveSpawner>();
+        spawner.PeaksParent = Inactive("Peaks", spawner.transform);
+        spawner.ValleysParent = Inactive("Valleys", spawner.transform);
+        Set(spawner, "FlatPrefab", Bit("Flat", null));
+        Set(spawner, "PeakPrefab", Bit("Peak", WaveType.PEAK));
+        Set(spawner, "ValleyPrefab", Bit("Valley", WaveType.VALLEY));
+        waves = spawner.gameObject.AddComponent<WaveManager>();
+        waves.Spawner = spawner;
+
+        var heart = Inactive("Heart", root.transform);
+        heart.tag = "Player";
+        heart.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        heart.AddComponent<BoxCollider2D>().size = new Vector2(10f, 10f);
+        var move = heart.AddComponent<DiscreteHeartMovement>();
+        var feedback = Inactive("Feedback", root.transform).AddComponent<FeedbackEffects>();
+        Set(feedback, "Manager", waves);
+        Set(feedback, "HeartRenderer", feedback.gameObject.AddComponent<Image>());
+        Set(feedback, "HeartHealthSprites", new[] { new Sprite { name = "whole" }, new Sprite { name = "cracked" }, new Sprite { name = "broken" } });
+        Set(feedback, "HeartbeatSfx", feedback.gameObject.AddComponent<AudioSource>());
+        Set(move, "Graphics", feedback);
+        Set(move, "WaveManager", waves);
+
+        vent = Inactive("Mechanic", root.transform).AddComponent<VentHidingMinigame>();
+        goal = vent.gameObject.AddComponent<GoalManager>();
+        Set(goal, "HeartMove", move);
+        Set(goal, "Graphics", feedback);
+        Set(goal, "VentGameManager", vent);
+        var levels = Array.CreateInstance(typeof(VentHidingMinigame).GetNestedType("DifficultySettings", BindingFlags.NonPublic), 3);
+        for (int i = 0; i < 3; i++)
+            levels.SetValue(Serialized(levels.GetType().GetElementType(), ("MaxMistakes", 2), ("MaxWaveSpeed", 200f),
+                ("StartingWaveSpeed", 100f), ("flatWaveLengthFactor", 1f), ("NumberIterationsRange", new IntRange(1, 1))), i);
+        Set(vent, "DifficultyLevels", levels);
+        Set(vent, "HeartMovement", move);
+        Set(vent, "Goal", goal);
+        Set(vent, "Feedback", feedback);
+        Set(vent, "WaveControl", waves);
+        Set(vent, "GameObjectsUsed", new List<GameObject>());
+        Set(vent, "ComponentsUsed", new List<MonoBehaviour>());
+
+        timing = Inactive("Timing", root.transform).AddComponent<HidingGameTiming>();
+        var bonnie = timing.gameObject.AddComponent<AlternatingAnimation>();
+        Set(bonnie, "_leftAnimation", Inactive("BonnieLeft"));
+        Set(bonnie, "_rightAnimation", Inactive("BonnieRight"));
+        Set(bonnie, "VfxPlayers", new VFXPlayer[0]);
+        Set(timing, "Animations", bonnie);
+        Set(timing, "GameMechanic", vent);
+        Set(timing, "Speeds", Serialized(typeof(HidingGameTiming.PossibleSpeeds), ("Options", new HidingGameTiming.PossibleSpeeds.SpeedChance[0])));
+        Set(vent, "Timing", timing);
+
+        var house = root.AddComponent<HidingGameHousekeeping>();
+        house.OnMinigameStart = new UnityEvent();
+        house.OnMinigameFailed = lost = new UnityEvent();
+        house.OnMinigameWin = won = new UnityEvent();
+        Set(house, "HideMechanic", vent);
+        Set(house, "AnimationTiming", timing);
+        Set(timing, "GameController", house);
+        root.SetActive(true);
+    }
+
+    [Fact]
+    public void VentHeartMonitorIsWonByFollowingEveryBend()
+    {
+        MakeVentGame(out var vent, out var goal, out var timing, out var waves, out var won, out var lost);
+        int bends = 0, wins = 0, losses = 0;
+        won.AddListener(() => wins++);
+        lost.AddListener(() => losses++);
+        CurrentWaveType.OnEnter += onEnter = (type, wave) => { bends++; Press("Move", type == WaveType.PEAK ? Vector2.up : Vector2.down); };
+        CurrentWaveType.OnExit += onExit = (type, wave) => Release("Move");
+
+        Host.Frames(300, 1f / 60);
+        Assert.True(timing.IsBonnieOnScreen);
+        timing.OnAnimationEnd();
+        Host.Frames(120, 1f / 60);
+
+        Assert.True(bends >= 4);
+        Assert.Equal((1, 0), (wins, losses));
+        Assert.Equal(0, (int)Get(goal, "currentMistakes"));
+        Assert.Equal(100f, waves.scrollSpeed);
+        Assert.False(vent.HasFailed);
+    }
+
+    [Fact]
+    public void VentHeartMonitorCountsOneMistakePerWrongBendAfterTheGraceAndFailsPastTheLimit()
+    {
+        MakeVentGame(out var vent, out var goal, out _, out var waves, out var won, out var lost);
+        int wins = 0, losses = 0;
+        won.AddListener(() => wins++);
+        lost.AddListener(() => losses++);
+        CurrentWaveType bend = null;
+        var mistakes = new List<CurrentWaveType>();
+        Set(goal, "onMistake", new UnityEvent());
+        ((UnityEvent)Get(goal, "onMistake")).AddListener(() => mistakes.Add(bend));
+        CurrentWaveType.OnEnter += onEnter = (type, wave) => { bend = wave; Press("Move", type == WaveType.PEAK ? Vector2.down : Vector2.up); };
+        CurrentWaveType.OnExit += onExit = (type, wave) => Release("Move");
+
+        Host.Frames(170, 1f / 60);
+        Assert.NotNull(bend);
+        Assert.Empty(mistakes);
+        for (int i = 0; i < 600 && losses == 0; i++)
+            Host.Frame(1f / 60);
+
+        Assert.True(vent.HasFailed);
+        Assert.Equal((0, 1), (wins, losses));
+        Assert.Equal(3, mistakes.Count);
+        Assert.Equal(3, new HashSet<CurrentWaveType>(mistakes).Count);
+        Assert.Equal(130f, waves.scrollSpeed);
+        Assert.Equal("broken", ((Image)Get(Get(goal, "Graphics"), "HeartRenderer")).sprite.name);
     }
 }
