@@ -16,8 +16,13 @@ public class StoryMinigameTests : GameTest
     readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
     Action<WaveType, CurrentWaveType> onEnter, onExit;
 
+    // The same draws each run: the minigames' random choices (bend kinds, heart colours, orders) repeat.
+    public StoryMinigameTests() => UnityEngine.Random.InitState(SEED);
+    const int SEED = 1;
+
     public override void Dispose()
     {
+        GameLoader.GameSaves.Clear();
         CurrentWaveType.OnEnter -= onEnter;
         CurrentWaveType.OnExit -= onExit;
         base.Dispose();
@@ -42,6 +47,12 @@ public class StoryMinigameTests : GameTest
         var go = new GameObject("GameInput");
         go.AddComponent<PlayerInput>().actions = asset;
         go.AddComponent<GameInput>();
+    }
+
+    static GameSave NewSave()
+    {
+        GameLoader.CurrentSaveSlot = 1;
+        return GameLoader.GameSaves[1] = new GameSave("test");
     }
 
     void Press(string name, object value = null) => InputHost.Press(actions[name], value);
@@ -329,5 +340,105 @@ public class StoryMinigameTests : GameTest
         Assert.Equal(3, new HashSet<CurrentWaveType>(mistakes).Count);
         Assert.Equal(130f, waves.scrollSpeed);
         Assert.Equal("broken", ((Image)Get(Get(goal, "Graphics"), "HeartRenderer")).sprite.name);
+    }
+
+    // The heartbeat hiding game: white and black hearts fly 300 units to the catcher; south catches the first heart
+    // in range, three white hearts in four. The game lasts 6 seconds and allows two misses; a hiding-spot utility takes its result.
+    HeartbeatMinigameScript MakeHeartbeatGame(out HeartCatcher catcher, out UnityEvent spotSafe, out UnityEvent spotFound)
+    {
+        MakeInput("MinigameRSouth");
+        var sounds = ScriptableObject.CreateInstance<AudioClipCollectionScript>();
+        var clips = new List<AudioClipInfo>();
+        foreach (string pace in new[] { "Fast", "Normal", "Calm" })
+            clips.Add(new AudioClipInfo { Name = $"Heartbeat ({pace})", Clips = new[] { new AudioClipWeightWrapper(new AudioClip { name = pace, length = 1f }) } });
+        Set(sounds, "AudioClips", clips);
+        Set(ScriptableObject.CreateInstance<SoundDatabaseDataScript>(), "HidingMinigameSoundCollection", sounds);
+
+        var root = Inactive("HeartbeatGame");
+        var game = root.AddComponent<HeartbeatMinigameScript>();
+        catcher = Inactive("Catcher", root.transform).AddComponent<HeartCatcher>();
+        var holder = Inactive("Hearts", root.transform).transform;
+        var composer = Inactive("Composer", root.transform).AddComponent<HeartbeatComposer>();
+        var generator = Inactive("Generator", root.transform).AddComponent<HeartGenerator>();
+        generator.transform.position = new Vector3(-300f, 0f);
+        var white = new GameObject("WhiteHeart").AddComponent<Heart>();
+        var black = new GameObject("BlackHeart").AddComponent<Heart>();
+        black.isBadHeart = true;
+        Set(generator, "AssignedCatcher", catcher);
+        Set(generator, "HeartPrefabs", new[] { new HeartGenerator.HeartSpawnInfo { Prefab = white.gameObject, Chance = 3f }, new HeartGenerator.HeartSpawnInfo { Prefab = black.gameObject, Chance = 1f } });
+        Set(generator, "Spawn", generator.transform);
+        Set(generator, "HeartContainer", holder);
+        Set(generator, "HeartSpeed", 100f);
+        composer.HeartFactories = new[] { generator };
+
+        game.Duration = new LazyMagic.LazyClasses.Timer(6f);
+        game.OnMinigameStart = new UnityEvent();
+        game.OnMinigameStart.AddListener(composer.StartComposing);
+        game.OnMinigameWin = new UnityEvent();
+        game.OnMinigameFailed = new UnityEvent();
+        game.OnMinigameEnded = new UnityEvent();
+        game.OnButtonSouthEvent = new UnityEvent();
+        game.OnButtonSouthEvent.AddListener(catcher.CaptureFirstHeart);
+        var camera = new GameObject("Camera").AddComponent<Camera>();
+        var fade = Inactive("Fade", root.transform).AddComponent<BackgroundFade>();
+        Set(fade, "image", fade.gameObject.AddComponent<RawImage>());
+        Set(game, "Composer", composer);
+        Set(game, "HeartHolder", holder);
+        Set(game, "PassiveHeartSound", new MixedAudioClip());
+        Set(game, "currentCamera", camera);
+        Set(game, "cameraShake", root.AddComponent<CameraShake>());
+        Set(game, "backgroundFade", fade);
+
+        var spot = new GameObject("HidingSpot").AddComponent<HidingMinigameUtility>();
+        Set(spot, "OnSuccessEvent", spotSafe = new UnityEvent());
+        Set(spot, "OnFailureEvent", spotFound = new UnityEvent());
+        root.SetActive(true);
+        spot.HookListener();
+        game.StartMinigame();
+        return game;
+    }
+
+    [Fact]
+    public void HeartbeatHidingIsWonByCatchingOnlyTheWhiteHearts()
+    {
+        var save = NewSave();
+        var game = MakeHeartbeatGame(out var catcher, out var safe, out var found);
+        int wins = 0, losses = 0, catches = 0;
+        safe.AddListener(() => wins++);
+        found.AddListener(() => losses++);
+        for (int i = 0; i < 480; i++)
+        {
+            Host.Frame(1f / 60);
+            if (catcher.HeartsInRange.Count > 0 && catcher.HeartsInRange[0] is Heart first && !first.isBadHeart && first.withinCatcherRange)
+            {
+                catches++;
+                Press("MinigameRSouth");
+                Release("MinigameRSouth");
+            }
+        }
+
+        Assert.True(catches > 0);
+        Assert.Equal(0, game.TotalMisses);
+        Assert.Equal((1, 0), (wins, losses));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, save.TasksCompleted);
+        Assert.False(game.IsHeartbeatMinigameActive());
+    }
+
+    [Fact]
+    public void HeartbeatHidingIsLostAtTheSecondMissedHeartBeforeTheTimeIsUp()
+    {
+        var save = NewSave();
+        var game = MakeHeartbeatGame(out var catcher, out var safe, out var found);
+        int wins = 0, losses = 0;
+        safe.AddListener(() => wins++);
+        found.AddListener(() => losses++);
+        for (int i = 0; i < 480 && losses == 0; i++)
+            Host.Frame(1f / 60);
+
+        Assert.Equal((0, 1), (wins, losses));
+        Assert.Equal(2, game.TotalMisses);
+        Assert.True(game.Duration.elapsedSeconds < 6f);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, save.EventsCompleted);
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, save.TasksCompleted);
     }
 }
