@@ -55,6 +55,27 @@ public class StoryMinigameTests : GameTest
         return GameLoader.GameSaves[1] = new GameSave("test");
     }
 
+    // The essentials every level holds: the pause menu, and the scene fader that takes a finished minigame on to
+    // the next scene (the build's scenes are the ones named).
+    void MakeSceneEssentials(params string[] scenes)
+    {
+        Host.SetScenes(null, scenes);
+        var essentials = Inactive("SceneEssentials");
+        var pause = Inactive("PauseMenu");
+        pause.AddComponent<Animator>();
+        var menu = pause.AddComponent<PauseMenu>();
+        Set(menu, "_PausePanel", new PauseMenu.PausePanelData { panel = Inactive("PausePanel") });
+        var tab = Inactive("InventoryTab", pause.transform);
+        tab.AddComponent<ButtonPointerEvent>();
+        Set(menu, "inventoryTabButton", tab.AddComponent<Button>());
+        var fader = Inactive("SceneFader", essentials.transform).AddComponent<SceneFader>();
+        Set(fader, "maskTransform", new GameObject("Mask", typeof(RectTransform), typeof(Image)).transform);
+        pause.SetActive(true);
+        essentials.SetActive(true);
+    }
+
+    static bool IsLoaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
+
     void Press(string name, object value = null) => InputHost.Press(actions[name], value);
     void Release(string name) => InputHost.Release(actions[name]);
 
@@ -213,8 +234,7 @@ public class StoryMinigameTests : GameTest
         MakeInput("Move");
         WaveBitSettings Bit(string name, WaveType? bend)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.position = new Vector3(10000f, 0f);
+            var go = Host.Prefab(name, typeof(RectTransform));
             var bit = go.AddComponent<WaveBitSettings>();
             Set(bit, "DefaultPoints", new[] { new Vector2(0f, 0f), new Vector2(25f, 1f), new Vector2(50f, 0f) });
             bit.LineRenderer = go.AddComponent<UnityEngine.UI.Extensions.UILineRenderer>();
@@ -361,8 +381,8 @@ public class StoryMinigameTests : GameTest
         var composer = Inactive("Composer", root.transform).AddComponent<HeartbeatComposer>();
         var generator = Inactive("Generator", root.transform).AddComponent<HeartGenerator>();
         generator.transform.position = new Vector3(-300f, 0f);
-        var white = new GameObject("WhiteHeart").AddComponent<Heart>();
-        var black = new GameObject("BlackHeart").AddComponent<Heart>();
+        var white = Host.Prefab("WhiteHeart", typeof(Heart)).GetComponent<Heart>();
+        var black = Host.Prefab("BlackHeart", typeof(Heart)).GetComponent<Heart>();
         black.isBadHeart = true;
         Set(generator, "AssignedCatcher", catcher);
         Set(generator, "HeartPrefabs", new[] { new HeartGenerator.HeartSpawnInfo { Prefab = white.gameObject, Chance = 3f }, new HeartGenerator.HeartSpawnInfo { Prefab = black.gameObject, Chance = 1f } });
@@ -440,5 +460,94 @@ public class StoryMinigameTests : GameTest
         Assert.True(game.Duration.elapsedSeconds < 6f);
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, save.EventsCompleted);
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, save.TasksCompleted);
+    }
+
+    // Atari Starvation: the grey girl has 10 seconds of food; a key two units to her right ends the level.
+    StarvationMain MakeStarvation(out TargetProximityTrigger food, out TargetProximityTrigger mob)
+    {
+        NewSave();
+        MakeSceneEssentials("StarvationWin", "StarvationLose");
+        MakeInput("Move");
+        SingletonSO<AtariStarvationSettingScriptable>.Instance.StartingLifePoints = 10f;
+        SingletonSO<AtariStarvationSettingScriptable>.Instance.MaxLifePoints = 20f;
+        var root = Inactive("Starvation");
+        var game = root.AddComponent<StarvationMain>();
+        var girl = Inactive("GreyGirl", root.transform);
+        girl.AddComponent<Rigidbody>().useGravity = false;
+        girl.AddComponent<CustomAnimator>();
+        Set(game, "GreyGirlObject", girl);
+        Set(game, "FoodLabel", girl.AddComponent<TextMeshProUGUI>());
+        Set(game, "StrFood", "Food");
+        Set(game, "LevelHolder", Inactive("Level", root.transform));
+        Set(game, "CinematicWin", "StarvationWin");
+        Set(game, "CinematicLose", "StarvationLose");
+        Set(game, "GreyGirlIdleAnim", "Idle");
+        Set(game, "GreyGirlMoveAnim", "Walk");
+
+        TargetProximityTrigger Pickup(string name, Vector3 at, UnityAction onEnter, UnityAction onExit = null)
+        {
+            var trigger = Inactive(name, root.transform).AddComponent<TargetProximityTrigger>();
+            trigger.transform.position = at;
+            trigger.MaxDistance = 0.5f;
+            trigger.onTriggerEnter = new UnityEvent();
+            trigger.onTriggerEnter.AddListener(onEnter);
+            trigger.onTriggerExit = new UnityEvent();
+            if (onExit != null) trigger.onTriggerExit.AddListener(onExit);
+            return trigger;
+        }
+        StarvationKey key = null;
+        StarvationFood meal = null;
+        var keyTrigger = Pickup("Key", new Vector3(2f, 0f), () => key.OnPickup());
+        Set(key = keyTrigger.gameObject.AddComponent<StarvationKey>(), "PickupProximity", keyTrigger);
+        food = Pickup("Food", new Vector3(0f, 0f, 5f), () => meal.OnPickup());
+        Set(meal = food.gameObject.AddComponent<StarvationFood>(), "PickupProximity", food);
+        var agent = Inactive("Mob", root.transform).AddComponent<UnityEngine.AI.NavMeshAgent>();
+        var starvationMob = agent.gameObject.AddComponent<StarvationMob>();
+        mob = Pickup("Laugh", new Vector3(0f, 0f, -5f), starvationMob.MobIsInRange, starvationMob.MobsIsOutOfRange);
+        Set(starvationMob, "Agent", agent);
+        Set(starvationMob, "LaughTrigger", mob);
+        Set(starvationMob, "FollowTrigger", mob);
+        root.SetActive(true);
+        Host.Frame(1f / 60);
+        game.SetIsReady(true);
+        return game;
+    }
+
+    [Fact]
+    public void StarvationIsWonByWalkingToTheKey()
+    {
+        var game = MakeStarvation(out _, out _);
+        Press("Move", Vector2.right);
+        Host.Frames(120, 1f / 60);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+
+        Host.Frames(90, 1f / 60);
+        Assert.True(IsLoaded("StarvationWin"));
+        Assert.False(IsLoaded("StarvationLose"));
+    }
+
+    [Fact]
+    public void StarvationIsLostWhenTheFoodRunsOutSoonerWithAMobLaughingAndLaterWithFoodEaten()
+    {
+        var game = MakeStarvation(out var food, out var mob);
+        SingletonSO<AtariStarvationSettingScriptable>.Instance.MobLifeDrainAdditionalPercent = 1f;
+        var level = (GameObject)Get(game, "LevelHolder");
+        Host.Frames(60, 1f / 60);
+        mob.transform.position = Vector3.zero;
+        Host.Frames(60, 1f / 60);
+        Assert.Equal(1, game.ActiveMobsWithinRange);
+        mob.transform.position = new Vector3(0f, 0f, -5f);
+        food.transform.position = Vector3.zero;
+        int frames = 120;
+        for (; level.activeSelf && frames < 1200; frames++)
+            Host.Frame(1f / 60);
+
+        // 10 s of food and 2 s more from the meal, the laughing mob's second eating two: it runs out after 11 s.
+        Assert.Equal(0, game.ActiveMobsWithinRange);
+        Assert.InRange(frames, 650, 670);
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+        Host.Frames(70, 1f / 60);
+        Assert.True(IsLoaded("StarvationLose"));
+        Assert.False(IsLoaded("StarvationWin"));
     }
 }
