@@ -103,8 +103,10 @@ public class StoryMinigameTests : GameTest
     // Save Them: a 6 x 3 grid, the player at its left end, a child two cells on, the enemy at the far end.
     SaveThem_MiniGame MakeSaveThem(int scoreNeeded, out GameObject child, out UnityEvent success, out UnityEvent failure, params Vector2Int[] walls)
     {
+        NewSave();
         MakeInput("Move", "Select", "Interact", "Pause", "Cancel");
         var root = Inactive("SaveThem");
+        MakeSceneEssentials(root.scene.name);
         Inactive("Music", root.transform).AddComponent<PauseResume>();
         var game = root.AddComponent<SaveThem_MiniGame>();
         var origin = new GameObject("GridOrigin");
@@ -192,6 +194,14 @@ public class StoryMinigameTests : GameTest
         Assert.Equal(BaseMinigame.MiniGameState.Success, game.gameState);
         Assert.Equal(1, won);
         Assert.True(BaseMinigame.getHasWon());
+
+        // The end screen fades in; interact leaves the minigame, its score kept.
+        Host.Frames(130, 1f / 60);
+        Press("Interact");
+        Assert.Equal(1, GlobalSave.Current.GetInt("SaveThemCurrentScore", 0));
+        Assert.Equal(0, GlobalSave.Current.GetInt("isSaveThemBeaten", 0));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
     }
 
     [Fact]
