@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The story minigames: each starts, takes the player's input through GameInput, plays its rule and ends in a win
 // or a loss that it hands on.
@@ -559,5 +560,97 @@ public class StoryMinigameTests : GameTest
         Host.Frames(70, 1f / 60);
         Assert.True(IsLoaded("StarvationLose"));
         Assert.False(IsLoaded("StarvationWin"));
+    }
+
+    // Lorvetia Decapitation: the grey girl steps half a block a press; a wall stands just west of her, the goal
+    // five steps north; spikes fly across her row from three units off every second and hit within 0.4.
+    DecapitationMain MakeDecapitation(out GameObject girl)
+    {
+        NewSave();
+        MakeSceneEssentials("DecapitationWin", "DecapitationLose");
+        MakeInput("MinigameLNorth", "MinigameLWest");
+        var root = Inactive("Decapitation");
+        var game = root.AddComponent<DecapitationMain>();
+        girl = Inactive("GreyGirl", root.transform);
+        var wall = Inactive("Wall", root.transform);
+        wall.layer = LayerMask.NameToLayer("Obstacle");
+        wall.transform.position = new Vector3(-0.15f, 0f);
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(0.1f, 1f);
+        Set(game, "GreyGirlObject", girl);
+        Set(game, "LivesLabel", girl.AddComponent<TextMeshProUGUI>());
+        Set(game, "StrLives", "Lives");
+        Set(game, "CinematicWin", "DecapitationWin");
+        Set(game, "CinematicLose", "DecapitationLose");
+        var goal = Inactive("Goal", root.transform).AddComponent<TargetProximityTrigger>();
+        goal.transform.position = new Vector3(0f, 0.4f);
+        goal.MaxDistance = 0.05f;
+        goal.SetTarget(girl.transform);
+        goal.onTriggerEnter = new UnityEvent();
+        goal.onTriggerEnter.AddListener(game.ReachedTheEnd);
+
+        var respawn = Inactive("Spawner", root.transform).AddComponent<RespawnTarget>();
+        Set(respawn, "trans", girl.transform);
+        respawn.OnRespawn = new UnityEvent();
+        var spike = Host.Prefab("Spike", typeof(DecapitationSpike)).GetComponent<DecapitationSpike>();
+        var hit = spike.gameObject.AddComponent<TargetProximityTrigger>();
+        hit.MaxDistance = 0.4f;
+        hit.onTriggerEnter = new UnityEvent();
+        hit.onTriggerEnter.AddListener(spike.PlayerHit);
+        var spikes = Inactive("Spikes", root.transform).AddComponent<SpikeSpawner>();
+        Set(spikes, "SpikePrefab", spike.gameObject);
+        Set(spikes, "SpawnPosition", Inactive("Spawn Position", spikes.transform).transform);
+        Set(spikes, "EndPosition", Inactive("End Position", spikes.transform).transform);
+        Set(spikes, "SpikeParent", spikes.transform);
+        ((Transform)Get(spikes, "SpawnPosition")).position = new Vector3(-3f, 0f);
+        ((Transform)Get(spikes, "EndPosition")).position = new Vector3(3f, 0f);
+        spikes.Respawner = respawn;
+        root.SetActive(true);
+        return game;
+    }
+
+    void Step(string direction)
+    {
+        Press(direction);
+        Release(direction);
+        Host.Frame(1f / 60);
+    }
+
+    [Fact]
+    public void DecapitationIsWonBySteppingToTheGoalAndAWallStopsTheGirl()
+    {
+        var game = MakeDecapitation(out var girl);
+        Host.Frame(1f / 60);
+        for (int i = 0; i < 3; i++)
+            Step("MinigameLWest");
+        Assert.InRange(girl.transform.position.x, -0.04f, 0f);
+
+        for (int i = 0; i < 5; i++)
+            Step("MinigameLNorth");
+        Assert.Equal(0.4f, girl.transform.position.y, 3);
+        Host.Frames(70, 1f / 60);
+        Assert.True(IsLoaded("DecapitationWin"));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
+
+    [Fact]
+    public void DecapitationIsLostAtTheThirdSpikeEachHitSendingTheGirlBackAndClearingTheSpikes()
+    {
+        var game = MakeDecapitation(out var girl);
+        var label = (TMP_Text)Get(game, "LivesLabel");
+        var spikes = Object.FindObjectOfType<SpikeSpawner>();
+        Host.Frame(1f / 60);
+        Step("MinigameLNorth");
+        int frames = 0;
+        while (label.text != "Lives: 2" && frames++ < 600)
+            Host.Frame(1f / 60);
+        Assert.Equal(Vector3.zero, girl.transform.position);
+        Host.Frame(1f / 60);
+        Assert.Equal(0, spikes.transform.childCount - 2);
+
+        while (!IsLoaded("DecapitationLose") && frames++ < 1200)
+            Host.Frame(1f / 60);
+        Assert.Equal("Lives: 0", label.text);
+        Assert.False(IsLoaded("DecapitationWin"));
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
     }
 }
