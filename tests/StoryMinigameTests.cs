@@ -653,4 +653,158 @@ public class StoryMinigameTests : GameTest
         Assert.False(IsLoaded("DecapitationWin"));
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
     }
+
+    // The phone: a keypad (1 2 3 / 4 5 6 / 7 8 9 / 0 under 8) whose highlight moves between neighbours; two
+    // rounds show two numbers, then three, and the player dials them back. The game's achievements hold
+    // Quick Memory.
+    PhoneMinigame MakePhone(out Transform selector, out Transform outside, out UnityEvent firstMiss)
+    {
+        NewSave();
+        MakeSceneEssentials("PhoneDone");
+        MakeInput("Move", "Select");
+        var memory = ScriptableObject.CreateInstance<AchievementDataScript>();
+        Set(memory, "m_title", "Quick Memory");
+        ScriptableObject.CreateInstance<AchievementDatabaseScript>().Achievements = new[] { memory };
+        var achievements = Inactive("Achievements");
+        var manager = achievements.AddComponent<AchievementManager>();
+        foreach (string popup in new[] { "PopupWindow", "PopupOutsidePoint", "PopupInsidePoint" })
+            Set(manager, popup, new GameObject(popup, typeof(RectTransform)).transform);
+        achievements.SetActive(true);
+        BaseMinigame.OverrideRoom = "PhoneDone";
+
+        var root = Inactive("Phone");
+        var game = root.AddComponent<PhoneMinigame>();
+        var buttons = new List<GameObject>();
+        for (int n = 0; n < 10; n++)
+        {
+            var button = Inactive(n.ToString(), root.transform);
+            button.AddComponent<NeighborNode>();
+            button.transform.position = n == 0 ? new Vector3(1f, -3f) : new Vector3((n - 1) % 3, -((n - 1) / 3));
+            buttons.Add(button);
+        }
+        foreach (var button in buttons)
+        {
+            GameObject At(Vector3 p) => buttons.Find(b => b.transform.position == button.transform.position + p);
+            var node = button.GetComponent<NeighborNode>();
+            node.neighbors = new NeighborNode.Neighbors { Top = At(Vector3.up), Bottom = At(Vector3.down), Left = At(Vector3.left), Right = At(Vector3.right) };
+        }
+        var fields = new List<PhoneMinigame.InputFieldsWrap>();
+        for (int round = 0; round < 2; round++)
+        {
+            var row = new List<GameObject>();
+            for (int i = 0; i < 3; i++)
+                row.Add(Inactive("Digit", root.transform).AddComponent<TextMeshProUGUI>().gameObject);
+            fields.Add(new PhoneMinigame.InputFieldsWrap { InputField = row });
+        }
+        var emissives = new SpriteRenderer[10];
+        for (int n = 0; n < 10; n++)
+            emissives[n] = Inactive("Glow", root.transform).AddComponent<SpriteRenderer>();
+        selector = Inactive("Selector", root.transform).transform;
+        outside = Inactive("Outside", root.transform).transform;
+        outside.position = new Vector3(10f, 10f);
+        Set(game, "ImageTimer", Inactive("Timer", root.transform).AddComponent<Image>());
+        Set(game, "DialButtons", buttons);
+        Set(game, "StagedInputFields", fields);
+        Set(game, "ButtonEmissionRenderer", root.AddComponent<SpriteRenderer>());
+        Set(game, "ButtonPanelEmissives", emissives);
+        Set(game, "MaskSelector", selector);
+        Set(game, "OutsidePoint", outside);
+        Set(game, "DialSFXs", new MixedAudioPlayer[10]);
+        Set(game, "AnimatedButton", root.AddComponent<VFXPlayer>());
+        Set(game, "AssignedFrame", new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 });
+        Set(game, "CombinationsData", new[] { new PhoneMinigame.CombinationData { CombinationsCount = 2 }, new PhoneMinigame.CombinationData { CombinationsCount = 3 } });
+        Set(game, "CombinationsEvents", new PhoneMinigame.CombinationEvent[0]);
+        Set(game, "OnFirstAttemptConsumed", firstMiss = new UnityEvent());
+        root.SetActive(true);
+        Host.Frame(1f / 60);
+        return game;
+    }
+
+    // The player watches the highlight blink the round's numbers while the keypad glows magenta.
+    List<int> WatchNumbers(PhoneMinigame game, Transform selector, Transform outside)
+    {
+        var shown = new List<int>();
+        var glow = (SpriteRenderer)Get(game, "ButtonEmissionRenderer");
+        bool wasOutside = true, showing = false;
+        for (int i = 0; i < 1200 && (!showing || glow.color == Color.magenta); i++)
+        {
+            Host.Frame(1f / 60);
+            showing |= glow.color == Color.magenta;
+            if (showing && wasOutside && selector.position != outside.position)
+                shown.Add(int.Parse(((List<GameObject>)Get(game, "DialButtons")).Find(b => b.transform.position == selector.position).name));
+            wasOutside = selector.position == outside.position;
+        }
+        Host.Frames(70, 1f / 60);
+        return shown;
+    }
+
+    // Moves the highlight button by button to the number, then presses it.
+    void Dial(int number, Transform selector)
+    {
+        var target = number == 0 ? new Vector3(1f, -3f) : new Vector3((number - 1) % 3, -((number - 1) / 3));
+        while (selector.position != target)
+        {
+            Vector3 delta = target - selector.position;
+            Vector2 step = delta.y > 0 && selector.position.y == -3f ? Vector2.up
+                : Mathf.Abs(delta.x) > 0.5f && selector.position.y > -3f ? new Vector2(Mathf.Sign(delta.x), 0f)
+                : new Vector2(0f, Mathf.Sign(delta.y));
+            Press("Move", step);
+            Host.Frame(1f / 60);
+            Release("Move");
+            Host.Frame(1f / 60);
+        }
+        Press("Select");
+        Release("Select");
+        Host.Frame(1f / 60);
+    }
+
+    [Fact]
+    public void PhoneIsWonByDialingBackEachRoundsNumbersAndAFlawlessRunIsAQuickMemory()
+    {
+        var game = MakePhone(out var selector, out var outside, out var firstMiss);
+        int misses = 0;
+        firstMiss.AddListener(() => misses++);
+        foreach (int digits in new[] { 2, 3 })
+        {
+            var shown = WatchNumbers(game, selector, outside);
+            Assert.Equal(digits, shown.Count);
+            foreach (int number in shown)
+                Dial(number, selector);
+        }
+        Host.Frames(150, 1f / 60);
+
+        Assert.Equal(0, misses);
+        Assert.True(IsLoaded("PhoneDone"));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+        Assert.True(AchievementManager.HasAchievement("Quick Memory"));
+    }
+
+    [Fact]
+    public void PhoneWrongNumberCostsAnAttemptWithAJumpscareAndTheRoundIsShownAgain()
+    {
+        var game = MakePhone(out var selector, out var outside, out var firstMiss);
+        int misses = 0;
+        firstMiss.AddListener(() => misses++);
+        var shown = WatchNumbers(game, selector, outside);
+        Dial(shown[0], selector);
+        Dial((shown[1] + 1) % 10, selector);
+        Host.Frames(120, 1f / 60);
+        Assert.Equal(1, misses);
+
+        game.OnJumpscareDone();
+        shown = WatchNumbers(game, selector, outside);
+        Assert.Equal(2, shown.Count);
+        foreach (int number in shown)
+            Dial(number, selector);
+        shown = WatchNumbers(game, selector, outside);
+        Assert.Equal(3, shown.Count);
+        foreach (int number in shown)
+            Dial(number, selector);
+        Host.Frames(150, 1f / 60);
+
+        Assert.Equal(1, misses);
+        Assert.True(IsLoaded("PhoneDone"));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+        Assert.False(AchievementManager.HasAchievement("Quick Memory"));
+    }
 }

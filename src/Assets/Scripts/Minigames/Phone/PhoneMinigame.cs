@@ -291,7 +291,7 @@ public class PhoneMinigame : BaseMinigame {
         } while (LevelCombinationDataIndex < CombinationsData.Length && !SkipMinigame);
 
         if (Attempts < 1) {
-            AchievementHook.SetAchievementAcquired("Quick Memory", Attempts);
+            AchievementHook.SetAchievementAcquired("Quick Memory", 1);
         }
 
         // Update save tags
