@@ -17,8 +17,13 @@ public class StoryMinigameTests : GameTest
     readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
     Action<WaveType, CurrentWaveType> onEnter, onExit;
 
-    // The same draws each run: the minigames' random choices (bend kinds, heart colours, orders) repeat.
-    public StoryMinigameTests() => UnityEngine.Random.InitState(SEED);
+    // The same draws each run: the minigames' random choices (bend kinds, heart colours, orders) repeat. No
+    // minigame has queued a scene to go on to.
+    public StoryMinigameTests()
+    {
+        UnityEngine.Random.InitState(SEED);
+        BaseMinigame.QueuedCinematics = BaseMinigame.OverrideRoom = string.Empty;
+    }
     const int SEED = 1;
 
     public override void Dispose()
