@@ -12,100 +12,16 @@ using Object = UnityEngine.Object;
 
 // The story minigames: each starts, takes the player's input through GameInput, plays its rule and ends in a win
 // or a loss that it hands on.
-public class StoryMinigameTests : GameTest
+public class StoryMinigameTests : MinigameTest
 {
-    const float Dt = 1f / 60;
-    readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
     Action<WaveType, CurrentWaveType> onEnter, onExit;
-
-    // The minigames' random draws repeat each run; no minigame has queued a scene to go on to.
-    public StoryMinigameTests()
-    {
-        UnityEngine.Random.InitState(1);
-        BaseMinigame.QueuedCinematics = BaseMinigame.OverrideRoom = string.Empty;
-    }
 
     public override void Dispose()
     {
-        GameLoader.GameSaves.Clear();
         CurrentWaveType.OnEnter -= onEnter;
         CurrentWaveType.OnExit -= onExit;
         base.Dispose();
     }
-
-    // Sets serialized fields by name, as the scene does; a type gives a new value of it (a serialized struct or class).
-    static T Fields<T>(T target, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields)
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                {
-                    f.SetValue(target, value);
-                    break;
-                }
-        return target;
-    }
-
-    static object New(Type type, params (string, object)[] fields) => Fields(Activator.CreateInstance(type, true), fields);
-
-    // Scene objects are built under an inactive root, given their fields, then woken as the scene loads.
-    static GameObject Inactive(string name, Transform parent = null)
-    {
-        var go = new GameObject(name);
-        if (parent) go.transform.SetParent(parent, false);
-        else go.SetActive(false);
-        return go;
-    }
-
-    static T Add<T>(string name, Transform parent) where T : Component => Inactive(name, parent).AddComponent<T>();
-
-    // The game's input dispatcher over an actions asset with the named actions (Move is a 2D value).
-    void MakeInput(params string[] names)
-    {
-        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
-        var map = asset.AddActionMap("Player");
-        foreach (string name in names)
-            actions[name] = map.AddAction(name, name == "Move" ? InputActionType.Value : InputActionType.Button);
-        var go = new GameObject("GameInput");
-        go.AddComponent<PlayerInput>().actions = asset;
-        go.AddComponent<GameInput>();
-    }
-
-    void Press(string name, object value = null) => InputHost.Press(actions[name], value);
-    void Release(string name) => InputHost.Release(actions[name]);
-
-    void Tap(string name, object value = null)
-    {
-        Press(name, value);
-        Host.Frame(Dt);
-        Release(name);
-        Host.Frame(Dt);
-    }
-
-    static GameSave NewSave()
-    {
-        GameLoader.CurrentSaveSlot = 1;
-        return GameLoader.GameSaves[1] = new GameSave("test");
-    }
-
-    // The essentials every level holds: the pause menu, and the scene fader that takes a finished minigame on to
-    // the next scene (the build's scenes are the ones named).
-    void MakeSceneEssentials(params string[] scenes)
-    {
-        Host.SetScenes(null, scenes);
-        var essentials = Inactive("SceneEssentials");
-        var pause = Inactive("PauseMenu");
-        pause.AddComponent<Animator>();
-        var tab = Inactive("InventoryTab", pause.transform);
-        tab.AddComponent<ButtonPointerEvent>();
-        Fields(pause.AddComponent<PauseMenu>(), ("_PausePanel", new PauseMenu.PausePanelData { panel = Inactive("PausePanel") }),
-            ("inventoryTabButton", tab.AddComponent<Button>()));
-        Fields(Add<SceneFader>("SceneFader", essentials.transform), ("maskTransform", new GameObject("Mask", typeof(RectTransform), typeof(Image)).transform));
-        pause.SetActive(true);
-        essentials.SetActive(true);
-    }
-
-    static bool IsLoaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
 
     static T Body<T>(string name, Vector3 at, string tag, bool trigger, Transform parent) where T : Component
     {
@@ -416,20 +332,6 @@ public class StoryMinigameTests : GameTest
         Assert.True(game.Duration.elapsedSeconds < 6f);
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, save.EventsCompleted);
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, save.TasksCompleted);
-    }
-
-    // A trigger that calls the scene's listeners when the target comes within half a unit of it, and as it leaves.
-    static TargetProximityTrigger Proximity(string name, Transform parent, Vector3 at, Transform target, UnityAction onEnter, UnityAction onExit = null)
-    {
-        var trigger = Add<TargetProximityTrigger>(name, parent);
-        trigger.transform.position = at;
-        trigger.MaxDistance = 0.5f;
-        trigger.SetTarget(target);
-        trigger.onTriggerEnter = new UnityEvent();
-        trigger.onTriggerEnter.AddListener(onEnter);
-        trigger.onTriggerExit = new UnityEvent();
-        if (onExit != null) trigger.onTriggerExit.AddListener(onExit);
-        return trigger;
     }
 
     // Atari Starvation: the grey girl has 10 seconds of food out of 20; a key lies two units to her right, a meal and
