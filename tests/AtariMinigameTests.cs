@@ -2,7 +2,10 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The Atari and Lorvetia platform minigames, the creaky door, the shmup and the generator: each is played through
 // GameInput to its win or its loss, which it hands on.
@@ -195,5 +198,176 @@ public class AtariMinigameTests : MinigameTest
         Assert.True(IsLoaded("ImpalementLose"));
         Assert.False(IsLoaded("ImpalementWin"));
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
+
+    // The creaky door: Oswald paces a 200-wide bar at 100 a second; a 20-wide goal lies somewhere on it, halved at
+    // each good press; three good presses open the door within 10 seconds. The hallway launched it; the door has
+    // its own scene, loaded beside the essentials' one.
+    CreakyDoorMinigame MakeCreakyDoor(out RectTransform oswald, out RectTransform goal)
+    {
+        NewSave();
+        MakeInput("Interact");
+        MakeSceneEssentials("CreakyDoor", "Hallway");
+        SceneManager.LoadScene("CreakyDoor", LoadSceneMode.Additive);
+        Host.Frame(Dt);
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName("CreakyDoor"));
+        BaseMinigame.previousRoom = "Hallway";
+        var root = Inactive("CreakyDoor");
+        var game = root.AddComponent<CreakyDoorMinigame>();
+        oswald = Add<RectTransform>("Oswald", root.transform);
+        goal = Add<RectTransform>("Goal", root.transform);
+        Fields(game, ("timerUI", Add<Image>("Timer", root.transform)), ("minigameDuration", 10f), ("initialOswaldSpeed", 100f), ("initialGoalWidth", 20f),
+            ("goalWidthShrinkRange", new FloatRange(0.5f, 0.5f)), ("minigameEnd_win", Inactive("Won")), ("minigameEnd_lose", Inactive("Lost")),
+            ("oswaldInfo", new CreakyDoorMinigame.RectInfo { transform = oswald, boundaryX = new FloatRange(-100f, 100f) }),
+            ("goalInfo", new CreakyDoorMinigame.RectInfo { transform = goal, boundaryX = new FloatRange(-100f, 100f) }));
+        root.SetActive(true);
+        Host.Frames(5, Dt);
+        return game;
+    }
+
+    [Fact]
+    public void CreakyDoorIsOpenedByThreePressesWithOswaldOnTheShrinkingGoal()
+    {
+        var game = MakeCreakyDoor(out var oswald, out var goal);
+        var won = (GameObject)Get(game, "minigameEnd_win");
+        var widths = new System.Collections.Generic.List<float>();
+        for (int i = 0; i < 600 && !won.activeSelf; i++)
+        {
+            Host.Frame(Dt);
+            if (Mathf.Abs(oswald.anchoredPosition.x - goal.anchoredPosition.x) < goal.sizeDelta.x / 4f)
+            {
+                widths.Add(goal.sizeDelta.x);
+                Tap("Interact");
+            }
+        }
+        Assert.Equal(new[] { 20f, 10f, 5f }, widths);
+        Assert.True(BaseMinigame.ActiveMinigameSuccess);
+        Assert.Equal(121f, (float)Get(game, "currentOswaldSpeed"), 3);
+
+        game.EVENT_END_MINIGAME();
+        Host.Frames(70, Dt);
+        Assert.True(IsLoaded("Hallway"));
+        Assert.False(IsLoaded("CreakyDoor"));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+    }
+
+    [Fact]
+    public void CreakyDoorIsLostByAPressOffTheGoal()
+    {
+        var game = MakeCreakyDoor(out var oswald, out var goal);
+        while (Mathf.Abs(oswald.anchoredPosition.x - goal.anchoredPosition.x) < 2f * goal.sizeDelta.x)
+            Host.Frame(Dt);
+        Tap("Interact");
+        Assert.True(((GameObject)Get(game, "minigameEnd_lose")).activeSelf);
+        Assert.False(((GameObject)Get(game, "minigameEnd_win")).activeSelf);
+        Assert.False(BaseMinigame.ActiveMinigameSuccess);
+    }
+
+    [Fact]
+    public void CreakyDoorStartsOverWhenItsTimeRunsOut()
+    {
+        var game = MakeCreakyDoor(out var oswald, out _);
+        var timer = (Image)Get(game, "timerUI");
+        Host.Frames(8 * 60, Dt);
+        Assert.InRange(timer.fillAmount, 0.19f, 0.21f);
+        Assert.Equal(Color.red, timer.color);
+        Assert.InRange(oswald.anchoredPosition.x, -100f, 100f);
+        Host.Frames(3 * 60, Dt);
+        Assert.True(game == null);
+        Assert.True(IsLoaded("CreakyDoor"));
+        Assert.False(((GameObject)Get(game, "minigameEnd_lose")).activeSelf);
+    }
+
+    // The shmup: the ship at the left of a 10 x 6 field moves 5 units a second; enemies come in at the field's right
+    // edge; an enemy's bullet hits the ship within half a unit. A round lasts a minute, or until the third hit.
+    ShmupMinigame MakeShmup(out Transform ship, out UnityEvent won, out UnityEvent lost)
+    {
+        MakeInput("Move", "MinigameJump");
+        var root = Inactive("Shmup");
+        var game = root.AddComponent<ShmupMinigame>();
+        ship = Inactive("Ship", root.transform).transform;
+        ship.position = new Vector3(-4f, 0f);
+        var bullet = Host.Prefab("EnemyBullet", typeof(ShmupEnemyBulletTag), typeof(TargetProximityTrigger));
+        var hit = bullet.GetComponent<TargetProximityTrigger>();
+        hit.MaxDistance = 0.5f;
+        hit.onTriggerEnter.AddListener(bullet.GetComponent<ShmupEnemyBulletTag>().PlayerHit);
+        var enemyCenter = Inactive("EnemyArea", root.transform);
+        enemyCenter.transform.position = new Vector3(4f, 0f);
+        Fields(game, ("PlayerTransform", ship), ("PlayerMesh", Inactive("Mesh", ship)), ("Bullet", Host.Prefab("Bullet")), ("EnemyBullet", bullet),
+            ("Enemy", Host.Prefab("Enemy", typeof(ShmupEnemyTag))), ("playableArea", new Bounds(Vector3.zero, new Vector3(10f, 6f))),
+            ("gamecenter", Inactive("Center", root.transform)), ("enemyArea", new Bounds(Vector3.zero, new Vector3(2f, 4f))), ("enemyCenter", enemyCenter),
+            ("scale", 5f), ("OnSuccessEvent", won = new UnityEvent()), ("OnFailedEvent", lost = new UnityEvent()));
+        root.SetActive(true);
+        Host.Frame(Dt);
+        return game;
+    }
+
+    static int Count(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
+
+    // The enemy fires; its bullets fly onto the ship.
+    static void Fire(ShmupEnemyTag enemy, Transform ship)
+    {
+        enemy.Shoot();
+        Host.Frame(Dt);
+        foreach (var bullet in Object.FindObjectsOfType<ShmupEnemyBulletTag>())
+            bullet.transform.position = ship.position;
+        Host.Frame(Dt);
+    }
+
+    [Fact]
+    public void ShmupIsWonBySurvivingTheMinuteOnceTheLastEnemyIsGone()
+    {
+        var game = MakeShmup(out var ship, out var won, out var lost);
+        int wins = 0, losses = 0;
+        won.AddListener(() => wins++);
+        lost.AddListener(() => losses++);
+        Press("Move", new Vector2(1f, 1f));
+        Host.Frames(120, Dt);
+        Release("Move");
+        Assert.Equal(new Vector3(5f, 3f), ship.position);
+        Tap("MinigameJump");
+        Tap("MinigameJump");
+        Host.Frames(30, Dt);
+        Tap("MinigameJump");
+        Assert.Equal(2, Count("Bullet(Clone)"));
+        game.SpawnEnemy();
+        var enemy = Object.FindObjectOfType<ShmupEnemyTag>();
+        Assert.Equal(5f, enemy.transform.position.x);
+        Assert.InRange(enemy.transform.position.y, -2f, 2f);
+
+        Host.Frames(60 * 60, Dt);
+        game.SpawnEnemy();
+        Assert.Equal(1, Count("Enemy(Clone)"));
+        Assert.Equal(0, wins);
+        Object.Destroy(enemy.gameObject);
+        Host.Frames(2, Dt);
+        Assert.Equal((1, 0), (wins, losses));
+    }
+
+    [Fact]
+    public void ShmupIsLostAtTheThirdHitEachFollowedByTwoSecondsUnhurt()
+    {
+        var game = MakeShmup(out var ship, out var won, out var lost);
+        int wins = 0, losses = 0;
+        won.AddListener(() => wins++);
+        lost.AddListener(() => losses++);
+        game.SpawnEnemy();
+        var enemy = Object.FindObjectOfType<ShmupEnemyTag>();
+        var mesh = (GameObject)Get(game, "PlayerMesh");
+        for (int hits = 1; hits <= 3; hits++)
+        {
+            Fire(enemy, ship);
+            Fire(enemy, ship);
+            int hidden = 0;
+            for (int i = 0; i < 130; i++, Host.Frame(Dt))
+                hidden += mesh.activeSelf ? 0 : 1;
+            Assert.Equal(3 - hits, (int)Get(game, "lives"));
+            Assert.InRange(hidden, 50, 70);
+            Assert.True(mesh.activeSelf);
+        }
+        Assert.Equal(0, losses);
+        Object.Destroy(enemy.gameObject);
+        Host.Frames(2, Dt);
+        Assert.Equal((0, 1), (wins, losses));
     }
 }
