@@ -854,4 +854,54 @@ public class AnimatronicTests : GameTest
         Assert.Equal(1, successes);
         Assert.False(qte.enabled);
     }
+
+    // The night's generator: at the pizzeria it runs 10 seconds, trips and puts out the room's lights; its switch
+    // powers it back. Each trip past the first adds two minutes to the next run; the can-trip can hold the timer.
+    [Fact]
+    public void GeneratorTripsWhenItsTimeRunsOutAndItsSwitchPowersItBack()
+    {
+        Build();
+        var night = Asset<NightInfoDataScript>();
+        night.prefixData = "PIZ_Night2";
+        Set(Location, "currentNightConfig", night);
+        var room = PlayerIn("Kitchen Past", new Vector3(11f, 0f, 0.5f));
+        var lit = new GameObject("Lights On");
+        var unlit = new GameObject("Lights Off");
+        lit.SetActive(false);
+        unlit.SetActive(false);
+        Set(room, "m_lightOn", lit);
+        Set(room, "m_lightOff", unlit);
+        var pizzeria = Get(Asset<GeneratorSettings>(), "Default_Pizzeria");
+        Set(pizzeria, "m_TickAtStart", true);
+        Set(pizzeria, "m_Duration", 10f);
+        var canTrip = Add<GeneratorCanTrip>(new GameObject("GeneratorCanTrip"));
+        Add<GeneratorSystem>(new GameObject("Generator")).AssignedLocation = PlayableLocation.Pizzeria;
+        var generator = Add<GeneratorInterface>(new GameObject("Generator Switch"));
+        int offs = 0, ons = 0;
+        generator.OnGeneratorShutdown.AddListener(() => offs++);
+        generator.OnGeneratorPowered.AddListener(() => ons++);
+
+        Run(9.8f);
+        Assert.True(GeneratorSystem.IsActive);
+        Run(0.4f);
+        Assert.False(GeneratorSystem.IsActive);
+        Assert.Equal((1, 0), (offs, ons));
+        Assert.Equal(1, GameSave.Current.GeneratorTrips);
+        Assert.True(unlit.activeSelf);
+        generator.TogglePower();
+        Assert.True(GeneratorSystem.IsActive);
+        Assert.Equal(1, ons);
+        Assert.True(lit.activeSelf);
+        Assert.Equal(10f, GeneratorSystem.TripMaxElapsed);
+
+        canTrip.HaltTimer = true;
+        Run(20f);
+        Assert.Equal(0f, GeneratorSystem.TripElapsed, 1);
+        canTrip.HaltTimer = false;
+        Run(10.2f);
+        Assert.False(GeneratorSystem.IsActive);
+        generator.TogglePower();
+        Assert.Equal(130f, GeneratorSystem.TripMaxElapsed);
+        Assert.Equal((2, 2), (offs, ons));
+    }
 }

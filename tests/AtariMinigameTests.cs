@@ -200,6 +200,77 @@ public class AtariMinigameTests : MinigameTest
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
     }
 
+    // Lorvetia Boiling Water: the grey girl (a 0.2 square) hangs still until her first flap; each flap lifts her a
+    // unit a second more, up to two; she sinks back to a unit a second. The water's top is a unit under her and rises;
+    // touching it costs a life and flings her up at three units a second. The way out is three units up.
+    BoilingMain MakeBoiling(out GameObject girl, out Transform water)
+    {
+        NewSave();
+        MakeSceneEssentials("BoilingWin", "BoilingLose");
+        MakeInput("MinigameJump");
+        var root = Inactive("Boiling");
+        var game = root.AddComponent<BoilingMain>();
+        girl = Box("GreyGirl", root.transform, Vector3.zero, new Vector2(0.2f, 0.2f), tag: "Player");
+        girl.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        Add<VFXPlayer>("Sprite", girl.transform);
+        water = Box("Water", root.transform, new Vector3(0f, -1.5f), new Vector2(10f, 1f), true).transform;
+        water.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        var burn = water.gameObject.AddComponent<OnTriggerEnter2DEvent>();
+        Fields(burn, ("detectByTag", true), ("tagToDetect", "Player"));
+        ((UnityEvent)Get(burn, "OnTriggerEnter")).AddListener(game.RemoveLife);
+        ((UnityEvent)Get(game, "OnPlayerHit")).AddListener(game.FlingPlayerUp);
+        Proximity("Exit", root.transform, new Vector3(0f, 3f), girl.transform, game.ReachedTheEnd);
+        Fields(water.gameObject.AddComponent<MovingFloor>(), ("body", water.GetComponent<Rigidbody2D>()));
+        Fields(game, ("GreyGirlObject", girl), ("BoilingWaterMovement", water.GetComponent<MovingFloor>()), ("JumpVelocity", 1f), ("TrapVelocityMax", 3f),
+            ("LivesLabel", Add<TextMeshProUGUI>("Lives", root.transform)), ("StrLives", "Lives"), ("CinematicWin", "BoilingWin"), ("CinematicLose", "BoilingLose"));
+        root.SetActive(true);
+        Host.Frame(Dt);
+        game.SetIsReady(true);
+        return game;
+    }
+
+    [Fact]
+    public void BoilingWaterIsWonByFlappingUpToTheWayOutAheadOfTheWater()
+    {
+        var game = MakeBoiling(out var girl, out var water);
+        Host.Frames(60, Dt);
+        Assert.Equal(0f, girl.transform.position.y);
+        int flaps = 0;
+        for (int i = 0; i < 900 && !IsLoaded("BoilingWin"); i++, Host.Frame(Dt))
+            if (i % 30 == 0)
+            {
+                flaps++;
+                Tap("MinigameJump");
+            }
+
+        Assert.True(IsLoaded("BoilingWin"));
+        Assert.InRange(flaps, 5, 12);
+        Assert.True(water.position.y > -1.5f);
+        Assert.Equal("Lives: 3", ((TMP_Text)Get(game, "LivesLabel")).text);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
+
+    [Fact]
+    public void BoilingWaterIsLostAtTheThirdTouchOfTheWaterEachFlingingTheGirlUp()
+    {
+        var game = MakeBoiling(out var girl, out var water);
+        var label = (TMP_Text)Get(game, "LivesLabel");
+        Tap("MinigameJump");
+        for (int hits = 1; hits <= 3; hits++)
+        {
+            for (int i = 0; i < 1200 && label.text != $"Lives: {3 - hits}"; i++)
+                Host.Frame(Dt);
+            Assert.Equal($"Lives: {3 - hits}", label.text);
+            float low = girl.transform.position.y;
+            Host.Frames(60, Dt);
+            Assert.True(hits == 3 || girl.transform.position.y > low + 0.3f);
+        }
+        Host.Frames(10, Dt);
+
+        Assert.True(IsLoaded("BoilingLose"));
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
+
     // The creaky door: Oswald paces a 200-wide bar at 100 a second; a 20-wide goal lies somewhere on it, halved at
     // each good press; three good presses open the door within 10 seconds. The hallway launched it; the door has
     // its own scene, loaded beside the essentials' one.
