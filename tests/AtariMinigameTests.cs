@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -7,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The Atari and Lorvetia platform minigames, the creaky door, the shmup and the generator: each is played through
-// GameInput to its win or its loss, which it hands on.
+// The Atari and Lorvetia platform minigames, the creaky door and the shmup: each is played through GameInput to its
+// win or its loss, which it hands on. (The generator's test needs the night's world: it is in AnimatronicTests.)
 public class AtariMinigameTests : MinigameTest
 {
     // A box of the given size at a place under the parent, solid or a trigger, on a layer and with a tag.
@@ -113,8 +114,9 @@ public class AtariMinigameTests : MinigameTest
             if (frames == 150) Assert.Equal("Lives: 2", label.text);
         }
 
+        // The first obstacle reaches her 1.85 s in, one more each second; the fader takes a second more.
         Assert.Equal("Lives: 0", label.text);
-        Assert.InRange(frames, 3 * 60 + 100, 3 * 60 + 130);
+        Assert.InRange(frames, 280, 310);
         Assert.False(IsLoaded("ElectrocutionWin"));
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
     }
@@ -301,7 +303,7 @@ public class AtariMinigameTests : MinigameTest
     {
         var game = MakeCreakyDoor(out var oswald, out var goal);
         var won = (GameObject)Get(game, "minigameEnd_win");
-        var widths = new System.Collections.Generic.List<float>();
+        var widths = new List<float>();
         for (int i = 0; i < 600 && !won.activeSelf; i++)
         {
             Host.Frame(Dt);
