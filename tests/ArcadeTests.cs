@@ -1,0 +1,195 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The arcade minigames: each starts, takes the player's input through GameInput, scores, and ends in a win or a
+// loss whose result goes on (points, tickets, the events and the saves).
+public class ArcadeTests : GameTest
+{
+    readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
+    readonly List<string> exceptions = new List<string>();
+
+    public ArcadeTests()
+    {
+        Application.logMessageReceived += OnLog;
+        UnityEngine.Random.InitState(7);
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        GameLoader.CurrentSaveSlot = 0;
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = asset.AddActionMap("Player");
+        foreach (GameInput.KeyMap key in Enum.GetValues(typeof(GameInput.KeyMap)))
+        {
+            var action = map.AddAction(key.ToString(), key == GameInput.KeyMap.Move ? InputActionType.Value : InputActionType.Button);
+            action.AddBinding("<Keyboard>/" + key);
+            actions[key.ToString()] = action;
+        }
+        var input = new GameObject("GameInput");
+        UnityEngine.Object.DontDestroyOnLoad(input);
+        input.AddComponent<PlayerInput>().actions = asset;
+        input.AddComponent<GameInput>();
+    }
+
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        base.Dispose();
+        GameLoader.GameSaves.Clear();
+    }
+
+    void OnLog(string message, string stack, LogType type)
+    {
+        if (type == LogType.Exception) exceptions.Add(message);
+    }
+
+    void Press(string name, object value = null)
+    {
+        InputHost.Press(actions[name], value);
+        InputHost.Release(actions[name]);
+    }
+
+    void Run(float seconds, float dt = 0.02f)
+    {
+        for (float t = 0; t < seconds; t += dt) Host.Frame(dt);
+        Assert.Empty(exceptions);
+    }
+
+    // Builds a scene's objects when it loads, and loads it.
+    static void Load(string scene, Action build)
+    {
+        Host.SetScenes(s => build(), scene);
+        SceneManager.LoadScene(scene);
+        Host.Frame(0.02f);
+    }
+
+    // As a scene gives them: serialized arrays, lists, strings and plain classes are never null.
+    static T Scene<T>(T component) where T : Component
+    {
+        for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(component) != null || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                Type type = f.FieldType;
+                if (type.IsArray) f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+                else if (type == typeof(string)) f.SetValue(component, "");
+                else if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
+                         && type.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(component, Activator.CreateInstance(type));
+            }
+        return component;
+    }
+
+    static T Add<T>(GameObject go, params object[] fields) where T : Component
+    {
+        var c = go.AddComponent<T>();
+        for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
+        return Scene(c);
+    }
+
+    static GameObject Go(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name);
+        if (parent) go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    static T Ui<T>(string name) where T : Component => Go(name).AddComponent<T>();
+
+    // The scene essentials every room holds: the scene fader under SceneEssentials, and the pause menu.
+    static SceneFader Essentials()
+    {
+        var root = Go("SceneEssentials", null, false);
+        var pause = Go("PauseMenu", root.transform);
+        pause.AddComponent<Animator>();
+        Add<PauseMenu>(pause, "_PausePanel", new PauseMenu.PausePanelData { panel = Go("Panel", null, false) },
+            "_Settings", Go("Settings", null, false).AddComponent<RectTransform>(),
+            "inventoryTabButton", Ui<ButtonPointerEvent>("Inventory").gameObject.AddComponent<Button>());
+        var mask = Ui<Image>("Mask").GetComponent<RectTransform>();
+        var fader = Add<SceneFader>(Go("SceneFader", root.transform), "maskTransform", mask);
+        root.SetActive(true);
+        return fader;
+    }
+
+    // The end screen of the arcade games: fades in, and the player's Interact leaves the minigame.
+    static MinigameEndscreenControl Endscreen(BaseMinigame game)
+    {
+        var screen = Add<MinigameEndscreenControl>(Go("Endscreen", null, false), "MinigameManager", game);
+        Set(screen, "MyCanvasGroup", screen.gameObject.AddComponent<CanvasGroup>());
+        return screen;
+    }
+
+    static ArcadeScoreScript Scoreboard() => Add<ArcadeScoreScript>(Go("Score"), "scoreText", Ui<TextMeshProUGUI>("ScoreText"));
+
+    static BoxCollider Box(string name, Vector3 at, Vector3 size, bool trigger)
+    {
+        var box = Go(name).AddComponent<BoxCollider>();
+        box.transform.position = at;
+        box.size = size;
+        box.isTrigger = trigger;
+        return box;
+    }
+
+    // Skeeball: a lane along z with one scoring hole across its end; one ball a try.
+    SkeeballMinigameRevised MakeSkeeball(int tries, out SkeeballScorekeeper scorer)
+    {
+        var root = Go("Skeeball", null, false);
+        var ball = Go("Ball", null, false);
+        ball.tag = "Player";
+        var shot = Add<ShotSkeeball>(ball, "Rigid", ball.AddComponent<Rigidbody>(), "Collider", ball.AddComponent<SphereCollider>(), "TrailParticles", Go("Trail"));
+        ball.SetActive(true);
+        Box("Lane", new Vector3(0, -0.5f, 10), new Vector3(40, 1, 30), false);
+        Add<SkeeballTarget>(Box("Hole", new Vector3(0, 0.5f, 12), new Vector3(40, 2, 2), true).gameObject, "points", 30);
+        var aimer = Add<SkeeballAimer>(Go("Aimer"), "directionTransform", Go("Direction").transform);
+        var power = Add<SkeeballPower>(Go("Power"), "Sprite", Ui<SpriteRenderer>("PowerSprite"), "Mask", Go("PowerMask"));
+        var start = Go("Start").transform;
+        start.position = new Vector3(0, 0.5f, 0);
+        var shooter = Add<SkeeballShooter>(Go("Shooter"), "Aimer", aimer, "Power", power, "Ball", shot, "BallStart", start);
+        var board = new SkeeballScorekeeper.Scoreboard { name = "Player", ScoreDisplay = Scoreboard(), Blinker = Add<ScoreBlinker>(Go("Blink")) };
+        scorer = Add<SkeeballScorekeeper>(Go("Scorer"), "Players", new[] { board });
+        var game = Add<SkeeballMinigameRevised>(root, "Tries", tries, "Shooter", shooter, "Ball", shot, "Scorer", scorer,
+            "TriesUI", Add<SkeeballTriesUI>(Go("Tries"), "BallIcons", new[] { Go("Icon1"), Go("Icon2") }), "m_scoreType", BaseMinigame.ScoreType.Points);
+        Set(game, "EndscreenControl", Endscreen(game));
+        root.SetActive(true);
+        return game;
+    }
+
+    [Fact]
+    public void SkeeballThrowsScoreAndTheirPointsEndTheGame()
+    {
+        SkeeballMinigameRevised game = null;
+        SkeeballScorekeeper scorer = null;
+        Load("Minigame_SkeeBall", () => { Essentials(); game = MakeSkeeball(2, out scorer); });
+        Run(2.5f);
+
+        Press("HoldBreath");       // the aim stops
+        Run(0.3f);
+        Press("HoldBreath");       // the power stops, the ball rolls into the hole
+        Run(2f);
+        Assert.Equal(30, scorer.getScore());
+
+        Press("HoldBreath");
+        Press("HoldBreath");
+        Run(5f);
+        Assert.Equal(60, scorer.getScore());
+        Assert.Equal(60, BaseMinigame.getPoints());
+        Assert.True(BaseMinigame.getHasWon());
+
+        Run(2.5f);                 // the end screen fades in; Interact leaves
+        Press("Interact");
+        Assert.Equal(60, GlobalSave.Current.GetInt("SkeeBallCurrentScore"));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+        var played = game;
+        Run(1.5f);                 // the fader brings the cabinet's scene back for another game
+        Assert.NotSame(played, game);
+        Assert.Same(game, BaseMinigame.Instance);
+        Assert.Equal("Minigame_SkeeBall", SceneManager.GetActiveScene().name);
+    }
+}
