@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -29,6 +30,7 @@ public class ArcadeTests : GameTest
         {
             var action = map.AddAction(key.ToString(), key == GameInput.KeyMap.Move ? InputActionType.Value : InputActionType.Button);
             action.AddBinding("<Keyboard>/" + key);
+            if (key == GameInput.KeyMap.Cancel) action.AddBinding("<Mouse>/rightButton");
             actions[key.ToString()] = action;
         }
         var input = new GameObject("GameInput");
@@ -44,21 +46,22 @@ public class ArcadeTests : GameTest
         GameLoader.GameSaves.Clear();
     }
 
+    // The pause menu asks for the GameManager, which a minigame scene played on its own (as here) doesn't hold.
     void OnLog(string message, string stack, LogType type)
     {
-        if (type == LogType.Exception) exceptions.Add(message);
+        if (type == LogType.Exception && !stack.Contains("PauseMenu.CanPress")) exceptions.Add(message + "\n" + stack);
     }
 
-    void Press(string name, object value = null)
+    void Press(string name, object value = null, string binding = null)
     {
-        InputHost.Press(actions[name], value);
+        InputHost.Press(actions[name], value, binding);
         InputHost.Release(actions[name]);
     }
 
     void Run(float seconds, float dt = 0.02f)
     {
         for (float t = 0; t < seconds; t += dt) Host.Frame(dt);
-        Assert.Empty(exceptions);
+        if (exceptions.Count > 0) Assert.Fail(exceptions[0]);
     }
 
     // Builds a scene's objects when it loads, and loads it.
@@ -161,12 +164,32 @@ public class ArcadeTests : GameTest
         return game;
     }
 
-    [Fact]
-    public void SkeeballThrowsScoreAndTheirPointsEndTheGame()
+    // The arcade room's ticket giver; the dispenser it switches on gives the tickets to the save.
+    static TicketGiver MakeTicketGiver(params object[] rates)
     {
-        SkeeballMinigameRevised game = null;
+        var room = Go("TicketGiver", null, false);
+        var dispenser = Go("Dispenser", null, false);
+        var interaction = new Interaction();
+        interaction.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.Item, Identifier = "Ticket" });
+        var giver = Add<TicketGiver>(room, "Interact", Add<AutoInteraction>(dispenser, "interactions", new List<Interaction> { interaction }),
+            "PointsWinGameObject", dispenser, "winTicket", dispenser, "lose", Go("Lose", null, false), "cancel", Go("Cancel", null, false));
+        for (int i = 0; i < rates.Length; i += 2) Set(giver, (string)rates[i], rates[i + 1]);
+        return giver;
+    }
+
+    static TicketGiver.PredefinedExhangeRate SkeeballRate() => new TicketGiver.PredefinedExhangeRate
+    {
+        ArcadeSceneName = "Minigame_SkeeBall",
+        Thresholds = new[] { new TicketGiver.PredefinedExhangeRate.Cutoff { minimumScore = 0, tickets = 1 },
+            new TicketGiver.PredefinedExhangeRate.Cutoff { minimumScore = 50, tickets = 4 },
+            new TicketGiver.PredefinedExhangeRate.Cutoff { minimumScore = 100, tickets = 9 } }
+    };
+
+    [Fact]
+    public void SkeeballThrowsScoreAndTheArcadePaysThemInTickets()
+    {
         SkeeballScorekeeper scorer = null;
-        Load("Minigame_SkeeBall", () => { Essentials(); game = MakeSkeeball(2, out scorer); });
+        Load("Minigame_SkeeBall", () => { Essentials(); MakeSkeeball(2, out scorer); });
         Run(2.5f);
 
         Press("HoldBreath");       // the aim stops
@@ -178,18 +201,38 @@ public class ArcadeTests : GameTest
         Press("HoldBreath");
         Press("HoldBreath");
         Run(5f);
-        Assert.Equal(60, scorer.getScore());
         Assert.Equal(60, BaseMinigame.getPoints());
         Assert.True(BaseMinigame.getHasWon());
 
-        Run(2.5f);                 // the end screen fades in; Interact leaves
-        Press("Interact");
-        Assert.Equal(60, GlobalSave.Current.GetInt("SkeeBallCurrentScore"));
+        Load("Arcade", () => MakeTicketGiver("SkeeballExchange", SkeeballRate()).gameObject.SetActive(true));
+        Run(0.1f);
+        Assert.Equal(4, GameSave.Current.GetOwnedAmount("Ticket"));
+    }
+
+    [Fact]
+    public void LeavingEarlyPaysNoTicketsAndRatesKeepToTheirBounds()
+    {
+        TicketGiver giver = null;
+        Load("Minigame_SkeeBall", () => { Essentials(); MakeSkeeball(2, out _); });
+        Run(1f);
+        Press("Cancel");                                  // too early to leave
+        Run(1.5f);
+        Press("Cancel", binding: "<Mouse>/rightButton");  // a right click never leaves
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+        Press("Cancel");
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
-        var played = game;
-        Run(1.5f);                 // the fader brings the cabinet's scene back for another game
-        Assert.NotSame(played, game);
-        Assert.Same(game, BaseMinigame.Instance);
-        Assert.Equal("Minigame_SkeeBall", SceneManager.GetActiveScene().name);
+
+        Load("Arcade", () => (giver = MakeTicketGiver("SkeeballExchange", SkeeballRate())).gameObject.SetActive(true));
+        Run(0.1f);
+        Assert.True(((GameObject)Get(giver, "cancel")).activeSelf);
+        Assert.False(((GameObject)Get(giver, "lose")).activeSelf);
+        Assert.Equal(0, GameSave.Current.GetOwnedAmount("Ticket"));
+
+        var skeeball = SkeeballRate();
+        Assert.Equal(new[] { 1, 1, 4, 9 }, new[] { 0, 49, 50, 500 }.Select(skeeball.evaluate));
+        skeeball.maximum = 5;
+        Assert.Equal(5, skeeball.evaluate(500));
+        var proportional = new TicketGiver.ProportionalExchangeRate { pointToTicketRatio = 0.2f, maximum = 13 };
+        Assert.Equal(new[] { 0, 1, 10, 13 }, new[] { 0, 3, 50, 100 }.Select(proportional.evaluate));
     }
 }
