@@ -58,6 +58,9 @@ public class ArcadeTests : GameTest
         InputHost.Release(actions[name]);
     }
 
+    void Hold(string name, object value = null) => InputHost.Press(actions[name], value);
+    void Release(string name) => InputHost.Release(actions[name]);
+
     void Run(float seconds, float dt = 0.02f)
     {
         for (float t = 0; t < seconds; t += dt) Host.Frame(dt);
@@ -72,8 +75,11 @@ public class ArcadeTests : GameTest
         Host.Frame(0.02f);
     }
 
-    // As a scene gives them: serialized arrays, lists, strings and plain classes are never null.
-    static T Scene<T>(T component) where T : Component
+    static readonly Type[] Views = { typeof(CanvasGroup), typeof(TMP_Text), typeof(TextMeshProUGUI), typeof(Image), typeof(SpriteRenderer), typeof(MixedAudioPlayer), typeof(Animator) };
+
+    // As a scene gives them: serialized arrays, lists, strings and plain classes are never null, and the views
+    // (texts, images, panels, sounds, plain objects, which start hidden) are there.
+    static Component Scene(Component component)
     {
         for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -82,6 +88,9 @@ public class ArcadeTests : GameTest
                 Type type = f.FieldType;
                 if (type.IsArray) f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
                 else if (type == typeof(string)) f.SetValue(component, "");
+                else if (type == typeof(GameObject)) f.SetValue(component, Go(f.Name, null, false));
+                else if (type == typeof(Transform)) f.SetValue(component, Go(f.Name).transform);
+                else if (Views.Contains(type)) f.SetValue(component, Scene(Go(f.Name).AddComponent(type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : type)));
                 else if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
                          && type.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(component, Activator.CreateInstance(type));
@@ -93,7 +102,7 @@ public class ArcadeTests : GameTest
     {
         var c = go.AddComponent<T>();
         for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
-        return Scene(c);
+        return (T)Scene(c);
     }
 
     static GameObject Go(string name, Transform parent = null, bool active = true)
@@ -126,10 +135,9 @@ public class ArcadeTests : GameTest
     {
         var screen = Add<MinigameEndscreenControl>(Go("Endscreen", null, false), "MinigameManager", game);
         Set(screen, "MyCanvasGroup", screen.gameObject.AddComponent<CanvasGroup>());
+        screen.MyCanvasGroup.alpha = 0;
         return screen;
     }
-
-    static ArcadeScoreScript Scoreboard() => Add<ArcadeScoreScript>(Go("Score"), "scoreText", Ui<TextMeshProUGUI>("ScoreText"));
 
     static BoxCollider Box(string name, Vector3 at, Vector3 size, bool trigger)
     {
@@ -146,16 +154,16 @@ public class ArcadeTests : GameTest
         var root = Go("Skeeball", null, false);
         var ball = Go("Ball", null, false);
         ball.tag = "Player";
-        var shot = Add<ShotSkeeball>(ball, "Rigid", ball.AddComponent<Rigidbody>(), "Collider", ball.AddComponent<SphereCollider>(), "TrailParticles", Go("Trail"));
+        var shot = Add<ShotSkeeball>(ball, "Rigid", ball.AddComponent<Rigidbody>(), "Collider", ball.AddComponent<SphereCollider>());
         ball.SetActive(true);
         Box("Lane", new Vector3(0, -0.5f, 10), new Vector3(40, 1, 30), false);
         Add<SkeeballTarget>(Box("Hole", new Vector3(0, 0.5f, 12), new Vector3(40, 2, 2), true).gameObject, "points", 30);
         var aimer = Add<SkeeballAimer>(Go("Aimer"), "directionTransform", Go("Direction").transform);
-        var power = Add<SkeeballPower>(Go("Power"), "Sprite", Ui<SpriteRenderer>("PowerSprite"), "Mask", Go("PowerMask"));
+        var power = Add<SkeeballPower>(Go("Power"));
         var start = Go("Start").transform;
         start.position = new Vector3(0, 0.5f, 0);
         var shooter = Add<SkeeballShooter>(Go("Shooter"), "Aimer", aimer, "Power", power, "Ball", shot, "BallStart", start);
-        var board = new SkeeballScorekeeper.Scoreboard { name = "Player", ScoreDisplay = Scoreboard(), Blinker = Add<ScoreBlinker>(Go("Blink")) };
+        var board = new SkeeballScorekeeper.Scoreboard { name = "Player", ScoreDisplay = Add<ArcadeScoreScript>(Go("Score")), Blinker = Add<ScoreBlinker>(Go("Blink")) };
         scorer = Add<SkeeballScorekeeper>(Go("Scorer"), "Players", new[] { board });
         var game = Add<SkeeballMinigameRevised>(root, "Tries", tries, "Shooter", shooter, "Ball", shot, "Scorer", scorer,
             "TriesUI", Add<SkeeballTriesUI>(Go("Tries"), "BallIcons", new[] { Go("Icon1"), Go("Icon2") }), "m_scoreType", BaseMinigame.ScoreType.Points);
@@ -234,5 +242,86 @@ public class ArcadeTests : GameTest
         Assert.Equal(5, skeeball.evaluate(500));
         var proportional = new TicketGiver.ProportionalExchangeRate { pointToTicketRatio = 0.2f, maximum = 13 };
         Assert.Equal(new[] { 0, 1, 10, 13 }, new[] { 0, 3, 50, 100 }.Select(proportional.evaluate));
+    }
+
+    // A 2D box; a trigger that the player's entering sets off, as the scene's trigger events do.
+    static GameObject Box2D(string name, Vector2 at, Vector2 size, UnityAction onPlayer = null)
+    {
+        var go = Go(name);
+        go.transform.position = at;
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = size;
+        if (onPlayer == null) return go;
+        box.isTrigger = true;
+        var trigger = Add<OnTriggerEnter2DEvent>(go, "detectByTag", true, "tagToDetect", "Player");
+        ((UnityEvent)Get(trigger, "OnTriggerEnter")).AddListener(onPlayer);
+        return go;
+    }
+
+    static Rigidbody2D Player2D(Vector2 at)
+    {
+        var player = Box2D("Player", at, Vector2.one);
+        player.tag = "Player";
+        return player.AddComponent<Rigidbody2D>();
+    }
+
+    // The hat game: a floor with six hats along it, the exit door beyond them and the out-of-bounds zone above.
+    HatMiniGame MakeHatGame()
+    {
+        var root = Go("HatGame", null, false);
+        Add<PauseResume>(Go("Music", root.transform));
+        var body = Player2D(new Vector2(0, 0.5f));
+        var game = Add<HatMiniGame>(root, "_PlayerRB2D", body, "_PlayerSprite", body.gameObject.AddComponent<SpriteRenderer>(),
+            "_MoveSpeed", 5f, "_JumpForce", 10f);
+        Set(game, "ArcadeEndscreen", Endscreen(game));
+        Box2D("Floor", new Vector2(0, -0.5f), new Vector2(40, 1));
+        for (int i = 0; i < 6; i++)
+        {
+            GameObject hat = null;
+            hat = Box2D("Hat", new Vector2(2 + i, 0.5f), new Vector2(0.5f, 0.5f), () => { game.AlterScore(1); hat.SetActive(false); });
+        }
+        var door = Box2D("Door", new Vector2(9, 0.5f), Vector2.one, game.ExitDoor);
+        door.SetActive(false);
+        Set(game, "_ExitDoor", door);
+        Box2D("OutOfBounds", new Vector2(0, 4), new Vector2(40, 1), game.PlayerOutOfBounds_Death);
+        root.SetActive(true);
+        return game;
+    }
+
+    [Fact]
+    public void HatGameIsWonThroughTheDoorAndLostAboveTheRoom()
+    {
+        HatMiniGame game = null;
+        Load("Minigame_HatGame", () => { Essentials(); game = MakeHatGame(); });
+        Run(1f);
+        Press("Select");
+        Hold("Move", new Vector2(1, 0));
+        Run(1f);
+        Assert.Equal(4, game.Score);
+        Assert.False(((GameObject)Get(game, "_ExitDoor")).activeSelf);
+        Run(1.5f);                 // the fifth hat opens the door, the sixth is taken on the way to it
+        Release("Move");
+        Assert.Equal(BaseMinigame.MiniGameState.Success, game.gameState);
+        Run(4f);
+        Assert.True(BaseMinigame.getHasWon());
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+
+        Press("Interact");         // leaves the end screen
+        Assert.Equal(6, GlobalSave.Current.GetInt("HatGameCurrentScore"));
+        Assert.Equal(1, GlobalSave.Current.GetInt("isHatGameBeaten"));
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+
+        var won = game;
+        Run(1.5f);                 // the cabinet's scene comes back; this time the player jumps out of the room
+        Assert.NotSame(won, game);
+        Run(1f);
+        Press("Select");
+        Hold("HoldBreath");
+        Run(1f);
+        Release("HoldBreath");
+        Assert.Equal(BaseMinigame.MiniGameState.PlayerDeath, game.gameState);
+        Run(2f);
+        Assert.False(BaseMinigame.getHasWon());
+        Assert.False(BaseMinigame.ActiveMinigameSuccess);
     }
 }
