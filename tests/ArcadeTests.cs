@@ -98,9 +98,10 @@ public class ArcadeTests : GameTest
         return component;
     }
 
-    static T Add<T>(GameObject go, params object[] fields) where T : Component
+    static T Add<T>(GameObject go, params object[] fields) where T : Component => With(go.AddComponent<T>(), fields);
+
+    static T With<T>(T c, params object[] fields) where T : Component
     {
-        var c = go.AddComponent<T>();
         for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
         return (T)Scene(c);
     }
@@ -244,17 +245,26 @@ public class ArcadeTests : GameTest
         Assert.Equal(new[] { 0, 1, 10, 13 }, new[] { 0, 3, 50, 100 }.Select(proportional.evaluate));
     }
 
-    // A 2D box; a trigger that the player's entering sets off, as the scene's trigger events do.
+    // The scene's wiring of a shot: its trigger event switches it off (GameObject.SetActive(false)) when it hits.
+    public class Vanish : MonoBehaviour
+    {
+        public void Now() => gameObject.SetActive(false);
+    }
+
+    // A trigger event as the scene wires it: the entering of a collider of the tag sets off the action.
+    static void OnEnter(GameObject go, string tag, UnityAction action)
+    {
+        go.GetComponent<Collider2D>().isTrigger = true;
+        var trigger = Add<OnTriggerEnter2DEvent>(go, "detectByTag", true, "tagToDetect", tag);
+        ((UnityEvent)Get(trigger, "OnTriggerEnter")).AddListener(action);
+    }
+
     static GameObject Box2D(string name, Vector2 at, Vector2 size, UnityAction onPlayer = null)
     {
         var go = Go(name);
         go.transform.position = at;
-        var box = go.AddComponent<BoxCollider2D>();
-        box.size = size;
-        if (onPlayer == null) return go;
-        box.isTrigger = true;
-        var trigger = Add<OnTriggerEnter2DEvent>(go, "detectByTag", true, "tagToDetect", "Player");
-        ((UnityEvent)Get(trigger, "OnTriggerEnter")).AddListener(onPlayer);
+        go.AddComponent<BoxCollider2D>().size = size;
+        if (onPlayer != null) OnEnter(go, "Player", onPlayer);
         return go;
     }
 
@@ -263,6 +273,18 @@ public class ArcadeTests : GameTest
         var player = Box2D("Player", at, Vector2.one);
         player.tag = "Player";
         return player.AddComponent<Rigidbody2D>();
+    }
+
+    // A shot to be pooled: it flies without gravity and vanishes on hitting a collider of the tag.
+    static Rigidbody2D Shot(string tag, string hits)
+    {
+        var shot = Host.Prefab(tag, typeof(BoxCollider2D), typeof(Rigidbody2D));
+        shot.tag = tag;
+        shot.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.4f);
+        OnEnter(shot, hits, shot.AddComponent<Vanish>().Now);
+        var body = shot.GetComponent<Rigidbody2D>();
+        body.gravityScale = 0;
+        return body;
     }
 
     // The hat game: a floor with six hats along it, the exit door beyond them and the out-of-bounds zone above.
@@ -323,5 +345,69 @@ public class ArcadeTests : GameTest
         Run(2f);
         Assert.False(BaseMinigame.getHasWon());
         Assert.False(BaseMinigame.ActiveMinigameSuccess);
+    }
+
+    // The space shooter: the ship below the enemies' row, which is where they appear; they hold still.
+    MiniGame_SpaceShooter MakeSpaceShooter(out Rigidbody2D ship)
+    {
+        var root = Go("SpaceShooter", null, false);
+        Add<PauseResume>(Go("Music", root.transform));
+        Add<SpaceShooterEnemyAttackManager>(Go("Attacks"));
+        var game = root.AddComponent<MiniGame_SpaceShooter>();
+        ship = Player2D(new Vector2(0, 112));
+        ship.gravityScale = 0;
+        OnEnter(ship.gameObject, "EnemyBullet", game.PlayerOnHit);
+        var enemy = Host.Prefab("Enemy", typeof(BoxCollider2D));
+        enemy.tag = "Enemy";
+        enemy.GetComponent<BoxCollider2D>().size = new Vector2(4, 1);
+        var ai = Add<SpaceShooter_Ai>(enemy, "_MaxHealth", 1f, "_ScoreWorth", 100f, "_ProjectileSpeed", 4f,
+            "_ProjectileStart", enemy.transform, "_EnemyShootSFX", Add<MixedAudioPlayer>(enemy));
+        OnEnter(enemy, "Bullet", ai.OnHit);
+        var row = Go("Row");
+        for (int i = 0; i < 30; i++) Go("Place", row.transform).transform.position = new Vector3(0, 117);
+        With(game, "_PlayerRB2D", ship, "_HorizontalMoveSpeed", 0.1f, "_VerticalMoveSpeed", 0.1f,
+            "minVertical", 110f, "maxVertical", 114f, "minHorizontal", -2f, "maxHorizontal", 2f, "_Rows", new[] { row.transform },
+            "_NorthSpawnPositions", new[] { row.transform.GetChild(0) }, "_AIProjectileTemplate", Shot("EnemyBullet", "Player"),
+            "_Enemy1HPTemplate", ai, "_Enemy2HPTemplate", ai, "_Enemy3HPTemplate", ai, "Scorer", Add<ArcadeScoreScript>(Go("Score")),
+            "Shooter", Add<ArcadePlayerShooter>(ship.gameObject, "_PlayerProjectileStart", ship.transform, "MoveSpeed", 10f,
+                "_PlayerProjectileTemplate", Shot("Bullet", "Enemy")));
+        Set(game, "ArcadeEndscreen", Endscreen(game));
+        root.SetActive(true);
+        return game;
+    }
+
+    [Fact]
+    public void SpaceShooterScoresTheEnemiesShotDownUntilTheShipIsHit()
+    {
+        MiniGame_SpaceShooter game = null;
+        Rigidbody2D ship = null;
+        Load("Minigame_SpaceShooter", () => { Essentials(); game = MakeSpaceShooter(out ship); });
+        Run(1f);
+        Hold("MinigameLEast");
+        Run(0.3f);
+        Assert.Equal(0f, ship.position.x);        // not before the game starts
+        Release("MinigameLEast");
+        Press("Interact");
+        Hold("MinigameLEast");
+        Run(0.5f);
+        Release("MinigameLEast");
+        Assert.Equal(2f, ship.position.x, 3);     // up to the edge
+        Hold("MinigameLWest");
+        Run(0.2f);
+        Release("MinigameLWest");
+
+        var data = (SpaceShooterGameData)Get(game, "_GameData");
+        int firstWave = data.aliveAI;
+        Press("HoldBreath");
+        Run(1f);
+        Assert.Equal(2, data.currentRound);
+        Assert.Equal(100f * firstWave, data.currentScore);
+
+        Run(6f);                                   // an enemy's shot hits the ship
+        Assert.Equal(BaseMinigame.MiniGameState.PlayerDeath, game.gameState);
+        Assert.Equal(100 * firstWave, BaseMinigame.getPoints());
+        Assert.True(BaseMinigame.getHasWon());
+        Press("Interact");
+        Assert.Equal(100 * firstWave, GlobalSave.Current.GetInt("SpaceShooterCurrentScore"));
     }
 }
