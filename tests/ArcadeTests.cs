@@ -410,4 +410,80 @@ public class ArcadeTests : GameTest
         Press("Interact");
         Assert.Equal(100 * firstWave, GlobalSave.Current.GetInt("SpaceShooterCurrentScore"));
     }
+
+    // The comet shooter: the ship's nose is at the one spawn point, where the comets appear and stay.
+    MiniGame_CometShooter MakeCometShooter(out Rigidbody2D ship)
+    {
+        var root = Go("CometShooter", null, false);
+        Add<PauseResume>(Go("Music", root.transform));
+        var game = root.AddComponent<MiniGame_CometShooter>();
+        ship = Player2D(new Vector2(0, 3));
+        ship.gravityScale = 0;
+        OnEnter(ship.gameObject, "Comet", game.PlayerHit);
+        var muzzle = Go("Muzzle", ship.transform).transform;
+        muzzle.localPosition = new Vector3(0, 1);
+        var shots = new List<Rigidbody2D>();
+        for (int i = 0; i < 3; i++) shots.Add(UnityEngine.Object.Instantiate(Shot("Bullet", "Comet")));
+        var spawn = Go("Spawn").transform;
+        spawn.position = new Vector3(0, 4);
+        var parents = new Transform[3];
+        for (int size = 0; size < 3; size++)
+        {
+            parents[size] = Go("Comets" + size).transform;
+            for (int i = 0; i < 20 / (size + 1); i++)
+            {
+                var go = Go("Comet", parents[size], false);
+                go.tag = "Comet";
+                go.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                var comet = Add<CometShooter_Comet>(go, "rigidBody", go.AddComponent<Rigidbody2D>(), "_ScoreWorth", 100f / (size + 1));
+                comet.rigidBody.gravityScale = 0;
+                Set(comet, "_CometSize", Enum.ToObject(Get(comet, "_CometSize").GetType(), size));
+                OnEnter(go, "Bullet", comet.OnHit);
+                ((UnityEvent)Get(comet, "_OnHit")).AddListener(go.AddComponent<Vanish>().Now);
+            }
+        }
+        With(game, "_Rb", ship, "_PlayerProjectPool", shots, "_PlayerProjectileStart", muzzle, "_PlayerProjectileStartSpeed", 10f,
+            "_ShootCooldownDuration", 0.1f, "_PropulsionIncreaseAmount", 1f, "_PropulsionMaxSpeed", 5f, "_PropulsionCap", 1f,
+            "maxHorizontalBound", 10f, "minHorizontalBound", -10f, "maxVerticalBound", 10f, "minVerticalBound", -10f,
+            "_SmallCometsParent", parents[0], "_MediumCometsParent", parents[1], "_LargeCometsParent", parents[2], "_CentreTarget", spawn,
+            "_AllSpawnPoints", new List<Transform> { spawn }, "_SmallCometExplosionsTemplate", Host.Prefab("Boom").transform,
+            "_MediumCometExplosionsTemplate", Host.Prefab("Boom").transform, "_LargeCometExplosionsTemplate", Host.Prefab("Boom").transform,
+            "Scorer", Add<ArcadeScoreScript>(Go("Score")));
+        Set(game, "ArcadeEndscreen", Endscreen(game));
+        root.SetActive(true);
+        return game;
+    }
+
+    [Fact]
+    public void CometShooterBreaksCometsIntoSmallerOnesUntilTheShipCrashes()
+    {
+        MiniGame_CometShooter game = null;
+        Rigidbody2D ship = null;
+        Load("Minigame_CometShooter", () => { Essentials(); game = MakeCometShooter(out ship); });
+        Run(1f);
+        Press("Interact");
+        Run(0.1f);
+        var data = (CometShooterGameData)Get(game, "_GameData");
+        Assert.Equal(10, data.activeComets);
+
+        Press("HoldBreath");       // eight small comets, and two medium ones that break into three small ones each
+        Run(0.6f);
+        Assert.Equal(900f, data.currentScore);
+        Assert.Equal(6, data.activeComets);
+
+        Press("HoldBreath");
+        Run(0.6f);
+        Assert.Equal(1500f, data.currentScore);
+        Assert.Equal(2, data.currentRound);
+
+        Hold("Move", new Vector2(0, 1));  // thrust into the next round's comets
+        Run(1f);
+        Release("Move");
+        Assert.Equal(BaseMinigame.MiniGameState.PlayerDeath, game.gameState);
+        Assert.True(ship.position.y > 3.1f);
+        Assert.Equal(1500, BaseMinigame.getPoints());
+        Run(2f);
+        Press("Interact");
+        Assert.Equal(1500, GlobalSave.Current.GetInt("CometShooterCurrentScore"));
+    }
 }
