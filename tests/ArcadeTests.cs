@@ -486,4 +486,81 @@ public class ArcadeTests : GameTest
         Press("Interact");
         Assert.Equal(1500, GlobalSave.Current.GetInt("CometShooterCurrentScore"));
     }
+
+    // Road crossing: the player starts below a lane that one car drives along; three tables wait at the top row.
+    MiniGame_RoadCrossing MakeRoadCrossing(out Transform player)
+    {
+        var root = Go("RoadCrossing", null, false);
+        Add<PauseResume>(Go("Music", root.transform));
+        var game = root.AddComponent<MiniGame_RoadCrossing>();
+        var body = Player2D(new Vector2(0, 58));
+        body.gravityScale = 0;
+        player = body.transform;
+        var car = Host.Prefab("Car", typeof(BoxCollider2D));
+        car.GetComponent<BoxCollider2D>().isTrigger = true;
+        var drive = Add<RoadCrossing_ObstacleNew>(car, "moveSpeed", 2f, "detectByTag", true, "tagToDetect", "Player");
+        ((UnityEvent)Get(drive, "OnTriggerEnter")).AddListener(drive.PlayerHit);
+        var spawner = Add<RoadCrossing_ObstacleSpawner>(Go("Spawner"), "isSpawning", false, "obstacles", car,
+            "spawnPoint", Box2D("From", new Vector2(-10, 59), Vector2.zero).transform, "target", Box2D("To", new Vector2(12, 59), Vector2.zero).transform,
+            "spawnTime", new FloatRange(100, 100));
+        var tables = new List<Transform>();
+        for (int i = -1; i <= 1; i++)
+        {
+            Transform table = null;
+            table = Box2D("Table", new Vector2(2 * i, 62), new Vector2(0.8f, 0.8f), () => { game.TargetReached(); game.AddBlockedTransform(table); }).transform;
+            table.gameObject.SetActive(false);
+            tables.Add(table);
+        }
+        With(game, "_Player", player, "_PlayerColl", body.gameObject.AddComponent<CapsuleCollider2D>(), "_PlayerMovementDistance", 1f,
+            "MaxXLimit", 4f, "MinXLimit", -4f, "_GameTimerLength", 20f, "_GameTimerSpeedsByLevel", new[] { 1f },
+            "spawnersToActivateByLevel", new[] { spawner }, "deactivateByLevel", new[] { Go("Barrier") }, "_Pizzas", tables,
+            "Scorer", Add<ArcadeScoreScript>(Go("Score")));
+        Set(game, "ArcadeEndscreen", Endscreen(game));
+        root.SetActive(true);
+        return game;
+    }
+
+    void Step(Vector2 direction, int times = 1)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            Press("Move", direction);
+            Run(0.06f);
+        }
+    }
+
+    [Fact]
+    public void RoadCrossingDeliversPizzasToTheTablesUntilACarHitsThePlayer()
+    {
+        MiniGame_RoadCrossing game = null;
+        Transform player = null;
+        Load("Minigame_RoadCrossing", () => { Essentials(); game = MakeRoadCrossing(out player); });
+        Run(0.5f);
+        Press("Interact");
+        Run(1f);
+        var first = game.spawnedPizzaGoals[0];
+        var second = game.spawnedPizzaGoals[1];
+        Assert.Equal(2, game.spawnedPizzaGoals.Count);
+
+        Step(new Vector2(first.position.x / 2, 0), 2);
+        Step(Vector2.up, 4);
+        Assert.Equal(new Vector3(0, 58), player.position);   // delivered: back to the start
+        Step(new Vector2(first.position.x / 2, 0), 2);
+        Step(Vector2.up, 4);
+        Assert.Equal(61f, player.position.y);                // the served table is closed
+        Step(new Vector2((second.position.x - first.position.x) / 4, 0), 2);
+        Step(Vector2.up);
+        var data = (RoadCrossingGameData)Get(game, "_GameData");
+        Assert.Equal(200f, data.currentScore);
+
+        Run(1f);                                              // a new level lays two new tables
+        Assert.Equal(2, data.pizzasActive);
+        Step(Vector2.up);                                     // and the player waits on the lane for the car
+        Run(4f);
+        Assert.Equal(BaseMinigame.MiniGameState.PlayerDeath, game.gameState);
+        Assert.Equal(200, BaseMinigame.getPoints());
+        Run(2f);
+        Press("Interact");
+        Assert.Equal(200, GlobalSave.Current.GetInt("RoadCrossingCurrentScore"));
+    }
 }
