@@ -563,4 +563,98 @@ public class ArcadeTests : GameTest
         Press("Interact");
         Assert.Equal(200, GlobalSave.Current.GetInt("RoadCrossingCurrentScore"));
     }
+
+    // The slidey pieces puzzle: nine pieces, laid out in a shuffled but solvable order.
+    MiniGame_SlideyPiecesPuzzle MakeSlidey()
+    {
+        var root = Go("Slidey", null, false);
+        var game = root.AddComponent<MiniGame_SlideyPiecesPuzzle>();
+        var tile = Host.Prefab("Tile", typeof(RectTransform));
+        new GameObject("Piece", typeof(RectTransform)).transform.SetParent(tile.transform, false);
+        tile.transform.GetChild(0).gameObject.AddComponent<Image>();
+        var grid = new GameObject("Grid", typeof(RectTransform));
+        grid.AddComponent<GridLayoutGroup>();
+        var sprites = new List<Sprite>();
+        for (int i = 0; i < 9; i++) sprites.Add(new Sprite());
+        With(game, "_GridImages", sprites, "_GridTilePrefab", tile, "_GridParent", grid.GetComponent<RectTransform>(),
+            "_TileSelector", new GameObject("Selector", typeof(RectTransform)).GetComponent<RectTransform>(), "timerRef", Add<MiniGame_SlideyTimer>(Go("Timer")));
+        Set(game, "ArcadeEndscreen", Endscreen(game));
+        root.SetActive(true);
+        return game;
+    }
+
+    // The board as the puzzle holds it: for each place, row by row, the number of the piece on it; 8 is the gap.
+    static string Board(MiniGame_SlideyPiecesPuzzle game)
+    {
+        var board = new char[9];
+        foreach (var tile in (IEnumerable)Get(game, "_GridTiles"))
+        {
+            object at = Get(tile, "tileLocation");
+            int piece = (bool)Get(tile, "isEmptyTile") ? 8 : ((int)Get(at, "CorrectY") - 1) * 3 + (int)Get(at, "CorrectX") - 1;
+            board[((int)Get(at, "Y") - 1) * 3 + (int)Get(at, "X") - 1] = (char)('0' + piece);
+        }
+        return new string(board);
+    }
+
+    // The shortest solution: the places the gap moves to, one slide each.
+    static List<int> Solve(string start)
+    {
+        var from = new Dictionary<string, string> { [start] = null };
+        var queue = new Queue<string>(new[] { start });
+        while (!from.ContainsKey("012345678"))
+        {
+            string board = queue.Dequeue();
+            int gap = board.IndexOf('8');
+            foreach (int next in new[] { gap - 3, gap + 3, gap % 3 > 0 ? gap - 1 : -1, gap % 3 < 2 ? gap + 1 : -1 })
+            {
+                if (next < 0 || next > 8) continue;
+                var b = board.ToCharArray();
+                (b[gap], b[next]) = (b[next], '8');
+                if (from.TryAdd(new string(b), board)) queue.Enqueue(new string(b));
+            }
+        }
+        var gaps = new List<int>();
+        for (string b = "012345678"; b != start; b = from[b]) gaps.Insert(0, b.IndexOf('8'));
+        return gaps;
+    }
+
+    // Moves the selector onto the place with the player's Move input; pressed towards the gap, it jumps over it.
+    void Select(MiniGame_SlideyPiecesPuzzle game, int place)
+    {
+        for (int i = 0; i < 8; i++)
+        {
+            object at = Get(game, "_SelectorCoordinates");
+            int x = (int)Get(at, "X") - 1, y = (int)Get(at, "Y") - 1, gap = Board(game).IndexOf('8');
+            int dx = Math.Sign(place % 3 - x), dy = Math.Sign(place / 3 - y);
+            if (dx == 0 && dy == 0) return;
+            bool across = dx != 0 && (dy == 0 || y * 3 + x + dx != gap);
+            Press("Move", across ? new Vector2(dx, 0) : new Vector2(0, -dy));
+        }
+    }
+
+    [Fact]
+    public void SlideyPuzzleIsSolvedByTheSelectorAndSlides()
+    {
+        MiniGame_SlideyPiecesPuzzle game = null;
+        Load("Minigame_SlideyPuzzle", () => { Essentials(); game = MakeSlidey(); });
+        Run(0.6f);
+        Press("Interact");
+        Run(0.6f);
+        string shuffled = Board(game);
+        Assert.NotEqual("012345678", shuffled);
+        Assert.Equal('8', shuffled[8]);
+
+        foreach (int place in Solve(shuffled))
+        {
+            Select(game, place);
+            Press("HoldBreath");
+            Run(0.2f);
+        }
+        Assert.Equal("012345678", Board(game));
+        Run(5f);
+        Assert.True(BaseMinigame.getHasWon());
+        Run(2f);
+        Press("Interact");
+        Assert.Equal(1, GlobalSave.Current.GetInt("isSlideyPuzzleBeaten"));
+    }
 }
