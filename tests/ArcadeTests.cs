@@ -657,4 +657,66 @@ public class ArcadeTests : GameTest
         Press("Interact");
         Assert.Equal(1, GlobalSave.Current.GetInt("isSlideyPuzzleBeaten"));
     }
+
+    // Whack-a-mole: two holes, a mole in each, and three lives.
+    WhackAMoleMinigame MakeWhackAMole()
+    {
+        var root = Go("WhackAMole", null, false);
+        var moleType = typeof(WhackAMoleMinigame).GetNestedType("MoleInformation", BindingFlags.NonPublic);
+        var moles = Array.CreateInstance(moleType, 2);
+        string[] holes = { "Hole-Left-N", "Hole-Right-S" };
+        for (int i = 0; i < 2; i++)
+        {
+            var mole = Activator.CreateInstance(moleType);
+            var hole = new GameObject(holes[i], typeof(RectTransform));
+            Set(mole, "Image", new GameObject("Mole", typeof(RectTransform)).AddComponent<Image>());
+            ((Image)Get(mole, "Image")).transform.SetParent(hole.transform, false);
+            Set(mole, "goodWhackSound", Add<MixedAudioPlayer>(hole));
+            Set(mole, "badWhackSound", Add<MixedAudioPlayer>(hole));
+            moles.SetValue(mole, i);
+        }
+        var game = Add<WhackAMoleMinigame>(root, "MoleInformations", moles, "MoleSprites", new[] { new Sprite() }, "CMoleSprites", new[] { new Sprite() },
+            "LivesUI", new[] { Ui<Image>("Life"), Ui<Image>("Life"), Ui<Image>("Life") });
+        root.SetActive(true);
+        return game;
+    }
+
+    // Plays as a player who sees the moles come up: whacks each mole, or only those without a child.
+    void Whack(WhackAMoleMinigame game, bool children, float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.05f)
+        {
+            foreach (var mole in (IEnumerable)Get(game, "MoleInformations"))
+                if ((bool)Get(mole, "IsActive") && !(bool)Get(mole, "IsWhacked") && (children || !(bool)Get(mole, "HasChild")))
+                    Press(((Image)Get(mole, "Image")).transform.parent.name == "Hole-Left-N" ? "MinigameLNorth" : "MinigameRSouth");
+            Run(0.05f);
+        }
+    }
+
+    [Fact]
+    public void WhackAMoleIsWonBySparingTheChildrenAndLostByHittingThem()
+    {
+        WhackAMoleMinigame game = null;
+        Load("Minigame_WhackAMole", () => { Essentials(); game = MakeWhackAMole(); });
+        Run(1f);
+        Press("Select");           // the instructions are read
+        Whack(game, false, 12f);
+        Assert.Equal(3, (int)Get(game, "lives"));
+        Assert.True((int)Get(game, "enemyMoleKilled") > 3);
+        Assert.Equal(Get(game, "enemyMoleSpawnedTotal"), Get(game, "enemyMoleKilled"));
+        var won = game;
+        Run(8f);                   // the game ends and the cabinet's scene comes back
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+        Assert.NotSame(won, game);
+
+        GameSave.Current.TasksCompleted.Clear();
+        GameSave.Current.EventsCompleted.Clear();
+        Press("Select");           // this time every child is hit too
+        Whack(game, true, 7f);
+        Assert.Equal(0, (int)Get(game, "lives"));
+        Assert.False((bool)Get(game, "inputReadyToProcess"));
+        Run(8f);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
 }
