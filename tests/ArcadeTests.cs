@@ -98,7 +98,15 @@ public class ArcadeTests : GameTest
         return component;
     }
 
-    static T Add<T>(GameObject go, params object[] fields) where T : Component => With(go.AddComponent<T>(), fields);
+    // A component with its fields set before it wakes, as a scene loads it.
+    static T Add<T>(GameObject go, params object[] fields) where T : Component
+    {
+        bool active = go.activeSelf;
+        go.SetActive(false);
+        var c = With(go.AddComponent<T>(), fields);
+        go.SetActive(active);
+        return c;
+    }
 
     static T With<T>(T c, params object[] fields) where T : Component
     {
@@ -718,5 +726,47 @@ public class ArcadeTests : GameTest
         Run(8f);
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
+
+    // Bowling: the ball's slider sweeps a wide lane, the goal a narrow one; a strike needs them lined up.
+    BowlingBallMinigame MakeBowling(out HorizontalMover slider, out HorizontalMover goal)
+    {
+        var root = Go("Bowling", null, false);
+        slider = Add<HorizontalMover>(Go("Slider"), "moveSpeed", 0.7f, "areaOfMovement", new FloatRange(-2, 2));
+        goal = Add<HorizontalMover>(Go("Goal"), "moveSpeed", 0.3f, "areaOfMovement", new FloatRange(-1, 1));
+        var game = Add<BowlingBallMinigame>(root, "Slider", slider, "Goal", goal, "AcceptableRange", new FloatRange(-0.1f, 0.1f),
+            "ThrowLeftFails", new[] { Go("Left", null, false) }, "ThrowRightFails", new[] { Go("Right", null, false) });
+        root.SetActive(true);
+        return game;
+    }
+
+    [Fact]
+    public void BowlingStrikesWhenTheBallStopsOverTheGoal()
+    {
+        BowlingBallMinigame game = null;
+        HorizontalMover slider = null, goal = null;
+        Load("Minigame_Bowling", () => { Essentials(); game = MakeBowling(out slider, out goal); });
+        Run(1.5f);
+        Press("Select");           // the prompt
+        Run(3.1f);
+        for (int i = 0; i < 200 && Mathf.Abs(slider.transform.localPosition.x - goal.transform.localPosition.x) > 0.05f; i++) Run(0.02f);
+        Press("Select");
+        Run(0.1f);
+        Assert.False(slider.DoMove || goal.DoMove);
+        Assert.True(((GameObject)Get(game, "ThrowPerfect")).activeSelf);
+        Run(7f);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+
+        GameSave.Current.TasksCompleted.Clear();
+        Run(2f);                   // the scene comes back; this time the ball is let go far from the goal
+        Press("Select");
+        Run(3.1f);
+        for (int i = 0; i < 200 && Mathf.Abs(slider.transform.localPosition.x - goal.transform.localPosition.x) < 1; i++) Run(0.02f);
+        Press("Select");
+        Run(0.1f);
+        Assert.False(((GameObject)Get(game, "ThrowPerfect")).activeSelf);
+        Run(7f);
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
     }
 }
