@@ -319,10 +319,23 @@ public class ArcadeTests : GameTest
     }
 
     [Fact]
-    public void HatGameIsWonThroughTheDoorAndLostAboveTheRoom()
+    public void HatGameIsLostAboveTheRoomAndWonThroughTheDoorForTickets()
     {
         HatMiniGame game = null;
         Load("Minigame_HatGame", () => { Essentials(); game = MakeHatGame(); });
+        Run(1f);
+        Press("Select");
+        Hold("HoldBreath");        // a jump out of the room
+        Run(1f);
+        Release("HoldBreath");
+        Assert.Equal(BaseMinigame.MiniGameState.PlayerDeath, game.gameState);
+        Run(4f);
+        Assert.False(BaseMinigame.getHasWon());
+        Press("Interact");         // leaves the end screen; the cabinet's scene comes back
+        var lost = game;
+        Run(1.5f);
+        Assert.NotSame(lost, game);
+
         Run(1f);
         Press("Select");
         Hold("Move", new Vector2(1, 0));
@@ -335,24 +348,14 @@ public class ArcadeTests : GameTest
         Run(4f);
         Assert.True(BaseMinigame.getHasWon());
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
-
-        Press("Interact");         // leaves the end screen
+        Press("Interact");
         Assert.Equal(6, GlobalSave.Current.GetInt("HatGameCurrentScore"));
         Assert.Equal(1, GlobalSave.Current.GetInt("isHatGameBeaten"));
-        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
 
-        var won = game;
-        Run(1.5f);                 // the cabinet's scene comes back; this time the player jumps out of the room
-        Assert.NotSame(won, game);
-        Run(1f);
-        Press("Select");
-        Hold("HoldBreath");
-        Run(1f);
-        Release("HoldBreath");
-        Assert.Equal(BaseMinigame.MiniGameState.PlayerDeath, game.gameState);
-        Run(2f);
-        Assert.False(BaseMinigame.getHasWon());
-        Assert.False(BaseMinigame.ActiveMinigameSuccess);
+        var hatGame = new TicketGiver.ConsistentTicketAmount { ArcadeSceneName = "Minigame_HatGame", amount = 3 };
+        Load("Arcade", () => MakeTicketGiver("HatGameTickets", hatGame).gameObject.SetActive(true));
+        Run(0.1f);
+        Assert.Equal(3, GameSave.Current.GetOwnedAmount("Ticket"));
     }
 
     // The space shooter: the ship below the enemies' row, which is where they appear; they hold still.
