@@ -772,4 +772,64 @@ public class ArcadeTests : GameTest
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
     }
+
+    // Party cleanup: two rooms of two items each; the player walks right through them.
+    PartyCleanupGame MakePartyCleanup(out Rigidbody2D player)
+    {
+        var root = Go("PartyCleanup", null, false);
+        var game = root.AddComponent<PartyCleanupGame>();
+        var camera = Go("Camera").AddComponent<Camera>();
+        camera.tag = "MainCamera";
+        player = Player2D(Vector2.zero);
+        player.gravityScale = 0;
+        var rooms = new List<PC_Room>();
+        for (int r = 0; r < 2; r++)
+        {
+            var room = Box2D("Room", new Vector2(10 * r - 1, 0), new Vector2(8, 4));
+            room.GetComponent<BoxCollider2D>().isTrigger = true;
+            Add<PC_ColliderEvent>(room);
+            var cleanup = Add<PC_Room>(room, "requiredCleanup", 2);
+            ((UnityEvent)Get(cleanup, "onFinishedCleanup")).AddListener(r == 0 ? game.NextStage : game.GameIsDone);
+            for (int i = 1; i <= 2; i++)
+            {
+                GameObject item = null;
+                item = Box2D("Item", new Vector2(10 * r + i, 0), new Vector2(0.5f, 0.5f), () => cleanup.CleanUp(item));
+            }
+            rooms.Add(cleanup);
+        }
+        With(game, "playerRb2D", player, "playerInitialSpeed", 0.5f, "playerMoveInterval", 0.1f, "rooms", rooms,
+            "onFinishAnyStageWait", 0.5f, "onFinishGameDoneWait", 0.5f, "onGlitchWait", 0.5f);
+        root.SetActive(true);
+        return game;
+    }
+
+    [Fact]
+    public void PartyCleanupClearsRoomAfterRoomAndPaysNoTickets()
+    {
+        PartyCleanupGame game = null;
+        Rigidbody2D player = null;
+        Load("Minigame_PartyCleanup", () => { Essentials(); game = MakePartyCleanup(out player); });
+        Hold("Move", new Vector2(1, 0));
+        Run(0.5f);
+        Assert.Equal(0f, player.position.x);      // not before the game starts
+        Press("Select");
+        Hold("Move", new Vector2(1, 0));
+        Run(0.3f);
+        Assert.True(player.position.x > 0 && player.position.x % 0.5f == 0);   // a step of its speed at each beat
+        Run(0.85f);                               // the first room is cleaned up: on to the second one
+        Assert.True(player.position.x >= 9);
+        Run(0.5f);
+        Assert.Equal(BaseMinigame.MiniGameState.Success, game.gameState);
+        float x = player.position.x;
+        Run(0.3f);
+        Assert.Equal(x, player.position.x);
+        Run(1f);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+
+        TicketGiver giver = null;
+        Load("Arcade", () => (giver = MakeTicketGiver()).gameObject.SetActive(true));
+        Run(0.1f);
+        Assert.False(((GameObject)Get(giver, "lose")).activeSelf || ((GameObject)Get(giver, "cancel")).activeSelf);
+        Assert.Equal(0, GameSave.Current.GetOwnedAmount("Ticket"));
+    }
 }
