@@ -832,4 +832,51 @@ public class ArcadeTests : GameTest
         Assert.False(((GameObject)Get(giver, "lose")).activeSelf || ((GameObject)Get(giver, "cancel")).activeSelf);
         Assert.Equal(0, GameSave.Current.GetOwnedAmount("Ticket"));
     }
+
+    // Guard duty: the guard, a candy table on the way to an animatronic, and the manager of the animatronics.
+    GuardDutyMinigamePlayerBehaviour MakeGuardDuty(out GameObject animatronic)
+    {
+        var body = Player2D(Vector2.zero);
+        body.gravityScale = 0;
+        body.gameObject.SetActive(false);
+        body.gameObject.AddComponent<Animator>();
+        var guard = Add<GuardDutyMinigamePlayerBehaviour>(body.gameObject, "_playerRB", body, "speed", 3f,
+            "candySpriteRenderer", body.gameObject.AddComponent<SpriteRenderer>(), "candySprites", new List<Sprite> { new Sprite() });
+        var table = Box2D("Candy", new Vector2(1, 0), new Vector2(0.5f, 0.5f));
+        animatronic = Box2D("Animatronic", new Vector2(2.5f, 0), new Vector2(0.5f, 0.5f));
+        (table.tag, animatronic.tag) = ("Item", "Enemy");
+        table.GetComponent<Collider2D>().isTrigger = animatronic.GetComponent<Collider2D>().isTrigger = true;
+        animatronic.AddComponent<SpriteRenderer>();
+        animatronic.transform.SetParent(Go("Animatronics").transform);
+        Add<AnimatronicsManagerGuardDuty>(Go("Manager"), "animatronicsParent", animatronic.transform.parent.gameObject);
+        body.gameObject.SetActive(true);
+        return guard;
+    }
+
+    [Fact]
+    public void GuardDutyCandyCalmsAnAnimatronicUntilTheGuardTiresOut()
+    {
+        GuardDutyMinigamePlayerBehaviour guard = null;
+        GameObject animatronic = null;
+        Load("Minigame_GuardDuty", () => { Essentials(); guard = MakeGuardDuty(out animatronic); });
+        var candy = (GameObject)Get(guard, "candyGameObject");
+        var manager = AnimatronicsManagerGuardDuty.Instance;
+        Run(0.1f);
+        Assert.Equal(AnimatronicsManagerGuardDuty.AnimatronicsStatus.getting_irritated, manager.animatronicsState[animatronic]);
+        Hold("Move", new Vector2(1, 0));
+        Run(0.5f);
+        Assert.True(candy.activeSelf);            // picked up at the table
+        Run(0.9f);
+        Release("Move");
+        Assert.False(candy.activeSelf);           // and given to the animatronic, which calms down
+        for (int i = 0; i < 100 && manager.animatronicsState[animatronic] != AnimatronicsManagerGuardDuty.AnimatronicsStatus.relaxed; i++) Run(0.02f);
+        Assert.Equal(AnimatronicsManagerGuardDuty.AnimatronicsStatus.relaxed, manager.animatronicsState[animatronic]);
+
+        Run(3f);                                  // the guard tires out: game over
+        Assert.True(((GameObject)Get(manager, "gameOverGlitch")).activeSelf);
+        Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+        Run(4f);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+        Assert.False(BaseMinigame.getHasWon());
+    }
 }
