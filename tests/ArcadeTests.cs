@@ -879,4 +879,76 @@ public class ArcadeTests : GameTest
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
         Assert.False(BaseMinigame.getHasWon());
     }
+
+    // The scene's wiring of a runner obstacle: its trigger hands the obstacle to RunnerMinigameHook.OswaldGetHit.
+    public class HitOswald : MonoBehaviour
+    {
+        public void Now() => RunnerMinigameHook.OswaldGetHit(gameObject);
+    }
+
+    static CustomAnimator.AnimationAction Action(string name, int frames, bool loop)
+    {
+        var action = new CustomAnimator.AnimationAction { name = name, loop = loop };
+        action.directions.Add(new CustomAnimator.ActionDirection { frames = new Sprite[frames] });
+        return action;
+    }
+
+    // The infinite runner: Oswald runs at x = 0 while obstacles come from the right along the floor.
+    InfiniteRunnerMinigame MakeRunner(out Transform oswald)
+    {
+        var root = Go("Runner", null, false);
+        oswald = Go("Oswald", null, false).transform;
+        oswald.gameObject.AddComponent<SpriteRenderer>();
+        Add<VFXPlayer>(oswald.gameObject, "startAction", "default_run", "actions", new List<CustomAnimator.AnimationAction>
+            { Action("default_run", 4, true), Action("default_jumping", 12, false), Action("default_tripandfall", 4, false) });
+        oswald.gameObject.SetActive(true);
+        var obstacle = Host.Prefab("Obstacle", typeof(RunnerMinigameHook));
+        var box = Go("Box", obstacle.transform);
+        box.tag = "Player";
+        var trigger = Add<TargetBoxProximityTrigger>(box, "triggerLength", 0.6f, "triggerHeight", 1f, "triggerWidth", 10f, "isMoving", true);
+        trigger.onTriggerEnter.AddListener(obstacle.AddComponent<HitOswald>().Now);
+        var scroll = Go("Parallax");
+        var floor = Add<ParallaxScroll>(Go("Floor", scroll.transform), "scrollSpeed", 5f, "panelLimits", new FloatRange(-5, 10));
+        var adjust = Go("Adjust", null, false);
+        return Add<InfiniteRunnerMinigame>(root, "Oswald", oswald, "Bonnie", Go("Bonnie").transform, "MinigameDuration", 8f,
+            "ObstacleSpawnTimer", new FloatRange(1.5f, 1.5f), "ObstaclePrefabs", new[] { obstacle }, "ParallaxScrollManager", Add<ParallaxScrollManager>(scroll),
+            "ParallaxFloorScroller", floor, "AdjustPositionPlayer", Add<AutoPositionTween>(adjust, "tweenOnCall", true),
+            "AdjustPositionPlayerv2", Add<AutoPositionTween>(adjust, "tweenOnCall", true), "GetCaptured", Go("Captured", null, false), "ObstaclesHolder", Go("Obstacles"));
+    }
+
+    [Fact]
+    public void InfiniteRunnerIsWonByJumpingTheObstaclesAndLostByTrippingTwice()
+    {
+        InfiniteRunnerMinigame game = null;
+        Transform oswald = null;
+        Load("Minigame_Runner", () => { Essentials(); (game = MakeRunner(out oswald)).gameObject.SetActive(true); });
+        Run(0.1f);
+        game.SetReady();           // the intro's end
+        Run(3.9f);                 // the first obstacle trips Oswald
+        Assert.Equal(1, game.CURRENT_LIFE);
+        Press("MinigameJump");
+        Run(0.5f);
+        Assert.Equal(0f, oswald.localPosition.y);   // no jumping while he gets up
+        game.SetReady();
+        Run(1.5f);
+        Assert.Equal(0, game.CURRENT_LIFE);
+        Assert.True(((GameObject)Get(game, "GetCaptured")).activeSelf);
+
+        Load("Minigame_Runner", () => { Essentials(); (game = MakeRunner(out oswald)).gameObject.SetActive(true); });
+        Run(0.1f);
+        game.SetReady();
+        float highest = 0;
+        for (int i = 0; i < 500 && !((GameObject)Get(game, "GetWin")).activeSelf; i++)
+        {
+            foreach (Transform o in ((GameObject)Get(game, "ObstaclesHolder")).transform)
+                if (o.position.x > 0.8f && o.position.x < 1.6f && game.IsReadyToJump) Press("MinigameJump");
+            Run(0.02f);
+            highest = Mathf.Max(highest, oswald.localPosition.y);
+        }
+        Assert.True(((GameObject)Get(game, "GetWin")).activeSelf);
+        Assert.Equal(2, game.CURRENT_LIFE);
+        Assert.True(highest > 1.9f);
+        game.DoEndGameViaMinigame();   // the win's cinematic ends
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+    }
 }
