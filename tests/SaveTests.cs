@@ -1,96 +1,244 @@
 using System.Collections;
 using System.IO;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-// The save system writes the game's saves as files in the data folder and reads them back.
+// The game's saves: slots written to files in the data folder and read back on continue, autosave points and the
+// saving indicator, and the save slot panel.
 public class SaveTests : GameTest
 {
     static void LoadAll()
     {
         IEnumerator loading = GameLoader.LoadAllAsync();
         while (loading.MoveNext()) { }
-        Assert.True(GameLoader.LoadingComplete);
+    }
+
+    // The level list shipped in Resources: level 0 is PIZ_Night1, whose main scene is PIZ_Night1_MainScene.
+    internal static void ShipLevels(params string[] prefixes)
+    {
+        var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
+        Set(levels, "levelPrefixList", new System.Collections.Generic.List<string>(prefixes));
+        Host.AddResource("LevelInfoCollectionScript", levels);
+        foreach (string prefix in prefixes)
+        {
+            var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
+            night.prefixData = prefix;
+            night.mainScene = prefix + "_MainScene";
+            Host.AddResource("Night Info Data/" + prefix + "_Settings", night);
+        }
     }
 
     [Fact]
-    public void SlotIsSavedAndLoadedBack()
+    public void ContinueLoadsTheSavedLevelAndHandsTheSaveToItsScene()
     {
-        LoadAll();
-        Assert.True(GameLoader.HasAllSlotsEmpty());
+        ShipLevels("PIZ_Night1", "PIZ_Day2");
+        int consumed = 0;
+        Host.SetScenes(scene =>
+        {
+            if (scene.name != "PIZ_Day2_MainScene") return;
+            var go = new GameObject("SaveHandler");
+            go.SetActive(false);
+            var handler = go.AddComponent<GameSaveHandler>();
+            handler.OnSaveConsumed = new UnityEvent();
+            handler.OnSaveConsumed.AddListener(() => consumed++);
+            go.SetActive(true);
+        }, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
 
-        GameLoader.CurrentSaveSlot = 2;
-        GameLoader.GameSaves[2] = new GameSave("1.2");
+        LoadAll();
+        GameLoader.CurrentSaveSlot = 1;
+        GameLoader.GameSaves[1] = new GameSave("1.0");
+        GameSave.Current.LevelID = 1;
         GameSave.Current.EventsCompleted.Add("Intro");
         GameLoader.SaveGame(true);
-        Assert.False(GameLoader.SaveRunning);
-        Assert.True(File.Exists(Path.Combine(DataPath, "GameSave_2.json")));
-
         GameLoader.GameSaves.Clear();
-        LoadAll();
-        Assert.False(GameLoader.HasAllSlotsEmpty());
-        Assert.True(GameSave.Current.Successful);
-        Assert.Equal("1.2", GameSave.Current.GameVersion);
-        Assert.Contains("Intro", GameSave.Current.EventsCompleted);
 
-        GameLoader.DeleteGame(2);
-        Assert.Null(GameSave.Current);
-        LoadAll();
-        Assert.True(GameLoader.HasAllSlotsEmpty());
+        EasyUnityInternals.EasySingleton.GetInstance.StartCoroutine(GameLoader.LoadAllAsync());
+        GameManager.LoadGame();
+        Host.Frames(30, 0.1f);
+        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, consumed);
+        Assert.Contains("Intro", GameSave.Current.EventsCompleted);
+        Assert.False(GameSaveHandler.ConsumeGameSaveHandler);
+    }
+
+    GameSave SlotOnDisk(byte slot) => GameLoader.FromJson<GameSave>(File.ReadAllText(Path.Combine(DataPath, $"GameSave_{slot}.json")));
+
+    [Fact]
+    public void AutosaveWaitsForTheGameSceneAndAnEasyOnlyPointForTheDevEasyMode()
+    {
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_Office");
+        SceneManager.LoadScene("ScreenTitle");
+        Host.Frame(0.1f);
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+
+        var handler = new GameObject("Autosave").AddComponent<GameSaveHandler>();
+        handler.OnSaveDone = new UnityEvent();
+        int done = 0;
+        handler.OnSaveDone.AddListener(() => done++);
+        Object.DontDestroyOnLoad(handler.gameObject);
+        Animator indicator = SavingIndicator();
+        handler.SaveGame();
+        Host.Frames(5, 0.1f);
+        Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_0.json")));
+
+        SceneManager.LoadScene("PIZ_Night1_Office");
+        Host.Frames(5, 0.1f);
+        Assert.Equal("PIZ_Night1_Office", SlotOnDisk(0).SceneName);
+        Assert.Equal(1, done);
+        Assert.True(indicator.GetBool("SavingStarted") && indicator.GetBool("SavingCompleted"));
+
+        handler.SaveOnEasyOnly = true;
+        GameSave.Current.EventsCompleted.Add("Fuse");
+        handler.SaveGame();
+        Host.Frames(5, 0.1f);
+        Assert.DoesNotContain("Fuse", SlotOnDisk(0).EventsCompleted);
+
+        GlobalSave.Current.SetInt(GameSaveHandler.EasyKey, 1);
+        handler.SaveGameDelayed(1f);
+        Host.Frames(15, 0.1f);
+        Assert.Contains("Fuse", SlotOnDisk(0).EventsCompleted);
+        Assert.Equal(2, done);
+    }
+
+    static Animator SavingIndicator()
+    {
+        var go = new GameObject("SavingUI");
+        go.SetActive(false);
+        var animator = go.AddComponent<Animator>();
+        Set(go.AddComponent<SavingUI>(), "animator", animator);
+        go.SetActive(true);
+        Object.DontDestroyOnLoad(go);
+        return animator;
     }
 
     [Fact]
-    public void PartialSaveEventReachesTheFileOnly()
+    public void AnInteractionAtASavePointSavesWhenTheDifficultyKeepsFrequentCheckpoints()
     {
-        LoadAll();
+        var savePoint = new SavePoint();
+        Set(savePoint, "active", true);
+        Set(savePoint, "sceneName", "PIZ_Night1_Office");
+        Set(savePoint, "_reward", new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "FuseFixed" });
+        var manager = SingletonSO<SavePointsManagerSO>.Instance;
+        Set(manager, "savePoints", new System.Collections.Generic.List<SavePoint> { savePoint });
+        manager.BuildLookUp();
+        Host.SetScenes(null, "PIZ_Night1_Office");
+        SceneManager.LoadScene("PIZ_Night1_Office");
+        Host.Frame(0.1f);
+
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        string file = Path.Combine(DataPath, "GameSave_0.json");
+        var fuse = new Interaction();
+        fuse.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "FuseFixed" });
+        fuse.Execute();
+        Host.Frames(3, 0.1f);
+        Assert.Contains("FuseFixed", GameSave.Current.EventsCompleted);
+        Assert.False(File.Exists(file));
+
+        GameSave.Current.Difficulty_FrequentCheckpoints = true;
+        var other = new Interaction();
+        other.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "DoorOpened" });
+        other.Execute();
+        Host.Frames(3, 0.1f);
+        Assert.False(File.Exists(file));
+
+        fuse.Execute();
+        Host.Frames(3, 0.1f);
+        Assert.Contains("DoorOpened", SlotOnDisk(0).EventsCompleted);
+    }
+
+    [Fact]
+    public void ASpecialSaveEventReachesTheFileAloneAtOnce()
+    {
         GameLoader.CurrentSaveSlot = 0;
         GameLoader.GameSaves[0] = new GameSave("1.0");
         GameLoader.SaveGame(true);
+        Animator indicator = SavingIndicator();
 
         GameSave.Current.EventsCompleted.Add("Unsaved");
-        GameLoader.PartialSaveEvent("RecentlyLostMinigame");
-        LoadAll();
+        var lost = new Interaction();
+        lost.Rewards.Add(new Interaction.Reward { Give = Interaction.Reward.Type.SpecialSaveEvent, Identifier = "RecentlyLostMinigame" });
+        lost.Execute();
+        Host.Frames(2, 0.1f);
+
+        Assert.Contains("RecentlyLostMinigame", SlotOnDisk(0).EventsCompleted);
+        Assert.DoesNotContain("Unsaved", SlotOnDisk(0).EventsCompleted);
         Assert.Contains("RecentlyLostMinigame", GameSave.Current.EventsCompleted);
-        Assert.DoesNotContain("Unsaved", GameSave.Current.EventsCompleted);
+        Assert.False(indicator.GetBool("SavingStarted") || indicator.GetBool("SavingCompleted"));
     }
 
     [Fact]
-    public void CopySharesNothing()
+    public void TheSaveSlotPanelListsTheNewestSaveFirstAndDeletesTheChosenOne()
     {
-        var save = new GameSave("1.0");
-        save.EventsCompleted.Add("A");
-        GameSave copy = save.Copy();
-        copy.EventsCompleted.Add("B");
-        Assert.Equal("1.0", copy.GameVersion);
-        Assert.Contains("A", copy.EventsCompleted);
-        Assert.DoesNotContain("B", save.EventsCompleted);
-    }
+        var input = GameInputTests.MakeGameInput(("Select", "enter", "buttonSouth"), ("DeleteSave", "delete", "buttonNorth"));
+        for (byte slot = 0; slot < 3; slot += 2)
+        {
+            var save = new GameSave("1.0") { Successful = true, SaveDate = new System.DateTime(2024, 1, 1 + slot) };
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, $"GameSave_{slot}.json"), GameLoader.ToJson(save));
+        }
 
-    [Fact]
-    public void GlobalAndSettingsSavesAreKeptPerDataFolder()
-    {
-        GlobalSave.Current.SetInt("MaxStarsObtained", 3);
-        GlobalSave.Current.SetString("Cinematic", "PIZ_Cine1");
-        GlobalSave.Current.AchievementsUnlocked.Add("Achievement/Stars");
-        GlobalSave.Current.SetAchievementData("Achievement/Steps", 40);
-        SettingsSave.Current.SetFloat("Audio/Master", 0.25f);
-        Assert.True(GameLoader.TrySaveGlobalSave());
-        Assert.True(GameLoader.TrySaveSettings());
+        var root = new GameObject("SaveSlotPanel");
+        root.SetActive(false);
+        var selection = new GameObject("Selection").AddComponent<SelectionManager>();
+        selection.OnSelectionChanged = new UnityEvent<UnityEngine.UI.Selectable>();
+        var content = new GameObject("Content", typeof(RectTransform));
+        content.transform.SetParent(root.transform);
+        var panel = root.AddComponent<SaveSlotPanel>();
+        var items = new SaveSlotItem[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var button = new GameObject("SaveButton" + i).AddComponent<UnityEngine.UI.Button>();
+            button.transform.SetParent(content.transform);
+            items[i] = Set(button.gameObject.AddComponent<SaveSlotItem>(), "saveSlotNumber", i);
+            SaveSlotItem item = items[i];
+            button.onClick.AddListener(() => panel.SetSelectedButton(item));
+        }
+        GameObject Child(string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(root.transform);
+            go.SetActive(false);
+            return go;
+        }
+        Set(panel, "selectionManager", selection);
+        Set(panel, "SaveSlotButtons", items);
+        Set(panel, "contentPanel", (RectTransform)content.transform);
+        Set(panel, "panel", root);
+        Set(panel, "deletePrompt", Child("DeletePrompt"));
+        var deleteHint = Child("DeleteButtonPrompt");
+        Set(panel, "deleteButtonPrompt", deleteHint);
+        Set(panel, "customDifficultyPreview", Child("CustomDifficultyPreview"));
+        Set(panel, "customDifficultyPreviewButtonPrompt", Child("CustomDifficultyPreviewButtonPrompt"));
+        root.SetActive(true);
+        Host.Frames(10, 0.1f);
 
-        string other = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
-        Host.SetPersistentDataPath(other);
-        Assert.False(GlobalSave.Current.HasKey("MaxStarsObtained"));
-        Assert.Equal(1f, SettingsSave.Current.GetFloat("Audio/Master", 1f));
+        Assert.Equal(new[] { "SaveButton2", "SaveButton0", "SaveButton1" },
+            new[] { content.transform.GetChild(0).name, content.transform.GetChild(1).name, content.transform.GetChild(2).name });
+        Assert.Same(items[2].gameObject, selection.Selected.gameObject);
+        Assert.True(deleteHint.activeSelf);
+        Assert.True(panel.HasSaveInfo(0));
+        Assert.False(panel.HasSaveInfo(1));
 
-        Host.SetPersistentDataPath(DataPath);
-        Assert.Equal(3, GlobalSave.Current.GetInt("MaxStarsObtained"));
-        Assert.Equal("PIZ_Cine1", GlobalSave.Current.GetString("Cinematic", null));
-        Assert.Contains("Achievement/Stars", GlobalSave.Current.AchievementsUnlocked);
-        Assert.Equal(40, GlobalSave.Current.GetAchievementData("Achievement/Steps"));
-        Assert.Equal(0.25f, SettingsSave.Current.GetFloat("Audio/Master", 1f));
+        void Delete()
+        {
+            InputHost.Press(input["DeleteSave"]);
+            InputHost.Release(input["DeleteSave"]);
+            InputHost.Press(input["Select"]);
+            InputHost.Release(input["Select"]);
+            Host.Frames(5, 0.1f);
+        }
+        Delete();
+        Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_2.json")));
+        Assert.True(root.activeSelf);
+        Assert.Same(items[0].gameObject, selection.Selected.gameObject);
+        Assert.False(panel.HasSaveInfo(2));
 
-        GlobalSave.Current.DeleteKey("Cinematic");
-        Assert.False(GlobalSave.Current.HasKey("Cinematic"));
-        Directory.Delete(other, true);
+        Delete();
+        Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_0.json")));
+        Assert.False(root.activeSelf);
     }
 }

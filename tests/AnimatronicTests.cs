@@ -1,0 +1,857 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Audio;
+using Xunit;
+using Xunit.Abstractions;
+using ZALRIVAN;
+using ZALRIVAN.AI;
+
+// The animatronics' and NPCs' jobs on a night at the pizzeria: three rooms in a row (Stage, Kitchen, Storage) with a door
+// between the first two, Oswald, Spring Bonnie and Chica with their controllers, the noise system and the game manager.
+public class AnimatronicTests : GameTest
+{
+    readonly List<string> errors = new List<string>();
+    readonly ITestOutputHelper output;
+
+    protected GameManager Game;
+    protected BonnieController Bonnie;
+    protected ChicaController ChicaAI;
+    protected Chica Chica;
+    protected SpringBonnie Spring;
+    protected Oswald Player;
+    protected LocationManager Location;
+    protected NoiseSystem Noise;
+    protected GameObject Jumpscare;
+    protected Dictionary<string, Transform> Rooms = new Dictionary<string, Transform>();
+
+    public AnimatronicTests(ITestOutputHelper output)
+    {
+        this.output = output;
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string condition, string stack, LogType type)
+    {
+        if (type == LogType.Exception) { errors.Add(condition); output.WriteLine(condition + "\n" + stack); }
+    }
+
+    // No job may end in an exception that the game's code logged.
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        try { Assert.Empty(errors); }
+        finally { base.Dispose(); }
+    }
+
+    // Fills the serialized fields that a loaded scene never leaves null: arrays, lists and [Serializable] classes.
+    static T Loaded<T>(T target, int depth = 0) where T : class
+    {
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(target) != null || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                Type ft = f.FieldType;
+                if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                else if (depth < 4 && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(target, Loaded(Activator.CreateInstance(ft), depth + 1));
+            }
+        return target;
+    }
+
+    static T Add<T>(GameObject go) where T : Component => Loaded(go.AddComponent<T>());
+
+    static T Asset<T>() where T : ScriptableObject => Loaded(ScriptableObject.CreateInstance<T>());
+
+    // An asset's one-entry table of a private entry type, filled field by field (name, value, name, value...).
+    static Array Table<TOwner>(string entryType, params object[] fields)
+    {
+        var type = typeof(TOwner).GetNestedType(entryType, BindingFlags.NonPublic);
+        object entry = Activator.CreateInstance(type);
+        for (int i = 0; i < fields.Length; i += 2) type.GetField((string)fields[i]).SetValue(entry, fields[i + 1]);
+        var table = Array.CreateInstance(type, 1);
+        table.SetValue(entry, 0);
+        return table;
+    }
+
+    // A sound of the scene: a player with its clip's mix.
+    static MixedAudioPlayer Sound(string name)
+    {
+        var player = Add<MixedAudioPlayer>(new GameObject(name));
+        player.mixedAudio.Mix = Asset<AudioMix>();
+        return player;
+    }
+
+    // An animatronic's body: its agent, and its animator and sprite on a child.
+    static T Body<T>(string name, out CustomAnimator animator) where T : AnimatronicNPC
+    {
+        var body = new GameObject(name);
+        body.SetActive(false);
+        var agent = body.AddComponent<NavMeshAgent>();
+        var sprite = new GameObject("Sprite");
+        sprite.transform.SetParent(body.transform);
+        var renderer = sprite.AddComponent<SpriteRenderer>();
+        animator = Add<CustomAnimator>(sprite);
+        Set(animator, "spriteRenderer", renderer);
+        var npc = Add<T>(body);
+        Set(npc, "navigationAgent", agent);
+        Set(npc, "customAnimator", animator);
+        Set(npc, "spriteRenderer", renderer);
+        return npc;
+    }
+
+    Transform Room(string name, float x)
+    {
+        var room = new GameObject(name);
+        room.layer = LayerMask.NameToLayer("Room");
+        room.transform.position = new Vector3(x, 0f, 0f);
+        var box = room.AddComponent<BoxCollider>();
+        box.center = new Vector3(0f, -1f, 0f);
+        box.size = new Vector3(10f, 1f, 10f);
+        box.isTrigger = true;
+        Rooms[name] = room.transform;
+        return room.transform;
+    }
+
+    // The night's scene, loaded as the game loads it, with the objects it holds.
+    protected void Build()
+    {
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("test");
+        GameManager.StartNewGame();
+        SpringBonnie.CurrentRoom = Chica.CurrentRoom = null;
+        BonnieController.OnChaseEvent.RemoveAllListeners();
+        BonnieController.OnLureEvent.RemoveAllListeners();
+        Host.SetScenes(scene => BuildScene(), "PIZ_Night2_Pizzeria(Past)");
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Host.Frames(2, 0.02f);
+    }
+
+    void BuildScene()
+    {
+        var mixers = Asset<AudioMixerReferenceScript>();
+        Set(mixers, "MainMixer", new AudioMixer());
+        Set(mixers, "SFXGroup", new AudioMixerGroup());
+        Host.AddResource("AudioMixerReferenceScript", mixers);
+        Host.AddResource("LevelInfoCollectionScript", Asset<LevelInfoCollectionScript>());
+        Host.AddResource("AI_Data/LockedDoors/FreddyNight1", Asset<LockedDoorsSO>());
+
+        Host.AddResource("InteractableDoorShakeSO", Asset<InteractableDoorShakeSO>());
+        Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
+        Jumpscare = Host.Prefab("GameOverJumpscare");
+        Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
+        var prefabs = Asset<PrefabCollectionScript>();
+        var reference = new UnityEngine.AddressableAssets.AssetReference();
+        Set(reference, "m_AssetGUID", "Prefabs/GameOverJumpscare");
+        Set(prefabs, "PrefabDataCollection", Table<PrefabCollectionScript>("PrefabData", "name", "GameOverJumpscare", "assetRef", reference));
+        Host.AddResource("PrefabCollectionScript", prefabs);
+
+        Room("Office Past", 40f);
+        var stage = Room("Stage Past", 0f);
+        var kitchen = Room("Kitchen Past", 10f);
+        var storage = Room("Storage Past", 20f);
+
+        var essentials = new GameObject("SceneEssentials");
+        var faderObject = new GameObject("SceneFader");
+        faderObject.transform.SetParent(essentials.transform);
+        faderObject.SetActive(false);
+        faderObject.AddComponent<SceneFader>().enabled = false;
+        faderObject.SetActive(true);
+
+        var locations = new GameObject("NavMesh");
+        locations.SetActive(false);
+        var nav = Add<NavMeshLocations>(locations);
+        var links = new GameObject("Links");
+        var door = new GameObject("Link: Stage Past <=> Kitchen Past").AddComponent<OffMeshLink>();
+        door.transform.SetParent(links.transform);
+        door.startTransform = new GameObject("Stage side").transform;
+        door.startTransform.position = new Vector3(4.5f, 0f, 0f);
+        door.endTransform = new GameObject("Kitchen side").transform;
+        door.endTransform.position = new Vector3(5.5f, 0f, 0f);
+        Set(nav, "OffMeshLinkContainer", links);
+        Set(nav, "adjacentRoomInfoList", new[]
+        {
+            new NavMeshLocations.AdjacentRoomsInfo { Current = stage, Adjacent = new[] { kitchen } },
+            new NavMeshLocations.AdjacentRoomsInfo { Current = kitchen, Adjacent = new[] { stage, storage } },
+            new NavMeshLocations.AdjacentRoomsInfo { Current = storage, Adjacent = new[] { kitchen } },
+        });
+        locations.SetActive(true);
+
+        Location = Add<LocationManager>(new GameObject("LocationManager"));
+        var objectives = new GameObject("Objectives");
+        objectives.SetActive(false);
+        Set(Add<ObjectiveSystem>(objectives), "textRef", objectives.AddComponent<TMPro.TextMeshProUGUI>());
+        objectives.SetActive(true);
+        Add<AudioManager>(new GameObject("AudioManager"));
+        Add<DirectionalAudioSystem>(new GameObject("DirectionalAudio"));
+        Add<BaseInsanitySystem>(new GameObject("Insanity"));
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        camera.tag = "MainCamera";
+        var textBox = new GameObject("TextBox");
+        textBox.SetActive(false);
+        textBox.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
+        new GameObject("Text").AddComponent<Febucci.UI.TextAnimatorPlayer>().transform.SetParent(textBox.transform);
+        var content = new GameObject("Content");
+        content.SetActive(false);
+        Set(Add<TextBox>(textBox), "content", content);
+        textBox.SetActive(true);
+        Noise = Add<NoiseSystem>(new GameObject("NoiseSystem"));
+        Set(Noise, "chaseEffect", Add<ChaseEffectManager>(new GameObject("ChaseEffect")));
+
+        var oswaldObject = new GameObject("Oswald");
+        oswaldObject.SetActive(false);
+        Player = Add<Oswald>(oswaldObject);
+        Set(Player, "customAnimator", Add<CustomAnimator>(oswaldObject));
+        Set(Player, "spriteRenderer", oswaldObject.AddComponent<SpriteRenderer>());
+        Set(Player, "navigationAgent", oswaldObject.AddComponent<NavMeshAgent>());
+        Set(Player, "normalCollider", oswaldObject.AddComponent<BoxCollider>());
+        Set(Player, "phasedCollider", oswaldObject.AddComponent<SphereCollider>());
+        Set(Player, "LadderCollider", new GameObject("Ladder"));
+        var flashlight = Add<FlashlightManager>(new GameObject("Flashlight"));
+        flashlight.Flashlight = flashlight.gameObject;
+        Set(Player, "m_flashlightManager", flashlight);
+        Set(Player, "runTrails", new GameObject("Trails").AddComponent<ParticleSystem>());
+        oswaldObject.AddComponent<OswaldController>().enabled = false;
+        oswaldObject.SetActive(true);
+
+        Spring = Body<SpringBonnie>("Spring Bonnie", out _);
+        foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveChaseSFX", "wheezingSFX", "luredMusic", "sameRoomMusic", "scaryTone" })
+            Set(Spring, name, Sound(name));
+        foreach (var name in new[] { "sameRoomFootsteps", "generatorOffSameRoomFootsteps", "otherRoomFootsteps" })
+            Set(Spring, name, Add<FootstepNPC>(Sound(name).gameObject));
+        foreach (var name in new[] { "screamSFX", "screamMuffledSFX", "laughSFX", "laughtMuffledSFX", "searchSFX" })
+            Set(Spring, name, Add<AudioClipRandomizer>(new GameObject(name)));
+        Set(Spring, "doorInteraction", Add<AnimatronicDoorInteraction>(new GameObject("Door Interaction")));
+
+        Bonnie = Add<BonnieController>(new GameObject("BonnieController"));
+        Set(Bonnie, "chase_music", "Chase");
+
+        Chica = Body<Chica>("Chica", out var chicaAnimator);
+        foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveLuredSFX", "chicaGlitchSFX" })
+            Set(Chica, name, Sound(name));
+        Set(Chica, "walkSpeed", 3f);
+        Set(Chica, "animGlitching", "glitching");
+        Set(Chica, "animIdleSearching", "searching");
+        Set(Chica, "animWalk", "walk");
+        var paired = new SerializableDictionary<string, Chica.AIActionsContainer>();
+        var chicaActions = new List<CustomAnimator.AnimationAction>();
+        foreach (var anim in new[] { "walk", "glitching", "searching" })
+            chicaActions.Add(new CustomAnimator.AnimationAction { name = anim, loop = anim == "walk", framesPerSecond = 10f,
+                directions = new List<CustomAnimator.ActionDirection> { new CustomAnimator.ActionDirection { direction = "E", frames = new Sprite[10] } } });
+        paired.Add("glitching", new Chica.AIActionsContainer { actions = new[] { AIActions.CreateNoise } });
+        paired.Add("searching", new Chica.AIActionsContainer { actions = new[] { AIActions.GrabLureItem } });
+        Set(chicaAnimator, "actions", chicaActions);
+        Set(Chica, "m_pairedActions", paired);
+        chicaAnimator.onAnyActionOver.AddListener(Chica.OnAnimationEnd);
+        ChicaAI = Add<ChicaController>(new GameObject("ChicaController"));
+        Set(ChicaAI, "Chica", Chica);
+        var ranges = new SerializableDictionary<ChicaState, float>();
+        ranges.Add(ChicaState.Patrolling, 4f);
+        ranges.Add(ChicaState.Idling, 4f);
+        Set(ChicaAI, "m_detectRangeSet", ranges);
+
+        var gameObject = new GameObject("GameManager");
+        gameObject.SetActive(false);
+        Game = Add<GameManager>(gameObject);
+        Set(Game, "m_oswald", Player);
+        Set(Game, "m_locationManager", Location);
+        Set(Game, "m_springBonnie", Spring);
+        Set(Game, "m_bonnieController", Bonnie);
+        Set(Game, "m_Chica", Chica);
+        Set(Game, "m_chicaController", ChicaAI);
+        Set(Game, "m_acceptableCaptureRange", 0.3f);
+        Set(Game, "m_hud", new GameObject("HUD"));
+        Set(Game, "m_pauseMenu", new GameObject("Pause"));
+        gameObject.SetActive(true);
+    }
+
+    static AISettingScript.AIBehaviourByStates.AIActionGroup Actions(params AIActionInfo[] actions) => new AISettingScript.AIBehaviourByStates.AIActionGroup
+    {
+        ActionClusters = new[] { new AISettingScript.AIBehaviourByStates.AIActions { chance = 1f, Behaviours = actions } }
+    };
+
+    // The player is in a room: the room the location shows, and the one the floor under Oswald names.
+    protected Room PlayerIn(string room, Vector3 position)
+    {
+        Player.Position = position;
+        var shown = new GameObject(room);
+        shown.SetActive(false);
+        shown.AddComponent<Room>().enabled = false;
+        shown.AddComponent<RoomPersistentNoiseHandler>();
+        shown.SetActive(true);
+        Set(Location, "currentRoom", shown.GetComponent<Room>());
+        Set(Location, "visibleRoom", shown.GetComponent<Room>());
+        Set(Location, "currentRoomName", room);
+        Set(Location, "visibleRoomName", room);
+        return shown.GetComponent<Room>();
+    }
+
+    // The night's data as the location loads it, then the location runs the animatronics' controllers.
+    protected void StartNight(string bonnieRoom, string chicaRoom = null, AIPostPatrolDecision bonnieThen = AIPostPatrolDecision.KeepPatrolling)
+    {
+        var night = Asset<NightInfoDataScript>();
+        night.prefixData = "PIZ_Night2";
+        var bonniePath = PatrolPath.FromInitialPath(bonnieRoom);
+        bonniePath.IdealAction = bonnieThen;
+        bonniePath.Identifier = "Start";
+        night.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = bonniePath });
+        night.ConfiguredChicaPatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = PatrolPath.FromInitialPath(chicaRoom ?? bonnieRoom) });
+        Set(Location, "currentNightConfig", night);
+        var location = Asset<LocationConfigScript>();
+        location.pathfindingData = Asset<MapPathfinderDataScript>();
+        Set(location.pathfindingData, "m_roomNames", Rooms.Keys.ToArray());
+        Set(Location, "currentLocationConfig", location);
+
+        var settings = Asset<AISettingScript>();
+        var setting = new AISettingScript.AISetting { Name = "Default" };
+        setting.Normal.PatrolSpeed = 4f;
+        setting.Normal.SearchSpeed = 4f;
+        setting.Normal.ChaseSpeedNormal = 3f;
+        setting.Normal.BehaviourStates.Patrol = Actions(AIActions.GoToTargetRoom.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f), AIActions.PatrolRoomDone.GetEndOfAction());
+        setting.Normal.BehaviourStates.Idle = Actions(AIActions.Idle.GetDuration(2f), AIActions.PatrolRoomDone.GetEndOfAction());
+        setting.Normal.BehaviourStates.Lured = Actions(AIActions.GoToNoise.GetEndOfAction(), AIActions.PurifyNoise.GetEndOfAction());
+        setting.Normal.BehaviourStates.Chase = Actions(AIActions.IdleScream.GetDuration(0.5f), AIActions.GoToPlayer.GetEndOfAction());
+        setting.Normal.BehaviourStates.Search = Actions(AIActions.GoToNearHidingSpot.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f));
+        setting.Normal.BehaviourStates.Alerted = Actions(AIActions.Alerted.GetDuration(1f), AIActions.GoToPlayer.GetEndOfAction());
+        settings.Settings = new[] { setting };
+        Assert.True(settings.TryAcquireDefaultSettings(out var loaded));
+        Bonnie.UpdateSettings(loaded);
+
+        Bonnie.EnableAI();
+        Assert.True(Bonnie.TryRun());
+        if (chicaRoom == null) return;
+        ChicaAI.EnableAI();
+        Assert.True(ChicaAI.TryRun());
+    }
+
+    // Runs frames for a while, or until something holds.
+    protected void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0f; t < seconds && !(until?.Invoke() ?? false); t += 0.05f) Host.Frame(0.05f);
+    }
+
+    protected List<string> RoomsVisited(float seconds)
+    {
+        var visited = new List<string>();
+        Run(seconds, () =>
+        {
+            if (Bonnie.CurrentRoom != visited.LastOrDefault()) visited.Add(Bonnie.CurrentRoom);
+            return false;
+        });
+        return visited;
+    }
+
+    [Fact]
+    public void BonniePatrolsFromRoomToRoomPreferringTheOneSheHasNotSeen()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+
+        Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Storage Past", "Kitchen Past" }, RoomsVisited(16f));
+        Assert.True(Bonnie.IsPatrollingMode);
+    }
+
+    [Fact]
+    public void ChicaScreamsAtOswaldAndHerNoiseDrawsBonnie()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(11f, 0f, 0.5f));
+        int screams = 0;
+        ChicaController.OnChicaScream.AddListener(() => screams++);
+        StartNight("Stage Past", "Kitchen Past");
+
+        Run(2f, () => ChicaAI.IsScreamingMode);
+        Assert.True(ChicaAI.IsScreamingMode);
+        Assert.Equal(1, screams);
+        Assert.Equal(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+        Assert.Equal(Chica.Position, NoiseSystem.NoisePosition);
+
+        Run(1.5f);
+        Assert.NotEqual(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
+    }
+
+    [Fact]
+    public void ChicaGoesForTheFoodSheIsLuredWithAndIsSatisfied()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past", "Kitchen Past", AIPostPatrolDecision.Idle);
+        Run(0.2f);
+        var food = new GameObject("Pizza");
+        food.transform.position = new Vector3(13f, 0f, 3f);
+
+        ChicaControllerUtility.LureAtGameObject(food);
+        Assert.True(ChicaAI.IsLuredMode);
+        Assert.Equal(AIActions.GotoLureItem, ChicaAI.GetCurrentAction);
+        Run(3f, () => ChicaAI.GetCurrentAction == AIActions.GrabLureItem);
+        Assert.Equal(0f, Vector3.Distance(Chica.Position, food.transform.position), 1);
+        Assert.Equal("searching", Chica.GetCustomAnimator.Action);
+
+        Run(8f, () => ChicaAI.IsSatisfiedMode);
+        Assert.True(ChicaAI.IsSatisfiedMode);
+        Assert.Null(ChicaAI.LuredPosition);
+    }
+
+    [Fact]
+    public void BonnieIsLuredToANoiseMakerAndBreaksIt()
+    {
+        Build();
+        var levels = Asset<NoiseLevelByType>();
+        Set(levels, "NoiseDatabase", Table<NoiseLevelByType>("NoiseValue", "name", NoiseType.Lure, "range", new FloatRange(100f, 100f)));
+        Host.AddResource("NoiseLevelByType", levels);
+        GameSave.Current.Difficulty_BreakableNoiseMakers = true;
+        GameSave.Current.Difficulty_AvailableNoiseMakers.Add("Radio");
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        var radio = Add<AdventureInteractable>(new GameObject("Radio"));
+        radio.transform.position = new Vector3(13f, 0f, 4f);
+        var module = new GameObject("Noise").AddComponent<NoiseModule>();
+        module.transform.SetParent(radio.transform, false);
+        Set(module, "attachedTo", radio);
+        Set(module, "identifier", "Radio");
+        Set(module, "noiseType", NoiseType.Lure);
+        Set(module, "isPersistent", true);
+        Set(module, "useModuleAsPosition", true);
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        Run(0.2f);
+
+        module.EmitNoise();
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal(radio.Identifier, NoiseSystem.PersistentNoiseIdentifier);
+        Assert.Equal(module.transform.position, NoiseSystem.NoisePosition);
+        Assert.Single(Bonnie.NoiseMakerBreakObjects);
+        PlayerIn("Storage Past", new Vector3(22f, 0f, 0f));
+
+        Run(6f, () => Bonnie.GetCurrentAction == AIActions.NoiseMakerStomp);
+        Assert.Equal(AIActions.NoiseMakerStomp, Bonnie.GetCurrentAction);
+        Assert.Equal(0f, Vector3.Distance(Spring.Position, module.transform.position), 1);
+        Assert.False(NoiseSystem.IsPersistentNoiseIsActive);
+        Assert.DoesNotContain("Radio", GameSave.Current.Difficulty_AvailableNoiseMakers);
+        Assert.Empty(Bonnie.NoiseMakerBreakObjects);
+
+        Run(3f);
+        Assert.True(Bonnie.IsPatrollingMode);
+    }
+
+    [Fact]
+    public void AStoryTriggerSendsBonnieToTheNightsNamedPatrolPath()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+        var watch = PatrolPath.FromInitialPath("Storage Past");
+        watch.Identifier = "Storage Watch";
+        LocationManager.LoadedNightConfig.ConfiguredBonniePatrolPaths.Add(new PatrolPathNightInformation { patrolPaths = watch });
+        Run(0.5f);
+        Assert.True(Spring.Position.x < 5f);
+
+        Add<AIControllerUtility>(new GameObject("Trigger")).SetTargetPathAndTeleport("storage watch");
+        Run(0.1f);
+        Assert.Equal(1, Bonnie.PatrolPathIndex);
+        Assert.Equal("Storage Past", Bonnie.CurrentRoom);
+        Assert.True(Bonnie.IsPatrollingMode);
+    }
+
+    [Fact]
+    public void BonnieWaitsAtTheDoorThenComesThroughIt()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+
+        Run(3f, () => Bonnie.IsAtDoor);
+        Assert.Equal(AIActions.TryingToUseDoor, Bonnie.GetCurrentAction);
+        Assert.Equal("Kitchen Past", Bonnie.m_nextRoom);
+        Assert.Equal(4.5f, Spring.Position.x, 2);
+        Run(1.5f);
+        Assert.Equal(4.5f, Spring.Position.x, 2);
+        Assert.Equal("Stage Past", Bonnie.CurrentRoom);
+
+        Run(1f, () => Bonnie.CurrentRoom == "Kitchen Past");
+        Assert.Equal("Kitchen Past", Bonnie.CurrentRoom);
+        Assert.False(Bonnie.IsAtDoor);
+        Assert.True(Spring.Position.x >= 5.5f);
+    }
+
+    [Fact]
+    public void BonniesPatrolNeverTakesALockedDoor()
+    {
+        Build();
+        var locked = Resources.Load<LockedDoorsSO>("AI_Data/LockedDoors/FreddyNight1");
+        var doorway = typeof(LockedDoorsSO).GetNestedType("Doorway", BindingFlags.NonPublic);
+        ((IList)Get(locked, "lockedDoors")).Add(Activator.CreateInstance(doorway, "Kitchen Past", "Storage Past"));
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+
+        Assert.Equal(new[] { "Stage Past", "Kitchen Past", "Stage Past" }, RoomsVisited(16f));
+    }
+
+    [Fact]
+    public void BonnieOnlyChasesAnOswaldInFrontOfHerAndInReach()
+    {
+        Build();
+        PlayerIn("Stage Past", new Vector3(-2f, 0f, 0f));
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        Run(3f);
+        Assert.True(Bonnie.IsIdleMode);
+
+        Player.Position = new Vector3(4.5f, 0f, 0f);
+        Run(1f);
+        Assert.True(Bonnie.IsIdleMode);
+
+        Player.Position = new Vector3(2f, 0f, 1f);
+        Run(0.1f);
+        Assert.True(Bonnie.IsChasingMode);
+    }
+
+    [Fact]
+    public void NoiseLuresBonnieOnlyWhenLoudEnoughForHowNearSheIsAndFades()
+    {
+        Build();
+        PlayerIn("Storage Past", new Vector3(22f, 0f, 0f));
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        Run(0.2f);
+
+        Noise.AddNoise(100f);
+        Assert.Equal(90f, Noise.NoiseLevel, 1);
+        Assert.False(Bonnie.IsLuringMode);
+        Run(2f);
+        Assert.InRange(Noise.NoiseLevel, 90f - NoiseSystem.NOISE_PER_BAR * 1.2f, 90f - NoiseSystem.NOISE_PER_BAR * 0.8f);
+
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 0f));
+        Noise.AddNoise(1f);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+    }
+
+    [Fact]
+    public void NoiseLuresBonnieToItThenSheGoesBackToPatrolling()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        int lured = 0;
+        BonnieController.OnLureEvent.AddListener(() => lured++);
+        Run(0.2f);
+
+        Noise.AddNoise(100f);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal(1, lured);
+        Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+        PlayerIn("Storage Past", new Vector3(22f, 0f, 0f));
+
+        Run(10f, () => Bonnie.IsPatrollingMode);
+        Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Equal(0f, Vector3.Distance(Spring.Position, new Vector3(12f, 0f, 3f)), 1);
+        Assert.Equal("", Noise.NoisyRoom);
+    }
+
+    [Fact]
+    public void BonnieSeesOswaldChasesAndCatchesHimAndTheJumpscareComes()
+    {
+        Build();
+        PlayerIn("Stage Past", new Vector3(4.5f, 0f, 2.5f));
+        int chased = 0, jumpscares = 0;
+        BonnieController.OnChaseEvent.AddListener(() => chased++);
+        GameManager.OnJumpscare = () => jumpscares++;
+        StartNight("Stage Past");
+        Run(2f, () => Bonnie.IsChasingMode);
+        Assert.True(Bonnie.IsChasingMode);
+        Assert.Equal(1, chased);
+        Assert.True(SingletonMB<AudioManager>.Instance.IsChaseMusic("Chase"));
+
+        Run(5f, () => GameManager.IsOswaldCaptured);
+        Assert.True(GameManager.IsOswaldCaptured);
+        Assert.False(Bonnie.enabled);
+        Assert.Equal("default_graboswald", Spring.StopAnimName);
+        Host.Frame(0.05f);
+        Assert.Equal(1, jumpscares);
+        Assert.NotNull(GameObject.Find("GameOverJumpscare(Clone)"));
+    }
+
+    [Fact]
+    public void OswaldHidesFromTheChaseAndBonnieGivesUpOnceTheHidingGameIsWon()
+    {
+        Build();
+        PlayerIn("Stage Past", new Vector3(4.5f, 0f, 2.5f));
+        StartNight("Stage Past");
+        Run(2f, () => Bonnie.IsChasingMode);
+        Assert.True(Bonnie.IsChasingMode);
+
+        Player.SetHidden();
+        Run(3f, () => Bonnie.IsSearchingMode);
+        Assert.True(Bonnie.IsSearchingMode);
+        Assert.False(GameManager.IsOswaldCaptured);
+
+        Bonnie.EndSearching();
+        Run(3f, () => Bonnie.IsPatrollingMode);
+        Assert.True(Bonnie.IsPatrollingMode);
+        Assert.Contains(AIActions.GoToTargetRoom, Bonnie.QueuedActions.Select(a => a.actions));
+    }
+
+    [Fact]
+    public void OnNightFourMovingWhileTheLightsAreBackSetsOffTheAlarmThatLuresBonnie()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        var body = Player.gameObject.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        int alarms = 0;
+        var alarmObject = new GameObject("Alarm");
+        alarmObject.SetActive(false);
+        var alarm = Add<PIZ_Night4_Alarm>(alarmObject);
+        Set(alarm, "OnAlarm", new UnityEngine.Events.UnityEvent());
+        ((UnityEngine.Events.UnityEvent)Get(alarm, "OnAlarm")).AddListener(() => alarms++);
+        var flicker = Add<PIZ_Night4_Flicker>(alarmObject);
+        Set(flicker, "Alarm", alarm);
+        Set(flicker, "active_duration", new FloatRange(2f, 2f));
+        Set(flicker, "inactive_duration", new FloatRange(1f, 1f));
+        var darkRoom = Add<PIZ_Night4_DarkRoomJumpscare>(alarmObject);
+        int darkRoomScares = 0;
+        darkRoom.OnDarkRoomJumpscareMet.AddListener(() => darkRoomScares++);
+        alarmObject.SetActive(true);
+
+        Assert.True(PIZ_Night4_Flicker.IsInactive);
+        Assert.False(GameSave.Current.GetIsRoomLit("PIZ_Night2", "Kitchen Past"));
+        body.velocity = Vector3.forward;
+        Run(0.5f);
+        Assert.Equal(0, alarms);
+
+        body.velocity = Vector3.zero;
+        Run(2f, () => PIZ_Night4_Flicker.IsActive);
+        Assert.True(GameSave.Current.GetIsRoomLit("PIZ_Night2", "Kitchen Past"));
+        Run(0.5f);
+        Assert.Equal(0, alarms);
+
+        body.velocity = Vector3.forward;
+        Run(0.2f);
+        Assert.Equal(1, alarms);
+        Assert.Equal(90f, Noise.NoiseLevel, 1);
+        Assert.True(Bonnie.IsLuringMode);
+        Assert.Equal(0, darkRoomScares);
+
+        Run(3f, () => PIZ_Night4_Flicker.IsInactive);
+        Host.Frame(0.05f);
+        Assert.Equal(2, PIZ_Night4_Flicker.FlickerCount);
+        Assert.Equal(1, darkRoomScares);
+    }
+
+    [Fact]
+    public void EnvironmentJumpscareShowsWaitsPlaysItsAnimationAndEnds()
+    {
+        var go = new GameObject("Env Jumpscare");
+        go.SetActive(false);
+        var sprite = go.AddComponent<SpriteRenderer>();
+        sprite.enabled = false;
+        var animator = go.AddComponent<Animator>();
+        animator.enabled = false;
+        animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Scare", length = 1f } } };
+        var jumpscare = Add<EnvJumpScareController>(go);
+        Set(jumpscare, "_spriteRenderer", sprite);
+        Set(jumpscare, "_animator", animator);
+        Set(jumpscare, "_delay", 0.5f);
+        var heard = new List<string>();
+        jumpscare.OnTimerStart.AddListener(() => heard.Add("timer"));
+        jumpscare.OnAnimationStart.AddListener(() => heard.Add("start"));
+        jumpscare.OnAnimationEnd.AddListener(() => heard.Add("end"));
+        jumpscare.OnAnimationEnd.AddListener(jumpscare.DisableJumpscare);
+        go.SetActive(true);
+
+        jumpscare.PlayAnimation("Scare");
+        Assert.Equal(new[] { "timer" }, heard);
+        Assert.True(sprite.enabled);
+        Assert.False(animator.enabled);
+
+        Host.Frames(12, 0.05f);
+        Assert.Equal(new[] { "timer", "start" }, heard);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Scare"));
+
+        Host.Frames(20, 0.05f);
+        Assert.Equal(new[] { "timer", "start", "end" }, heard);
+        Assert.False(sprite.enabled);
+        Assert.False(animator.enabled);
+    }
+
+    [Fact]
+    public void OnNightFourFreddyPeeksThroughADoorOfOswaldsRoomThenLetsItBe()
+    {
+        Build();
+        var room = PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        var camera = new GameObject("Room Camera").AddComponent<Camera>();
+        camera.orthographicSize = 5f;
+        camera.transform.position = new Vector3(10f, 0f, -10f);
+        Set(room, "m_roomCamera", camera);
+        var doors = new GameObject("Doors");
+        Set(room, "m_doorsContainer", doors);
+        var doorObject = new GameObject("DoorTo: Storage Past");
+        doorObject.transform.SetParent(doors.transform);
+        doorObject.transform.position = new Vector3(14f, 0f, 0f);
+        var door = Add<InteractableDoor>(doorObject);
+        Set(door, "customAnimator", Add<VFXPlayer>(doorObject));
+        door.enterAnimFacing = InteractableDoor.EnterAnimFacing.E;
+        StartNight("Stage Past");
+        ((NightInfoDataScript)Get(Location, "currentNightConfig")).prefixData = "PIZ_Night4";
+        GameSave.Current.EventsCompleted.Add("OnEntryFirstTime");
+
+        var freddyObject = new GameObject("Freddy");
+        freddyObject.SetActive(false);
+        var freddy = Add<FreddyBlock>(freddyObject);
+        freddy.UseDebugValues = true;
+        freddy.PeekChance = 100f;
+        freddy.PeekDuration = 2f;
+        freddy.PeekMinInterval = freddy.PeekMaxInterval = 30f;
+        var peek = (FreddyBlock.AnimPlayerUtility)Get(freddy, "freddyEastDoorPeekAnim");
+        foreach (var part in new[] { "start", "loop", "end" })
+        {
+            var partObject = new GameObject(part);
+            partObject.SetActive(false);
+            Set(peek, part, partObject);
+        }
+        Set(peek, "vfxPlayerObj", Add<VFXPlayer>(new GameObject("Peek")));
+        var jumpscare = new GameObject("Jumpscare");
+        jumpscare.SetActive(false);
+        Set(freddy, "jumpscareSequence", jumpscare);
+        Set(freddy, "oswaldActor", new GameObject("Oswald Actor").transform);
+        Set(freddy, "freddyNotes", Sound("Notes"));
+        Set(Add<FreddyController>(freddyObject), "freddyBlockBehavior", freddy);
+        freddyObject.SetActive(true);
+        Run(0.1f);
+
+        Assert.True(SingletonMB<FreddyController>.Instance.TryRun());
+        Assert.True(door.IsUnusable);
+        Assert.True(((GameObject)Get(peek, "start")).activeSelf);
+        Assert.True(jumpscare.activeSelf);
+
+        Run(2.5f);
+        Assert.False(door.IsUnusable);
+        Assert.True(((GameObject)Get(peek, "end")).activeSelf);
+        Assert.False(jumpscare.activeSelf);
+    }
+
+    [Fact]
+    public void PurpleBonnieHidesInOneOfTheRoomsSpotsAndLeavesWhenTheyGo()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        GameSave.Current.Difficulty_PurpleBonnieChance = 5;
+        var purpleObject = new GameObject("Purple Bonnie");
+        purpleObject.SetActive(false);
+        var purple = Add<PurpleBonnie>(purpleObject);
+        Set(purple, "navigationAgent", purpleObject.AddComponent<NavMeshAgent>());
+        Set(purple, "spriteRenderer", purpleObject.AddComponent<SpriteRenderer>());
+        var trigger = Add<ProximityTrigger>(new GameObject("Jumpscare Trigger"));
+        var hidingSprite = new GameObject("Hiding Sprite");
+        purple.m_jumpscareProximityTrigger = new[] { trigger };
+        purple.m_hidingSprite = new[] { hidingSprite };
+        purple.m_sprite = new[] { new GameObject("Sprite") };
+        var controller = Add<PurpleBonnieController>(new GameObject("PurpleBonnieController"));
+        controller.PurpleBonnie = purple;
+        Run(0.1f);
+        controller.EnableAI();
+        Assert.True(controller.TryRun());
+        Assert.True(controller.IsIdleMode);
+        Assert.False(trigger.enabled);
+
+        var table = new GameObject("Table");
+        var spotObject = new GameObject("Spot");
+        spotObject.transform.position = new Vector3(13f, 0f, 2f);
+        var spots = new GameObject("Spots");
+        spots.SetActive(false);
+        Set(Add<PurpleBonnieHidingSpotList>(spots), "m_Spots", new List<PurpleBonnieHidingSpot>
+        {
+            new PurpleBonnieHidingSpot { transform = spotObject.transform, originalObjects = new List<GameObject> { table } }
+        });
+        spots.SetActive(true);
+        Assert.True(controller.IsHidingMode);
+        Run(0.2f);
+        Assert.Equal(spotObject.transform.position, purple.Position);
+        Assert.False(table.activeSelf);
+        Assert.True(purpleObject.activeSelf);
+        Assert.True(trigger.enabled);
+        Assert.True(hidingSprite.activeSelf);
+
+        spots.SetActive(false);
+        Assert.True(controller.IsIdleMode);
+        Assert.True(table.activeSelf);
+        Assert.False(purpleObject.activeSelf);
+        Assert.False(trigger.enabled);
+    }
+
+    [Fact]
+    public void AnNpcStopsToTalkWithOswaldThenRoamsAgain()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        var kidObject = new GameObject("Kid");
+        kidObject.SetActive(false);
+        var kid = Add<NPC>(kidObject);
+        Set(kid, "navigationAgent", kidObject.AddComponent<NavMeshAgent>());
+        Set(kid, "spriteRenderer", kidObject.AddComponent<SpriteRenderer>());
+        Set(kid, "customAnimator", Add<CustomAnimator>(kidObject));
+        Set(kid, "m_proximityTrigger", Add<ProximityTrigger>(new GameObject("Talk Trigger")));
+        Set(kid, "walkSpeed", 2f);
+        var controllerObject = new GameObject("Kid NPC");
+        var controller = Add<NPCController>(controllerObject);
+        controller.NPC = kid;
+        Set(kid, "nPCController", controller);
+        var npcs = Asset<NpcInfoDataScript>();
+        npcs.prefixData = "PIZ_Night2";
+        npcs.ConfiguredNPCPaths.Add(new PatrolPathNPCInformation { nPCName = "Kid NPC", patrolPaths = PatrolPath.FromInitialPath("Storage Past") });
+        Set(Location, "currentNpcConfig", npcs);
+        Run(0.1f);
+        controller.EnableAI();
+        Assert.True(controller.TryRun());
+        Run(0.2f);
+        Assert.Equal("Storage Past", controller.CurrentRoom);
+
+        kid.TryToTalk();
+        Assert.True(kid.IsTalking);
+        Assert.Equal(NPCState.Talking, controller.GetAIState());
+        Assert.Equal(AIActions.IdleWaitDialogue, controller.GetCurrentAction);
+        var where = kid.Position;
+        Run(3f);
+        Assert.Equal(where, kid.Position);
+
+        kid.TryToRoam();
+        Assert.False(kid.IsTalking);
+        Assert.True(controller.IsWonderingMode);
+    }
+
+    [Fact]
+    public void OnNightTwoLightingFreddysHeadInTheDarkKitchenSucceedsOnce()
+    {
+        Build();
+        var kitchen = PlayerIn("Kitchen Past", new Vector3(12f, 0f, 0f));
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
+        var qte = Add<PIZ_Night2_Kitchen_QTE_Specific>(new GameObject("Kitchen QTE"));
+        qte.Room = kitchen;
+        qte.FreddyHead = new GameObject("Freddy Head").transform;
+        qte.FreddyHead.position = new Vector3(14f, 0f, 0f);
+        int successes = 0;
+        qte.OnSuccessEvent.AddListener(() => successes++);
+        qte.SetPlayerEntered(true);
+        Player.CurrentFlaslightState = Oswald.FlashlightState.Equipped;
+        Player.FacingDirection = AbsoluteDirectionEnum.East;
+        Run(0.2f);
+        Assert.Equal(0, successes);
+
+        Location.SetRoomLit("Kitchen Past", false);
+        Player.FacingDirection = AbsoluteDirectionEnum.West;
+        Run(0.2f);
+        Assert.Equal(0, successes);
+
+        Player.FacingDirection = AbsoluteDirectionEnum.East;
+        Run(0.2f);
+        Assert.Equal(1, successes);
+        Assert.False(qte.enabled);
+    }
+}
