@@ -22,6 +22,7 @@ public class ArcadeTests : GameTest
     {
         Application.logMessageReceived += OnLog;
         UnityEngine.Random.InitState(7);
+        BaseMinigame.QueuedCinematics = BaseMinigame.OverrideRoom = string.Empty;
         GameLoader.GameSaves[0] = new GameSave("1.0");
         GameLoader.CurrentSaveSlot = 0;
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
@@ -84,7 +85,7 @@ public class ArcadeTests : GameTest
         for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (f.GetValue(component) != null || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                if (f.GetValue(component) != null || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                 Type type = f.FieldType;
                 if (type.IsArray) f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
                 else if (type == typeof(string)) f.SetValue(component, "");
@@ -276,11 +277,13 @@ public class ArcadeTests : GameTest
         return go;
     }
 
-    static Rigidbody2D Player2D(Vector2 at)
+    static Rigidbody2D Player2D(Vector2 at, float gravity = 0)
     {
         var player = Box2D("Player", at, Vector2.one);
         player.tag = "Player";
-        return player.AddComponent<Rigidbody2D>();
+        var body = player.AddComponent<Rigidbody2D>();
+        body.gravityScale = gravity;
+        return body;
     }
 
     // A shot to be pooled: it flies without gravity and vanishes on hitting a collider of the tag.
@@ -300,7 +303,7 @@ public class ArcadeTests : GameTest
     {
         var root = Go("HatGame", null, false);
         Add<PauseResume>(Go("Music", root.transform));
-        var body = Player2D(new Vector2(0, 0.5f));
+        var body = Player2D(new Vector2(0, 0.5f), 1);
         var game = Add<HatMiniGame>(root, "_PlayerRB2D", body, "_PlayerSprite", body.gameObject.AddComponent<SpriteRenderer>(),
             "_MoveSpeed", 5f, "_JumpForce", 10f);
         Set(game, "ArcadeEndscreen", Endscreen(game));
@@ -366,7 +369,6 @@ public class ArcadeTests : GameTest
         Add<SpaceShooterEnemyAttackManager>(Go("Attacks"));
         var game = root.AddComponent<MiniGame_SpaceShooter>();
         ship = Player2D(new Vector2(0, 112));
-        ship.gravityScale = 0;
         OnEnter(ship.gameObject, "EnemyBullet", game.PlayerOnHit);
         var enemy = Host.Prefab("Enemy", typeof(BoxCollider2D));
         enemy.tag = "Enemy";
@@ -429,7 +431,6 @@ public class ArcadeTests : GameTest
         Add<PauseResume>(Go("Music", root.transform));
         var game = root.AddComponent<MiniGame_CometShooter>();
         ship = Player2D(new Vector2(0, 3));
-        ship.gravityScale = 0;
         OnEnter(ship.gameObject, "Comet", game.PlayerHit);
         var muzzle = Go("Muzzle", ship.transform).transform;
         muzzle.localPosition = new Vector3(0, 1);
@@ -505,7 +506,6 @@ public class ArcadeTests : GameTest
         Add<PauseResume>(Go("Music", root.transform));
         var game = root.AddComponent<MiniGame_RoadCrossing>();
         var body = Player2D(new Vector2(0, 58));
-        body.gravityScale = 0;
         player = body.transform;
         var car = Host.Prefab("Car", typeof(BoxCollider2D));
         car.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -781,7 +781,6 @@ public class ArcadeTests : GameTest
         var camera = Go("Camera").AddComponent<Camera>();
         camera.tag = "MainCamera";
         player = Player2D(Vector2.zero);
-        player.gravityScale = 0;
         var rooms = new List<PC_Room>();
         for (int r = 0; r < 2; r++)
         {
@@ -837,7 +836,6 @@ public class ArcadeTests : GameTest
     GuardDutyMinigamePlayerBehaviour MakeGuardDuty(out GameObject animatronic)
     {
         var body = Player2D(Vector2.zero);
-        body.gravityScale = 0;
         body.gameObject.SetActive(false);
         body.gameObject.AddComponent<Animator>();
         var guard = Add<GuardDutyMinigamePlayerBehaviour>(body.gameObject, "_playerRB", body, "speed", 3f,
