@@ -5,7 +5,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -79,14 +78,8 @@ public static class Program
             .With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow")
             .With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
 
-        var mixer = new AudioMixer();
-        var mixerReference = ScriptableObject.CreateInstance<AudioMixerReferenceScript>();
-        var musicPrefab = Host.Prefab("Music", typeof(AudioSource));
-        Wire.Set(mixerReference, "MainMixer", mixer);
-        Wire.Set(mixerReference, "MusicPrefab", musicPrefab);
-        foreach (var group in new[] { "MasterGroup", "MusicGroup", "SFXGroup", "EchoGroup" })
-            Wire.Set(mixerReference, group, new AudioMixerGroup());
-        Host.AddResource(nameof(AudioMixerReferenceScript), mixerReference);
+        // The mixer and its groups ship with the game's data; the music source is a prefab of the scene's.
+        Wire.Set(AudioMixerReferenceScript.Instance, "MusicPrefab", Host.Prefab("Music", typeof(AudioSource)));
 
         var music = ScriptableObject.CreateInstance<AudioClipCollectionScript>();
         Wire.Set(music, "AudioClips", new System.Collections.Generic.List<AudioClipInfo>
