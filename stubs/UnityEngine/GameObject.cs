@@ -83,6 +83,7 @@ namespace UnityEngine
                 var rect = new RectTransform();
                 rect.CopyFrom(m_Transform);
                 rect.m_GameObject = this;
+                m_Transform.m_Destroyed = true;
                 m_Components[0] = rect;
                 m_Transform = rect;
                 return rect;
