@@ -55,18 +55,14 @@ public class HidingTests : WorldTest
         Set(game, "successScore", 18f);
         Set(game, "failScore", 0f);
         ScriptableObject.CreateInstance<HeartSpawnChanceScript>();
-        ScriptableObject.CreateInstance<PrefabCollectionScript>();
 
-        StartNight();
-        var closet = Object.FindObjectOfType<InteractableHidingSpot>();
-        Set(closet, "m_hidingSpotPrefab", prefab);
-        var utility = closet.gameObject.AddComponent<HidingMinigameUtility>();
-        Set(utility, "OnSuccessEvent", Event(() => heard.Add("safe")));
-        Set(utility, "OnFailureEvent", Event(() => heard.Add("found")));
-        closet.OnMinigameStarted.AddListener(utility.HookListener);
-        HideInCloset();
-        HidingMinigame.BeginMinigame();
-        return BaseMinigame.ActiveMinigame.GetComponent<HidingMinigame>();
+        return PlayInCloset(prefab, closet =>
+        {
+            var utility = closet.gameObject.AddComponent<HidingMinigameUtility>();
+            Set(utility, "OnSuccessEvent", Event(() => heard.Add("safe")));
+            Set(utility, "OnFailureEvent", Event(() => heard.Add("found")));
+            closet.OnMinigameStarted.AddListener(utility.HookListener);
+        }).GetComponent<HidingMinigame>();
     }
 
     [Fact]
@@ -111,6 +107,127 @@ public class HidingTests : WorldTest
         Assert.InRange(Time.time - start, 14.5f, 14.7f);
         Assert.DoesNotContain("OSH_Night1_Event_HidingMinigame", GameSave.Current.TasksCompleted);
         Assert.Contains("OSH_Night1_Event_HidingMinigame", GameSave.Current.EventsCompleted);
+        AssertNoErrors();
+    }
+
+    // Oswald hides in the kitchen's closet, whose minigame is the prefab, and Bonnie finding him there starts it.
+    GameObject PlayInCloset(GameObject prefab, System.Action<InteractableHidingSpot> furnish = null)
+    {
+        ScriptableObject.CreateInstance<PrefabCollectionScript>();
+        StartNight();
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        var bonnie = Object.FindObjectOfType<SpringBonnie>(true);
+        Set(bonnie, "luredMusic", bonnie.gameObject.AddComponent<MixedAudioPlayer>());
+        var closet = Object.FindObjectOfType<InteractableHidingSpot>();
+        Set(closet, "m_hidingSpotPrefab", prefab);
+        furnish?.Invoke(closet);
+        HideInCloset();
+        HidingMinigame.BeginMinigame();
+        return BaseMinigame.ActiveMinigame;
+    }
+
+    static GameObject UI(GameObject parent, string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // A hiding game's prefab: its mechanic, Bonnie passing by (her left and right animations, as the timing plays
+    // them), the screen effects of her jumpscare, and the housekeeping that starts the game and hands on its end.
+    static T HidingGame<T>(GameObject prefab, out HidingGameTiming timing, System.Type timingType = null) where T : MechanicHidingMinigame
+    {
+        var mechanic = Child(prefab, "Mechanic").AddComponent<T>();
+        timing = (HidingGameTiming)Child(prefab, "Timing").AddComponent(timingType ?? typeof(HidingGameTiming));
+        var bonnie = timing.gameObject.AddComponent<AlternatingAnimation>();
+        Set(bonnie, "_leftAnimation", Child(prefab, "BonnieLeft"));
+        Set(bonnie, "_rightAnimation", Child(prefab, "BonnieRight"));
+        var house = prefab.AddComponent<HidingGameHousekeeping>();
+        Set(house, "HideMechanic", mechanic);
+        Set(house, "AnimationTiming", timing);
+        Set(timing, "Animations", bonnie);
+        Set(timing, "GameMechanic", mechanic);
+        Set(timing, "GameController", house);
+        timing.ScreenShake = Child(prefab, "Camera").AddComponent<CameraShake>();
+        Set(timing, "ScreenSway", timing.ScreenShake.gameObject.AddComponent<CameraSway>());
+        Set(timing, "EyeIndicator", Child(prefab, "Eyes").AddComponent<BreathingBonnieIndicator>());
+        return mechanic;
+    }
+
+    // Counts the game's ends as its housekeeping hands them on.
+    static HidingGameHousekeeping Ends(GameObject game, List<string> heard)
+    {
+        var house = game.GetComponent<HidingGameHousekeeping>();
+        house.OnMinigameWin.AddListener(() => heard.Add("won"));
+        house.OnMinigameFailed.AddListener(() => heard.Add("lost"));
+        return house;
+    }
+
+    // The table game: Oswald, under a table with his flashlight, blinds Bonnie when she peeks under it (she always
+    // does, at a random moment, and he has 0.3 seconds); flashing the light any earlier gives him away.
+    TableReactionHidingMinigame TableGame(List<string> heard)
+    {
+        GameSave.Current.AddOwnedAmount("Flashlight", 1);
+        GameSave.Current.EventsCompleted.Add("TableReactionBeatenOnce");
+        GameSave.Current.Battery = 100f;
+        var prefab = Host.Prefab("TableGame");
+        var table = HidingGame<TableReactionHidingMinigame>(prefab, out var timing, typeof(TableGameTiming));
+        var sound = prefab.AddComponent<MixedAudioPlayer>();
+        foreach (string sfx in new[] { "KillSfx", "PeekSFX", "FlashlightSFX", "SuccessSFX", "ReloadSfx" })
+            Set(table, sfx, sound);
+        foreach (string animator in new[] { "PeekAnimator", "FlashlightAnimator", "NoBatteryUI" })
+            Set(table, animator, Child(prefab, animator).AddComponent<Animator>());
+        Set(table, "AnimationsToFlip", Child(prefab, "Flip"));
+        Set(table, "MinigamePressIcon", Child(prefab, "PressIcon"));
+        Set(table, "TimingControl", timing);
+        Set(table, "PeekProbability", 1f);
+        var tutorial = UI(prefab, "Tutorial").AddComponent<HidingTutorialEffect>();
+        Set(tutorial, "Rect", tutorial.transform);
+        Set(table, "TutorialEffect", tutorial);
+        var reload = prefab.AddComponent<MinigameFlashlightReload>();
+        Set(reload, "FillBar", UI(prefab, "Fill").AddComponent<UnityEngine.UI.Image>());
+        Set(reload, "ReloadUi", Child(prefab, "ReloadUi"));
+        Set(table, "FlashlightReload", reload);
+        Set(timing, "immediateWinning", true);
+
+        Random.InitState(3);
+        var game = PlayInCloset(prefab);
+        Ends(game, heard);
+        return game.GetComponentInChildren<TableReactionHidingMinigame>();
+    }
+
+    [Fact]
+    public void TableGameIsWonByFlashingBonnieAsShePeeks()
+    {
+        var heard = new List<string>();
+        var table = TableGame(heard);
+        var peek = (Animator)Get(table, "PeekAnimator");
+        float start = Time.time;
+        for (int i = 0; i < 600 && !peek.GetCurrentAnimatorStateInfo(0).IsName("Peek"); i++)
+            Host.Frame(Dt);
+        System.Console.WriteLine("peek after " + (Time.time - start));
+        Tap(flashlight);
+        Host.Frames(60, Dt);
+
+        Assert.Equal(new[] { "won" }, heard);
+        Assert.True(table.HasSuccessfullyBlinded);
+        Assert.True(peek.GetCurrentAnimatorStateInfo(0).IsName("Blind"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TableGameIsLostByFlashingBeforeBonniePeeksAndBonnieCatchesOswald()
+    {
+        var heard = new List<string>();
+        var table = TableGame(heard);
+        Host.Frames(5, Dt);
+        Tap(flashlight);
+        Host.Frames(300, Dt);
+
+        Assert.Equal(new[] { "lost" }, heard);
+        Assert.True(table.PlayerMadeMistake);
+        Assert.True(GameManager.IsOswaldCaptured);
+        Assert.Equal("ScreenGameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         AssertNoErrors();
     }
 }
