@@ -10,7 +10,7 @@ public class HidingTests : WorldTest
 {
     const float Dt = 1f / 60;
 
-    protected override string[] MoreKeys => new[] { "MinigameLWest" };
+    protected override string[] MoreKeys => new[] { "MinigameLWest", "HoldBreath" };
 
     // Oswald walks to the kitchen's closet and hides in it.
     void HideInCloset()
@@ -202,10 +202,8 @@ public class HidingTests : WorldTest
         var heard = new List<string>();
         var table = TableGame(heard);
         var peek = (Animator)Get(table, "PeekAnimator");
-        float start = Time.time;
         for (int i = 0; i < 600 && !peek.GetCurrentAnimatorStateInfo(0).IsName("Peek"); i++)
             Host.Frame(Dt);
-        System.Console.WriteLine("peek after " + (Time.time - start));
         Tap(flashlight);
         Host.Frames(60, Dt);
 
@@ -228,6 +226,135 @@ public class HidingTests : WorldTest
         Assert.True(table.PlayerMadeMistake);
         Assert.True(GameManager.IsOswaldCaptured);
         Assert.Equal("ScreenGameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        AssertNoErrors();
+    }
+
+    // The wardrobe game: Bonnie walks past after 2 seconds and shines her light into one side of the wardrobe;
+    // Oswald leans to the other side (the camera moves there in a quarter second) or is seen after 0.15 seconds.
+    WardrobeHidingMinigame WardrobeGame(List<string> heard, out HidingGameTiming timing)
+    {
+        var prefab = Host.Prefab("WardrobeGame");
+        var wardrobe = HidingGame<WardrobeHidingMinigame>(prefab, out timing);
+        var camera = Child(prefab, "CameraHolder");
+        var animator = camera.AddComponent<Animator>();
+        animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Center", length = 0.25f } } };
+        Set(wardrobe, "CameraAnimator", animator);
+        Set(wardrobe, "CameraHolder", camera);
+        foreach (string part in new[] { "LeftButton", "RightButton", "Light" })
+            Set(wardrobe, part, Child(prefab, part).AddComponent<Animator>());
+        var game = PlayInCloset(prefab);
+        Ends(game, heard);
+        timing = game.GetComponentInChildren<HidingGameTiming>();
+        return game.GetComponentInChildren<WardrobeHidingMinigame>();
+    }
+
+    [Fact]
+    public void WardrobeGameIsWonByLeaningAwayFromTheSideBonnieLooksInto()
+    {
+        var heard = new List<string>();
+        var wardrobe = WardrobeGame(heard, out var timing);
+        Host.Frames(125, Dt);
+        Assert.True(timing.IsBonnieOnScreen);
+        Vector3 at = oswald.Position;
+        wardrobe.OnBonnieFaceLeft();
+        InputHost.Press(move, new Vector2(1f, 0f));
+        Host.Frames(30, Dt);
+        wardrobe.OnBonnieLookLeft();
+        Host.Frames(60, Dt);
+        wardrobe.OnBonnieStopLooking();
+        InputHost.Release(move);
+        Host.Frames(30, Dt);
+        timing.OnAnimationEnd();
+        Host.Frames(70, Dt);
+
+        Assert.Equal(new[] { "won" }, heard);
+        Assert.False(wardrobe.HasFailed);
+        Assert.Equal(0f, (float)Get(wardrobe, "exposedSeconds"));
+        Assert.Equal(at, oswald.Position);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void WardrobeGameIsLostByLeaningIntoBonniesLight()
+    {
+        var heard = new List<string>();
+        var wardrobe = WardrobeGame(heard, out var timing);
+        Host.Frames(125, Dt);
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(30, Dt);
+        wardrobe.OnBonnieLookLeft();
+        Host.Frames(8, Dt);
+        Assert.False(wardrobe.HasFailed);
+        Host.Frames(2, Dt);
+        Assert.True(wardrobe.HasFailed);
+        Host.Frames(40, Dt);
+
+        Assert.Equal(new[] { "lost" }, heard);
+        AssertNoErrors();
+    }
+
+    // The breathing game: Bonnie looks into the hiding place after 2 seconds; Oswald holds his breath while she
+    // looks (breathing for a second gives him away) but can hold it only 5.5 seconds before he gasps.
+    BreathGameMechanics BreathingGame(List<string> heard, out HidingGameTiming timing)
+    {
+        var prefab = Host.Prefab("BreathingGame");
+        HidingGame<BreathGameMechanics>(prefab, out _);
+        var game = PlayInCloset(prefab);
+        Ends(game, heard);
+        timing = game.GetComponentInChildren<HidingGameTiming>();
+        Host.Frames(125, Dt);
+        return game.GetComponentInChildren<BreathGameMechanics>();
+    }
+
+    [Fact]
+    public void BreathingGameIsWonByHoldingTheBreathWhileBonnieLooks()
+    {
+        var heard = new List<string>();
+        var breathing = BreathingGame(heard, out var timing);
+        breathing.OnBonniePrepareLook();
+        InputHost.Press(keys["HoldBreath"]);
+        Host.Frames(40, Dt);
+        Assert.True(BreathingSystem.Instance.isHoldingBreath);
+        breathing.OnBonnieBeginLook();
+        Host.Frames(180, Dt);
+        breathing.OnBonnieEndLook();
+        InputHost.Release(keys["HoldBreath"]);
+        Host.Frames(40, Dt);
+        Assert.False(BreathingSystem.Instance.isHoldingBreath);
+        timing.OnAnimationEnd();
+        Host.Frames(70, Dt);
+
+        Assert.Equal(new[] { "won" }, heard);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BreathingGameIsLostByBreathingWhileBonnieLooksOrByHoldingTheBreathUntilOswaldGasps()
+    {
+        var heard = new List<string>();
+        var breathing = BreathingGame(heard, out _);
+        breathing.OnBonnieBeginLook();
+        Host.Frames(58, Dt);
+        Assert.False(breathing.HasFailed);
+        Host.Frames(3, Dt);
+        Assert.True(breathing.HasFailed);
+        Host.Frames(40, Dt);
+        Assert.Equal(new[] { "lost" }, heard);
+
+        Object.Destroy(BaseMinigame.ActiveMinigame);
+        Host.Frame(Dt);
+        HidingMinigame.BeginMinigame();
+        Ends(BaseMinigame.ActiveMinigame, heard);
+        Host.Frames(125, Dt);
+        breathing = BaseMinigame.ActiveMinigame.GetComponentInChildren<BreathGameMechanics>();
+        InputHost.Press(keys["HoldBreath"]);
+        Host.Frames(355, Dt);
+        Assert.False(BreathingSystem.Instance.isGasping);
+        Host.Frames(5, Dt);
+        Assert.True(BreathingSystem.Instance.isGasping);
+        Host.Frames(40, Dt);
+        Assert.True(breathing.HasFailed);
+        Assert.Equal(new[] { "lost", "lost" }, heard);
         AssertNoErrors();
     }
 }
