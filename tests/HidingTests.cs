@@ -10,7 +10,7 @@ public class HidingTests : WorldTest
 {
     const float Dt = 1f / 60;
 
-    protected override string[] MoreKeys => new[] { "MinigameLWest", "HoldBreath" };
+    protected override string[] MoreKeys => new[] { "MinigameLWest", "MinigameRWest", "MinigameREast", "MinigameRNorth", "HoldBreath" };
 
     // Oswald walks to the kitchen's closet and hides in it.
     void HideInCloset()
@@ -28,6 +28,7 @@ public class HidingTests : WorldTest
     // Oswald hides in the closet and Bonnie, finding him there, starts it.
     HidingMinigame HeartGameInCloset(List<string> heard)
     {
+        Night();
         var prefab = Host.Prefab("HidingMinigame");
         var game = prefab.AddComponent<HidingMinigame>();
         Transform Part(string name, float x)
@@ -110,18 +111,24 @@ public class HidingTests : WorldTest
         AssertNoErrors();
     }
 
-    // Oswald hides in the kitchen's closet, whose minigame is the prefab, and Bonnie finding him there starts it.
-    GameObject PlayInCloset(GameObject prefab, System.Action<InteractableHidingSpot> furnish = null)
+    // The first night starts in the kitchen; the main scene also holds the audio manager, and Bonnie her lure music.
+    void Night()
     {
         ScriptableObject.CreateInstance<PrefabCollectionScript>();
         StartNight();
         new GameObject("AudioManager").AddComponent<AudioManager>();
         var bonnie = Object.FindObjectOfType<SpringBonnie>(true);
         Set(bonnie, "luredMusic", bonnie.gameObject.AddComponent<MixedAudioPlayer>());
+    }
+
+    // Oswald hides in the kitchen's closet, whose minigame is the prefab, and Bonnie finding him there starts it.
+    GameObject PlayInCloset(GameObject prefab, System.Action<InteractableHidingSpot> furnish = null)
+    {
         var closet = Object.FindObjectOfType<InteractableHidingSpot>();
         Set(closet, "m_hidingSpotPrefab", prefab);
         furnish?.Invoke(closet);
         HideInCloset();
+        Random.InitState(3);
         HidingMinigame.BeginMinigame();
         return BaseMinigame.ActiveMinigame;
     }
@@ -167,6 +174,7 @@ public class HidingTests : WorldTest
     // does, at a random moment, and he has 0.3 seconds); flashing the light any earlier gives him away.
     TableReactionHidingMinigame TableGame(List<string> heard)
     {
+        Night();
         GameSave.Current.AddOwnedAmount("Flashlight", 1);
         GameSave.Current.EventsCompleted.Add("TableReactionBeatenOnce");
         GameSave.Current.Battery = 100f;
@@ -190,7 +198,6 @@ public class HidingTests : WorldTest
         Set(table, "FlashlightReload", reload);
         Set(timing, "immediateWinning", true);
 
-        Random.InitState(3);
         var game = PlayInCloset(prefab);
         Ends(game, heard);
         return game.GetComponentInChildren<TableReactionHidingMinigame>();
@@ -233,6 +240,7 @@ public class HidingTests : WorldTest
     // Oswald leans to the other side (the camera moves there in a quarter second) or is seen after 0.15 seconds.
     WardrobeHidingMinigame WardrobeGame(List<string> heard, out HidingGameTiming timing)
     {
+        Night();
         var prefab = Host.Prefab("WardrobeGame");
         var wardrobe = HidingGame<WardrobeHidingMinigame>(prefab, out timing);
         var camera = Child(prefab, "CameraHolder");
@@ -297,6 +305,7 @@ public class HidingTests : WorldTest
     // looks (breathing for a second gives him away) but can hold it only 5.5 seconds before he gasps.
     BreathGameMechanics BreathingGame(List<string> heard, out HidingGameTiming timing)
     {
+        Night();
         var prefab = Host.Prefab("BreathingGame");
         HidingGame<BreathGameMechanics>(prefab, out _);
         var game = PlayInCloset(prefab);
@@ -355,6 +364,130 @@ public class HidingTests : WorldTest
         Host.Frames(40, Dt);
         Assert.True(breathing.HasFailed);
         Assert.Equal(new[] { "lost", "lost" }, heard);
+        AssertNoErrors();
+    }
+
+    // A quick-time prompt: the button's icon, the fail shake and the press animation on a canvas group.
+    MinigameQTE Qte(GameObject prefab, string name)
+    {
+        var go = UI(prefab, name);
+        var qte = go.AddComponent<MinigameQTE>();
+        var icon = UI(go, "Icon");
+        var image = icon.AddComponent<UnityEngine.UI.Image>();
+        Set(qte, "IconSetter", Set(icon.AddComponent<ConvertUISpriteImageScript>(), "AssetReference", actions));
+        var shake = go.AddComponent<ButtonFailShake>();
+        shake.MyTransform = (RectTransform)go.transform;
+        Set(qte, "FailFeedback", shake);
+        var press = go.AddComponent<UIButtonMashAnimation>();
+        Set(press, "rectTransform", go.transform);
+        Set(press, "graphic", image);
+        Set(qte, "PressAnimation", press);
+        Set(qte, "CanvasGroup", go.AddComponent<CanvasGroup>());
+        return qte;
+    }
+
+    static MinigameQteManager Qtes(GameObject prefab, params MinigameQTE[] qtes)
+    {
+        ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
+        return Set(Child(prefab, "QTEs").AddComponent<MinigameQteManager>(), "QTEs", qtes);
+    }
+
+    // Presses the button of each prompt that waits for its own.
+    void AnswerPrompts(GameObject game)
+    {
+        foreach (var qte in game.GetComponentsInChildren<MinigameQTE>())
+            if (qte.CurrentState == MinigameQTE.State.WAITING)
+                Tap(keys[Get(qte, "TargetInput").ToString()]);
+    }
+
+    // The spider game: two spiders drop from the ceiling, one on each side, a random 0.25 to 2 seconds apart; each
+    // dangles 2.5 seconds, then falls 5 units a second, and Oswald screams if one falls 8.56 units. Each has its
+    // button; a wrong press makes the dangling spiders drop at once and fall faster.
+    GameObject SpiderGame(List<string> heard)
+    {
+        Night();
+        var prefab = Host.Prefab("SpiderGame");
+        var game = HidingGame<SpiderHidingMinigame>(prefab, out _);
+        Set(game, "OswaldReactSfx", prefab.AddComponent<MixedAudioPlayer>());
+        var swatter = Child(prefab, "Swatter").AddComponent<SpiderSwatter>();
+        Set(swatter, "LeftAnimator", Child(prefab, "LeftHand").AddComponent<Animator>());
+        Set(swatter, "RightAnimator", Child(prefab, "RightHand").AddComponent<Animator>());
+        var spiders = new List<FallingSpider>();
+        var qtes = new List<MinigameQTE>();
+        foreach (var (side, key) in new[] { ("Left", GameInput.KeyMap.MinigameRWest), ("Right", GameInput.KeyMap.MinigameREast) })
+        {
+            var go = Child(prefab, side + "Spider");
+            go.SetActive(false);
+            var spider = go.AddComponent<FallingSpider>();
+            var body = Child(go, "Body");
+            var animation = go.AddComponent<SpiderAnimationManager>();
+            Set(animation, "Animator", go.AddComponent<Animator>());
+            Set(animation, "Spider", body);
+            Set(animation, "Web", Child(go, "Web"));
+            var death = Child(go, "Death").AddComponent<SpiderDeathAnimation>();
+            Set(death, "Line", death.gameObject.AddComponent<LineRenderer>());
+            Set(death, "DyingSpider", Child(go, "Dying"));
+            Set(death, "LivingSpider", body);
+            Set(animation, "DeathAnimation", death);
+            spider.Graphic = body;
+            spider.Manager = game;
+            spider.AnimationManager = animation;
+            spider.Swatter = swatter;
+            spider.TargetGameInput = key;
+            Set(spider, "isLeft", side == "Left");
+            spider.QTE = Qte(prefab, side + "Prompt");
+            Set(spider.QTE, "canMisinput", true);
+            Set(spider.QTE, "hideOnFail", false);
+            ((UnityEvent)Get(spider.QTE, "OnSuccess")).AddListener(spider.SucceededQTE);
+            spiders.Add(spider);
+            qtes.Add(spider.QTE);
+        }
+        game.Spiders = spiders.ToArray();
+        var manager = Qtes(prefab, qtes.ToArray());
+        manager.OnFailedUnityEvent.AddListener(game.PlayerMistake);
+        Set(game, "QTEcontroller", manager);
+        var instance = PlayInCloset(prefab);
+        Ends(instance, heard);
+        return instance;
+    }
+
+    [Fact]
+    public void SpiderGameIsWonBySwattingEachSpiderWithItsButtonBeforeItFalls()
+    {
+        var heard = new List<string>();
+        var game = SpiderGame(heard);
+        var spiders = game.GetComponentsInChildren<FallingSpider>(true);
+        for (int i = 0; i < 300 && !System.Array.TrueForAll(spiders, s => s.WinComplete); i++)
+        {
+            Host.Frame(Dt);
+            AnswerPrompts(game);
+        }
+        Assert.True(game.GetComponentInChildren<HidingGameTiming>().IsBonnieOnScreen);
+        game.GetComponentInChildren<HidingGameTiming>().OnAnimationEnd();
+        Host.Frames(70, Dt);
+
+        Assert.Equal(new[] { "won" }, heard);
+        Assert.True(game.GetComponentInChildren<SpiderHidingMinigame>().HasWon);
+        Assert.All(spiders, s => Assert.False(s.Graphic.activeSelf));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void SpiderGameIsLostWhenASpiderFallsSoonerAfterAWrongButton()
+    {
+        var heard = new List<string>();
+        var game = SpiderGame(heard);
+        var spiders = game.GetComponentsInChildren<FallingSpider>(true);
+        while (!System.Array.Exists(spiders, s => s.QTE.CurrentState == MinigameQTE.State.WAITING))
+            Host.Frame(Dt);
+        float start = Time.time;
+        Tap(keys["MinigameRNorth"]);
+        while (heard.Count == 0 && Time.time < start + 10f)
+            Host.Frame(Dt);
+
+        Assert.Equal(new[] { "lost" }, heard);
+        Assert.InRange(Time.time - start, 1.3f, 2f);
+        Assert.Contains(spiders, s => s.hasLost);
         AssertNoErrors();
     }
 }
