@@ -490,4 +490,84 @@ public class HidingTests : WorldTest
         Assert.Contains(spiders, s => s.hasLost);
         AssertNoErrors();
     }
+
+    // The bed game: two toys roll under the bed, half a second to a second apart, each in a free lane; each takes 2
+    // seconds to roll by and Oswald catches it with its button from 15% of the way; one missed toy gives him away.
+    GameObject BedGame(List<string> heard)
+    {
+        Night();
+        var prefab = Host.Prefab("BedGame");
+        var game = HidingGame<BedGameMechanics>(prefab, out _);
+        var toys = new[]
+        {
+            new BedGameMechanics.Toy { name = "Car", entranceAnimation = "Roll", animationName = "Caught", Input = GameInput.KeyMap.MinigameRWest, time = 2f },
+            new BedGameMechanics.Toy { name = "Mouse", entranceAnimation = "Roll", animationName = "Caught", Input = GameInput.KeyMap.MinigameREast, time = 2f },
+        };
+        Set(game, "RollableToys", toys);
+        Set(game, "RollableBalls", toys);
+        Set(game, "IterationRange", new IntRange(2, 3));
+        Set(game, "RepeatDelay", new FloatRange(0.5f, 1f));
+        game.SuccessSFX = prefab.AddComponent<MixedAudioPlayer>();
+        var graphics = Child(prefab, "Toys").AddComponent<DualToyAnimations>();
+        foreach (string side in new[] { "Left", "Right" })
+        {
+            var lane = Child(prefab, side + "Lane").AddComponent<ToyRollGraphics>();
+            var toy = Child(lane.gameObject, "Toy");
+            Set(lane, "bedGameMechanicsScript", game);
+            Set(lane, "endPosition", new Vector2(side == "Left" ? 3f : -3f, 0f));
+            Set(lane, "movingObject", toy);
+            Set(lane, "Renderer", toy.AddComponent<SpriteRenderer>());
+            Set(lane, "ToyAnimator", toy.AddComponent<Animator>());
+            Set(lane, "HandAnimator", Child(lane.gameObject, "Hand").AddComponent<Animator>());
+            Set(graphics, side + "Graphics", lane);
+        }
+        Set(game, "Graphics", graphics);
+        Set(game, "QteManager", Qtes(prefab, Qte(prefab, "LeftPrompt"), Qte(prefab, "RightPrompt")));
+        var instance = PlayInCloset(prefab);
+        Ends(instance, heard);
+        return instance;
+    }
+
+    [Fact]
+    public void BedGameIsWonByCatchingEachRollingToyWithItsButton()
+    {
+        var heard = new List<string>();
+        var game = BedGame(heard);
+        var bed = game.GetComponentInChildren<BedGameMechanics>();
+        int caught = 0;
+        for (int i = 0; i < 600 && !bed.HasWon; i++)
+        {
+            Host.Frame(Dt);
+            foreach (var qte in game.GetComponentsInChildren<MinigameQTE>())
+                if (qte.CurrentState == MinigameQTE.State.WAITING)
+                {
+                    caught++;
+                    Tap(keys[Get(qte, "TargetInput").ToString()]);
+                }
+        }
+        game.GetComponentInChildren<HidingGameTiming>().OnAnimationEnd();
+        Host.Frames(70, Dt);
+
+        Assert.Equal(2, caught);
+        Assert.Equal(new[] { "won" }, heard);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BedGameIsLostWhenAToyRollsByUncaught()
+    {
+        var heard = new List<string>();
+        var game = BedGame(heard);
+        var prompts = game.GetComponentsInChildren<MinigameQTE>(true);
+        while (!System.Array.Exists(prompts, q => q.CurrentState == MinigameQTE.State.WAITING))
+            Host.Frame(Dt);
+        float start = Time.time;
+        while (heard.Count == 0 && Time.time < start + 10f)
+            Host.Frame(Dt);
+
+        Assert.Equal(new[] { "lost" }, heard);
+        Assert.InRange(Time.time - start, 1.6f, 2.2f);
+        Assert.True(game.GetComponentInChildren<BedGameMechanics>().HasFailed);
+        AssertNoErrors();
+    }
 }
