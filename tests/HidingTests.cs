@@ -570,4 +570,60 @@ public class HidingTests : WorldTest
         Assert.True(game.GetComponentInChildren<BedGameMechanics>().HasFailed);
         AssertNoErrors();
     }
+
+    bool withVents;
+
+    // A vent in each room, near Oswald's spawn point, leads to the other room: he hides in it behind its cover and
+    // the light button sends him through; he crawls out of the other room's vent once its exit animation is over.
+    protected override void Furnish(Room room, string other)
+    {
+        if (!withVents) return;
+        var spot = BuildCloset(Child(room.gameObject, "Vent"));
+        spot.transform.position = new Vector3(-0.3f, 0f, 0.5f);
+        spot.SpecialAnimationType = InteractableHidingSpot.SpecialAnimType.EnterExit;
+        spot.EnterAnimString = spot.ExitAnimString = "closet_doors";
+        var passage = Child(spot.gameObject, "Passage").AddComponent<VentInteractable>();
+        var crawl = passage.gameObject.AddComponent<VFXPlayer>();
+        Set(crawl, "actions", new List<CustomAnimator.AnimationAction> { Action("vent_in", 3, false), Action("vent_out", 3, false) });
+        crawl.onSpecificActionOver["vent_out"] = Event(spot.UnhideCall);
+        Set(passage, "customAnimator", crawl);
+        passage.EnterAnim = "vent_in";
+        passage.ExitAnim = "vent_out";
+        passage.ConnectedRoom = other;
+        passage.startAndEndPoint = Child(passage.gameObject, "Start").transform;
+        passage.startAndEndPoint.position = new Vector3(-0.3f, 0f, 0.6f);
+        passage.DontTeleportPlayer = true;
+        passage.GetInteractions.Add(new Interaction { FadeToScene = "OSH_" + other });
+        passage.OnExitVent.AddListener(passage.Exit);
+        var managed = spot.GetComponent<ManagedInteractable>();
+        Set(managed, "_TraversalHidingSpot", passage);
+        managed.traverseVent.AddListener(passage.EnterVent);
+        Set(room, "m_ventsContainer", spot.gameObject);
+    }
+
+    [Fact]
+    public void VentTakesOswaldFromHisHidingPlaceToTheOtherRoomsVentWhereHeComesOut()
+    {
+        withVents = true;
+        Night();
+        InputHost.Press(move, new Vector2(-1f, 0f));
+        Host.Frames(15, 0.02f);
+        InputHost.Release(move);
+        Host.Frames(2, 0.02f);
+        Tap(interact);
+        Host.Frames(10, 0.02f);
+        Assert.True(oswald.IsHidden);
+        Assert.Equal("Vent", oswald.HidingSpot.name);
+        Host.Frames(30, 0.1f);
+        Tap(flashlight);
+        Host.Frames(60, 0.1f);
+
+        Assert.Equal("Hallway", LocationManager.Instance.CurrentRoomName);
+        Assert.Equal(new Vector3(-0.3f, 0f, 0.6f), oswald.Position);
+        Assert.False(oswald.IsHiding);
+        InputHost.Press(move, new Vector2(1f, 0f));
+        Host.Frames(10, 0.02f);
+        Assert.True(oswald.Position.x > -0.2f);
+        AssertNoErrors();
+    }
 }

@@ -25,7 +25,10 @@ public class VentInteractable : InteractableVent
         }
         MinimapIconManager.UpdateVentLockState(this, false);
         Enter();
+        // Oswald arrives by the connected vent (traverseType Vent), not as through an InteractableVent found by identifier.
+        ZALRIVAN.RoomLoadType load = LocationManager.RoomLoadType;
         InteractCall();
+        LocationManager.RoomLoadType = load;
     }
 
     /// <summary>Oswald stays hidden inside this vent, at its start point.</summary>

@@ -192,7 +192,7 @@ public class InteractableHidingSpot : InteractableCommon
             SingletonMB<GameManager>.Instance.Oswald.UnHide();
             ExitSFX?.PlayAudio();
 
-            ManagedInteractable.currentVent?.TraversalInteractionCooldownCall(3f);
+            if (ManagedInteractable.currentVent) ManagedInteractable.currentVent.TraversalInteractionCooldownCall(3f);
             ManagedInteractable.currentVent = null;
         }
         base.OnInteract(SingletonMB<GameManager>.Instance.Oswald);
