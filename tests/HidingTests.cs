@@ -111,6 +111,30 @@ public class HidingTests : WorldTest
         AssertNoErrors();
     }
 
+    [Fact]
+    public void HeartGameScoresAPopByHowNearTheTargetTheHeartIs()
+    {
+        var heard = new List<string>();
+        var game = HeartGameInCloset(heard);
+        var hearts = game.transform.Find("BorderLeft");
+        var scores = new List<float>();
+        float[] popAt = { 150f, 60f, 25f, 5f };
+        for (int i = 0; i < 900 && scores.Count < popAt.Length; i++)
+        {
+            Host.Frame(Dt);
+            if (hearts.childCount > 0 && Mathf.Abs(hearts.GetChild(0).position.x) <= popAt[scores.Count])
+            {
+                Tap(keys["MinigameLWest"]);
+                scores.Add((float)Get(game, "currentScore"));
+            }
+        }
+
+        // Far off -6, within 90 units -3, within 40 +1, within 14 +4, from 10 points.
+        Assert.Equal(new[] { 4f, 1f, 2f, 6f }, scores);
+        Assert.Empty(heard);
+        AssertNoErrors();
+    }
+
     // The first night starts in the kitchen; the main scene also holds the audio manager, and Bonnie her lure music.
     void Night()
     {
@@ -130,6 +154,16 @@ public class HidingTests : WorldTest
         HideInCloset();
         Random.InitState(3);
         HidingMinigame.BeginMinigame();
+        return BaseMinigame.ActiveMinigame;
+    }
+
+    // The game is taken away and Bonnie finds Oswald in the closet again.
+    GameObject Again(List<string> heard)
+    {
+        Object.Destroy(BaseMinigame.ActiveMinigame);
+        Host.Frame(Dt);
+        HidingMinigame.BeginMinigame();
+        Ends(BaseMinigame.ActiveMinigame, heard);
         return BaseMinigame.ActiveMinigame;
     }
 
@@ -203,33 +237,46 @@ public class HidingTests : WorldTest
         return game.GetComponentInChildren<TableReactionHidingMinigame>();
     }
 
+    static void WaitForPeek(TableReactionHidingMinigame table)
+    {
+        var peek = (Animator)Get(table, "PeekAnimator");
+        for (int i = 0; i < 600 && !peek.GetCurrentAnimatorStateInfo(0).IsName("Peek"); i++)
+            Host.Frame(Dt);
+    }
+
     [Fact]
     public void TableGameIsWonByFlashingBonnieAsShePeeks()
     {
         var heard = new List<string>();
         var table = TableGame(heard);
-        var peek = (Animator)Get(table, "PeekAnimator");
-        for (int i = 0; i < 600 && !peek.GetCurrentAnimatorStateInfo(0).IsName("Peek"); i++)
-            Host.Frame(Dt);
+        WaitForPeek(table);
         Tap(flashlight);
         Host.Frames(60, Dt);
 
         Assert.Equal(new[] { "won" }, heard);
         Assert.True(table.HasSuccessfullyBlinded);
-        Assert.True(peek.GetCurrentAnimatorStateInfo(0).IsName("Blind"));
+        Assert.True(((Animator)Get(table, "PeekAnimator")).GetCurrentAnimatorStateInfo(0).IsName("Blind"));
         AssertNoErrors();
     }
 
     [Fact]
-    public void TableGameIsLostByFlashingBeforeBonniePeeksAndBonnieCatchesOswald()
+    public void TableGameIsLostByFlashingTooLateOrBeforeBonniePeeksAndBonnieCatchesOswald()
     {
         var heard = new List<string>();
         var table = TableGame(heard);
+        WaitForPeek(table);
+        Host.Frames(20, Dt);
+        Tap(flashlight);
+        Host.Frames(60, Dt);
+        Assert.Equal(new[] { "lost" }, heard);
+        Assert.False(table.HasSuccessfullyBlinded);
+
+        table = Again(heard).GetComponentInChildren<TableReactionHidingMinigame>();
         Host.Frames(5, Dt);
         Tap(flashlight);
         Host.Frames(300, Dt);
 
-        Assert.Equal(new[] { "lost" }, heard);
+        Assert.Equal(new[] { "lost", "lost" }, heard);
         Assert.True(table.PlayerMadeMistake);
         Assert.True(GameManager.IsOswaldCaptured);
         Assert.Equal("ScreenGameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -350,12 +397,8 @@ public class HidingTests : WorldTest
         Host.Frames(40, Dt);
         Assert.Equal(new[] { "lost" }, heard);
 
-        Object.Destroy(BaseMinigame.ActiveMinigame);
-        Host.Frame(Dt);
-        HidingMinigame.BeginMinigame();
-        Ends(BaseMinigame.ActiveMinigame, heard);
+        breathing = Again(heard).GetComponentInChildren<BreathGameMechanics>();
         Host.Frames(125, Dt);
-        breathing = BaseMinigame.ActiveMinigame.GetComponentInChildren<BreathGameMechanics>();
         InputHost.Press(keys["HoldBreath"]);
         Host.Frames(355, Dt);
         Assert.False(BreathingSystem.Instance.isGasping);
@@ -614,7 +657,9 @@ public class HidingTests : WorldTest
         Host.Frames(10, 0.02f);
         Assert.True(oswald.IsHidden);
         Assert.Equal("Vent", oswald.HidingSpot.name);
+        Tap(flashlight);
         Host.Frames(30, 0.1f);
+        Assert.Equal("Kitchen", LocationManager.Instance.CurrentRoomName);
         Tap(flashlight);
         Host.Frames(60, 0.1f);
 
@@ -624,6 +669,81 @@ public class HidingTests : WorldTest
         InputHost.Press(move, new Vector2(1f, 0f));
         Host.Frames(10, 0.02f);
         Assert.True(oswald.Position.x > -0.2f);
+        AssertNoErrors();
+    }
+
+    // The hold skill check: Oswald holds its first button while the ring shrinks (4 seconds), then taps the second;
+    // any other press fails it, and so does the end of its 8 seconds. The scene's input events feed it.
+    [Fact]
+    public void SkillcheckIsPassedByHoldingUntilTheRingHasShrunkThenTappingAndFailedByTappingEarlyOrTooLate()
+    {
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = asset.AddActionMap("Player");
+        map.AddAction("Move", InputActionType.Value);
+        InputAction hold = map.AddAction("MinigameRWest"), press = map.AddAction("MinigameREast");
+        asset.Enable();
+        ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
+        var go = new GameObject("Skillcheck", typeof(RectTransform));
+        go.SetActive(false);
+        var check = go.AddComponent<SkillcheckQTE>();
+        Set(check, "firstButtonOptions", new[] { GameInput.KeyMap.MinigameRWest });
+        Set(check, "secondButtonOption", GameInput.KeyMap.MinigameREast);
+        Set(check, "RingTransform", UI(go, "Ring").transform);
+        Set(check, "RingImage", go.AddComponent<UnityEngine.UI.Image>());
+        foreach (string button in new[] { "FirstButton", "SecondButton" })
+        {
+            var icon = UI(go, button);
+            icon.AddComponent<UnityEngine.UI.Image>();
+            Set(check, button, Set(icon.AddComponent<ConvertUISpriteImageScript>(), "AssetReference", asset));
+        }
+        foreach (string name in new[] { "ButtonShake", "TimingShake", "CircleShake", "SecondButtonShake" })
+        {
+            var shake = UI(go, name).AddComponent<ButtonFailShake>();
+            shake.MyTransform = (RectTransform)shake.transform;
+            Set(check, name, shake);
+        }
+        foreach (string animation in new[] { "ButtonPressAnimation", "SecondButtonPressAnimation" })
+        {
+            var pulse = UI(go, animation).AddComponent<UIButtonMashAnimation>();
+            Set(pulse, "rectTransform", pulse.transform);
+            Set(pulse, "graphic", pulse.gameObject.AddComponent<UnityEngine.UI.Image>());
+            Set(check, animation, pulse);
+        }
+        Set(check, "entireGraphic", go.AddComponent<CanvasGroup>());
+        Set(check, "SecondQTE", UI(go, "Second"));
+        var effect = UI(go, "Hold").AddComponent<HoldEffectQTE>();
+        effect.image = effect.gameObject.AddComponent<UnityEngine.UI.Image>();
+        Set(check, "HoldEffect", effect);
+        var results = new List<string>();
+        ((UnityEvent)Get(check, "OnSuccess")).AddListener(() => results.Add("passed"));
+        ((UnityEvent)Get(check, "OnFail")).AddListener(() => results.Add("failed"));
+        foreach (var action in new[] { hold, press })
+        {
+            action.started += check.OnInput;
+            action.performed += check.OnInput;
+            action.canceled += check.OnInput;
+        }
+        go.SetActive(true);
+
+        check.Begin(1f);
+        InputHost.Press(hold);
+        Host.Frames(245, Dt);
+        Tap(press);
+        InputHost.Release(hold);
+        Assert.Equal(new[] { "passed" }, results);
+
+        check.Begin(1f);
+        InputHost.Press(hold);
+        Host.Frames(200, Dt);
+        Tap(press);
+        InputHost.Release(hold);
+        Assert.Equal(new[] { "passed", "failed" }, results);
+
+        check.Begin(1f);
+        Host.Frames(475, Dt);
+        Assert.Equal(new[] { "passed", "failed" }, results);
+        Host.Frames(10, Dt);
+        Assert.Equal(new[] { "passed", "failed", "failed" }, results);
         AssertNoErrors();
     }
 }
