@@ -12,6 +12,16 @@ public class HidingTests : WorldTest
 
     protected override string[] MoreKeys => new[] { "MinigameLWest", "MinigameRWest", "MinigameREast", "MinigameRNorth", "HoldBreath" };
 
+    // The first night starts in the kitchen; the main scene also holds the audio manager, and Bonnie her lure music.
+    void Night()
+    {
+        ScriptableObject.CreateInstance<PrefabCollectionScript>();
+        StartNight();
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        var bonnie = Object.FindObjectOfType<SpringBonnie>(true);
+        Set(bonnie, "luredMusic", bonnie.gameObject.AddComponent<MixedAudioPlayer>());
+    }
+
     // Oswald walks to the kitchen's closet and hides in it.
     void HideInCloset()
     {
@@ -21,6 +31,65 @@ public class HidingTests : WorldTest
         Host.Frames(2, 0.02f);
         Tap(interact);
         Host.Frames(5, 0.02f);
+    }
+
+    // Oswald hides in the kitchen's closet, whose minigame is the prefab, and Bonnie finding him there starts it.
+    GameObject PlayInCloset(GameObject prefab, List<string> heard, System.Action<InteractableHidingSpot> furnish = null)
+    {
+        var closet = Object.FindObjectOfType<InteractableHidingSpot>();
+        Set(closet, "m_hidingSpotPrefab", prefab);
+        furnish?.Invoke(closet);
+        HideInCloset();
+        Random.InitState(3);
+        return Begin(heard);
+    }
+
+    // Bonnie starts the closet's game; its housekeeping's ends are heard.
+    static GameObject Begin(List<string> heard)
+    {
+        HidingMinigame.BeginMinigame();
+        if (BaseMinigame.ActiveMinigame.GetComponent<HidingGameHousekeeping>() is HidingGameHousekeeping house)
+        {
+            house.OnMinigameWin.AddListener(() => heard.Add("won"));
+            house.OnMinigameFailed.AddListener(() => heard.Add("lost"));
+        }
+        return BaseMinigame.ActiveMinigame;
+    }
+
+    // The game is taken away and Bonnie finds Oswald in the closet again.
+    static GameObject Again(List<string> heard)
+    {
+        Object.Destroy(BaseMinigame.ActiveMinigame);
+        Host.Frame(Dt);
+        return Begin(heard);
+    }
+
+    static GameObject UI(GameObject parent, string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // A hiding game's prefab: its mechanic, Bonnie passing by (her left and right animations, as the timing plays
+    // them), the screen effects of her jumpscare, and the housekeeping that starts the game and hands on its end.
+    static T HidingGame<T>(GameObject prefab, out HidingGameTiming timing, System.Type timingType = null) where T : MechanicHidingMinigame
+    {
+        var mechanic = Child(prefab, "Mechanic").AddComponent<T>();
+        timing = (HidingGameTiming)Child(prefab, "Timing").AddComponent(timingType ?? typeof(HidingGameTiming));
+        var bonnie = timing.gameObject.AddComponent<AlternatingAnimation>();
+        Set(bonnie, "_leftAnimation", Child(prefab, "BonnieLeft"));
+        Set(bonnie, "_rightAnimation", Child(prefab, "BonnieRight"));
+        var house = prefab.AddComponent<HidingGameHousekeeping>();
+        Set(house, "HideMechanic", mechanic);
+        Set(house, "AnimationTiming", timing);
+        Set(timing, "Animations", bonnie);
+        Set(timing, "GameMechanic", mechanic);
+        Set(timing, "GameController", house);
+        timing.ScreenShake = Child(prefab, "Camera").AddComponent<CameraShake>();
+        Set(timing, "ScreenSway", timing.ScreenShake.gameObject.AddComponent<CameraSway>());
+        Set(timing, "EyeIndicator", Child(prefab, "Eyes").AddComponent<BreathingBonnieIndicator>());
+        return mechanic;
     }
 
     // The closet's heart game: hearts come from the left 175 units out at 87.5 a second, one every 3 seconds; the
@@ -57,7 +126,7 @@ public class HidingTests : WorldTest
         Set(game, "failScore", 0f);
         ScriptableObject.CreateInstance<HeartSpawnChanceScript>();
 
-        return PlayInCloset(prefab, closet =>
+        return PlayInCloset(prefab, heard, closet =>
         {
             var utility = closet.gameObject.AddComponent<HidingMinigameUtility>();
             Set(utility, "OnSuccessEvent", Event(() => heard.Add("safe")));
@@ -135,75 +204,6 @@ public class HidingTests : WorldTest
         AssertNoErrors();
     }
 
-    // The first night starts in the kitchen; the main scene also holds the audio manager, and Bonnie her lure music.
-    void Night()
-    {
-        ScriptableObject.CreateInstance<PrefabCollectionScript>();
-        StartNight();
-        new GameObject("AudioManager").AddComponent<AudioManager>();
-        var bonnie = Object.FindObjectOfType<SpringBonnie>(true);
-        Set(bonnie, "luredMusic", bonnie.gameObject.AddComponent<MixedAudioPlayer>());
-    }
-
-    // Oswald hides in the kitchen's closet, whose minigame is the prefab, and Bonnie finding him there starts it.
-    GameObject PlayInCloset(GameObject prefab, System.Action<InteractableHidingSpot> furnish = null)
-    {
-        var closet = Object.FindObjectOfType<InteractableHidingSpot>();
-        Set(closet, "m_hidingSpotPrefab", prefab);
-        furnish?.Invoke(closet);
-        HideInCloset();
-        Random.InitState(3);
-        HidingMinigame.BeginMinigame();
-        return BaseMinigame.ActiveMinigame;
-    }
-
-    // The game is taken away and Bonnie finds Oswald in the closet again.
-    GameObject Again(List<string> heard)
-    {
-        Object.Destroy(BaseMinigame.ActiveMinigame);
-        Host.Frame(Dt);
-        HidingMinigame.BeginMinigame();
-        Ends(BaseMinigame.ActiveMinigame, heard);
-        return BaseMinigame.ActiveMinigame;
-    }
-
-    static GameObject UI(GameObject parent, string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    // A hiding game's prefab: its mechanic, Bonnie passing by (her left and right animations, as the timing plays
-    // them), the screen effects of her jumpscare, and the housekeeping that starts the game and hands on its end.
-    static T HidingGame<T>(GameObject prefab, out HidingGameTiming timing, System.Type timingType = null) where T : MechanicHidingMinigame
-    {
-        var mechanic = Child(prefab, "Mechanic").AddComponent<T>();
-        timing = (HidingGameTiming)Child(prefab, "Timing").AddComponent(timingType ?? typeof(HidingGameTiming));
-        var bonnie = timing.gameObject.AddComponent<AlternatingAnimation>();
-        Set(bonnie, "_leftAnimation", Child(prefab, "BonnieLeft"));
-        Set(bonnie, "_rightAnimation", Child(prefab, "BonnieRight"));
-        var house = prefab.AddComponent<HidingGameHousekeeping>();
-        Set(house, "HideMechanic", mechanic);
-        Set(house, "AnimationTiming", timing);
-        Set(timing, "Animations", bonnie);
-        Set(timing, "GameMechanic", mechanic);
-        Set(timing, "GameController", house);
-        timing.ScreenShake = Child(prefab, "Camera").AddComponent<CameraShake>();
-        Set(timing, "ScreenSway", timing.ScreenShake.gameObject.AddComponent<CameraSway>());
-        Set(timing, "EyeIndicator", Child(prefab, "Eyes").AddComponent<BreathingBonnieIndicator>());
-        return mechanic;
-    }
-
-    // Counts the game's ends as its housekeeping hands them on.
-    static HidingGameHousekeeping Ends(GameObject game, List<string> heard)
-    {
-        var house = game.GetComponent<HidingGameHousekeeping>();
-        house.OnMinigameWin.AddListener(() => heard.Add("won"));
-        house.OnMinigameFailed.AddListener(() => heard.Add("lost"));
-        return house;
-    }
-
     // The table game: Oswald, under a table with his flashlight, blinds Bonnie when she peeks under it (she always
     // does, at a random moment, and he has 0.3 seconds); flashing the light any earlier gives him away.
     TableReactionHidingMinigame TableGame(List<string> heard)
@@ -232,9 +232,7 @@ public class HidingTests : WorldTest
         Set(table, "FlashlightReload", reload);
         Set(timing, "immediateWinning", true);
 
-        var game = PlayInCloset(prefab);
-        Ends(game, heard);
-        return game.GetComponentInChildren<TableReactionHidingMinigame>();
+        return PlayInCloset(prefab, heard).GetComponentInChildren<TableReactionHidingMinigame>();
     }
 
     static void WaitForPeek(TableReactionHidingMinigame table)
@@ -297,10 +295,8 @@ public class HidingTests : WorldTest
         Set(wardrobe, "CameraHolder", camera);
         foreach (string part in new[] { "LeftButton", "RightButton", "Light" })
             Set(wardrobe, part, Child(prefab, part).AddComponent<Animator>());
-        var game = PlayInCloset(prefab);
-        Ends(game, heard);
-        timing = game.GetComponentInChildren<HidingGameTiming>();
-        return game.GetComponentInChildren<WardrobeHidingMinigame>();
+        timing = PlayInCloset(prefab, heard).GetComponentInChildren<HidingGameTiming>();
+        return timing.transform.parent.GetComponentInChildren<WardrobeHidingMinigame>();
     }
 
     [Fact]
@@ -355,11 +351,9 @@ public class HidingTests : WorldTest
         Night();
         var prefab = Host.Prefab("BreathingGame");
         HidingGame<BreathGameMechanics>(prefab, out _);
-        var game = PlayInCloset(prefab);
-        Ends(game, heard);
-        timing = game.GetComponentInChildren<HidingGameTiming>();
+        timing = PlayInCloset(prefab, heard).GetComponentInChildren<HidingGameTiming>();
         Host.Frames(125, Dt);
-        return game.GetComponentInChildren<BreathGameMechanics>();
+        return timing.transform.parent.GetComponentInChildren<BreathGameMechanics>();
     }
 
     [Fact]
@@ -435,12 +429,17 @@ public class HidingTests : WorldTest
         return Set(Child(prefab, "QTEs").AddComponent<MinigameQteManager>(), "QTEs", qtes);
     }
 
-    // Presses the button of each prompt that waits for its own.
-    void AnswerPrompts(GameObject game)
+    // Presses the button of each prompt that waits for its own; how many were pressed.
+    int AnswerPrompts(GameObject game)
     {
+        int pressed = 0;
         foreach (var qte in game.GetComponentsInChildren<MinigameQTE>())
             if (qte.CurrentState == MinigameQTE.State.WAITING)
+            {
+                pressed++;
                 Tap(keys[Get(qte, "TargetInput").ToString()]);
+            }
+        return pressed;
     }
 
     // The spider game: two spiders drop from the ceiling, one on each side, a random 0.25 to 2 seconds apart; each
@@ -489,9 +488,7 @@ public class HidingTests : WorldTest
         var manager = Qtes(prefab, qtes.ToArray());
         manager.OnFailedUnityEvent.AddListener(game.PlayerMistake);
         Set(game, "QTEcontroller", manager);
-        var instance = PlayInCloset(prefab);
-        Ends(instance, heard);
-        return instance;
+        return PlayInCloset(prefab, heard);
     }
 
     [Fact]
@@ -566,9 +563,7 @@ public class HidingTests : WorldTest
         }
         Set(game, "Graphics", graphics);
         Set(game, "QteManager", Qtes(prefab, Qte(prefab, "LeftPrompt"), Qte(prefab, "RightPrompt")));
-        var instance = PlayInCloset(prefab);
-        Ends(instance, heard);
-        return instance;
+        return PlayInCloset(prefab, heard);
     }
 
     [Fact]
@@ -581,12 +576,7 @@ public class HidingTests : WorldTest
         for (int i = 0; i < 600 && !bed.HasWon; i++)
         {
             Host.Frame(Dt);
-            foreach (var qte in game.GetComponentsInChildren<MinigameQTE>())
-                if (qte.CurrentState == MinigameQTE.State.WAITING)
-                {
-                    caught++;
-                    Tap(keys[Get(qte, "TargetInput").ToString()]);
-                }
+            caught += AnswerPrompts(game);
         }
         game.GetComponentInChildren<HidingGameTiming>().OnAnimationEnd();
         Host.Frames(70, Dt);
