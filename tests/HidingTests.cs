@@ -94,7 +94,6 @@ public class HidingTests : WorldTest
 
     // The closet's heart game: hearts come from the left 175 units out at 87.5 a second, one every 3 seconds; the
     // game starts at 10 points, is won at 18 and lost at 0. The closet hands its result to its success/failure events.
-    // Oswald hides in the closet and Bonnie, finding him there, starts it.
     HidingMinigame HeartGameInCloset(List<string> heard)
     {
         Night();
