@@ -168,4 +168,247 @@ public class StoryTests : NightTest
         Assert.True(game == null);
         Assert.True(oswald.gameObject.activeSelf);
     }
+
+    protected override void BuildScene(UnityEngine.SceneManagement.Scene scene)
+    {
+        switch (scene.name)
+        {
+            case "Mechanic_PhoneDialing": BuildPhone(); break;
+            case "Cine_Intro": BuildCinematic(); break;
+            default: base.BuildScene(scene); break;
+        }
+    }
+
+    // The phone's scene: a keypad (1 2 3 / 4 5 6 / 7 8 9 / 0) whose keys know their neighbours, the dialled number's
+    // field and status label, and the directory of the numbers that answer.
+    static void BuildPhone()
+    {
+        var go = new GameObject("Phone");
+        go.SetActive(false);
+        var phone = go.AddComponent<MechanicPhoneDialing>();
+        var directory = ScriptableObject.CreateInstance<PhoneDirectory>();
+        directory.GetKnownNumbers.Add("58", new PhoneDirectory.RelatedContact { Name = "Pizzeria", IsWorking = true });
+        Set(phone, "_NumbersData", directory);
+        foreach (var name in new[] { "RelatedObj", "ContactScreen", "ContactsLabel", "CallLabel" })
+            Set(phone, name, Child(go, name));
+        foreach (var name in new[] { "OpenCloseSFX", "ArrowNavigateSFX", "WrongNumberSFX", "CorrectNumberSFX" })
+        {
+            var sound = Child(go, name).AddComponent<MixedAudioPlayer>();
+            sound.mixedAudio.Mix = ScriptableObject.CreateInstance<AudioMix>();
+            Set(phone, name, sound);
+        }
+        Set(phone, "PhoneStatusLabel", Child(go, "Status").AddComponent<TMPro.TextMeshPro>());
+        Set(phone, "PhoneDialField", Child(go, "Field").AddComponent<TMPro.TextMeshPro>());
+        const string pad = "123456789 0";
+        var keys = new GameObject[10];
+        for (int d = 0; d < 10; d++)
+        {
+            keys[d] = Child(go, d.ToString());
+            keys[d].transform.position = new Vector3(pad.IndexOf((char)('0' + d)) % 3, -(pad.IndexOf((char)('0' + d)) / 3), 0f);
+        }
+        GameObject At(int i) => i >= 0 && i < pad.Length && pad[i] != ' ' ? keys[pad[i] - '0'] : null;
+        for (int d = 0; d < 10; d++)
+        {
+            int i = pad.IndexOf((char)('0' + d));
+            keys[d].AddComponent<NeighborNode>().neighbors = new NeighborNode.Neighbors
+            {
+                Top = At(i - 3), Bottom = At(i + 3), Left = i % 3 > 0 ? At(i - 1) : null, Right = i % 3 < 2 ? At(i + 1) : null,
+            };
+        }
+        Set(phone, "DialButtons", new List<GameObject>(keys));
+        Set(phone, "ButtonEmissionRenderer", go.AddComponent<SpriteRenderer>());
+        Set(phone, "ButtonPanelEmissives", System.Array.ConvertAll(keys, k => k.AddComponent<SpriteRenderer>()));
+        Set(phone, "MaskSelector", Child(go, "Mask").transform);
+        Set(phone, "OutsidePoint", Child(go, "Outside").transform);
+        Set(phone, "AnimatedButton", Child(go, "Button").AddComponent<VFXPlayer>());
+        Set(phone, "AssignedFrame", new int[10]);
+        go.SetActive(true);
+    }
+
+    // The managers that the game keeps over its scenes: the audio manager and the speedrun timer.
+    static void BuildKeptManagers()
+    {
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        var go = new GameObject("SpeedrunTimer");
+        go.SetActive(false);
+        var timer = go.AddComponent<SpeedrunTimerMB>();
+        Set(timer, "display", Child(go, "Display"));
+        Set(timer, "checkpointParent", Child(go, "Checkpoints").transform);
+        go.SetActive(true);
+    }
+
+    InputAction Key(string name) => actions.FindAction(name);
+
+    [Fact]
+    public void DiallingANumberThatAnswersSavesTheContactAndHangsUp()
+    {
+        StartNight("Mechanic_PhoneDialing");
+        BuildKeptManagers();
+        var listener = new GameObject("PhoneListener").AddComponent<MechanicPhoneDialingListener>();
+        listener.NumberToMatch = "58";
+        var answer = new Interaction { Dialogue = { Line("Pizzeria, hello?") }, AfterDialogue = Event(listener.PhoneCallEnded) };
+        listener.OnPhoneNumberDialed.AddListener(() => answer.Execute());
+        listener.OpenPhone();
+        Host.Frames(10, 0.1f);
+        var phone = MechanicPhoneDialing.Instance;
+        Assert.NotNull(phone);
+        Assert.Equal(0f, Time.timeScale);
+
+        Tap(interact);
+        InputHost.Press(move, new Vector2(0f, -1f));
+        Host.Frame(0.1f);
+        InputHost.Release(move);
+        Tap(interact);
+        Assert.Equal("58", ((TMPro.TextMeshPro)Get(phone, "PhoneDialField")).text);
+        Tap(Key("PhoneCall"));
+        Host.Frames(15, 0.1f);
+        Assert.True(textBox.IsInView);
+        Tap(interact);
+        Tap(interact);
+        Host.Frames(30, 0.1f);
+        AssertNoExceptions();
+        Assert.Equal("Pizzeria", GameSave.Current.GetPhoneContactName("58"));
+        Assert.True(MechanicPhoneDialing.Instance == null);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void AWrongNumberRingsOffUntilCancelledAndCancelWhileDiallingPutsThePhoneAway()
+    {
+        StartNight("Mechanic_PhoneDialing");
+        BuildKeptManagers();
+        MechanicPhoneDialing.OpenPhone();
+        Host.Frames(10, 0.1f);
+        var phone = MechanicPhoneDialing.Instance;
+        var field = (TMPro.TextMeshPro)Get(phone, "PhoneDialField");
+        var status = (TMPro.TextMeshPro)Get(phone, "PhoneStatusLabel");
+        Tap(interact);
+        Tap(interact);
+        Tap(interact);
+        Tap(Key("TabNext"));
+        Assert.Equal("55", field.text);
+
+        Tap(Key("PhoneCall"));
+        Host.Frames(20, 0.1f);
+        Assert.Equal("Call ended.", status.text);
+        Assert.Null(GameSave.Current.GetPhoneContactName("55"));
+        Tap(interact);
+        Assert.Equal("", field.text);
+        Tap(Key("Cancel"));
+        Host.Frames(2, 0.1f);
+        AssertNoExceptions();
+        Assert.Equal("", status.text);
+        Tap(interact);
+        Assert.Equal("5", field.text);
+
+        Tap(Key("Cancel"));
+        Host.Frames(5, 0.1f);
+        AssertNoExceptions();
+        Assert.True(MechanicPhoneDialing.Instance == null);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    // A cutscene's scene: its timeline, which ends the cutscene when it stops, and the controller that goes on to the
+    // next cutscene, or to the skip's scene when the player holds the skip key.
+    static void BuildCinematic()
+    {
+        var go = new GameObject("Cinematic");
+        go.SetActive(false);
+        go.AddComponent<SetActiveSceneScript>();
+        go.AddComponent<UnityEngine.Playables.PlayableDirector>().duration = 3.0;
+        var events = go.AddComponent<DirectorEvents>();
+        var cinematic = go.AddComponent<CinematicsController>();
+        Set(cinematic, "nextCinematic", "Cine_After");
+        object skip = Get(cinematic, "skipInfo");
+        Set(skip, "skipCinematic", "Cine_Skipped");
+        Set(cinematic, "skipInfo", skip);
+        Set(cinematic, "SkipProgress", UI(go, "SkipProgress").AddComponent<Image>());
+        Set(cinematic, "SkipAnimation", go.AddComponent<Animator>());
+        Set(cinematic, "SkipButton", Child(go, "SkipButton"));
+        events.OnTimelineEnd.AddListener(cinematic.EndCinematic);
+        go.SetActive(true);
+    }
+
+    static bool IsLoaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
+
+    [Fact]
+    public void ACutsceneHidesOswaldPlaysItsTimelineThenGoesOnToTheNextCutscene()
+    {
+        StartNight("Cine_Intro", "Cine_After", "Cine_Skipped");
+        SceneFader.Instance.FadeToScene("Cine_Intro");
+        Host.Frames(12, 0.1f);
+        Assert.True(IsLoaded("Cine_Intro"));
+        Assert.False(oswald.gameObject.activeSelf);
+        Host.Frames(15, 0.1f);
+        Assert.True(IsLoaded("Cine_Intro"));
+        Host.Frames(30, 0.1f);
+        AssertNoExceptions();
+        Assert.True(IsLoaded("Cine_After"));
+        Assert.False(IsLoaded("Cine_Intro"));
+    }
+
+    [Fact]
+    public void HoldingTheSkipKeyForTwoSecondsSkipsTheCutsceneButLettingGoEarlierDoesNot()
+    {
+        StartNight("Cine_Intro", "Cine_After", "Cine_Skipped");
+        SceneFader.Instance.FadeToScene("Cine_Intro");
+        Host.Frames(25, 0.1f);
+        var cinematic = CinematicsController.Instance;
+        cinematic.GetComponent<UnityEngine.Playables.PlayableDirector>().duration = 60.0;
+        var skipKey = Key("SkipCutscene");
+        var progress = (Image)Get(cinematic, "SkipProgress");
+
+        InputHost.Press(skipKey);
+        Host.Frames(15, 0.1f);
+        Assert.InRange(progress.fillAmount, 0.7f, 0.8f);
+        InputHost.Release(skipKey);
+        Host.Frames(5, 0.1f);
+        Assert.Equal(0f, progress.fillAmount);
+        Assert.True(IsLoaded("Cine_Intro"));
+
+        InputHost.Press(skipKey);
+        Host.Frames(21, 0.1f);
+        InputHost.Release(skipKey);
+        Host.Frames(20, 0.1f);
+        AssertNoExceptions();
+        Assert.True(IsLoaded("Cine_Skipped"));
+        Assert.False(IsLoaded("Cine_After"));
+    }
+
+    [Fact]
+    public void ACutsceneActorWalksItsPathNodeByNodeAndWaitsAtAWaitingNodeUntilToldToGoOn()
+    {
+        var path = new GameObject("Path").AddComponent<CinematicFloorMovementPoints>();
+        var nodes = new CinematicFloorMovementPointsNode[3];
+        for (int i = 0; i < nodes.Length; i++)
+        {
+            nodes[i] = Child(path.gameObject, "Node" + i).AddComponent<CinematicFloorMovementPointsNode>();
+            nodes[i].transform.position = new Vector3(i == 2 ? 0.5f : i + 1, 0f, 0f);
+        }
+        nodes[1].WaitOnNode = true;
+        var actor = new GameObject("Actor");
+        actor.SetActive(false);
+        var movement = actor.AddComponent<CinematicFloorMovement>();
+        var sprite = Child(actor, "Sprite");
+        sprite.AddComponent<VFXPlayer>();
+        Set(sprite.AddComponent<CFM_VFXPlayerAssistant>(), "FaceOnNextNode", true);
+        actor.SetActive(true);
+        var reached = new List<string>();
+        movement.OnNodeReached.AddListener(node => reached.Add(node.name));
+        int ended = 0;
+        movement.OnEnd.AddListener(() => ended++);
+
+        movement.MoveStartToEnd(path);
+        Host.Frames(40, 0.1f);
+        Assert.Equal(new[] { "Node0", "Node1" }, reached);
+        Assert.Equal(new Vector3(2f, 0f, 0f), actor.transform.position);
+        Assert.Equal("East", sprite.GetComponent<VFXPlayer>().Direction);
+        nodes[1].Continue();
+        Host.Frames(5, 0.1f);
+        Assert.Equal("West", sprite.GetComponent<VFXPlayer>().Direction);
+        Host.Frames(15, 0.1f);
+        Assert.Equal(new[] { "Node0", "Node1", "Node2" }, reached);
+        Assert.Equal(1, ended);
+        Assert.Equal(nodes[2].transform.position, actor.transform.position);
+    }
 }

@@ -780,7 +780,7 @@ public class MechanicPhoneDialing: SingletonInputListener<MechanicPhoneDialing>
             AchievementHook.SetAchievementAcquired("Who You Gonna Call?", 1);
         }
 
-        Timer WaitForSecond = new Timer(1.0f, 1.0f);
+        Timer WaitForSecond = new Timer(1.0f, 1.0f, true);
         do
         {
             WaitForSecond.Run();
