@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The story around the night: dialogue choices, the hidden item minigame, the phone, the cutscenes, the game over
 // screen, the insanity's fake Bonnie, and the quests with their hints.
@@ -175,6 +176,7 @@ public class StoryTests : NightTest
         {
             case "Mechanic_PhoneDialing": BuildPhone(); break;
             case "Cine_Intro": BuildCinematic(); break;
+            case "ScreenGameOver": BuildGameOver(); break;
             default: base.BuildScene(scene); break;
         }
     }
@@ -410,5 +412,66 @@ public class StoryTests : NightTest
         Assert.Equal(new[] { "Node0", "Node1", "Node2" }, reached);
         Assert.Equal(1, ended);
         Assert.Equal(nodes[2].transform.position, actor.transform.position);
+    }
+
+    // The game over scene: its input, and its retry and main menu buttons, one above the other, worked with the select key.
+    void BuildGameOver()
+    {
+        var input = new GameObject("GameInput");
+        input.AddComponent<PlayerInput>().actions = actions;
+        input.AddComponent<GameInput>();
+        var go = new GameObject("GameOver", typeof(RectTransform));
+        go.SetActive(false);
+        var screen = go.AddComponent<GameOverScreen>();
+        var selection = go.AddComponent<SelectionManager>();
+        var retry = UI(go, "Retry").AddComponent<Button>();
+        var back = UI(go, "MainMenu").AddComponent<Button>();
+        retry.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnDown = back };
+        back.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = retry };
+        selection.Selected = retry;
+        retry.onClick.AddListener(screen.OnRetry);
+        back.onClick.AddListener(screen.OnYes);
+        Set(screen, "selectionManager", selection);
+        Set(screen, "retryButton", retry);
+        Set(screen, "backToMainMenuButton", back);
+        go.SetActive(true);
+    }
+
+    // Oswald is caught: the night's progress since the last save is lost, and the game over scene loads.
+    void LoseTheNightAfterASave(bool permadeath)
+    {
+        StartNight("ScreenGameOver", "ScreenTitle");
+        Resources.Load<NightInfoDataScript>("Night Info Data/OSH_Night1_Settings").mainScene = "Main";
+        GameSave.Current.Difficulty_Permadeath = permadeath;
+        GameSave.Current.Battery = 40f;
+        GameLoader.SaveGame();
+        GameSave.Current.Battery = 5f;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("ScreenGameOver");
+        Host.Frames(3, 0.1f);
+    }
+
+    [Fact]
+    public void RetryOnTheGameOverScreenStartsTheNightAgainFromTheLastSave()
+    {
+        LoseTheNightAfterASave(false);
+        Tap(Key("Select"));
+        Host.Frames(70, 0.1f);
+        AssertNoExceptions();
+        Assert.Equal(40f, GameSave.Current.Battery);
+        Assert.Equal("Kitchen", LocationManager.Instance.CurrentRoomName);
+        Assert.True(oswald.gameObject.activeInHierarchy);
+        Assert.False(IsLoaded("ScreenGameOver"));
+    }
+
+    [Fact]
+    public void OnPermadeathTheGameOverScreenDeletesTheSaveAndOnlyOffersTheMainMenu()
+    {
+        LoseTheNightAfterASave(true);
+        Assert.False(Object.FindObjectOfType<GameOverScreen>().transform.Find("Retry").gameObject.activeSelf);
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(DataPath, "GameSave_0.json")));
+        Tap(Key("Select"));
+        Host.Frames(5, 0.1f);
+        AssertNoExceptions();
+        Assert.True(IsLoaded("ScreenTitle"));
     }
 }
