@@ -474,4 +474,89 @@ public class StoryTests : NightTest
         AssertNoExceptions();
         Assert.True(IsLoaded("ScreenTitle"));
     }
+
+    // The insanity's fake Bonnie: the handler beside Oswald that spawns it a second after it is asked, and its prefab,
+    // which runs at Oswald and fades away (its alpha tween) once it is near him.
+    InsanityFakeBonnieHandler BuildFakeBonnieHandler()
+    {
+        var prefab = Host.Prefab("FakeBonnie", typeof(SpriteRenderer), typeof(UnityEngine.AI.NavMeshAgent), typeof(CustomAnimator),
+            typeof(ProximityTrigger), typeof(AutoAlphaTween), typeof(FakeBonnieOswaldChaser));
+        var chaser = prefab.GetComponent<FakeBonnieOswaldChaser>();
+        prefab.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 2f;
+        Set(prefab.GetComponent<CustomAnimator>(), "actions", new List<CustomAnimator.AnimationAction> { Action("default_running", 4, true) });
+        var near = prefab.GetComponent<ProximityTrigger>();
+        near.triggerDistance = 0.5f;
+        near.onTriggerEnter.AddListener(chaser.ProcessOnProximityTriggerEnter);
+        var fade = prefab.GetComponent<AutoAlphaTween>();
+        fade.enabled = false;
+        Set(fade, "alphaChangeType", 3); // by the sprite's colour
+        fade.SetTarget(prefab);
+        fade.SetDuration(0.5f);
+        ((UnityEvent)Get(fade, "OnTweenEnd")).AddListener(chaser.DestroyFakeBonnie);
+        Set(chaser, "fBonnieSprite", prefab.GetComponent<SpriteRenderer>());
+        Set(chaser, "fakeBonnieNavAgent", prefab.GetComponent<UnityEngine.AI.NavMeshAgent>());
+        Set(chaser, "fake_customAnimator", prefab.GetComponent<CustomAnimator>());
+        Set(chaser, "fake_ProxTrigger", near);
+        Set(chaser, "fBonnie_AutoAlphaTween", fade);
+
+        var go = new GameObject("InsanityFakeBonnie");
+        go.SetActive(false);
+        var handler = go.AddComponent<InsanityFakeBonnieHandler>();
+        Set(handler, "fakeBonnieObject", prefab);
+        Set(handler, "oswaldObjectRef", oswald.gameObject);
+        Set(handler, "oswaldWallRCPt", oswald.transform);
+        Set(handler, "bonnieSpawnInterval", 1f);
+        go.SetActive(true);
+        return handler;
+    }
+
+    [Fact]
+    public void TheFakeBonnieAppearsAheadOfOswaldRunsAtHimAndFadesAwayOnceNearHim()
+    {
+        StartNight();
+        var handler = BuildFakeBonnieHandler();
+        Host.Frames(2, 0.1f);
+        handler.TrySpawn();
+        Host.Frames(5, 0.1f);
+        Assert.Null(Object.FindObjectOfType<FakeBonnieOswaldChaser>());
+        Host.Frames(6, 0.1f);
+        var fake = Object.FindObjectOfType<FakeBonnieOswaldChaser>();
+        Assert.NotNull(fake);
+        Assert.InRange(fake.transform.position.x - oswald.Position.x, 1.3f, 2.5f);
+        Assert.True(BaseInsanitySystem.Instance.AlreadySpawnedFakeBonnie);
+
+        Host.Frames(3, 0.1f);
+        Assert.InRange(fake.transform.position.x - oswald.Position.x, 0.7f, 2f);
+        Host.Frames(20, 0.1f);
+        AssertNoExceptions();
+        Assert.True(fake == null);
+    }
+
+    [Fact]
+    public void FacingAWallTheFakeBonnieAppearsBehindOswaldAndItFadesOutWhenHeHides()
+    {
+        StartNight();
+        var wall = new GameObject("Wall") { layer = 6 };
+        wall.transform.position = new Vector3(2.3f, 0f, 0.5f);
+        wall.AddComponent<BoxCollider>();
+        var handler = BuildFakeBonnieHandler();
+        Host.Frames(2, 0.1f);
+        handler.TrySpawn();
+        Host.Frames(11, 0.1f);
+        var fake = Object.FindObjectOfType<FakeBonnieOswaldChaser>();
+        Assert.InRange(oswald.Position.x - fake.transform.position.x, 1.3f, 2.5f);
+
+        InputHost.Press(move, new Vector2(1f, 0f));
+        Host.Frames(25, 0.02f);
+        InputHost.Release(move);
+        Host.Frames(2, 0.02f);
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+        Assert.True(oswald.IsHidden);
+        Assert.InRange(fake.GetComponent<SpriteRenderer>().color.a, 0.85f, 0.95f);
+        Assert.False(fake.GetComponent<AutoAlphaTween>().enabled);
+        Host.Frames(60, 0.02f);
+        AssertNoExceptions();
+        Assert.True(fake == null);
+    }
 }
