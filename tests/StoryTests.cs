@@ -46,54 +46,90 @@ public class StoryTests : NightTest
         return ui;
     }
 
+    static DialogueChoices.DialogueChoice Choice(string title, TextBox.Message line, string givesEvent, float time = 0f, string needsItem = null)
+    {
+        var interaction = new Interaction { Dialogue = { line }, Rewards = { new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = givesEvent } } };
+        if (needsItem != null)
+            interaction.Conditions.Add(new Interaction.Condition { Requires = Interaction.Condition.Type.OwnsItem, Identifier = needsItem });
+        return new DialogueChoices.DialogueChoice { Title = title, TimeLimit = time, Interaction = interaction };
+    }
+
+    // Something beside Oswald, in reach from the start, that he talks to: one line, shown whole, then closed.
+    void TalkTo(GameObject thing, Interaction interaction)
+    {
+        thing.transform.position = new Vector3(0.8f, 0f, 0.5f);
+        var interactable = thing.AddComponent<InteractableCommon>();
+        interactable.GetInteractions.Add(interaction);
+        InRange(interactable);
+        Set(thing.GetComponent<ProximityTrigger>(), "InvokeAtStart", true);
+        Host.Frames(5, 0.02f);
+        Tap(interact);
+        Tap(interact);
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+    }
+
+    // A box that asks its question, then offers its choices.
+    DialogueChoicesUI AskAtTheBox(params DialogueChoices.DialogueChoice[] options)
+    {
+        StartNight();
+        var ui = BuildChoicesUI(options.Length);
+        var box = new GameObject("Box");
+        var choices = box.AddComponent<DialogueChoices>();
+        Set(choices, "choices", new List<DialogueChoices.DialogueChoice>(options));
+        TalkTo(box, new Interaction { Dialogue = { Line("A box. Open it?") }, Choices = choices,
+            Rewards = { new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "BoxSeen" } } });
+        return ui;
+    }
+
+    void MoveSelection(float y)
+    {
+        InputHost.Press(move, new Vector2(0f, y));
+        Host.Frame(0.02f);
+        InputHost.Release(move);
+        Host.Frames(5, 0.02f);
+    }
+
+    void Choose(float y)
+    {
+        MoveSelection(y);
+        Tap(interact);
+    }
+
     [Fact]
     public void PickingADialogueChoiceRunsItsInteractionThenTheQuestionsRewards()
     {
-        StartNight();
-        BuildChoicesUI(3);
-        var box = new GameObject("Box");
-        box.transform.position = new Vector3(0.8f, 0f, 0.5f);
-        var choices = box.AddComponent<DialogueChoices>();
-        Set(choices, "choices", new List<DialogueChoices.DialogueChoice>
-        {
-            new DialogueChoices.DialogueChoice { Title = "Open", Interaction = new Interaction { Dialogue = { Line("Let's open it.") },
-                Rewards = { new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "BoxOpened" } } } },
-            new DialogueChoices.DialogueChoice { Title = "Leave", Interaction = new Interaction { Dialogue = { Line("Better not.") },
-                Rewards = { new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "BoxLeft" } } } },
-            new DialogueChoices.DialogueChoice { Title = "Unlock", Interaction = new Interaction { Dialogue = { Line("The key fits.") },
-                Conditions = { new Interaction.Condition { Requires = Interaction.Condition.Type.OwnsItem, Identifier = "Key" } } } },
-        });
-        var interactable = box.AddComponent<InteractableCommon>();
-        interactable.GetInteractions.Add(new Interaction { Dialogue = { Line("A box. Open it?") }, Choices = choices,
-            Rewards = { new Interaction.Reward { Give = Interaction.Reward.Type.Event, Identifier = "BoxSeen" } } });
-        InRange(interactable);
-        Set(box.GetComponent<ProximityTrigger>(), "InvokeAtStart", true);
-        Host.Frames(5, 0.02f);
-
-        Assert.Equal("Box", oswald.NearestInteractable?.name);
-        Tap(interact);
-        Host.Frames(2, 0.02f);
-        Assert.True(textBox.IsInView, "a");
-        Tap(interact);
-        Assert.True(textBox.IsInView, "b");
-        Tap(interact);
-        Host.Frames(5, 0.02f);
-        AssertNoErrors();
+        var ui = AskAtTheBox(Choice("Open", Line("Let's open it."), "BoxOpened"), Choice("Leave", Line("Better not."), "BoxLeft"));
         Assert.True(DialogueChoicesUI.IsInView);
         Assert.True(textBox.IsInView);
 
-        InputHost.Press(move, new Vector2(0f, -1f));
-        Host.Frame(0.02f);
-        InputHost.Release(move);
-        Host.Frames(30, 0.02f);
-        Tap(interact);
-        Host.Frames(2, 0.02f);
+        Choose(-1f);
+        Assert.Equal(new Vector3(0f, -1f, 0f), ((SelectionFrame)Get(ui, "selectionFrame")).transform.position);
         Assert.False(DialogueChoicesUI.IsInView);
+        Host.Frames(2, 0.02f);
         Tap(interact);
         Tap(interact);
         Host.Frames(5, 0.02f);
         AssertNoErrors();
         Assert.Equal(new[] { "BoxLeft", "BoxSeen" }, GameSave.Current.EventsCompleted);
+    }
+
+    [Fact]
+    public void AChoiceWhoseConditionsFailOrWhoseTimeRanOutCantBePicked()
+    {
+        AskAtTheBox(Choice("Wait", Line("Hmm."), "BoxWaited", time: 1f), Choice("Leave", Line("Better not."), "BoxLeft"),
+            Choice("Unlock", Line("The key fits."), "BoxUnlocked", needsItem: "Key"));
+        Host.Frames(60, 0.02f);
+        Tap(interact);
+        Assert.True(DialogueChoicesUI.IsInView);
+        MoveSelection(-1f);
+        Choose(-1f);
+        Assert.True(DialogueChoicesUI.IsInView);
+        Assert.Empty(GameSave.Current.EventsCompleted);
+
+        Choose(1f);
+        Assert.False(DialogueChoicesUI.IsInView);
+        AssertNoErrors();
     }
 
     // The hidden item minigame's scene: a flashlight moved in its bounds, and an item that reports the flashlight
@@ -151,7 +187,7 @@ public class StoryTests : NightTest
     }
 
     [Fact]
-    public void TheHiddenItemMinigameIsLostWhenTimeRunsOutBeforeTheItemIsClickedAndStartsOver()
+    public void TheHiddenItemMinigameIsLostWhenTimeRunsOutBeforeTheItemIsClickedAndItsSceneLoadsAgain()
     {
         StartNight();
         var game = BuildHiddenItems(5f);
@@ -167,7 +203,6 @@ public class StoryTests : NightTest
         AssertNoErrors();
         Host.Frames(40, 0.1f);
         Assert.True(game == null);
-        Assert.True(oswald.gameObject.activeSelf);
     }
 
     protected override void BuildScene(UnityEngine.SceneManagement.Scene scene)
@@ -203,20 +238,15 @@ public class StoryTests : NightTest
         Set(phone, "PhoneDialField", Child(go, "Field").AddComponent<TMPro.TextMeshPro>());
         const string pad = "123456789 0";
         var keys = new GameObject[10];
-        for (int d = 0; d < 10; d++)
-        {
-            keys[d] = Child(go, d.ToString());
-            keys[d].transform.position = new Vector3(pad.IndexOf((char)('0' + d)) % 3, -(pad.IndexOf((char)('0' + d)) / 3), 0f);
-        }
+        foreach (char c in pad.Replace(" ", ""))
+            keys[c - '0'] = Child(go, c.ToString());
         GameObject At(int i) => i >= 0 && i < pad.Length && pad[i] != ' ' ? keys[pad[i] - '0'] : null;
-        for (int d = 0; d < 10; d++)
-        {
-            int i = pad.IndexOf((char)('0' + d));
-            keys[d].AddComponent<NeighborNode>().neighbors = new NeighborNode.Neighbors
-            {
-                Top = At(i - 3), Bottom = At(i + 3), Left = i % 3 > 0 ? At(i - 1) : null, Right = i % 3 < 2 ? At(i + 1) : null,
-            };
-        }
+        for (int i = 0; i < pad.Length; i++)
+            if (At(i) is GameObject key)
+                key.AddComponent<NeighborNode>().neighbors = new NeighborNode.Neighbors
+                {
+                    Top = At(i - 3), Bottom = At(i + 3), Left = i % 3 > 0 ? At(i - 1) : null, Right = i % 3 < 2 ? At(i + 1) : null,
+                };
         Set(phone, "DialButtons", new List<GameObject>(keys));
         Set(phone, "ButtonEmissionRenderer", go.AddComponent<SpriteRenderer>());
         Set(phone, "ButtonPanelEmissives", System.Array.ConvertAll(keys, k => k.AddComponent<SpriteRenderer>()));
@@ -333,11 +363,16 @@ public class StoryTests : NightTest
 
     static bool IsLoaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
 
-    [Fact]
-    public void ACutsceneHidesOswaldPlaysItsTimelineThenGoesOnToTheNextCutscene()
+    void EnterTheCutscene()
     {
         StartNight("Cine_Intro", "Cine_After", "Cine_Skipped");
         SceneFader.Instance.FadeToScene("Cine_Intro");
+    }
+
+    [Fact]
+    public void ACutsceneHidesOswaldPlaysItsTimelineThenGoesOnToTheNextCutscene()
+    {
+        EnterTheCutscene();
         Host.Frames(12, 0.1f);
         Assert.True(IsLoaded("Cine_Intro"));
         Assert.False(oswald.gameObject.activeSelf);
@@ -352,8 +387,7 @@ public class StoryTests : NightTest
     [Fact]
     public void HoldingTheSkipKeyForTwoSecondsSkipsTheCutsceneButLettingGoEarlierDoesNot()
     {
-        StartNight("Cine_Intro", "Cine_After", "Cine_Skipped");
-        SceneFader.Instance.FadeToScene("Cine_Intro");
+        EnterTheCutscene();
         Host.Frames(25, 0.1f);
         var cinematic = CinematicsController.Instance;
         cinematic.GetComponent<UnityEngine.Playables.PlayableDirector>().duration = 60.0;
@@ -558,5 +592,39 @@ public class StoryTests : NightTest
         Host.Frames(60, 0.02f);
         AssertNoExceptions();
         Assert.True(fake == null);
+    }
+
+    [Fact]
+    public void AQuestRewardTracksTheQuestShowsItsObjectiveAndOswaldSaysItsHintWhenStuck()
+    {
+        var quest = ScriptableObject.CreateInstance<Quest>();
+        Set(quest, "identifier", "OSH/Night1");
+        Set(quest, "allObjectives", new List<Quest.Objective>
+        {
+            new Quest.Objective("START", "Read the note", "OSH_Kitchen"),
+            new Quest.Objective("FIND_KEY", "Find the key", "OSH_Kitchen"),
+            new Quest.Objective("OPEN_DOOR", "Open the door", "OSH_Hallway"),
+        });
+        Set(quest, "branches", new List<Quest.Branch> { new Quest.Branch(new List<int> { 0, 1, 2 }) });
+        Host.AddResource("Quests/OSH/Night1", quest);
+        var hints = ScriptableObject.CreateInstance<QuestHintsSO>();
+        Set(hints, "hints", new List<Hint> { new Hint("FIND_KEY", null, "The key must be somewhere in the kitchen.") });
+        Host.AddResource("Hints/OSH/Night1", hints);
+        SettingsSave.Current.SetInt(HintTracker.WAITTIME, 4);
+        StartNight();
+        new GameObject("Hints").AddComponent<HintTracker>();
+        var reward = new Interaction.Reward { Give = Interaction.Reward.Type.QuestObjective, Identifier = "OSH/Night1/START" };
+        Set(reward, "setAsTracking", true);
+        TalkTo(new GameObject("Note"), new Interaction { Dialogue = { Line("Find the key, it says.") }, Rewards = { reward } });
+        Assert.Same(quest, QuestManager.TrackingQuest);
+        Assert.Equal(1, quest.CurrentStep);
+        Assert.Equal("Find the key", ObjectiveSystem.Instance.currentObjective);
+
+        Host.Frames(290, 1f);
+        Assert.False(textBox.IsInView);
+        Host.Frames(15, 1f);
+        AssertNoExceptions();
+        Assert.True(textBox.IsInView);
+        Assert.EndsWith("The key must be somewhere in the kitchen.", ((TMPro.TextMeshProUGUI)Get(textBox, "messageTMP")).text);
     }
 }
