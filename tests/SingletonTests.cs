@@ -7,16 +7,16 @@ public class SingletonTests : GameTest
     [Fact]
     public void SecondInstanceIsRejectedAndTheFirstStays()
     {
-        var first = new GameObject("First").AddComponent<TestSingleton>();
-        var second = new GameObject("Second").AddComponent<TestSingleton>();
+        var first = new GameObject("First").AddComponent<GameInput>();
+        var second = new GameObject("Second").AddComponent<GameInput>();
         Host.Frame(0.02f);
-        Assert.Same(first, SingletonMB<TestSingleton>.Instance);
+        Assert.Same(first, GameInput.Instance);
         Assert.True(second == null);
 
         Object.Destroy(first.gameObject);
         Host.Frame(0.02f);
-        Assert.Null(SingletonMB<TestSingleton>.Instance);
-        Assert.NotNull(SingletonMB<TestSingleton>.GetOrCreateInstance());
+        Assert.Null(GameInput.Instance);
+        Assert.NotNull(SingletonMB<GameInput>.GetOrCreateInstance());
     }
 
     [Fact]
@@ -27,6 +27,4 @@ public class SingletonTests : GameTest
         Assert.Same(second, SingletonMB<MapSpawnPointTag>.Instance);
         Assert.True(first != null);
     }
-
-    public class TestSingleton : SingletonMB<TestSingleton> { }
 }
