@@ -48,25 +48,9 @@ public class AnimatronicTests : GameTest
         finally { base.Dispose(); }
     }
 
-    // Fills the serialized fields that a loaded scene never leaves null: arrays, lists and [Serializable] classes.
-    static T Loaded<T>(T target, int depth = 0) where T : class
-    {
-        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.GetValue(target) != null || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                Type ft = f.FieldType;
-                if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
-                else if (depth < 4 && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
-                    f.SetValue(target, Loaded(Activator.CreateInstance(ft), depth + 1));
-            }
-        return target;
-    }
+    static T Add<T>(GameObject go) where T : Component => go.AddComponent<T>();
 
-    static T Add<T>(GameObject go) where T : Component => Loaded(go.AddComponent<T>());
-
-    static T Asset<T>() where T : ScriptableObject => Loaded(ScriptableObject.CreateInstance<T>());
+    static T Asset<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
     // An asset's one-entry table of a private entry type, filled field by field (name, value, name, value...).
     static Array Table<TOwner>(string entryType, params object[] fields)

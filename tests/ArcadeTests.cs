@@ -78,8 +78,7 @@ public class ArcadeTests : GameTest
 
     static readonly Type[] Views = { typeof(CanvasGroup), typeof(TMP_Text), typeof(TextMeshProUGUI), typeof(Image), typeof(SpriteRenderer), typeof(MixedAudioPlayer), typeof(Animator) };
 
-    // As a scene gives them: serialized arrays, lists, strings and plain classes are never null, and the views
-    // (texts, images, panels, sounds, plain objects, which start hidden) are there.
+    // As a scene gives them: the views (texts, images, panels, sounds, plain objects, which start hidden) are there.
     static Component Scene(Component component)
     {
         for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
@@ -87,14 +86,9 @@ public class ArcadeTests : GameTest
             {
                 if (f.GetValue(component) != null || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                 Type type = f.FieldType;
-                if (type.IsArray) f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
-                else if (type == typeof(string)) f.SetValue(component, "");
-                else if (type == typeof(GameObject)) f.SetValue(component, Go(f.Name, null, false));
+                if (type == typeof(GameObject)) f.SetValue(component, Go(f.Name, null, false));
                 else if (type == typeof(Transform)) f.SetValue(component, Go(f.Name).transform);
                 else if (Views.Contains(type)) f.SetValue(component, Scene(Go(f.Name).AddComponent(type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : type)));
-                else if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
-                         && type.GetConstructor(Type.EmptyTypes) != null)
-                    f.SetValue(component, Activator.CreateInstance(type));
             }
         return component;
     }
