@@ -22,17 +22,6 @@ public class HidingTests : WorldTest
         Set(bonnie, "luredMusic", bonnie.gameObject.AddComponent<MixedAudioPlayer>());
     }
 
-    // Oswald walks to the kitchen's closet and hides in it.
-    void HideInCloset()
-    {
-        InputHost.Press(move, new Vector2(1f, 0f));
-        Host.Frames(25, 0.02f);
-        InputHost.Release(move);
-        Host.Frames(2, 0.02f);
-        Tap(interact);
-        Host.Frames(5, 0.02f);
-    }
-
     // Oswald hides in the kitchen's closet, whose minigame is the prefab, and Bonnie finding him there starts it.
     GameObject PlayInCloset(GameObject prefab, List<string> heard, System.Action<InteractableHidingSpot> furnish = null)
     {

@@ -582,12 +582,7 @@ public class StoryTests : WorldTest
         var fake = Object.FindObjectOfType<FakeBonnieOswaldChaser>();
         Assert.InRange(oswald.Position.x - fake.transform.position.x, 1.3f, 2.5f);
 
-        InputHost.Press(move, new Vector2(1f, 0f));
-        Host.Frames(25, 0.02f);
-        InputHost.Release(move);
-        Host.Frames(2, 0.02f);
-        Tap(interact);
-        Host.Frames(5, 0.02f);
+        HideInCloset();
         Assert.True(oswald.IsHidden);
         Assert.InRange(fake.GetComponent<SpriteRenderer>().color.a, 0.85f, 0.95f);
         Assert.False(fake.GetComponent<AutoAlphaTween>().enabled);

@@ -1,8 +1,6 @@
 // The game's save of what outlives a playthrough (stars, unlocked extras, achievements): one file for every save slot.
 using System.Collections.Generic;
-using System.IO;
 using Newtonsoft.Json;
-using UnityEngine;
 
 [JsonObject(MemberSerialization.OptIn)]
 public class GlobalSave : KeyedSave
@@ -14,7 +12,7 @@ public class GlobalSave : KeyedSave
 
     public static GlobalSave Current => Load(ref s_Current, ref s_LoadedFrom, FileName);
 
-    public static string FilePath => Path.Combine(Application.persistentDataPath, FileName);
+    public static string FilePath => PathOf(FileName);
 
     [JsonProperty] public HashSet<string> AchievementsUnlocked { get; private set; } = new HashSet<string>();
 

@@ -23,10 +23,13 @@ public abstract class KeyedSave
     public void SetString(string key, string value) => strings[key] = value;
     public bool HasString(string key) => strings.ContainsKey(key);
 
+    // The file in the current data folder.
+    protected static string PathOf(string fileName) => Path.Combine(Application.persistentDataPath, fileName);
+
     // The save of this type in the current data folder: read once per folder, a new one when there is no file.
     protected static T Load<T>(ref T current, ref string loadedFrom, string fileName) where T : KeyedSave, new()
     {
-        string path = Path.Combine(Application.persistentDataPath, fileName);
+        string path = PathOf(fileName);
         if (current == null || loadedFrom != path)
         {
             current = (File.Exists(path) ? GameLoader.TryRead<T>(path) : null) ?? new T();

@@ -1,7 +1,5 @@
 // The game's settings save (graphics, audio, controls, accessibility): one file for every save slot.
-using System.IO;
 using Newtonsoft.Json;
-using UnityEngine;
 
 [JsonObject(MemberSerialization.OptIn)]
 public class SettingsSave : KeyedSave
@@ -13,5 +11,5 @@ public class SettingsSave : KeyedSave
 
     public static SettingsSave Current => Load(ref s_Current, ref s_LoadedFrom, FileName);
 
-    public static string FilePath => Path.Combine(Application.persistentDataPath, FileName);
+    public static string FilePath => PathOf(FileName);
 }
