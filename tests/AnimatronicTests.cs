@@ -121,18 +121,11 @@ public class AnimatronicTests : GameTest
         Set(mixers, "MainMixer", new AudioMixer());
         Set(mixers, "SFXGroup", new AudioMixerGroup());
         Host.AddResource("AudioMixerReferenceScript", mixers);
-        Host.AddResource("LevelInfoCollectionScript", Asset<LevelInfoCollectionScript>());
-        Host.AddResource("AI_Data/LockedDoors/FreddyNight1", Asset<LockedDoorsSO>());
 
         Host.AddResource("InteractableDoorShakeSO", Asset<InteractableDoorShakeSO>());
         Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
-        var prefabs = Asset<PrefabCollectionScript>();
-        var reference = new UnityEngine.AddressableAssets.AssetReference();
-        Set(reference, "m_AssetGUID", "Prefabs/GameOverJumpscare");
-        Set(prefabs, "PrefabDataCollection", Table<PrefabCollectionScript>("PrefabData", "name", "GameOverJumpscare", "assetRef", reference));
-        Host.AddResource("PrefabCollectionScript", prefabs);
 
         Room("Office Past", 40f);
         var stage = Room("Stage Past", 0f);
@@ -274,11 +267,11 @@ public class AnimatronicTests : GameTest
         return shown.GetComponent<Room>();
     }
 
-    // The night's data as the location loads it, then the location runs the animatronics' controllers.
+    // The night's data as the location loads it, with the scene's patrol paths and the animatronics' tuning, then the
+    // location runs the animatronics' controllers.
     protected void StartNight(string bonnieRoom, string chicaRoom = null, AIPostPatrolDecision bonnieThen = AIPostPatrolDecision.KeepPatrolling)
     {
-        var night = Asset<NightInfoDataScript>();
-        night.prefixData = "PIZ_Night2";
+        var night = Resources.Load<NightInfoDataScript>("Night Info Data/PIZ_Night2_Settings");
         var bonniePath = PatrolPath.FromInitialPath(bonnieRoom);
         bonniePath.IdealAction = bonnieThen;
         bonniePath.Identifier = "Start";
@@ -290,8 +283,7 @@ public class AnimatronicTests : GameTest
         Set(location.pathfindingData, "m_roomNames", Rooms.Keys.ToArray());
         Set(Location, "currentLocationConfig", location);
 
-        var settings = Asset<AISettingScript>();
-        var setting = new AISettingScript.AISetting { Name = "Default" };
+        Assert.True(SingletonSO<AISettingScript>.Instance.TryAcquireDefaultSettings(out var setting));
         setting.Normal.PatrolSpeed = 4f;
         setting.Normal.SearchSpeed = 4f;
         setting.Normal.ChaseSpeedNormal = 3f;
@@ -301,9 +293,7 @@ public class AnimatronicTests : GameTest
         setting.Normal.BehaviourStates.Chase = Actions(AIActions.IdleScream.GetDuration(0.5f), AIActions.GoToPlayer.GetEndOfAction());
         setting.Normal.BehaviourStates.Search = Actions(AIActions.GoToNearHidingSpot.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f));
         setting.Normal.BehaviourStates.Alerted = Actions(AIActions.Alerted.GetDuration(1f), AIActions.GoToPlayer.GetEndOfAction());
-        settings.Settings = new[] { setting };
-        Assert.True(settings.TryAcquireDefaultSettings(out var loaded));
-        Bonnie.UpdateSettings(loaded);
+        Bonnie.UpdateSettings(setting);
 
         Bonnie.EnableAI();
         Assert.True(Bonnie.TryRun());
@@ -681,7 +671,7 @@ public class AnimatronicTests : GameTest
         Set(door, "customAnimator", Add<VFXPlayer>(doorObject));
         door.enterAnimFacing = InteractableDoor.EnterAnimFacing.E;
         StartNight("Stage Past");
-        ((NightInfoDataScript)Get(Location, "currentNightConfig")).prefixData = "PIZ_Night4";
+        Set(Location, "currentNightConfig", Resources.Load<NightInfoDataScript>("Night Info Data/PIZ_Night4_Settings"));
         GameSave.Current.EventsCompleted.Add("OnEntryFirstTime");
 
         var freddyObject = new GameObject("Freddy");
@@ -845,9 +835,7 @@ public class AnimatronicTests : GameTest
     public void GeneratorTripsWhenItsTimeRunsOutAndItsSwitchPowersItBack()
     {
         Build();
-        var night = Asset<NightInfoDataScript>();
-        night.prefixData = "PIZ_Night2";
-        Set(Location, "currentNightConfig", night);
+        Set(Location, "currentNightConfig", Resources.Load<NightInfoDataScript>("Night Info Data/PIZ_Night2_Settings"));
         var room = PlayerIn("Kitchen Past", new Vector3(11f, 0f, 0.5f));
         var lit = new GameObject("Lights On");
         var unlit = new GameObject("Lights Off");

@@ -15,7 +15,6 @@ public class HidingTests : WorldTest
     // The first night starts in the kitchen; the main scene also holds the audio manager, and Bonnie her lure music.
     void Night()
     {
-        ScriptableObject.CreateInstance<PrefabCollectionScript>();
         StartNight();
         new GameObject("AudioManager").AddComponent<AudioManager>();
         var bonnie = Object.FindObjectOfType<SpringBonnie>(true);

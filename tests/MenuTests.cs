@@ -792,26 +792,10 @@ public class MenuTests : GameTest
         Assert.Equal(AdventureDifficulty.Hard, FNAFSettings.CurrentDifficulty());
     }
 
-    static void LevelData(params string[] mainScenes)
-    {
-        var collection = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
-        var prefixes = new List<string>();
-        for (int i = 0; i < mainScenes.Length; i++)
-        {
-            var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
-            night.mainScene = mainScenes[i];
-            Host.AddResource("Night Info Data/PIZ_Night" + (i + 1) + "_Settings", night);
-            prefixes.Add("PIZ_Night" + (i + 1));
-        }
-        Set(collection, "levelPrefixList", prefixes);
-        Host.AddResource("LevelInfoCollectionScript", collection);
-    }
-
     [Fact]
     public void NewGameStartsAFreshGameInTheFirstLevel()
     {
-        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_MainScene");
-        LevelData("PIZ_Night1_MainScene");
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Episode1_MainScene");
         var title = BuildTitle();
         Host.Frames(3, 0.02f);
         Tap("Select"); // nothing before the title is ready, past its press-any-key splash
@@ -823,7 +807,7 @@ public class MenuTests : GameTest
         Assert.NotNull(GameSave.Current);
         Assert.Equal(GameSave.GameDifficulties.Creepy, GameSave.Current.DifficultyLevel);
         Host.Frames(110, 0.02f);
-        Assert.Equal("PIZ_Night1_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("PIZ_Episode1_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     [Fact]
@@ -857,8 +841,7 @@ public class MenuTests : GameTest
     [Fact]
     public void ContinueLoadsTheSavedGameOnlyWhenThereIsOne()
     {
-        Host.SetScenes(null, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Night2_MainScene");
-        LevelData("PIZ_Night1_MainScene", "PIZ_Night2_MainScene");
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Episode2_MainScene");
         SpeedrunTimer();
         GameLoader.CurrentSaveSlot = 1;
         var title = BuildTitle();
@@ -874,7 +857,7 @@ public class MenuTests : GameTest
         GameLoader.SaveGame(true);
         Tap("Select");
         Host.Frames(110, 0.02f);
-        Assert.Equal("PIZ_Night2_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("PIZ_Episode2_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.True(GameSaveHandler.ConsumeGameSaveHandler);
     }
 

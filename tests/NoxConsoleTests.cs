@@ -26,8 +26,7 @@ public class NoxConsoleTests : GameTest
     [Fact]
     public void BackupCommandsKeepTheCurrentGameAndBringItBack()
     {
-        SaveTests.ShipLevels("PIZ_Night1");
-        Host.SetScenes(null, "PIZ_Night1_MainScene");
+        Host.SetScenes(null, "PIZ_Episode1_MainScene");
         Set(ScriptableObject.CreateInstance<AudioMixerReferenceScript>(), "MainMixer", new UnityEngine.Audio.AudioMixer());
         new GameObject("GameManager").AddComponent<GameManager>().enabled = false; // a game is running
         new GameObject("SaveLoadManager").AddComponent<SaveLoadManager>();
@@ -47,29 +46,28 @@ public class NoxConsoleTests : GameTest
         Assert.DoesNotContain("Generator", GameSave.Current.EventsCompleted);
         Assert.NotSame(GameLoader.GameSaves[20], GameSave.Current);
         Assert.True(GameSaveHandler.ConsumeGameSaveHandler);
-        Assert.Equal("PIZ_Night1_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("PIZ_Episode1_MainScene", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
     public void LoadStartsANewGameAtTheNamedLevel()
     {
-        SaveTests.ShipLevels("PIZ_Night1", "PIZ_Day2");
-        Host.SetScenes(null, "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
+        Host.SetScenes(null, "OSH_Day2_MainScene");
         new GameObject("SaveLoadManager").AddComponent<SaveLoadManager>();
         GameLoader.CurrentSaveSlot = 0;
         GameLoader.GameSaves[0] = new GameSave("1.0");
         GameSave.Current.EventsCompleted.Add("Intro");
 
-        Assert.True(NoxConsole.Execute("load piz day 2"));
+        Assert.True(NoxConsole.Execute("load osh day 2"));
         Host.Frames(2, 0.1f);
-        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("OSH_Day2_MainScene", SceneManager.GetActiveScene().name);
         GameSave saved = GameLoader.FromJson<GameSave>(File.ReadAllText(Path.Combine(DataPath, "GameSave_0.json")));
-        Assert.Equal(("Day", "2", 1), (saved.TimePrefix, saved.DayNumber, saved.LevelID));
+        Assert.Equal(("Day", "2", 4), (saved.TimePrefix, saved.DayNumber, saved.LevelID));
         Assert.Empty(saved.EventsCompleted);
 
         Assert.True(NoxConsole.Execute("loadpiz 9"));
         Host.Frames(2, 0.1f);
-        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("OSH_Day2_MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal("6", GameSave.Current.DayNumber);
     }
 

@@ -16,41 +16,25 @@ public class SaveTests : GameTest
         while (loading.MoveNext()) { }
     }
 
-    // The level list shipped in Resources: level 0 is PIZ_Night1, whose main scene is PIZ_Night1_MainScene.
-    internal static void ShipLevels(params string[] prefixes)
-    {
-        var levels = ScriptableObject.CreateInstance<LevelInfoCollectionScript>();
-        Set(levels, "levelPrefixList", new System.Collections.Generic.List<string>(prefixes));
-        Host.AddResource("LevelInfoCollectionScript", levels);
-        foreach (string prefix in prefixes)
-        {
-            var night = ScriptableObject.CreateInstance<NightInfoDataScript>();
-            night.prefixData = prefix;
-            night.mainScene = prefix + "_MainScene";
-            Host.AddResource("Night Info Data/" + prefix + "_Settings", night);
-        }
-    }
-
     [Fact]
     public void ContinueLoadsTheSavedLevelAndHandsTheSaveToItsScene()
     {
-        ShipLevels("PIZ_Night1", "PIZ_Day2");
         int consumed = 0;
         Host.SetScenes(scene =>
         {
-            if (scene.name != "PIZ_Day2_MainScene") return;
+            if (scene.name != "OSH_Day2_MainScene") return;
             var go = new GameObject("SaveHandler");
             go.SetActive(false);
             var handler = go.AddComponent<GameSaveHandler>();
             handler.OnSaveConsumed = new UnityEvent();
             handler.OnSaveConsumed.AddListener(() => consumed++);
             go.SetActive(true);
-        }, "ScreenTitle", "PIZ_Night1_MainScene", "PIZ_Day2_MainScene");
+        }, "ScreenTitle", "OSH_Day2_MainScene");
 
         LoadAll();
         GameLoader.CurrentSaveSlot = 1;
         GameLoader.GameSaves[1] = new GameSave("1.0");
-        GameSave.Current.LevelID = 1;
+        GameSave.Current.LevelID = 4; // the shipped level list's OSH_Day2
         GameSave.Current.EventsCompleted.Add("Intro");
         GameLoader.SaveGame(true);
         GameLoader.GameSaves.Clear();
@@ -58,7 +42,7 @@ public class SaveTests : GameTest
         EasyUnityInternals.EasySingleton.GetInstance.StartCoroutine(GameLoader.LoadAllAsync());
         GameManager.LoadGame();
         Host.Frames(30, 0.1f);
-        Assert.Equal("PIZ_Day2_MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("OSH_Day2_MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1, consumed);
         Assert.Contains("Intro", GameSave.Current.EventsCompleted);
         Assert.False(GameSaveHandler.ConsumeGameSaveHandler);

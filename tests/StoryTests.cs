@@ -477,7 +477,6 @@ public class StoryTests : WorldTest
     void LoseTheNightAfterASave(bool permadeath)
     {
         StartNight("ScreenGameOver", "ScreenTitle");
-        Resources.Load<NightInfoDataScript>("Night Info Data/OSH_Night1_Settings").mainScene = "Main";
         GameSave.Current.Difficulty_Permadeath = permadeath;
         GameSave.Current.Battery = 40f;
         GameLoader.SaveGame();
