@@ -810,6 +810,42 @@ public class MenuTests : GameTest
         Assert.Equal("PIZ_Episode1_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
+    // The extras' minigame button starts the pizzeria's extra night, the last level of the shipped list, on a save
+    // slot of its own.
+    [Fact]
+    public void TheExtrasMinigameStartsItsNightOnItsOwnSaveSlot()
+    {
+        Host.SetScenes(null, "ScreenTitle", "PIZ_Night99_MainScene");
+        new GameObject("MinigameButton").AddComponent<GameManagerCommands>();
+        GameManagerCommands.GoToMinigame();
+        Host.Frames(60, 0.02f);
+        Assert.Equal("PIZ_Night99_MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal((99, 12, GameSave.GameDifficulties.Creepy), ((int)GameLoader.CurrentSaveSlot, GameSave.Current.LevelID, GameSave.Current.DifficultyLevel));
+    }
+
+    // The logbook heads its page with the saved level's night: the prologue's two episodes count as the first night,
+    // later levels by their own number (level 5 of the shipped list is PIZ_Night2).
+    [Fact]
+    public void TheLogbookShowsTheNightOfTheSavedLevel()
+    {
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0") { LevelID = 1 };
+        var page = new GameObject("Logbook", typeof(RectTransform));
+        page.SetActive(false);
+        var logbook = Fill(page.AddComponent<Logbook>());
+        Set(logbook, "templateBox", Fill(Child<LogbookBox>(page, "Box")));
+        Set(logbook, "selectionManager", page.AddComponent<SelectionManager>());
+        Set(logbook, "dayNightDivider", Child<RectTransform>(page, "Divider"));
+        var night = (TMPro.TMP_Text)Get(logbook, "dayNumberText");
+        page.SetActive(true);
+        Assert.Equal("1", night.text);
+
+        page.SetActive(false);
+        GameSave.Current.LevelID = 5;
+        page.SetActive(true);
+        Assert.Equal("2", night.text);
+    }
+
     [Fact]
     public void NavigationMovesTheSelectionAndRepeatsWhileHeld()
     {
