@@ -122,6 +122,16 @@ public class HidingTests : WorldTest
         }).GetComponent<HidingMinigame>();
     }
 
+    // A hiding spot without a game of its own plays the shared one that the game's prefab collection names.
+    [Fact]
+    public void ASpotWithoutAGameOfItsOwnPlaysTheSharedHidingMinigame()
+    {
+        Night();
+        Host.AddResource("Prefabs/Hiding Minigame", Host.Prefab("Hiding Minigame"));
+        Assert.Equal("Hiding Minigame(Clone)", PlayInCloset(null, new List<string>()).name);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void HeartGameStartedInTheClosetIsWonByPoppingTheHeartsOnTheTarget()
     {
