@@ -124,7 +124,6 @@ public class AnimatronicTests : GameTest
         Host.AddResource("LevelInfoCollectionScript", Asset<LevelInfoCollectionScript>());
         Host.AddResource("AI_Data/LockedDoors/FreddyNight1", Asset<LockedDoorsSO>());
 
-        Host.AddResource("InteractableDoorShakeSO", Asset<InteractableDoorShakeSO>());
         Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
@@ -839,8 +838,8 @@ public class AnimatronicTests : GameTest
         Assert.False(qte.enabled);
     }
 
-    // The night's generator: at the pizzeria it runs 10 seconds, trips and puts out the room's lights; its switch
-    // powers it back. Each trip past the first adds two minutes to the next run; the can-trip can hold the timer.
+    // The night's generator: at the pizzeria it runs its shipped two minutes, trips and puts out the room's lights; its
+    // switch powers it back. Each trip past the first adds two minutes to the next run; the can-trip can hold the timer.
     [Fact]
     public void GeneratorTripsWhenItsTimeRunsOutAndItsSwitchPowersItBack()
     {
@@ -855,9 +854,6 @@ public class AnimatronicTests : GameTest
         unlit.SetActive(false);
         Set(room, "m_lightOn", lit);
         Set(room, "m_lightOff", unlit);
-        var pizzeria = Get(Asset<GeneratorSettings>(), "Default_Pizzeria");
-        Set(pizzeria, "m_TickAtStart", true);
-        Set(pizzeria, "m_Duration", 10f);
         var canTrip = Add<GeneratorCanTrip>(new GameObject("GeneratorCanTrip"));
         Add<GeneratorSystem>(new GameObject("Generator")).AssignedLocation = PlayableLocation.Pizzeria;
         var generator = Add<GeneratorInterface>(new GameObject("Generator Switch"));
@@ -865,7 +861,7 @@ public class AnimatronicTests : GameTest
         generator.OnGeneratorShutdown.AddListener(() => offs++);
         generator.OnGeneratorPowered.AddListener(() => ons++);
 
-        Run(9.8f);
+        Host.Frames(599, 0.2f);
         Assert.True(GeneratorSystem.IsActive);
         Run(0.4f);
         Assert.False(GeneratorSystem.IsActive);
@@ -876,16 +872,16 @@ public class AnimatronicTests : GameTest
         Assert.True(GeneratorSystem.IsActive);
         Assert.Equal(1, ons);
         Assert.True(lit.activeSelf);
-        Assert.Equal(10f, GeneratorSystem.TripMaxElapsed);
+        Assert.Equal(120f, GeneratorSystem.TripMaxElapsed);
 
         canTrip.HaltTimer = true;
         Run(20f);
         Assert.Equal(0f, GeneratorSystem.TripElapsed, 1);
         canTrip.HaltTimer = false;
-        Run(10.2f);
+        Host.Frames(601, 0.2f);
         Assert.False(GeneratorSystem.IsActive);
         generator.TogglePower();
-        Assert.Equal(130f, GeneratorSystem.TripMaxElapsed);
+        Assert.Equal(240f, GeneratorSystem.TripMaxElapsed);
         Assert.Equal((2, 2), (offs, ons));
     }
 }

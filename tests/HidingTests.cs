@@ -112,7 +112,6 @@ public class HidingTests : WorldTest
         game.HeartPopper = prefab.AddComponent<MixedAudioPlayer>();
         Set(game, "successScore", 18f);
         Set(game, "failScore", 0f);
-        ScriptableObject.CreateInstance<HeartSpawnChanceScript>();
 
         return PlayInCloset(prefab, heard, closet =>
         {

@@ -177,11 +177,7 @@ public class MenuTests : GameTest
     Settings BuildSettings(int tab = 0)
     {
         var s = new Settings();
-        var globalSettings = ScriptableObject.CreateInstance<GlobalSettingsScriptable>();
-        s.brightnessVolume = ScriptableObject.CreateInstance<VolumeProfile>();
-        s.brightnessVolume.Add<LiftGammaGain>();
-        Set(globalSettings, "AffectedVolumes", new[] { s.brightnessVolume });
-        Host.AddResource("GlobalSettingsScriptable", globalSettings);
+        s.brightnessVolume = ((VolumeProfile[])Get(GlobalSettingsScriptable.Instance, "AffectedVolumes"))[0];
         new GameObject("AudioManager").AddComponent<AudioManager>(); // the managers that the first scene keeps
         new GameObject("FontLoader").AddComponent<FontLoader>();
         new GameObject("SpriteSizeLoader").AddComponent<SpriteSizeLoader>();

@@ -301,4 +301,35 @@ public class WorldTests : WorldTest
         Assert.InRange(NoiseSystem.Instance.NoiseLevel, loud - 18f, loud - 15f);
         AssertNoErrors();
     }
+
+    bool withCat;
+    GameObject cat;
+
+    // Jinx's spot in the kitchen: the cat, hidden until she turns up, with her animator and sounds.
+    protected override void Furnish(Room room, string other)
+    {
+        if (!withCat || room.name != "Kitchen") return;
+        var spot = Child(room.gameObject, "Jinx").AddComponent<CatStateMachine>();
+        cat = Child(spot.gameObject, "Cat");
+        cat.SetActive(false);
+        Set(spot, "_cat", cat);
+        Set(spot, "_animator", cat.AddComponent<Animator>());
+        Set(spot, "_spriteRenderer", cat.AddComponent<SpriteRenderer>());
+        var sounds = spot.gameObject.AddComponent<CatSFX>();
+        Set(sounds, "_clipsMeow", new[] { new AudioClip() });
+        Set(sounds, "_sourceMeow", spot.gameObject.AddComponent<MixedAudioPlayer>());
+        Set(spot, "_catSFX", sounds);
+    }
+
+    [Fact]
+    public void JinxTurnsUpInTheRoomOswaldComesIntoAtTheShippedChance()
+    {
+        withCat = true;
+        CatStateMachine.ActiveRoom = string.Empty;
+        StartNight();
+
+        Assert.True(cat.activeSelf);
+        Assert.Equal("Kitchen", CatStateMachine.ActiveRoom);
+        AssertNoExceptions();
+    }
 }

@@ -16,6 +16,8 @@ namespace UnityEngine.Rendering
 
     public class VolumeProfile : ScriptableObject
     {
+        // Each override keeps its class, as Unity keeps it a sub-asset of its own type: in JSON data it names it in "$type".
+        [Newtonsoft.Json.JsonProperty(ItemTypeNameHandling = Newtonsoft.Json.TypeNameHandling.Auto)]
         public List<VolumeComponent> components = new List<VolumeComponent>();
 
         public bool TryGet<T>(out T component) where T : VolumeComponent
