@@ -462,6 +462,79 @@ public class AnimatronicTests : GameTest
         Assert.True(Spring.Position.x >= 5.5f);
     }
 
+    // Bonnie coming up to the door of Oswald's room, with him near it on his side, shakes the door for a while.
+    [Fact]
+    public void BonnieNearingTheDoorOfOswaldsRoomShakesIt()
+    {
+        Build();
+        var room = PlayerIn("Kitchen Past", new Vector3(6.5f, 0f, 0f));
+        var doors = new GameObject("Doors");
+        Set(room, "m_doorsContainer", doors);
+        var doorObject = new GameObject("DoorTo: Stage Past");
+        doorObject.transform.SetParent(doors.transform);
+        doorObject.transform.position = new Vector3(5.5f, 0f, 0f);
+        var door = Add<InteractableDoor>(doorObject);
+        Set(door, "customAnimator", Add<VFXPlayer>(doorObject));
+        var heard = new List<string>();
+        door.OnDoorShake = new UnityEngine.Events.UnityEvent();
+        door.OnDoorShake.AddListener(() => heard.Add("shake"));
+        door.OnDoorInterval = new UnityEngine.Events.UnityEvent();
+        door.OnDoorInterval.AddListener(() => heard.Add("still"));
+        StartNight("Stage Past");
+
+        Run(3f, () => heard.Count > 0);
+        Assert.Equal(new[] { "shake" }, heard);
+        Assert.Equal("Stage Past", Bonnie.CurrentRoom);
+        Run(0.5f);
+        Assert.Equal(new[] { "shake", "still" }, heard);
+        Assert.Equal(new Vector3(5.5f, 0f, 0f), doorObject.transform.position);
+    }
+
+    // A sound in the next room is heard from the door of Oswald's room that leads there: quieter for the way through,
+    // and panned to that door's side of the room's camera.
+    [Fact]
+    public void ASoundInTheNextRoomIsHeardFromTheDoorOnItsSide()
+    {
+        Build();
+        var room = PlayerIn("Kitchen Past", new Vector3(12f, 0f, 0f));
+        var camera = new GameObject("Room Camera").AddComponent<Camera>();
+        camera.transform.position = new Vector3(10f, 0f, -10f);
+        Set(room, "m_roomCamera", camera);
+        var doors = new GameObject("Doors");
+        Set(room, "m_doorsContainer", doors);
+        var door = Add<InteractableDoor>(new GameObject("DoorTo: Stage Past"));
+        door.transform.SetParent(doors.transform);
+        door.transform.position = new Vector3(5.5f, 0f, 0f);
+        door.ConnectedRoom = "Stage Past";
+        var stageDoors = new GameObject("Doors");
+        stageDoors.transform.SetParent(Rooms["Stage Past"], false);
+        var stageDoor = Add<DoorData>(new GameObject("DoorTo: Kitchen Past"));
+        stageDoor.transform.SetParent(stageDoors.transform);
+        stageDoor.transform.position = new Vector3(4.5f, 0f, 0f);
+        var nodes = new[] { "Kitchen Past", "Kitchen Past/DoorTo: Stage Past/0", "Stage Past/DoorTo: Kitchen Past/0", "Stage Past" };
+        var paths = Asset<MapPathfinderDataScript>();
+        Set(paths, "m_nodes", nodes);
+        Set(paths, "m_levelGraphData", nodes.Select((node, i) => new NodeData { name = node,
+            distances = nodes.Select((other, j) => new DistanceToNode { name = other, value = Math.Abs(i - j) == 1 ? 1 : 0 }).ToArray() }).ToArray());
+        var location = Asset<LocationConfigScript>();
+        location.pathfindingData = paths;
+        Set(Location, "currentNightConfig", Asset<NightInfoDataScript>());
+        Set(Location, "currentLocationConfig", location);
+        Set(Location, "pathfinder", new Pathfinding(nodes.Length));
+        LocationManager.GeneratePathfindingResult("Kitchen Past");
+        var pooled = Host.Prefab("Sound");
+        var source = pooled.AddComponent<AudioSource>();
+        Set(Add<ManagedAudioSource>(pooled), "m_audioSrc", source);
+        Set(pooled.GetComponent<ManagedAudioSource>(), "m_icon", pooled.transform);
+        Set(SingletonMB<DirectionalAudioSystem>.Instance, "m_managedAudioPrefab", pooled);
+
+        Assert.True(DirectionalAudioSystem.TryCreateSound(new Vector3(2f, 0f, 0f), new AudioClip { name = "Footstep", length = 1f }, out var sound));
+        Assert.Equal(door.Position, sound.transform.position);
+        Assert.Equal(1f / 2.25f, sound.AudioSrc.volume, 3);
+        Assert.Equal(-1f, sound.AudioSrc.panStereo, 3);
+        Assert.True(sound.AudioSrc.isPlaying);
+    }
+
     [Fact]
     public void BonniesPatrolNeverTakesALockedDoor()
     {
