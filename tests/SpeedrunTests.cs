@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -84,22 +85,23 @@ public class SpeedrunTests : GameTest
     [Fact]
     public void ContinuingAGameBringsBackItsRunFromTheSave()
     {
-        var stream = new MemoryStream();
-        using (var writer = new BinaryWriter(stream))
-        {
-            writer.Write(TimeSpan.FromSeconds(90).Ticks);
-            writer.Write(2);
-            writer.Write(TimeSpan.FromSeconds(30).Ticks);
-            writer.Write(TimeSpan.FromSeconds(45).Ticks);
-        }
-        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("1.0") { SpeedrunData = stream.ToArray() };
+        Host.SetScenes(null, "PIZ_Night1_Office");
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("1.0");
         MakeTimer();
+        timer.StartTimer();
+        Host.Frames(6, 0.25f);
+        timer.Checkpoint("Night 1");
+        Host.Frames(4, 0.25f);
+        GameLoader.SaveGame(true);
+        timer.End();
 
+        IEnumerator loading = GameLoader.LoadAllAsync();
+        while (loading.MoveNext()) { }
         timer.ResetTimer();
         timer.Continue();
         Host.Frames(4, 0.25f);
 
-        Assert.Equal(new[] { "Day 2 00:00:16.00", "Night 1 00:00:45.00", "Prologue 00:00:30.00" }, Rows());
-        Assert.Equal("00:01:31.00", total.text);
+        Assert.Equal(new[] { "Night 1 00:00:02.00", "Prologue 00:00:01.50" }, Rows());
+        Assert.Equal("00:00:03.50", total.text);
     }
 }

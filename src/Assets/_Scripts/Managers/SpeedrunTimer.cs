@@ -52,6 +52,19 @@ public class SpeedrunTimer
     public void SaveCheckpoint() => checkpointElapsedTimes.Add(CurrentElapsedTime);
 
     // Layout: total ticks (long), segment count (int), each segment's ticks (long).
+    public byte[] Serialize()
+    {
+        var stream = new MemoryStream();
+        using (var writer = new BinaryWriter(stream))
+        {
+            writer.Write(TotalElapsedTime.Ticks);
+            writer.Write(checkpointElapsedTimes.Count);
+            foreach (var segment in checkpointElapsedTimes)
+                writer.Write(segment.Ticks);
+        }
+        return stream.ToArray();
+    }
+
     public static SpeedrunTimer Deserialize(byte[] data)
     {
         var timer = new SpeedrunTimer();

@@ -52,6 +52,7 @@ public class SpeedrunTimerMB : MonoBehaviour
 		IsActive = currentDisplayModeIndex > 0;
 		Display(false);
 		SceneManager.sceneLoaded += OnSceneLoaded;
+		GameLoader.OnSaveGameStarted += SaveTimer;
 	}
 
 	private void OnApplicationQuit()
@@ -114,6 +115,14 @@ public class SpeedrunTimerMB : MonoBehaviour
 	void OnDestroy()
 	{
 		GlobalSave.Current.SetInt(SPEEDRUNTIMERKEY, currentDisplayModeIndex);
+		GameLoader.OnSaveGameStarted -= SaveTimer;
+	}
+
+	// The game's save keeps the run's time, so that a continued game goes on from it.
+	private void SaveTimer()
+	{
+		if (speedrunTimer != null && GameSave.TryGetCurrent(out GameSave gameSave))
+			gameSave.SpeedrunData = speedrunTimer.Serialize();
 	}
 
 	void Update()
