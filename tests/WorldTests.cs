@@ -21,6 +21,23 @@ public class WorldTests : WorldTest
         Assert.True(GameSave.Current.GetExploredRoom("Kitchen"));
     }
 
+    // The saved level is the loaded night's, as a story beat of night one checks it and a continued game reads it.
+    [Fact]
+    public void TheNightsLevelIsSavedAndItsStoryBeatsMatchIt()
+    {
+        StartNight();
+        int matched = 0;
+        var beat = new GameObject("NightOneBeat");
+        beat.SetActive(false);
+        Set(beat.AddComponent<AutoCheckLevelNumber>(), "OnLevelMatched", Event(() => matched++));
+        beat.SetActive(true);
+        GameLoader.SaveGame(true);
+
+        Assert.Equal(1, matched);
+        var saved = GameLoader.FromJson<GameSave>(System.IO.File.ReadAllText(System.IO.Path.Combine(DataPath, "GameSave_0.json")));
+        Assert.Equal(("OSH_Night1", "Oswald's House"), (saved.LevelIdentifier, saved.Location));
+    }
+
     [Fact]
     public void OswaldWalksWhereTheStickPointsRunsWhileRunIsHeldAndStopsWhenLetGo()
     {

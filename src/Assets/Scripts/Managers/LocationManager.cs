@@ -606,6 +606,14 @@ public class LocationManager : SingletonMB<LocationManager>
 			return false;
 		}
 
+		// the save holds the loaded night's level, which the story, the music and the interactions check
+		var prefixInfo = new NightInfoDataScript.PrefixDataInfo(LoadedNightConfig.prefixData);
+		string[] time = prefixInfo.Time.Split(' ');
+		GameSave.Current.LocationShort = prefixInfo.LocationShort;
+		GameSave.Current.Location = prefixInfo.Location;
+		GameSave.Current.TimePrefix = time[0];
+		GameSave.Current.DayNumber = time[^1];
+
 		// determine rich presence
 		if (SingletonMB<LocationManager>.Instance.LocationPrefix.Contains("Episode"))
 		{
