@@ -839,15 +839,25 @@ public class AnimatronicTests : GameTest
         Assert.False(qte.enabled);
     }
 
+    // The second night at the pizzeria, and its generator.
+    void PizzeriaGenerator()
+    {
+        var night = Asset<NightInfoDataScript>();
+        night.prefixData = "PIZ_Night2";
+        Set(Location, "currentNightConfig", night);
+        var pizzeria = Get(Asset<GeneratorSettings>(), "Default_Pizzeria");
+        Set(pizzeria, "m_TickAtStart", true);
+        Set(pizzeria, "m_Duration", 10f);
+        Add<GeneratorSystem>(new GameObject("Generator")).AssignedLocation = PlayableLocation.Pizzeria;
+    }
+
     // The night's generator: at the pizzeria it runs 10 seconds, trips and puts out the room's lights; its switch
     // powers it back. Each trip past the first adds two minutes to the next run; the can-trip can hold the timer.
     [Fact]
     public void GeneratorTripsWhenItsTimeRunsOutAndItsSwitchPowersItBack()
     {
         Build();
-        var night = Asset<NightInfoDataScript>();
-        night.prefixData = "PIZ_Night2";
-        Set(Location, "currentNightConfig", night);
+        PizzeriaGenerator();
         var room = PlayerIn("Kitchen Past", new Vector3(11f, 0f, 0.5f));
         var lit = new GameObject("Lights On");
         var unlit = new GameObject("Lights Off");
@@ -855,11 +865,7 @@ public class AnimatronicTests : GameTest
         unlit.SetActive(false);
         Set(room, "m_lightOn", lit);
         Set(room, "m_lightOff", unlit);
-        var pizzeria = Get(Asset<GeneratorSettings>(), "Default_Pizzeria");
-        Set(pizzeria, "m_TickAtStart", true);
-        Set(pizzeria, "m_Duration", 10f);
         var canTrip = Add<GeneratorCanTrip>(new GameObject("GeneratorCanTrip"));
-        Add<GeneratorSystem>(new GameObject("Generator")).AssignedLocation = PlayableLocation.Pizzeria;
         var generator = Add<GeneratorInterface>(new GameObject("Generator Switch"));
         int offs = 0, ons = 0;
         generator.OnGeneratorShutdown.AddListener(() => offs++);
@@ -887,5 +893,23 @@ public class AnimatronicTests : GameTest
         generator.TogglePower();
         Assert.Equal(130f, GeneratorSystem.TripMaxElapsed);
         Assert.Equal((2, 2), (offs, ons));
+    }
+
+    // A generator that was off when the game saved is still off when the game continues.
+    [Fact]
+    public void TheGeneratorsStateGoesWithTheSave()
+    {
+        Build();
+        PizzeriaGenerator();
+        Run(0.1f);
+        GeneratorSystem.Instance.DoGeneratorShutdown();
+        GameLoader.SaveGame(true);
+
+        Build();
+        IEnumerator loading = GameLoader.LoadAllAsync();
+        while (loading.MoveNext()) { }
+        PizzeriaGenerator();
+        Run(0.1f);
+        Assert.False(GeneratorSystem.IsActive);
     }
 }

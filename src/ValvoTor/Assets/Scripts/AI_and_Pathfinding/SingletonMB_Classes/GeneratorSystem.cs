@@ -156,6 +156,7 @@ public class GeneratorSystem : SingletonMB<GeneratorSystem>
             TripTimer = new Timer(CalculatedTripTimer, 1.0f, false);
             TripTimer.ResetAndSimulateRun();
         }
+        GameSave.Current.SetGeneratorState(LocationManager.LoadedNightConfig.prefixData, m_IsActive, TripElapsed, TripMaxElapsed);
         SingletonMB<LocationManager>.Instance?.VisibleRoom?.ValidateLight();
         OnGeneratorOn?.Invoke();
     }
@@ -172,6 +173,7 @@ public class GeneratorSystem : SingletonMB<GeneratorSystem>
             GeneratorInterface.ActiveEventHandlers[i].OnGeneratorShutdown?.Invoke();
 
         m_IsActive = false;
+        GameSave.Current.SetGeneratorState(LocationManager.LoadedNightConfig.prefixData, m_IsActive, TripElapsed, TripMaxElapsed);
         SingletonMB<LocationManager>.Instance?.VisibleRoom?.ValidateLight();
         OnGeneratorOff?.Invoke();
     }
