@@ -171,13 +171,16 @@ public class SaveTests : GameTest
         Assert.False(indicator.GetBool("SavingStarted") || indicator.GetBool("SavingCompleted"));
     }
 
+    // What a slot's button shows: night, location, date and difficulty.
+    static string Summary(SaveSlotItem item) => string.Join("|", System.Linq.Enumerable.Select(item.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text));
+
     [Fact]
     public void TheSaveSlotPanelListsTheNewestSaveFirstAndDeletesTheChosenOne()
     {
         var input = GameInputTests.MakeGameInput(("Select", "enter", "buttonSouth"), ("DeleteSave", "delete", "buttonNorth"));
         for (byte slot = 0; slot < 3; slot += 2)
         {
-            var save = new GameSave("1.0") { Successful = true, SaveDate = new System.DateTime(2024, 1, 1 + slot) };
+            var save = new GameSave("1.0") { Successful = true, SaveDate = new System.DateTime(2024, 1, 1 + slot), TimePrefix = "Night", DayNumber = "3", Location = "Pizzeria" };
             File.WriteAllText(Path.Combine(Application.persistentDataPath, $"GameSave_{slot}.json"), GameLoader.ToJson(save));
         }
 
@@ -194,6 +197,12 @@ public class SaveTests : GameTest
             var button = new GameObject("SaveButton" + i).AddComponent<UnityEngine.UI.Button>();
             button.transform.SetParent(content.transform);
             items[i] = Set(button.gameObject.AddComponent<SaveSlotItem>(), "saveSlotNumber", i);
+            foreach (string text in new[] { "nightText", "locationText", "dateText", "difficultyText" })
+            {
+                var label = new GameObject(text).AddComponent<TMPro.TextMeshProUGUI>();
+                label.transform.SetParent(button.transform);
+                Set(items[i], text, label);
+            }
             SaveSlotItem item = items[i];
             button.onClick.AddListener(() => panel.SetSelectedButton(item));
         }
@@ -222,6 +231,7 @@ public class SaveTests : GameTest
         Assert.True(deleteHint.activeSelf);
         Assert.True(panel.HasSaveInfo(0));
         Assert.False(panel.HasSaveInfo(1));
+        Assert.Equal("Night 3|Pizzeria|" + new System.DateTime(2024, 1, 3) + "|Creepy", Summary(items[2]));
 
         void Delete()
         {
@@ -236,6 +246,7 @@ public class SaveTests : GameTest
         Assert.True(root.activeSelf);
         Assert.Same(items[0].gameObject, selection.Selected.gameObject);
         Assert.False(panel.HasSaveInfo(2));
+        Assert.Equal("Empty|||", Summary(items[2]));
 
         Delete();
         Assert.False(File.Exists(Path.Combine(DataPath, "GameSave_0.json")));
