@@ -139,10 +139,28 @@ public class NPCController : MonoBehaviour, IAnimatronicController
     protected void Awake()
     {
         LocationManager.ACTIVE_ANIMATRONIC_CONTROLLERS.Add(this);
+        GameLoader.OnSaveGameStarted += SaveState;
     }
     protected void OnDestroy()
     {
         LocationManager.ACTIVE_ANIMATRONIC_CONTROLLERS.Remove(this);
+        GameLoader.OnSaveGameStarted -= SaveState;
+    }
+
+    // The save keeps what TryRun restores on the loaded night.
+    private void SaveState()
+    {
+        if (!m_aiEnabled || Uninitialized)
+            return;
+
+        string level = LocationManager.LoadedNpcConfig.prefixData;
+        GameSave.Current.NPC_SetAIState(level, GetQueuedAIState());
+        GameSave.Current.NPC_SetAIPosition(level, NPC.Position);
+        GameSave.Current.NPC_SetSavePatrolPath(level, m_generatedPatrolPath.ToSavableFormat());
+        GameSave.Current.NPC_SetPatrolPathIndex(level, m_patrolPathIndex);
+        GameSave.Current.NPC_SetNextPatrolState(level, m_doNextPatrol, m_doNextPatrolTeleport, m_doNextPatrolIdentifier);
+        GameSave.Current.NPC_SetQueuedActions(level, QueuedActions);
+        GameSave.Current.NPC_SetCurrentActionDuration(level, CurrentActionDuration);
     }
     public void SetStateIdle(bool strict = true)
     {

@@ -719,28 +719,37 @@ public class AnimatronicTests : GameTest
         Assert.False(jumpscare.activeSelf);
     }
 
-    [Fact]
-    public void PurpleBonnieHidesInOneOfTheRoomsSpotsAndLeavesWhenTheyGo()
+    // Purple Bonnie with her controller, run by the location: idle until the room has hiding spots.
+    PurpleBonnieController PurpleBonnie()
     {
-        Build();
-        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
-        StartNight("Stage Past");
         GameSave.Current.Difficulty_PurpleBonnieChance = 5;
         var purpleObject = new GameObject("Purple Bonnie");
         purpleObject.SetActive(false);
         var purple = Add<PurpleBonnie>(purpleObject);
         Set(purple, "navigationAgent", purpleObject.AddComponent<NavMeshAgent>());
         Set(purple, "spriteRenderer", purpleObject.AddComponent<SpriteRenderer>());
-        var trigger = Add<ProximityTrigger>(new GameObject("Jumpscare Trigger"));
-        var hidingSprite = new GameObject("Hiding Sprite");
-        purple.m_jumpscareProximityTrigger = new[] { trigger };
-        purple.m_hidingSprite = new[] { hidingSprite };
+        purple.m_jumpscareProximityTrigger = new[] { Add<ProximityTrigger>(new GameObject("Jumpscare Trigger")) };
+        purple.m_hidingSprite = new[] { new GameObject("Hiding Sprite") };
         purple.m_sprite = new[] { new GameObject("Sprite") };
         var controller = Add<PurpleBonnieController>(new GameObject("PurpleBonnieController"));
         controller.PurpleBonnie = purple;
         Run(0.1f);
         controller.EnableAI();
         Assert.True(controller.TryRun());
+        return controller;
+    }
+
+    [Fact]
+    public void PurpleBonnieHidesInOneOfTheRoomsSpotsAndLeavesWhenTheyGo()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        var controller = PurpleBonnie();
+        var purple = controller.PurpleBonnie;
+        var purpleObject = purple.gameObject;
+        var trigger = purple.m_jumpscareProximityTrigger[0];
+        var hidingSprite = purple.m_hidingSprite[0];
         Assert.True(controller.IsIdleMode);
         Assert.False(trigger.enabled);
 
@@ -769,12 +778,9 @@ public class AnimatronicTests : GameTest
         Assert.False(trigger.enabled);
     }
 
-    [Fact]
-    public void AnNpcStopsToTalkWithOswaldThenRoamsAgain()
+    // A kid of the night with its controller, run by the location on a patrol path to the room.
+    NPCController Kid(string room)
     {
-        Build();
-        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
-        StartNight("Stage Past");
         var kidObject = new GameObject("Kid");
         kidObject.SetActive(false);
         var kid = Add<NPC>(kidObject);
@@ -789,12 +795,23 @@ public class AnimatronicTests : GameTest
         Set(kid, "nPCController", controller);
         var npcs = Asset<NpcInfoDataScript>();
         npcs.prefixData = "PIZ_Night2";
-        npcs.ConfiguredNPCPaths.Add(new PatrolPathNPCInformation { nPCName = "Kid NPC", patrolPaths = PatrolPath.FromInitialPath("Storage Past") });
+        npcs.ConfiguredNPCPaths.Add(new PatrolPathNPCInformation { nPCName = "Kid NPC", patrolPaths = PatrolPath.FromInitialPath(room) });
         Set(Location, "currentNpcConfig", npcs);
         Run(0.1f);
         controller.EnableAI();
         Assert.True(controller.TryRun());
         Run(0.2f);
+        return controller;
+    }
+
+    [Fact]
+    public void AnNpcStopsToTalkWithOswaldThenRoamsAgain()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        var controller = Kid("Storage Past");
+        var kid = controller.NPC;
         Assert.Equal("Storage Past", controller.CurrentRoom);
 
         kid.TryToTalk();
@@ -837,6 +854,13 @@ public class AnimatronicTests : GameTest
         Run(0.2f);
         Assert.Equal(1, successes);
         Assert.False(qte.enabled);
+    }
+
+    // The game's saves are read back from their files, as on continue.
+    static void Continue()
+    {
+        IEnumerator loading = GameLoader.LoadAllAsync();
+        while (loading.MoveNext()) { }
     }
 
     // The second night at the pizzeria, and its generator.
@@ -906,10 +930,63 @@ public class AnimatronicTests : GameTest
         GameLoader.SaveGame(true);
 
         Build();
-        IEnumerator loading = GameLoader.LoadAllAsync();
-        while (loading.MoveNext()) { }
+        Continue();
         PizzeriaGenerator();
         Run(0.1f);
         Assert.False(GeneratorSystem.IsActive);
+    }
+
+    // Spring Bonnie's patrol goes with the save: the continued night finds her where she was, not at its start.
+    [Fact]
+    public void AContinuedNightFindsBonnieWhereTheSaveLeftHer()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+        Run(16f, () => Bonnie.CurrentRoom == "Kitchen Past" && Bonnie.GetCurrentAction == AIActions.IdleLookAround);
+        Vector3 where = Spring.Position;
+        GameLoader.SaveGame(true);
+
+        Build();
+        Continue();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+        Run(0.1f);
+        Assert.Equal("Kitchen Past", Bonnie.CurrentRoom);
+        Assert.Equal(where, Spring.Position);
+        Assert.True(Bonnie.IsPatrollingMode);
+    }
+
+    // A kid's patrol goes with the save: the continued night finds it where it was, not on the night's first path.
+    [Fact]
+    public void AContinuedNightFindsTheNpcWhereTheSaveLeftIt()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+        Vector3 where = Kid("Storage Past").NPC.Position;
+        GameLoader.SaveGame(true);
+
+        Build();
+        Continue();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Stage Past");
+        var kid = Kid("Stage Past");
+        Assert.Equal("Storage Past", kid.CurrentRoom);
+        Assert.Equal(where, kid.NPC.Position);
+    }
+
+    // Purple Bonnie's state goes with the save, which has the continued night run her again.
+    [Fact]
+    public void PurpleBonniesStateIsSavedForTheNight()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
+        StartNight("Stage Past");
+        PurpleBonnie();
+        GameLoader.SaveGame(true);
+
+        Continue();
+        Assert.Equal(PurpleBonnieState.Idling, GameSave.Current.PurpleBonnie_GetAIState("PIZ_Night2"));
     }
 }

@@ -263,6 +263,14 @@ public class PurpleBonnieController : SingletonMB<PurpleBonnieController>, IAnim
     {
         PurpleBonnieHidingSpotList.OnAddSpots += OnHidingSpotsChanged;
         PurpleBonnieHidingSpotList.OnSpotsDisabled += OnHidingSpotsDisabled;
+        GameLoader.OnSaveGameStarted += SaveState;
+    }
+
+    // The save keeps Purple Bonnie's state on the loaded night, which has the location run her again.
+    private void SaveState()
+    {
+        if (m_aiEnabled)
+            GameSave.Current.PurpleBonnie_SetAIState(LocationManager.LoadedNightConfig.prefixData, m_currentState);
     }
 
 
@@ -273,6 +281,7 @@ public class PurpleBonnieController : SingletonMB<PurpleBonnieController>, IAnim
     {
         PurpleBonnieHidingSpotList.OnAddSpots -= OnHidingSpotsChanged;
         PurpleBonnieHidingSpotList.OnSpotsDisabled -= OnHidingSpotsDisabled;
+        GameLoader.OnSaveGameStarted -= SaveState;
     }
 
     private void FixedUpdate()

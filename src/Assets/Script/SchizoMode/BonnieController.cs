@@ -804,6 +804,26 @@ public class BonnieController : AnimatronicController<BonnieController>
         m_bonnieDifficulty = GameSave.Current.Difficulty_SpringBonnieAggression;
     }
 
+    private void OnEnable() => GameLoader.OnSaveGameStarted += SaveState;
+
+    private void OnDisable() => GameLoader.OnSaveGameStarted -= SaveState;
+
+    // The save keeps what TryRun restores on the loaded night (an alert has no saved state of its own).
+    private void SaveState()
+    {
+        if (!AIEnabled || Uninitialized || m_currentState == AnimatronicState.Alerted)
+            return;
+
+        string level = LocationManager.LoadedNightConfig.prefixData;
+        GameSave.Current.Bonnie_SetAIState(level, GetAIState());
+        GameSave.Current.Bonnie_SetAIPosition(level, GetSpringBonnie.Position);
+        GameSave.Current.Bonnie_SetSavePatrolPath(level, m_generatedPatrolPath.ToSavableFormat());
+        GameSave.Current.Bonnie_SetPatrolPathIndex(level, m_patrolPathIndex);
+        GameSave.Current.Bonnie_SetNextPatrolState(level, m_doNextPatrol, m_doNextPatrolTeleport, m_doNextPatrolIdentifier);
+        GameSave.Current.Bonnie_SetQueuedActions(level, QueuedActions);
+        GameSave.Current.Bonnie_SetCurrentActionDuration(level, CurrentActionDuration);
+    }
+
     [SerializeField]
     private LayerMask floor_layer;
 
