@@ -23,7 +23,6 @@ public class AchievementTests : GameTest
     {
         var database = ScriptableObject.CreateInstance<AchievementDatabaseScript>();
         database.Achievements = new[] { Achievement("Completionist", 1), Achievement("Baby", 3), Achievement("Social Butterfly", 1) };
-        ScriptableObject.CreateInstance<AudioMixerReferenceScript>();
 
         var go = new GameObject("AchievementManager");
         go.SetActive(false);

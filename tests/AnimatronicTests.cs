@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Audio;
 using Xunit;
 using Xunit.Abstractions;
 using ZALRIVAN;
@@ -117,11 +116,6 @@ public class AnimatronicTests : GameTest
 
     void BuildScene()
     {
-        var mixers = Asset<AudioMixerReferenceScript>();
-        Set(mixers, "MainMixer", new AudioMixer());
-        Set(mixers, "SFXGroup", new AudioMixerGroup());
-        Host.AddResource("AudioMixerReferenceScript", mixers);
-
         Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);

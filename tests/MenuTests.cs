@@ -14,7 +14,7 @@ using Xunit;
 public class MenuTests : GameTest
 {
     readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
-    readonly AudioMixer mixer = new AudioMixer();
+    AudioMixer mixer => AudioMixerReferenceScript.Instance.GetMainMixer;
     readonly List<string> exceptions = new List<string>();
 
     void OnLog(string message, string stackTrace, LogType type)
@@ -33,9 +33,6 @@ public class MenuTests : GameTest
     public MenuTests()
     {
         Application.logMessageReceived += OnLog;
-        var mixerReference = ScriptableObject.CreateInstance<AudioMixerReferenceScript>();
-        Set(mixerReference, "MainMixer", mixer);
-        Host.AddResource("AudioMixerReferenceScript", mixerReference);
 
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = asset.AddActionMap("Player");

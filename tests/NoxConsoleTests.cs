@@ -27,7 +27,6 @@ public class NoxConsoleTests : GameTest
     public void BackupCommandsKeepTheCurrentGameAndBringItBack()
     {
         Host.SetScenes(null, "PIZ_Episode1_MainScene");
-        Set(ScriptableObject.CreateInstance<AudioMixerReferenceScript>(), "MainMixer", new UnityEngine.Audio.AudioMixer());
         new GameObject("GameManager").AddComponent<GameManager>().enabled = false; // a game is running
         new GameObject("SaveLoadManager").AddComponent<SaveLoadManager>();
         GameLoader.CurrentSaveSlot = 1;
