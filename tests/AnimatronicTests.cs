@@ -51,17 +51,6 @@ public class AnimatronicTests : GameTest
 
     static T Asset<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
-    // An asset's one-entry table of a private entry type, filled field by field (name, value, name, value...).
-    static Array Table<TOwner>(string entryType, params object[] fields)
-    {
-        var type = typeof(TOwner).GetNestedType(entryType, BindingFlags.NonPublic);
-        object entry = Activator.CreateInstance(type);
-        for (int i = 0; i < fields.Length; i += 2) type.GetField((string)fields[i]).SetValue(entry, fields[i + 1]);
-        var table = Array.CreateInstance(type, 1);
-        table.SetValue(entry, 0);
-        return table;
-    }
-
     // A sound of the scene: a player with its clip's mix.
     static MixedAudioPlayer Sound(string name)
     {
@@ -370,9 +359,6 @@ public class AnimatronicTests : GameTest
     public void BonnieIsLuredToANoiseMakerAndBreaksIt()
     {
         Build();
-        var levels = Asset<NoiseLevelByType>();
-        Set(levels, "NoiseDatabase", Table<NoiseLevelByType>("NoiseValue", "name", NoiseType.Lure, "range", new FloatRange(100f, 100f)));
-        Host.AddResource("NoiseLevelByType", levels);
         GameSave.Current.Difficulty_BreakableNoiseMakers = true;
         GameSave.Current.Difficulty_AvailableNoiseMakers.Add("Radio");
         PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
