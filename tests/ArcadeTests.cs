@@ -705,7 +705,7 @@ public class ArcadeTests : GameTest
         Load("Minigame_WhackAMole", () => { Essentials(); game = MakeWhackAMole(); });
         Run(1f);
         Press("Select");           // the instructions are read
-        Whack(game, false, 12f);
+        Whack(game, false, 19f);   // the instructions go, and the 15 s round
         Assert.Equal(3, (int)Get(game, "lives"));
         Assert.True((int)Get(game, "enemyMoleKilled") > 3);
         Assert.Equal(Get(game, "enemyMoleSpawnedTotal"), Get(game, "enemyMoleKilled"));
@@ -717,12 +717,27 @@ public class ArcadeTests : GameTest
         GameSave.Current.TasksCompleted.Clear();
         GameSave.Current.EventsCompleted.Clear();
         Press("Select");           // this time every child is hit too
-        Whack(game, true, 7f);
+        Whack(game, true, 12f);
         Assert.Equal(0, (int)Get(game, "lives"));
         Assert.False((bool)Get(game, "inputReadyToProcess"));
         Run(8f);
         Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
         Assert.DoesNotContain(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.TasksCompleted);
+    }
+
+    [Fact]
+    public void WhackAMolesRoundLastsFifteenSeconds()
+    {
+        WhackAMoleMinigame game = null;
+        Load("Minigame_WhackAMole", () => { Essentials(); game = MakeWhackAMole(); });
+        Run(1f);
+        Press("Select");
+        Whack(game, false, 3.8f);  // the instructions go, and the round starts
+        var timer = (Image)Get(game, "ImageTimer");
+        Whack(game, false, 12f);
+        Assert.Equal(0.2f, timer.fillAmount, 1);
+        Whack(game, false, 2.5f);
+        Assert.Equal(0f, timer.fillAmount, 1);
     }
 
     // Bowling: the ball's slider sweeps a wide lane, the goal a narrow one; a strike needs them lined up.

@@ -1,6 +1,6 @@
 // LazyMagic (the maker's own library, also named QuameVo): LazyClasses.Timer.
-// A countdown that its owner ticks: each Run() adds one frame's delta time (scaled, or unscaled when asked),
-// times the timer's speed, until maxSeconds is reached.
+// A countdown that its owner ticks: the first Run() of a frame adds that frame's delta time (scaled, or unscaled
+// when asked), times the timer's speed, until maxSeconds is reached; more calls in the same frame add nothing.
 using UnityEngine;
 
 namespace LazyMagic.LazyClasses
@@ -12,6 +12,7 @@ namespace LazyMagic.LazyClasses
         float m_Speed;
         bool m_UseUnscaled;
         bool m_IsRunning;
+        int m_LastFrame = -1;
 
         public Timer() : this(0f) { }
 
@@ -35,11 +36,12 @@ namespace LazyMagic.LazyClasses
         // Running from the Run that follows a reset (or from ResetAndSimulateRun) until the Run that finds it expired.
         public bool isRunning => m_IsRunning;
 
-        // Advances the timer by this frame's time; true while it still runs, false once it has expired.
+        // Advances the timer by this frame's time, once a frame; true while it still runs, false once it has expired.
         public bool Run()
         {
-            if (!isExpired)
+            if (!isExpired && m_LastFrame != Time.frameCount)
             {
+                m_LastFrame = Time.frameCount;
                 float delta = m_UseUnscaled ? Time.unscaledDeltaTime : Time.deltaTime;
                 m_ElapsedSeconds = Mathf.Min(m_MaxSeconds, m_ElapsedSeconds + delta * m_Speed);
             }
