@@ -887,12 +887,6 @@ public class ArcadeTests : GameTest
         Assert.False(BaseMinigame.getHasWon());
     }
 
-    // The scene's wiring of a runner obstacle: its trigger hands the obstacle to RunnerMinigameHook.OswaldGetHit.
-    public class HitOswald : MonoBehaviour
-    {
-        public void Now() => RunnerMinigameHook.OswaldGetHit(gameObject);
-    }
-
     static CustomAnimator.AnimationAction Action(string name, int frames, bool loop)
     {
         var action = new CustomAnimator.AnimationAction { name = name, loop = loop };
@@ -913,7 +907,7 @@ public class ArcadeTests : GameTest
         var box = Go("Box", obstacle.transform);
         box.tag = "Player";
         var trigger = Add<TargetBoxProximityTrigger>(box, "triggerLength", 0.6f, "triggerHeight", 1f, "triggerWidth", 10f, "isMoving", true);
-        trigger.onTriggerEnter.AddListener(obstacle.AddComponent<HitOswald>().Now);
+        trigger.onTriggerEnter.AddListener(obstacle.GetComponent<RunnerMinigameHook>().OswaldGetHit);   // as the prefab wires it
         var scroll = Go("Parallax");
         var floor = Add<ParallaxScroll>(Go("Floor", scroll.transform), "scrollSpeed", 5f, "panelLimits", new FloatRange(-5, 10));
         var adjust = Go("Adjust", null, false);

@@ -26,13 +26,13 @@ public class RunnerMinigameHook : MonoBehaviour
         }
     }
 
-    public static void OswaldGetHit(GameObject obj)
+    public void OswaldGetHit()
     {
         var runnerMinigame = BaseMinigame.ActiveMinigame.GetComponent<InfiniteRunnerMinigame>();
 
         if (runnerMinigame is not null)
         {
-            runnerMinigame.OswaldIsHit(obj);
+            runnerMinigame.OswaldIsHit(gameObject);
         }
     }
 }
