@@ -301,4 +301,25 @@ public class WorldTests : WorldTest
         Assert.InRange(NoiseSystem.Instance.NoiseLevel, loud - 18f, loud - 15f);
         AssertNoErrors();
     }
+
+    // An area's music handler as the scene keeps it (here a prefab the game copies): once the game has been finished,
+    // the area's original music plays while its alternative isn't picked.
+    [Fact]
+    public void AnAreasMusicHandlerPlaysTheOriginalMusicItsSceneGaveIt()
+    {
+        GlobalSave.Current.SetInt(StarSystem.STARS_SAVE_ID, 3);
+        var prefab = Host.Prefab("Music Area", typeof(AltMusicHandler));
+        foreach (var (field, name) in new[] { ("m_OriginalMusic", "Original"), ("m_AltMusic", "Alternative") })
+        {
+            var music = Child(prefab, name).AddComponent<MixedAudioPlayer>();
+            music.mixedAudio.Clip = new AudioClip { name = name, length = 60f };
+            Set(prefab.GetComponent<AltMusicHandler>(), field, music);
+        }
+
+        var area = Object.Instantiate(prefab);
+        area.GetComponent<AltMusicHandler>().AltMusicCheck();
+        Assert.True(area.transform.Find("Original").GetComponent<MixedAudioPlayer>().HasActiveSound());
+        Assert.False(area.transform.Find("Alternative").GetComponent<MixedAudioPlayer>().HasActiveSound());
+        AssertNoErrors();
+    }
 }

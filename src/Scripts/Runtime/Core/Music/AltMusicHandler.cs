@@ -7,8 +7,10 @@ using TMPro;
 
 public class AltMusicHandler : MonoBehaviour
 {
+    [SerializeField]
     private MixedAudioPlayer m_OriginalMusic;
 
+    [SerializeField]
     private MixedAudioPlayer m_AltMusic;
 
     private bool isOptionToggled;
