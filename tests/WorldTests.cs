@@ -322,4 +322,27 @@ public class WorldTests : WorldTest
         Assert.False(area.transform.Find("Alternative").GetComponent<MixedAudioPlayer>().HasActiveSound());
         AssertNoErrors();
     }
+
+    // The kitchen's light switch turns its lights off and on again; the house's lights-off ambience, kept with the
+    // audio manager over the scenes, plays while they are off.
+    [Fact]
+    public void TheLightSwitchTogglesTheRoomsLightsAndTheHousesLightsOffAmbience()
+    {
+        var audio = new GameObject("AudioManager");
+        Object.DontDestroyOnLoad(audio);
+        audio.AddComponent<AudioManager>();
+        var ambience = audio.AddComponent<NoLightsAmbiencePlayer>().oshAmbience = Child(audio, "House Dark").AddComponent<MixedAudioPlayer>();
+        ambience.mixedAudio.Clip = new AudioClip { name = "House Dark", length = 30f };
+        ambience.mixedAudio.Mix = ScriptableObject.CreateInstance<AudioMix>();
+        StartNight();
+
+        var kitchen = LocationManager.Instance.CurrentRoom;
+        kitchen.OnSwitchToggleLight();
+        Assert.False(LocationManager.Instance.IsRoomLit("Kitchen"));
+        Assert.True(ambience.HasActiveSound());
+        kitchen.OnSwitchToggleLight();
+        Assert.True(LocationManager.Instance.IsRoomLit("Kitchen"));
+        Assert.False(ambience.HasActiveSound());
+        AssertNoErrors();
+    }
 }

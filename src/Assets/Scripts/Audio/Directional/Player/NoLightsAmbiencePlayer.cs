@@ -15,6 +15,8 @@ public class NoLightsAmbiencePlayer : MonoBehaviour
         {
             SubscribeToGenerator(false);
         }
+        SubscribeToLight(false);
+        SubscribeToLight(true);
         if(scene.name.Contains("Future"))
         {
             StopAmbienceImediately();
