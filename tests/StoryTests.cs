@@ -344,6 +344,74 @@ public class StoryTests : WorldTest
 
     // A cutscene's scene: its timeline, which ends the cutscene when it stops, and the controller that goes on to the
     // next cutscene, or to the skip's scene when the player holds the skip key.
+    // Phone Guy's phone in the room: his recorded call (6 s) with its three subtitle lines, at 0, 2 and 4 s, and
+    // the subtitle bar that shows them, which slides down out of view when the call ends.
+    static PhoneGuyController BuildPhoneGuy(out GameObject bar, out TMPro.TMP_Text line)
+    {
+        var go = new GameObject("Subtitles");
+        go.SetActive(false);
+        var subtitles = go.AddComponent<SubtitleController>();
+        bar = Child(go, "Bar");
+        Set(subtitles, "ui", bar);
+        Set(subtitles, "messageText", line = Child(bar, "Text").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(subtitles, "Group", go.AddComponent<CanvasGroup>());
+        Set(subtitles, "targetPosition", Child(go, "Shown"));
+        Set(subtitles, "offscreenPosition", Child(go, "Hidden"));
+        ((GameObject)Get(subtitles, "offscreenPosition")).transform.position = new Vector3(0f, -5f, 0f);
+        go.SetActive(true);
+
+        var phoneObject = new GameObject("PhoneGuy");
+        phoneObject.SetActive(false);
+        phoneObject.transform.SetParent(LocationManager.Instance.CurrentRoom.transform);
+        var phone = phoneObject.AddComponent<PhoneGuyController>();
+        var voice = phoneObject.AddComponent<AudioSource>();
+        voice.clip = new AudioClip { name = "Night 1 Call", length = 6f };
+        Set(phone, "voiceOver", voice);
+        Set(phone, "subtitles", new[]
+        {
+            new Subtitle { text = "Hello, hello?", timestamp = 0f },
+            new Subtitle { text = "Welcome to your new job.", timestamp = 2f },
+            new Subtitle { text = "Good night.", timestamp = 4f },
+        });
+        var glow = Child(phoneObject, "Glow");
+        glow.AddComponent<SpriteRenderer>();
+        Set(phone, "vfxSprite", glow);
+        phone.ringController = phoneObject.AddComponent<RingController>();
+        var effects = phoneObject.AddComponent<PhoneEffects>();
+        effects.visualGlow = glow;
+        Set(effects, "Controller", phone);
+        Set(phone, "Effects", effects);
+        Set(phone, "Interaction", phoneObject.AddComponent<InteractableCommon>());
+        Set(phone, "InteractionTrigger", Child(phoneObject, "Trigger").AddComponent<BoxProximityTrigger>());
+        var managed = phoneObject.AddComponent<ManagedInteractable>();
+        managed.InteractableVisual = Child(phoneObject, "Visual").AddComponent<InteractableVisual>();
+        Set(phone, "ManagedInteraction", managed);
+        foreach (var name in new[] { "AnswerPhone", "InteractionAnswerUI", "tooLateInteraction", "hangupInteraction" })
+            Set(phone, name, Child(phoneObject, name));
+        phone.phoneDialogue = Child(phoneObject, "Dialogue");
+        phoneObject.SetActive(true);
+        return phone;
+    }
+
+    [Fact]
+    public void PhoneGuysCallShowsEachSubtitleLineInTurnTheLastUntilHeHangsUp()
+    {
+        StartNight();
+        var phone = BuildPhoneGuy(out var bar, out var line);
+        Host.Frame(0.1f);
+        phone.pickupPhone();       // the phone's answer interaction
+        Host.Frames(10, 0.1f);
+        Assert.Equal("Hello, hello?", line.text);
+        Host.Frames(20, 0.1f);
+        Assert.Equal("Welcome to your new job.", line.text);
+        Host.Frames(15, 0.1f);
+        Assert.Equal("Good night.", line.text);
+        Assert.Equal(0f, bar.transform.position.y);
+        Host.Frames(20, 0.1f);
+        Assert.Equal(-5f, bar.transform.position.y);
+        AssertNoErrors();
+    }
+
     static void BuildCinematic()
     {
         var go = new GameObject("Cinematic");

@@ -94,7 +94,7 @@ public class SubtitleController : MonoBehaviour
             yield return new WaitUntil(() => (voice.time >= currentSubtitles[index + 1].timestamp));
             index++;
         }
-        end();
+        updateSubtitle();
     }
 
     private void updateSubtitle()
