@@ -135,6 +135,31 @@ public class StoryMinigameTests : MinigameTest
         Assert.False(BaseMinigame.getHasWon());
     }
 
+    [Fact]
+    public void ATakenChildIsOutOfTheEnemysReachAndLeavingWithoutEnoughChildrenIsALoss()
+    {
+        var game = MakeSaveThem(out var child, out _, out var failure, new Vector2Int(4, 0), new Vector2Int(4, 1));
+        Fields(game, ("_TotalChildren", 2));   // another child is still out on the grid
+        int lost = 0;
+        failure.AddListener(() => lost++);
+        Tap("Select");
+        Press("Move", Vector2.right);
+        Host.Frames(30, Dt);
+        Release("Move");
+        for (int i = 0; i < 300 && child != null; i++)
+            Host.Frame(Dt);
+        Host.Frames(120, Dt);       // the enemy stays by the player, no child in its reach
+        Assert.True(child == null);
+        Assert.Equal(0, (int)Get(game, "_ChildrenInRange"));
+        Assert.Equal(BaseMinigame.MiniGameState.Active, game.gameState);
+
+        game.ExitArea();
+        Host.Frames(5, Dt);
+        Assert.Equal(BaseMinigame.MiniGameState.Failure, game.gameState);
+        Assert.Equal(1, lost);
+        Assert.True(((Component)Get(game, "EndscreenControl")).gameObject.activeSelf);
+    }
+
     // The vent hiding game: a heart monitor whose wave scrolls past the heart at 100 units a second, a 50-wide
     // bend (peak or valley) after each 50-wide flat; Bonnie passes once; two mistakes are allowed.
     void MakeVentGame(out VentHidingMinigame vent, out GoalManager goal, out HidingGameTiming timing, out UnityEvent won, out UnityEvent lost)

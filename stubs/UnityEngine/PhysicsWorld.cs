@@ -3,6 +3,7 @@
 // axis and stops moving into it; then every pair of overlapping colliders, one of them on a body, gets
 // OnTrigger*/OnCollision* Enter, Stay and Exit (2D: with the suffix), sent to the colliders' objects and their
 // bodies' objects. As in Unity, a 2D pair also exits when one of its colliders is disabled; a 3D pair is dropped.
+// A destroyed 2D collider's pairs exit as it goes, while the objects' components are still there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +38,15 @@ namespace UnityEngine
 
         internal static void Remove(Component component) => s_Components.Remove(component);
 
+        internal static void Exit2D(Collider2D collider)
+        {
+            foreach (var pair in s_Contacts.Where(p => p.Key.Item1 == collider || p.Key.Item2 == collider).ToList())
+            {
+                s_Contacts.Remove(pair.Key);
+                Send(pair.Key, pair.Value, "Exit");
+            }
+        }
+
         internal static IEnumerable<Collider> Colliders() => s_Components.OfType<Collider>().Where(c => c.Live).ToList();
         internal static IEnumerable<Collider2D> Colliders2D() => s_Components.OfType<Collider2D>().Where(c => c.Live).ToList();
 
@@ -58,7 +68,7 @@ namespace UnityEngine
 
             foreach (var pair in current)
                 Send(pair.Key, pair.Value, s_Contacts.ContainsKey(pair.Key) ? "Stay" : "Enter");
-            foreach (var pair in s_Contacts)
+            foreach (var pair in s_Contacts.ToList())
             {
                 if (current.ContainsKey(pair.Key)) continue;
                 bool gone = !Live(pair.Key.Item1) || !Live(pair.Key.Item2) || !IsEnabled(pair.Key.Item1) || !IsEnabled(pair.Key.Item2);

@@ -245,6 +245,7 @@ namespace UnityEngine
         {
             if (go.m_Destroyed) return;
             var all = go.transform.SelfAndDescendants().Select(t => t.gameObject).ToList();
+            foreach (var collider in all.SelectMany(g => g.m_Components.OfType<Collider2D>()).ToList()) PhysicsWorld.Exit2D(collider);
             if (go.activeInHierarchy)
                 foreach (var g in all)
                     if (g.activeInHierarchy)
@@ -269,6 +270,7 @@ namespace UnityEngine
 
         static void DestroyComponent(Component c)
         {
+            if (c is Collider2D collider) PhysicsWorld.Exit2D(collider);
             if (c.gameObject.activeInHierarchy) Deactivate(c);
             if (c is MonoBehaviour mb && mb.m_Awoken) Message(mb, "OnDestroy");
             c.m_Destroyed = true;
