@@ -74,6 +74,7 @@ public static class Program
         map.FindAction("Select").AddBinding("<Keyboard>/enter", groups: "KeyboardMouse");
         map.FindAction("Cancel").AddBinding("<Keyboard>/escape", groups: "KeyboardMouse");
         map.FindAction("Pause").AddBinding("<Keyboard>/escape", groups: "KeyboardMouse");
+        map.FindAction("Console").AddBinding("<Keyboard>/backquote", groups: "KeyboardMouse");
         map.FindAction("UINavigation").AddCompositeBinding("2DVector")
             .With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow")
             .With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
@@ -101,7 +102,8 @@ public static class Program
         return clip;
     }
 
-    // What SceneManager loads: every scene holds the game's essentials, then its own objects.
+    // What SceneManager loads: every scene holds the game's essentials (the input, the event system, the audio manager
+    // and the developer console's window), then its own objects.
     static void BuildScene(Scene scene)
     {
         var essentials = new GameObject("SceneEssentials");
@@ -113,6 +115,16 @@ public static class Program
         input.SetActive(true);
         new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(essentials.transform);
         new GameObject("AudioManager", typeof(AudioManager)).transform.SetParent(essentials.transform);
+
+        // The developer console's window: its input field shows on the Console key.
+        var console = new GameObject("NoxConsole", typeof(RectTransform), typeof(Canvas));
+        console.SetActive(false);
+        console.transform.SetParent(essentials.transform);
+        var field = new GameObject("Input", typeof(RectTransform)).AddComponent<TMPro.TMP_InputField>();
+        field.transform.SetParent(console.transform);
+        field.gameObject.SetActive(false);
+        Wire.Set(console.AddComponent<NoxConsoleWindow>(), "inputField", field);
+        console.SetActive(true);
 
         if (scene.name == SplashScene) BuildSplash();
         else if (scene.name == TitleScene) BuildTitle();

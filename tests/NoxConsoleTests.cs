@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -115,5 +117,37 @@ public class NoxConsoleTests : GameTest
         Assert.True(GameManager.IsGodeMode);
         Assert.True(NoxConsole.Execute("setinteract Party-Hat on"));
         Assert.Contains("Party Hat", GameSave.Current.InteractedObjects);
+    }
+
+    // The console's window as the scene essentials hold it: the Console key shows its input field, a line typed and
+    // submitted there runs, and the key hides the field again.
+    [Fact]
+    public void TheConsoleKeyShowsTheWindowWhoseSubmittedLineRuns()
+    {
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var key = asset.AddActionMap("Player").AddAction("Console", InputActionType.Button);
+        var input = new GameObject("GameInput");
+        input.AddComponent<PlayerInput>().actions = asset;
+        input.AddComponent<GameInput>();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        var window = new GameObject("NoxConsole", typeof(RectTransform));
+        window.SetActive(false);
+        var field = new GameObject("Input", typeof(RectTransform)).AddComponent<TMPro.TMP_InputField>();
+        field.transform.SetParent(window.transform);
+        field.gameObject.SetActive(false);
+        Set(window.AddComponent<NoxConsoleWindow>(), "inputField", field);
+        window.SetActive(true);
+
+        InputHost.Press(key);
+        InputHost.Release(key);
+        Assert.True(field.gameObject.activeSelf);
+        field.text = "godmode";
+        field.OnSubmit(new BaseEventData(EventSystem.current));   // the return key
+        Assert.True(GameManager.IsGodeMode);
+        Assert.Equal("", field.text);
+
+        InputHost.Press(key);
+        InputHost.Release(key);
+        Assert.False(field.gameObject.activeSelf);
     }
 }
