@@ -349,4 +349,48 @@ public class WorldTests : WorldTest
         Assert.Equal("Kitchen", CatStateMachine.ActiveRoom);
         AssertNoExceptions();
     }
+
+    // An area's music handler as the scene keeps it (here a prefab the game copies): once the game has been finished,
+    // the area's original music plays while its alternative isn't picked.
+    [Fact]
+    public void AnAreasMusicHandlerPlaysTheOriginalMusicItsSceneGaveIt()
+    {
+        GlobalSave.Current.SetInt(StarSystem.STARS_SAVE_ID, 3);
+        var prefab = Host.Prefab("Music Area", typeof(AltMusicHandler));
+        foreach (var (field, name) in new[] { ("m_OriginalMusic", "Original"), ("m_AltMusic", "Alternative") })
+        {
+            var music = Child(prefab, name).AddComponent<MixedAudioPlayer>();
+            music.mixedAudio.Clip = new AudioClip { name = name, length = 60f };
+            Set(prefab.GetComponent<AltMusicHandler>(), field, music);
+        }
+
+        var area = Object.Instantiate(prefab);
+        area.GetComponent<AltMusicHandler>().AltMusicCheck();
+        Assert.True(area.transform.Find("Original").GetComponent<MixedAudioPlayer>().HasActiveSound());
+        Assert.False(area.transform.Find("Alternative").GetComponent<MixedAudioPlayer>().HasActiveSound());
+        AssertNoErrors();
+    }
+
+    // The kitchen's light switch turns its lights off and on again; the house's lights-off ambience, kept with the
+    // audio manager over the scenes, plays while they are off.
+    [Fact]
+    public void TheLightSwitchTogglesTheRoomsLightsAndTheHousesLightsOffAmbience()
+    {
+        var audio = new GameObject("AudioManager");
+        Object.DontDestroyOnLoad(audio);
+        audio.AddComponent<AudioManager>();
+        var ambience = audio.AddComponent<NoLightsAmbiencePlayer>().oshAmbience = Child(audio, "House Dark").AddComponent<MixedAudioPlayer>();
+        ambience.mixedAudio.Clip = new AudioClip { name = "House Dark", length = 30f };
+        ambience.mixedAudio.Mix = ScriptableObject.CreateInstance<AudioMix>();
+        StartNight();
+
+        var kitchen = LocationManager.Instance.CurrentRoom;
+        kitchen.OnSwitchToggleLight();
+        Assert.False(LocationManager.Instance.IsRoomLit("Kitchen"));
+        Assert.True(ambience.HasActiveSound());
+        kitchen.OnSwitchToggleLight();
+        Assert.True(LocationManager.Instance.IsRoomLit("Kitchen"));
+        Assert.False(ambience.HasActiveSound());
+        AssertNoErrors();
+    }
 }
