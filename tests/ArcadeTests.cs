@@ -23,6 +23,7 @@ public class ArcadeTests : GameTest
         Application.logMessageReceived += OnLog;
         UnityEngine.Random.InitState(7);
         BaseMinigame.QueuedCinematics = BaseMinigame.OverrideRoom = string.Empty;
+        AlternativeMusicManager.isRewardOngoing = false;
         GameLoader.GameSaves[0] = new GameSave("1.0");
         GameLoader.CurrentSaveSlot = 0;
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
@@ -130,6 +131,7 @@ public class ArcadeTests : GameTest
             "inventoryTabButton", Ui<ButtonPointerEvent>("Inventory").gameObject.AddComponent<Button>());
         var mask = Ui<Image>("Mask").GetComponent<RectTransform>();
         var fader = Add<SceneFader>(Go("SceneFader", root.transform), "maskTransform", mask);
+        AlternativeMusic(root.transform);
         root.SetActive(true);
         return fader;
     }
@@ -348,6 +350,12 @@ public class ArcadeTests : GameTest
         Press("Interact");
         Assert.Equal(6, GlobalSave.Current.GetInt("HatGameCurrentScore"));
         Assert.Equal(1, GlobalSave.Current.GetInt("isHatGameBeaten"));
+        Assert.True(AlternativeMusicManager.Instance.HasUnlocked("AltMusicUnlock_HatGame"));
+        Assert.True(((GameObject)Get(AlternativeMusicManager.Instance, "musicBoxPanel")).activeSelf);
+        Press("Interact");         // the music box opens on the game's music
+        Assert.Equal("Hat Game", ((TMP_Text)Get(AlternativeMusicManager.Instance, "mainTitleText")).text);
+        Press("Interact");
+        Assert.False(AlternativeMusicManager.isRewardOngoing);
 
         var hatGame = new TicketGiver.ConsistentTicketAmount { ArcadeSceneName = "Minigame_HatGame", amount = 3 };
         Load("Arcade", () => MakeTicketGiver("HatGameTickets", hatGame).gameObject.SetActive(true));
@@ -661,6 +669,9 @@ public class ArcadeTests : GameTest
         Run(2f);
         Press("Interact");
         Assert.Equal(1, GlobalSave.Current.GetInt("isSlideyPuzzleBeaten"));
+        Press("Interact");         // the music box reward, then its panel, close
+        Press("Interact");
+        Assert.False(AlternativeMusicManager.isRewardOngoing);
     }
 
     // Whack-a-mole: two holes, a mole in each, and three lives.

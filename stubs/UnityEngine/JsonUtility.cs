@@ -20,6 +20,9 @@ namespace UnityEngine
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                             members.Add(f);
+                // An asset that the data refers to (a sprite, a clip…) is written in place, with the name it has.
+                if (typeof(Object).IsAssignableFrom(objectType) && !typeof(ScriptableObject).IsAssignableFrom(objectType) && !typeof(Component).IsAssignableFrom(objectType))
+                    members.Add(typeof(Object).GetProperty(nameof(Object.name)));
                 return members;
             }
 
@@ -34,6 +37,9 @@ namespace UnityEngine
             {
                 var contract = base.CreateContract(objectType);
                 if (typeof(Object).IsAssignableFrom(objectType)) contract.Converter = null;
+                // As for a new asset, the serialized fields that the data leaves out are not left empty.
+                if (contract is JsonObjectContract && objectType.Assembly != typeof(Object).Assembly)
+                    contract.OnDeserializedCallbacks.Add((o, _) => Cloner.FillSerializedDefaults(o));
                 return contract;
             }
         }
