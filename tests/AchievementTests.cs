@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -11,40 +12,9 @@ public class AchievementTests : GameTest
     readonly List<string> popups = new List<string>();
     TMP_Text title;
 
-    static AchievementDataScript Achievement(string name, int goal)
-    {
-        var achievement = ScriptableObject.CreateInstance<AchievementDataScript>();
-        Set(achievement, "m_title", name);
-        Set(achievement, "m_goalAmount", goal);
-        return achievement;
-    }
-
     public AchievementTests()
     {
-        var database = ScriptableObject.CreateInstance<AchievementDatabaseScript>();
-        database.Achievements = new[] { Achievement("Completionist", 1), Achievement("Baby", 3), Achievement("Social Butterfly", 1) };
-        ScriptableObject.CreateInstance<AudioMixerReferenceScript>();
-
-        var go = new GameObject("AchievementManager");
-        go.SetActive(false);
-        var manager = go.AddComponent<AchievementManager>();
-        RectTransform Rect(string name)
-        {
-            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-            rect.SetParent(go.transform);
-            return rect;
-        }
-        var window = Rect("Popup");
-        new GameObject("Icon").AddComponent<UnityEngine.UI.Image>().transform.SetParent(window);
-        title = new GameObject("Title").AddComponent<TextMeshProUGUI>();
-        title.transform.SetParent(window);
-        Set(manager, "PopupWindow", window);
-        Set(manager, "PopupOutsidePoint", Rect("Outside"));
-        Set(manager, "PopupInsidePoint", Rect("Inside"));
-        var audio = go.AddComponent<MixedAudioPlayer>();
-        audio.mixedAudio = new MixedAudioClip();
-        Set(manager, "PopupAudio", audio);
-        go.SetActive(true);
+        title = AchievementPopup(null).transform.Find("Popup/Title").GetComponent<TMP_Text>();
         AchievementManager.OnAchievementUnlocked = popups.Add;
     }
 
@@ -57,7 +27,7 @@ public class AchievementTests : GameTest
     [Fact]
     public void ACountedAchievementUnlocksAtItsGoalWithAPopupAndIsKept()
     {
-        AchievementHook.SetAchievementAcquired("Baby");
+        AchievementHook.SetAchievementAcquired("Baby", 18);
         AchievementHook.SetAchievementAcquired("Baby");
         Host.Frames(20, 0.25f);
         Assert.False(AchievementManager.HasAchievement("Baby"));
@@ -70,7 +40,7 @@ public class AchievementTests : GameTest
         Assert.Equal("Baby", title.text);
 
         AchievementHook.SetAchievementAcquired("Baby");
-        Assert.Equal(3, GlobalSave.Current.GetAchievementData("FNAF/Achievement/Baby"));
+        Assert.Equal(20, GlobalSave.Current.GetAchievementData("FNAF/Achievement/Baby"));
         string saved = File.ReadAllText(Path.Combine(DataPath, "GlobalSave.json"));
         Assert.Contains("FNAF/Achievement/Baby", saved);
     }
@@ -78,12 +48,13 @@ public class AchievementTests : GameTest
     [Fact]
     public void UnlockingAllTheOthersUnlocksTheLastOneAndTheConsoleClearsThem()
     {
-        AchievementHook.SetAchievementAcquired("Baby", 3);
-        AchievementHook.SetAchievementAcquired("Social Butterfly");
-        Host.Frames(40, 0.25f);
+        var achievements = AchievementDatabaseScript.Instance.Achievements;
+        foreach (var achievement in achievements.Skip(1))
+            AchievementHook.SetAchievementAcquired(achievement.title, achievement.GoalAmount);
+        Host.Frames(500, 0.25f);
 
-        Assert.Equal(new[] { "Baby", "Social Butterfly", "Completionist" }, popups);
-        Assert.Equal(3, AchievementManager.AchievementMetCount);
+        Assert.Equal(achievements.Skip(1).Select(a => a.title).Append("Platinum"), popups);
+        Assert.Equal(achievements.Length, AchievementManager.AchievementMetCount);
 
         Assert.True(NoxConsole.Execute("achievements clear"));
         Assert.Equal(0, AchievementManager.AchievementMetCount);

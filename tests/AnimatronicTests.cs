@@ -125,7 +125,6 @@ public class AnimatronicTests : GameTest
         Host.AddResource("AI_Data/LockedDoors/FreddyNight1", Asset<LockedDoorsSO>());
 
         Host.AddResource("InteractableDoorShakeSO", Asset<InteractableDoorShakeSO>());
-        Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
         var prefabs = Asset<PrefabCollectionScript>();

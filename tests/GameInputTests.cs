@@ -69,14 +69,6 @@ public class GameInputTests : GameTest
     public void IconsAndControlMapsFollowTheDeviceLastUsed()
     {
         var asset = MakeGameInput(("Interact", "e", "buttonSouth"));
-        var icons = ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
-        var keyE = new DynamicInputIconDatabaseScript.IconData { ID = "E" };
-        keyE.SetSprite(new Sprite { name = "KeyE" });
-        var buttonA = new DynamicInputIconDatabaseScript.IconData { ID = "Button South" };
-        buttonA.SetSprite(new Sprite { name = "ButtonA" });
-        Set(icons, "KeyboardIcons", new[] { keyE });
-        Set(icons, "GamepadIcons", new[] { buttonA });
-
         var prompt = new GameObject("InteractPrompt");
         prompt.SetActive(false);
         var sprite = prompt.AddComponent<SpriteRenderer>();
@@ -95,23 +87,23 @@ public class GameInputTests : GameTest
         maps.SetActive(true);
         Host.Frame(0.1f);
 
-        Assert.Equal("KeyE", sprite.sprite.name);
+        Assert.Equal("Keyboard_E", sprite.sprite.name);
         Assert.True(keyboardMap.activeSelf);
         Assert.False(gamepadMap.activeSelf);
 
         InputHost.Press(asset["Interact"], bindingPath: "<Gamepad>/buttonSouth");
         InputHost.Release(asset["Interact"]);
-        Assert.Equal("ButtonA", sprite.sprite.name);
+        Assert.Equal("Xbox_ButtonSouth", sprite.sprite.name);
         Assert.Equal(Vector3.one * 2, prompt.transform.localScale);
         Assert.False(keyboardMap.activeSelf);
         Assert.True(gamepadMap.activeSelf);
 
         prompt.SetActive(false);
         InputHost.Press(asset["Interact"], bindingPath: "<Keyboard>/e");
-        Assert.Equal("ButtonA", sprite.sprite.name);
+        Assert.Equal("Xbox_ButtonSouth", sprite.sprite.name);
         Assert.True(keyboardMap.activeSelf);
         prompt.SetActive(true);
-        Assert.Equal("KeyE", sprite.sprite.name);
+        Assert.Equal("Keyboard_E", sprite.sprite.name);
         Assert.Equal(Vector3.one, prompt.transform.localScale);
     }
 

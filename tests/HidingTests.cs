@@ -412,10 +412,7 @@ public class HidingTests : WorldTest
     }
 
     static MinigameQteManager Qtes(GameObject prefab, params MinigameQTE[] qtes)
-    {
-        ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
-        return Set(Child(prefab, "QTEs").AddComponent<MinigameQteManager>(), "QTEs", qtes);
-    }
+        => Set(Child(prefab, "QTEs").AddComponent<MinigameQteManager>(), "QTEs", qtes);
 
     // Presses the button of each prompt that waits for its own; how many were pressed.
     int AnswerPrompts(GameObject game)
@@ -660,7 +657,6 @@ public class HidingTests : WorldTest
         map.AddAction("Move", InputActionType.Value);
         InputAction hold = map.AddAction("MinigameRWest"), press = map.AddAction("MinigameREast");
         asset.Enable();
-        ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
         var go = new GameObject("Skillcheck", typeof(RectTransform));
         go.SetActive(false);
         var check = go.AddComponent<SkillcheckQTE>();

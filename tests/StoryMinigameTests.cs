@@ -485,13 +485,6 @@ public class StoryMinigameTests : MinigameTest
         NewSave();
         MakeSceneEssentials("PhoneDone");
         MakeInput("Move", "Select");
-        var memory = Fields(ScriptableObject.CreateInstance<AchievementDataScript>(), ("m_title", "Quick Memory"));
-        ScriptableObject.CreateInstance<AchievementDatabaseScript>().Achievements = new[] { memory };
-        var achievements = Inactive("Achievements");
-        var manager = achievements.AddComponent<AchievementManager>();
-        foreach (string popup in new[] { "PopupWindow", "PopupOutsidePoint", "PopupInsidePoint" })
-            Fields(manager, (popup, new GameObject(popup, typeof(RectTransform)).transform));
-        achievements.SetActive(true);
         BaseMinigame.OverrideRoom = "PhoneDone";
 
         var root = Inactive("Phone");
