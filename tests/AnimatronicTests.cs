@@ -133,6 +133,7 @@ public class AnimatronicTests : GameTest
         Set(prefabs, "PrefabDataCollection", Table<PrefabCollectionScript>("PrefabData", "name", "GameOverJumpscare", "assetRef", reference));
         Host.AddResource("PrefabCollectionScript", prefabs);
 
+        AchievementPopup(null);
         Room("Office Past", 40f);
         var stage = Room("Stage Past", 0f);
         var kitchen = Room("Kitchen Past", 10f);
@@ -351,6 +352,7 @@ public class AnimatronicTests : GameTest
         Run(2f, () => ChicaAI.IsScreamingMode);
         Assert.True(ChicaAI.IsScreamingMode);
         Assert.Equal(1, screams);
+        Assert.True(AchievementManager.HasAchievement("Chica's Party"));
         Assert.Equal(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
         Assert.True(Bonnie.IsLuringMode);
         Assert.Equal("Kitchen Past", Noise.NoisyRoom);

@@ -720,4 +720,57 @@ public class HidingTests : WorldTest
         Assert.Equal(new[] { "passed", "failed", "failed" }, results);
         AssertNoErrors();
     }
+
+    // The hold prompt: its button's glyph comes from the input icons for the device in use; holding that button
+    // fills the bar over a second and passes it, letting go early empties the bar, and any other button is wrong.
+    [Fact]
+    public void HoldPromptShowsItsKeyAndPassesOnceHeldForItsTimeWhileOtherButtonsAreWrong()
+    {
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = asset.AddActionMap("Player");
+        InputAction hold = map.AddAction("MinigameRSouth"), other = map.AddAction("MinigameRNorth");
+        hold.AddBinding("<Keyboard>/space", groups: "KeyboardMouse");
+        asset.Enable();
+        var go = new GameObject("HoldQTE", typeof(RectTransform));
+        go.SetActive(false);
+        var qte = go.AddComponent<HoldQTE>();
+        qte.InputActions = asset;
+        qte.TargetGameInput = GameInput.KeyMap.MinigameRSouth;
+        var icon = UI(go, "Button").AddComponent<UnityEngine.UI.Image>();
+        var glyph = icon.gameObject.AddComponent<ConvertUISpriteImageScript>();
+        Set(Set(glyph, "AssetReference", asset), "TargetGameInput", GameInput.KeyMap.MinigameRSouth);
+        Set(qte, "Button", glyph);
+        qte.Graphic = UI(go, "Graphic");
+        qte.ProgressBar = UI(go, "Bar").AddComponent<UnityEngine.UI.Image>();
+        qte.buttonImage = icon;
+        qte.OnSuccess = new UnityEvent();
+        int passed = 0, wrong = 0;
+        qte.OnSuccess.AddListener(() => passed++);
+        var controller = go.AddComponent<HoldQTEController>();
+        controller.QTEs = new[] { qte };
+        controller.OnWrongButton = new UnityEvent();
+        controller.OnWrongButton.AddListener(() => wrong++);
+        foreach (var action in new[] { hold, other })
+        {
+            action.started += controller.OnInput;
+            action.canceled += controller.OnInput;
+        }
+        qte.isActive = true;
+        go.SetActive(true);
+        Host.Frame(Dt);
+        Assert.Equal("Keyboard_Space", icon.sprite.name);
+
+        InputHost.Press(hold);
+        Host.Frames(30, Dt);
+        InputHost.Release(hold);
+        Assert.Equal(0f, qte.ProgressBar.fillAmount);
+        Tap(other);
+        Assert.Equal(1, wrong);
+
+        InputHost.Press(hold);
+        Host.Frames(65, Dt);
+        Assert.Equal(1, passed);
+        Assert.False(qte.Graphic.activeSelf);
+        AssertNoErrors();
+    }
 }
