@@ -116,4 +116,17 @@ public class NoxConsoleTests : GameTest
         Assert.True(NoxConsole.Execute("setinteract Party-Hat on"));
         Assert.Contains("Party Hat", GameSave.Current.InteractedObjects);
     }
+
+    // The console gives an item only when the game knows it: one with an icon in the item database.
+    [Fact]
+    public void GiveitemGivesAnItemThatTheGameKnows()
+    {
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("1.0");
+        Assert.True(NoxConsole.Execute("giveitem Battery 3 Battery"));
+        Assert.Equal(3, GameSave.Current.GetOwnedAmount("Battery"));
+
+        Assert.True(NoxConsole.Execute("giveitem Crowbar 1 Crowbar"));
+        Assert.Equal(0, GameSave.Current.GetOwnedAmount("Crowbar"));
+        Assert.Contains("[NoxConsole] Invalid amount", written);
+    }
 }

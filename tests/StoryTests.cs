@@ -116,6 +116,43 @@ public class StoryTests : WorldTest
         Assert.Equal(new[] { "BoxLeft", "BoxSeen" }, GameSave.Current.EventsCompleted);
     }
 
+    // The HUD's item popup: an item given shows its name, a plus and the key of the menu it goes to (the sketchbook's
+    // own); an item taken away shows a minus and no key.
+    [Fact]
+    public void AnItemGivenPopsUpOnTheHudWithItsNameAndTheKeyOfItsMenu()
+    {
+        StartNight();
+        var hud = new GameObject("ItemNotifications");
+        hud.SetActive(false);
+        var notification = new ItemGetController.Notification
+        {
+            Reference = UI(hud, "Notification").AddComponent<ItemNotification>(),
+            buttonPrompt = UI(hud, "Prompt"),
+            animationController = hud.AddComponent<Animator>(),
+            nameUI = UI(hud, "Name").AddComponent<TMPro.TextMeshProUGUI>(),
+            operationUI = UI(hud, "Operation").AddComponent<TMPro.TextMeshProUGUI>(),
+            amountUI = UI(hud, "Amount").AddComponent<TMPro.TextMeshProUGUI>(),
+            icon = UI(hud, "Icon").AddComponent<Image>(),
+        };
+        var menu = UI(notification.buttonPrompt, "Menu").AddComponent<TMPro.TextMeshProUGUI>();
+        Set(notification.buttonPrompt.AddComponent<ItemNotifButtonPrompt>(), "menuText", menu);
+        Set(hud.AddComponent<ItemGetController>(), "notifications", new[] { notification });
+        hud.SetActive(true);
+
+        var reward = new Interaction.Reward { Give = Interaction.Reward.Type.Item, Identifier = "Sketchbook", Item = "Sketchbook" };
+        TalkTo(new GameObject("Desk"), new Interaction { Dialogue = { Line("My sketchbook.") }, Rewards = { reward } });
+        Assert.Equal(1, GameSave.Current.GetOwnedAmount("Sketchbook"));
+        Assert.Equal(("Sketchbook", "+"), (notification.nameUI.text, notification.operationUI.text));
+        Assert.True(notification.icon.enabled);
+        Assert.True(notification.buttonPrompt.activeSelf);
+        Assert.Equal("View Sketchbook", menu.text);
+
+        ItemGetController.ExplicitInventoryChange("Battery", -1);
+        Assert.Equal(("Battery", "-"), (notification.nameUI.text, notification.operationUI.text));
+        Assert.False(notification.buttonPrompt.activeSelf);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void AChoiceWhoseConditionsFailOrWhoseTimeRanOutCantBePicked()
     {
