@@ -107,6 +107,38 @@ public class GameInputTests : GameTest
         Assert.Equal(Vector3.one, prompt.transform.localScale);
     }
 
+    // The card between scenes: a tip of the night, and with a tip that names a key, that key's glyph for the device.
+    [Fact]
+    public void TheTransitionCardsTipShowsTheGlyphOfItsKey()
+    {
+        var asset = MakeGameInput(("Move", "w", "leftStick"), ("Flashlight", "f", "buttonWest"));
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("1.0");
+        var tips = ScriptableObject.CreateInstance<TransitionTooltipData>();
+        Set(tips, "minigameTooltips", new System.Collections.Generic.List<ToolTips>
+        {
+            new ToolTips { firstTip = "Press", needKeybind = true, keyBind = GameInput.KeyMap.Flashlight, lastTip = "to light the way." },
+        });
+        GameSave.Current.EventsCompleted.Add("RecentlyLostMinigame");
+
+        var card = new GameObject("TransitionCard");
+        card.SetActive(false);
+        var handler = card.AddComponent<TransitionToolTipHandler>();
+        handler.tooltipData = tips;
+        handler.firstText = card.AddComponent<TMPro.TextMeshProUGUI>();
+        handler.lastText = new GameObject("LastTip").AddComponent<TMPro.TextMeshProUGUI>();
+        var key = new GameObject("Key");
+        key.SetActive(false);
+        key.transform.SetParent(card.transform);
+        var glyph = key.AddComponent<UnityEngine.UI.Image>();
+        handler.keyBindConverter = Set(key.AddComponent<ConvertUISpriteImageScript>(), "AssetReference", asset);
+        card.SetActive(true);
+
+        Assert.Equal(("Press", "to light the way."), (handler.firstText.text, handler.lastText.text));
+        Assert.Equal("Keyboard_F", glyph.sprite.name);
+        InputHost.Press(asset["Flashlight"], bindingPath: "<Gamepad>/buttonWest");
+        Assert.Equal("Xbox_ButtonWest", glyph.sprite.name);
+    }
+
     [Fact]
     public void AReboundKeyIsKeptInTheSettingsAndWorksAfterARestart()
     {
