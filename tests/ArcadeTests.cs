@@ -363,6 +363,28 @@ public class ArcadeTests : GameTest
         Assert.Equal(3, GameSave.Current.GetOwnedAmount("Ticket"));
     }
 
+    // A music box of the game's music: until its alternative music is unlocked it shows how to unlock it, then the
+    // choice between the two.
+    [Fact]
+    public void AMusicBoxShowsHowToUnlockItsAlternativeMusicUntilItIsUnlocked()
+    {
+        AlternativeMusic(null);
+        var box = Go("Hat Game", null, false);
+        var hint = Go("Hint");
+        var choice = Ui<TMP_Dropdown>("Music");
+        var handler = Add<AltMusicHandler>(box, "inGameTextObject", hint, "inGameText", hint.AddComponent<TextMeshProUGUI>(), "dropdown", choice);
+        handler.altMusicLocation = box;
+        box.SetActive(true);
+        Assert.Equal("Beat Hat Game to unlock.", hint.GetComponent<TMP_Text>().text);
+        Assert.False(choice.gameObject.activeSelf);
+
+        box.SetActive(false);
+        AlternativeMusicManager.UnlockAlternativeMusicPopupOnly("Hat Game");
+        box.SetActive(true);
+        Assert.True(choice.gameObject.activeSelf);
+        Assert.False(hint.activeSelf);
+    }
+
     // The space shooter: the ship below the enemies' row, which is where they appear; they hold still.
     MiniGame_SpaceShooter MakeSpaceShooter(out Rigidbody2D ship)
     {
