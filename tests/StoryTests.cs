@@ -116,8 +116,8 @@ public class StoryTests : WorldTest
         Assert.Equal(new[] { "BoxLeft", "BoxSeen" }, GameSave.Current.EventsCompleted);
     }
 
-    // The HUD's item popup: an item given shows its name, a plus and the key of the menu it goes to (the sketchbook's
-    // own); an item taken away shows a minus and no key.
+    // The HUD's item popup: an item given shows its name, a plus and the key of the menu it goes to; an item taken
+    // away shows a minus and no key.
     [Fact]
     public void AnItemGivenPopsUpOnTheHudWithItsNameAndTheKeyOfItsMenu()
     {
@@ -139,13 +139,13 @@ public class StoryTests : WorldTest
         Set(hud.AddComponent<ItemGetController>(), "notifications", new[] { notification });
         hud.SetActive(true);
 
-        var reward = new Interaction.Reward { Give = Interaction.Reward.Type.Item, Identifier = "Sketchbook", Item = "Sketchbook" };
-        TalkTo(new GameObject("Desk"), new Interaction { Dialogue = { Line("My sketchbook.") }, Rewards = { reward } });
-        Assert.Equal(1, GameSave.Current.GetOwnedAmount("Sketchbook"));
-        Assert.Equal(("Sketchbook", "+"), (notification.nameUI.text, notification.operationUI.text));
+        var reward = new Interaction.Reward { Give = Interaction.Reward.Type.Item, Identifier = "Flashlight", Item = "Flashlight" };
+        TalkTo(new GameObject("Desk"), new Interaction { Dialogue = { Line("A flashlight.") }, Rewards = { reward } });
+        Assert.Equal(1, GameSave.Current.GetOwnedAmount("Flashlight"));
+        Assert.Equal(("Flashlight", "+"), (notification.nameUI.text, notification.operationUI.text));
         Assert.True(notification.icon.enabled);
         Assert.True(notification.buttonPrompt.activeSelf);
-        Assert.Equal("View Sketchbook", menu.text);
+        Assert.Equal("View Inventory", menu.text);
 
         ItemGetController.ExplicitInventoryChange("Battery", -1);
         Assert.Equal(("Battery", "-"), (notification.nameUI.text, notification.operationUI.text));

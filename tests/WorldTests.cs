@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -299,6 +300,51 @@ public class WorldTests : WorldTest
         Assert.Equal(loud, NoiseSystem.Instance.NoiseLevel);
         Host.Frames(25, 0.1f);
         Assert.InRange(NoiseSystem.Instance.NoiseLevel, loud - 18f, loud - 15f);
+        AssertNoErrors();
+    }
+
+    // The inventory: the items owned, each as the item database describes it (its menu name, whether it can be used
+    // from there); Interact uses the selected one, and the sketchbook opens.
+    [Fact]
+    public void TheInventoryShowsTheItemsOwnedAndInteractUsesTheSelectedOne()
+    {
+        StartNight();
+        foreach (string item in new[] { "Flashlight", "Sketchbook" })     // as a save holds them
+            GameSave.Current.GetOwnedItems()[item] = new GameSave.SavedItem { amount = 1, sprite = item };
+        var panel = new GameObject("Inventory", typeof(RectTransform));
+        panel.SetActive(false);
+        RectTransform Rect(string name, Transform parent) => (RectTransform)new GameObject(name, typeof(RectTransform)) { transform = { parent = parent } }.transform;
+        var inventory = panel.AddComponent<InventorySystemScript>();
+        panel.AddComponent<ProtottypeItemUI>();
+        var content = Rect("Content", panel.transform);
+        inventory.ContentPanel = content;
+        for (int i = 0; i < 9; i++)
+        {
+            var slot = Rect("Slot" + i, content);
+            slot.gameObject.AddComponent<InventoryItemDrop>();
+            Rect("Count", slot).gameObject.AddComponent<UnityEngine.UI.Text>();
+            inventory.ListSlots.Add(slot.gameObject);
+        }
+        inventory.PrefabItemIcon = Host.Prefab("ItemIcon", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(Draggable));
+        inventory.UIDescriptionImage = Rect("Picture", panel.transform).gameObject;
+        inventory.UIDescriptionImage.AddComponent<UnityEngine.UI.Image>();
+        inventory.UIDescriptionText = Rect("Description", panel.transform).gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        inventory.ItemName = Rect("Name", panel.transform).gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        foreach (string rect in new[] { "_ItemSelector", "_ItemSelector_Hover", "_ItemActivateButton" })
+            Set(inventory, rect, Rect(rect, panel.transform));
+        Set(inventory, "interactKey", Rect("Key", panel.transform).gameObject);
+        panel.AddComponent<UnityEngine.UI.ScrollRect>().content = content;
+        Set(inventory, "snapScroller", panel.AddComponent<SnapScrolling>());
+        var sketchbook = Rect("Sketchbook", panel.transform).gameObject;
+        sketchbook.SetActive(false);
+        Set(inventory, "SketchbookPanel", sketchbook.AddComponent<SketchbookPanel>());
+        panel.SetActive(true);
+
+        Assert.Equal(new[] { ("Sketchbook", true), ("Flashlight", false) },
+            inventory.InventoryItems.Select(item => (item.ItemName, item.InInventoryUsable)));
+        Assert.Equal("Sketchbook", inventory.ItemName.text);
+        Tap(interact);
+        Assert.True(sketchbook.activeSelf);
         AssertNoErrors();
     }
 }
