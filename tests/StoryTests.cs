@@ -379,6 +379,41 @@ public class StoryTests : WorldTest
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // The phone's keypad starts on 5; calling 911 earns Who You Gonna Call?
+    [Fact]
+    public void Dialling911EarnsWhoYouGonnaCall()
+    {
+        StartNight("Mechanic_PhoneDialing");
+        BuildKeptManagers();
+        MechanicPhoneDialing.OpenPhone();
+        Host.Frames(10, 0.1f);
+        void Step(float x, float y)
+        {
+            InputHost.Press(move, new Vector2(x, y));
+            Host.Frame(0.1f);
+            InputHost.Release(move);
+        }
+        Step(1f, 0f);
+        Step(0f, -1f);
+        Tap(interact);
+        Step(0f, 1f);
+        Step(0f, 1f);
+        Step(-1f, 0f);
+        Step(-1f, 0f);
+        Tap(interact);
+        Tap(interact);
+        Assert.Equal("911", ((TMPro.TextMeshPro)Get(MechanicPhoneDialing.Instance, "PhoneDialField")).text);
+        Tap(Key("PhoneCall"));
+        Host.Frames(20, 0.1f);
+        Assert.True(AchievementManager.HasAchievement("Who You Gonna Call?"));
+        Tap(Key("Cancel"));
+        Host.Frames(2, 0.1f);
+        Tap(Key("Cancel"));
+        Host.Frames(5, 0.1f);
+        AssertNoExceptions();
+        Assert.True(MechanicPhoneDialing.Instance == null);
+    }
+
     // A cutscene's scene: its timeline, which ends the cutscene when it stops, and the controller that goes on to the
     // next cutscene, or to the skip's scene when the player holds the skip key.
     static void BuildCinematic()
@@ -440,6 +475,9 @@ public class StoryTests : WorldTest
         Host.Frames(5, 0.1f);
         Assert.Equal(0f, progress.fillAmount);
         Assert.True(IsLoaded("Cine_Intro"));
+
+        for (int i = 0; i < 10; i++) Tap(interact);     // an impatient player
+        Assert.True(AchievementManager.HasAchievement("Impatient"));
 
         InputHost.Press(skipKey);
         Host.Frames(21, 0.1f);
