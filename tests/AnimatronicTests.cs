@@ -513,6 +513,9 @@ public class AnimatronicTests : GameTest
         Noise.AddNoise(1f);
         Assert.True(Bonnie.IsLuringMode);
         Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+        Assert.False(AchievementManager.HasAchievement("I Hear You"));
+        Noise.AddNoise(100f);      // as loud as it gets
+        Assert.True(AchievementManager.HasAchievement("I Hear You"));
     }
 
     [Fact]
@@ -713,6 +716,8 @@ public class AnimatronicTests : GameTest
         Assert.True(door.IsUnusable);
         Assert.True(((GameObject)Get(peek, "start")).activeSelf);
         Assert.True(jumpscare.activeSelf);
+        door.AttemptOpen();        // Oswald tries the door that Freddy peeks through
+        Assert.True(AchievementManager.HasAchievement("A Fun Time with Freddy"));
 
         Run(2.5f);
         Assert.False(door.IsUnusable);
