@@ -577,6 +577,48 @@ public class MenuTests : GameTest
         Assert.Equal("Bonnie!", ((TMPro.TextMeshProUGUI)Get(checker, "jumpscareTitle")).text);
     }
 
+    // The extras' item gallery: a slot for each item of the item database, those met in a finished game showing
+    // their icon and the others locked; picking a slot shows that item's name.
+    [Fact]
+    public void TheExtrasItemGalleryShowsTheItemsMetInAFinishedGame()
+    {
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        GameSave.Current.SetOwnedItem("Flashlight", 1);
+        new GameObject("ExtraMenuManager").AddComponent<ExtraMenuManager>().EMSO = ScriptableObject.CreateInstance<ExtraMenuScriptableObject>();
+        new GameObject("Ending").AddComponent<ExtraMenuDataTransfer>().CallTransferExtraDataToPlayerPrefs();
+
+        var events = new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        var gallery = new GameObject("Items");
+        gallery.SetActive(false);
+        var template = new GameObject("Slot");
+        template.SetActive(false);
+        new GameObject("Icon").AddComponent<Image>().transform.SetParent(template.transform);
+        new GameObject("Locked").transform.SetParent(template.transform);
+        var picture = new GameObject("Picture").AddComponent<Image>();
+        new GameObject("Unknown").transform.SetParent(picture.transform);
+        var section = gallery.AddComponent<ExtrasInventorySection>();
+        Set(section, "database", ItemIconDatabase.Instance);
+        Set(section, "slotTemplate", template);
+        Set(section, "slotParent", gallery);
+        Set(section, "defaultIconImage", new Sprite());
+        Set(section, "itemName", new GameObject("Name").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(section, "itemDescription", new GameObject("Description").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(section, "itemImage", picture);
+        gallery.SetActive(true);
+        Host.Frame(0.02f);
+
+        var slots = new List<Transform>();
+        foreach (Transform slot in gallery.transform) slots.Add(slot);
+        Assert.Equal(ItemIconDatabase.Instance.GetSpriteNames, slots.ConvertAll(slot => slot.name));
+        Transform flashlight = slots.Find(slot => slot.name == "Flashlight"), battery = slots.Find(slot => slot.name == "Battery");
+        Assert.True(flashlight.GetChild(0).gameObject.activeSelf);
+        Assert.True(battery.GetChild(1).gameObject.activeSelf);
+        events.SetSelectedGameObject(flashlight.gameObject);
+        section.UpdateItemViewer();
+        Assert.Equal("Flashlight", ((TMPro.TextMeshProUGUI)Get(section, "itemName")).text);
+    }
+
     static T RowItem<T>(GameObject panel, string name) where T : Component
     {
         var row = Child<Button>(panel, name + "Row").gameObject;
