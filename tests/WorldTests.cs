@@ -303,17 +303,14 @@ public class WorldTests : WorldTest
         AssertNoErrors();
     }
 
-    // The inventory: the items owned, each as the item database describes it (its menu name, whether it can be used
-    // from there); Interact uses the selected one, and the sketchbook opens.
-    [Fact]
-    public void TheInventoryShowsTheItemsOwnedAndInteractUsesTheSelectedOne()
+    static RectTransform Rect(string name, Transform parent) => (RectTransform)new GameObject(name, typeof(RectTransform)) { transform = { parent = parent } }.transform;
+
+    // The pause menu's inventory page (inactive): a grid of nine slots, the selector, the item's name and picture, and the
+    // sketchbook that it opens.
+    static InventorySystemScript InventoryPage()
     {
-        StartNight();
-        foreach (string item in new[] { "Flashlight", "Sketchbook" })     // as a save holds them
-            GameSave.Current.GetOwnedItems()[item] = new GameSave.SavedItem { amount = 1, sprite = item };
         var panel = new GameObject("Inventory", typeof(RectTransform));
         panel.SetActive(false);
-        RectTransform Rect(string name, Transform parent) => (RectTransform)new GameObject(name, typeof(RectTransform)) { transform = { parent = parent } }.transform;
         var inventory = panel.AddComponent<InventorySystemScript>();
         panel.AddComponent<ProtottypeItemUI>();
         var content = Rect("Content", panel.transform);
@@ -338,13 +335,77 @@ public class WorldTests : WorldTest
         var sketchbook = Rect("Sketchbook", panel.transform).gameObject;
         sketchbook.SetActive(false);
         Set(inventory, "SketchbookPanel", sketchbook.AddComponent<SketchbookPanel>());
-        panel.SetActive(true);
+        return inventory;
+    }
+
+    static void Owns(params string[] items)
+    {
+        foreach (string item in items)     // as a save holds them
+            GameSave.Current.GetOwnedItems()[item] = new GameSave.SavedItem { amount = 1, sprite = item };
+    }
+
+    // The inventory: the items owned, each as the item database describes it (its menu name, whether it can be used
+    // from there); Interact uses the selected one, and the sketchbook opens.
+    [Fact]
+    public void TheInventoryShowsTheItemsOwnedAndInteractUsesTheSelectedOne()
+    {
+        StartNight();
+        Owns("Flashlight", "Sketchbook");
+        var inventory = InventoryPage();
+        inventory.gameObject.SetActive(true);
 
         Assert.Equal(new[] { ("Sketchbook", true), ("Flashlight", false) },
             inventory.InventoryItems.Select(item => (item.ItemName, item.InInventoryUsable)));
         Assert.Equal("Sketchbook", inventory.ItemName.text);
         Tap(interact);
-        Assert.True(sketchbook.activeSelf);
+        Assert.True(((SketchbookPanel)Get(inventory, "SketchbookPanel")).gameObject.activeSelf);
+        AssertNoErrors();
+    }
+
+    // Using an item on a thing that needs one: Interact by it opens the item slider on the items owned, and Interact
+    // again uses the one selected.
+    [Fact]
+    public void AnItemIsUsedOnAThingThatNeedsItFromTheItemSlider()
+    {
+        StartNight();
+        Owns("Ticket");
+        var slider = InventorySlider.Instance;
+        var page = InventoryPage();
+        page.gameObject.SetActive(true);
+        Set(slider, "_Inventory", page);
+        var item = Host.Prefab("SliderItem", typeof(RectTransform));
+        var view = item.AddComponent<ItemInteractable>();
+        Set(view, "imageComponent", item.AddComponent<UnityEngine.UI.Image>());
+        Set(view, "textMeshProUGUIcomponent", Rect("Name", item.transform).gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+        Set(slider, "itemToInstatiate", item);
+        Set(slider, "_NameLabel", new GameObject("Name").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(slider, "_ItemCount", new GameObject("Count").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(slider, "_QIcon", new GameObject("Q"));
+        Set(slider, "_EIcon", new GameObject("E"));
+
+        var counter = new GameObject("PrizeCounter");
+        counter.transform.position = new Vector3(0.8f, 0f, 0.5f);
+        var interactable = counter.AddComponent<InteractableCommon>();
+        interactable.GetInteractions.Add(new Interaction
+        {
+            Conditions = { new Interaction.Condition { Requires = Interaction.Condition.Type.OwnsItem, Identifier = "Ticket" } },
+            Dialogue = { new TextBox.Message { speaker = oswald, text = "One prize, please." } },
+        });
+        InRange(interactable);
+        var managed = counter.GetComponent<ManagedInteractable>();
+        Rect("Icon", managed.InteractionPrompt.transform);
+        int used = 0;
+        managed.onCorrectItemEvents.Add(new InventorySliderUseItemEvents { ItemID = "Ticket", useItemEvent = Event(() => used++) });
+        Set(counter.GetComponent<ProximityTrigger>(), "InvokeAtStart", true);
+        Host.Frames(5, 0.02f);
+
+        Tap(interact);
+        Assert.True(slider.SliderActive());
+        Assert.Equal("Ticket", slider.SelectedItem().ItemId);
+        Host.Frames(5, 0.02f);
+        Tap(interact);
+        Assert.Equal(1, used);
+        Assert.False(slider.SliderActive());
         AssertNoErrors();
     }
 }
