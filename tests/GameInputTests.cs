@@ -107,7 +107,8 @@ public class GameInputTests : GameTest
         Assert.Equal(Vector3.one, prompt.transform.localScale);
     }
 
-    // The card between scenes: a tip of the night, and with a tip that names a key, that key's glyph for the device.
+    // The card between scenes: a tip (after a lost minigame, one of the minigame tips), and for a tip that names a key,
+    // that key's glyph for the device in use.
     [Fact]
     public void TheTransitionCardsTipShowsTheGlyphOfItsKey()
     {
