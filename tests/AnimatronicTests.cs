@@ -105,10 +105,10 @@ public class AnimatronicTests : GameTest
 
     void BuildScene()
     {
-        Host.AddResource("AchievementDatabaseScript", Asset<AchievementDatabaseScript>());
         Jumpscare = Host.Prefab("GameOverJumpscare");
         Host.AddResource("Prefabs/GameOverJumpscare", Jumpscare);
 
+        AchievementPopup(null);
         Room("Office Past", 40f);
         var stage = Room("Stage Past", 0f);
         var kitchen = Room("Kitchen Past", 10f);
@@ -324,6 +324,7 @@ public class AnimatronicTests : GameTest
         Run(2f, () => ChicaAI.IsScreamingMode);
         Assert.True(ChicaAI.IsScreamingMode);
         Assert.Equal(1, screams);
+        Assert.True(AchievementManager.HasAchievement("Chica's Party"));
         Assert.Equal(AIActions.CreateNoise, ChicaAI.GetCurrentAction);
         Assert.True(Bonnie.IsLuringMode);
         Assert.Equal("Kitchen Past", Noise.NoisyRoom);
@@ -554,6 +555,9 @@ public class AnimatronicTests : GameTest
         Noise.AddNoise(1f);
         Assert.True(Bonnie.IsLuringMode);
         Assert.Equal("Kitchen Past", Noise.NoisyRoom);
+        Assert.False(AchievementManager.HasAchievement("I Hear You"));
+        Noise.AddNoise(100f);      // as loud as it gets
+        Assert.True(AchievementManager.HasAchievement("I Hear You"));
     }
 
     [Fact]
@@ -754,6 +758,8 @@ public class AnimatronicTests : GameTest
         Assert.True(door.IsUnusable);
         Assert.True(((GameObject)Get(peek, "start")).activeSelf);
         Assert.True(jumpscare.activeSelf);
+        door.AttemptOpen();        // Oswald tries the door that Freddy peeks through
+        Assert.True(AchievementManager.HasAchievement("A Fun Time with Freddy"));
 
         Run(2.5f);
         Assert.False(door.IsUnusable);

@@ -69,14 +69,6 @@ public class GameInputTests : GameTest
     public void IconsAndControlMapsFollowTheDeviceLastUsed()
     {
         var asset = MakeGameInput(("Interact", "e", "buttonSouth"));
-        var icons = ScriptableObject.CreateInstance<DynamicInputIconDatabaseScript>();
-        var keyE = new DynamicInputIconDatabaseScript.IconData { ID = "E" };
-        keyE.SetSprite(new Sprite { name = "KeyE" });
-        var buttonA = new DynamicInputIconDatabaseScript.IconData { ID = "Button South" };
-        buttonA.SetSprite(new Sprite { name = "ButtonA" });
-        Set(icons, "KeyboardIcons", new[] { keyE });
-        Set(icons, "GamepadIcons", new[] { buttonA });
-
         var prompt = new GameObject("InteractPrompt");
         prompt.SetActive(false);
         var sprite = prompt.AddComponent<SpriteRenderer>();
@@ -95,24 +87,57 @@ public class GameInputTests : GameTest
         maps.SetActive(true);
         Host.Frame(0.1f);
 
-        Assert.Equal("KeyE", sprite.sprite.name);
+        Assert.Equal("Keyboard_E", sprite.sprite.name);
         Assert.True(keyboardMap.activeSelf);
         Assert.False(gamepadMap.activeSelf);
 
         InputHost.Press(asset["Interact"], bindingPath: "<Gamepad>/buttonSouth");
         InputHost.Release(asset["Interact"]);
-        Assert.Equal("ButtonA", sprite.sprite.name);
+        Assert.Equal("Xbox_ButtonSouth", sprite.sprite.name);
         Assert.Equal(Vector3.one * 2, prompt.transform.localScale);
         Assert.False(keyboardMap.activeSelf);
         Assert.True(gamepadMap.activeSelf);
 
         prompt.SetActive(false);
         InputHost.Press(asset["Interact"], bindingPath: "<Keyboard>/e");
-        Assert.Equal("ButtonA", sprite.sprite.name);
+        Assert.Equal("Xbox_ButtonSouth", sprite.sprite.name);
         Assert.True(keyboardMap.activeSelf);
         prompt.SetActive(true);
-        Assert.Equal("KeyE", sprite.sprite.name);
+        Assert.Equal("Keyboard_E", sprite.sprite.name);
         Assert.Equal(Vector3.one, prompt.transform.localScale);
+    }
+
+    // The card between scenes: a tip (after a lost minigame, one of the minigame tips), and for a tip that names a key,
+    // that key's glyph for the device in use.
+    [Fact]
+    public void TheTransitionCardsTipShowsTheGlyphOfItsKey()
+    {
+        var asset = MakeGameInput(("Move", "w", "leftStick"), ("Flashlight", "f", "buttonWest"));
+        GameLoader.GameSaves[GameLoader.CurrentSaveSlot] = new GameSave("1.0");
+        var tips = ScriptableObject.CreateInstance<TransitionTooltipData>();
+        Set(tips, "minigameTooltips", new System.Collections.Generic.List<ToolTips>
+        {
+            new ToolTips { firstTip = "Press", needKeybind = true, keyBind = GameInput.KeyMap.Flashlight, lastTip = "to light the way." },
+        });
+        GameSave.Current.EventsCompleted.Add("RecentlyLostMinigame");
+
+        var card = new GameObject("TransitionCard");
+        card.SetActive(false);
+        var handler = card.AddComponent<TransitionToolTipHandler>();
+        handler.tooltipData = tips;
+        handler.firstText = card.AddComponent<TMPro.TextMeshProUGUI>();
+        handler.lastText = new GameObject("LastTip").AddComponent<TMPro.TextMeshProUGUI>();
+        var key = new GameObject("Key");
+        key.SetActive(false);
+        key.transform.SetParent(card.transform);
+        var glyph = key.AddComponent<UnityEngine.UI.Image>();
+        handler.keyBindConverter = Set(key.AddComponent<ConvertUISpriteImageScript>(), "AssetReference", asset);
+        card.SetActive(true);
+
+        Assert.Equal(("Press", "to light the way."), (handler.firstText.text, handler.lastText.text));
+        Assert.Equal("Keyboard_F", glyph.sprite.name);
+        InputHost.Press(asset["Flashlight"], bindingPath: "<Gamepad>/buttonWest");
+        Assert.Equal("Xbox_ButtonWest", glyph.sprite.name);
     }
 
     [Fact]

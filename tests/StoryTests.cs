@@ -116,6 +116,43 @@ public class StoryTests : WorldTest
         Assert.Equal(new[] { "BoxLeft", "BoxSeen" }, GameSave.Current.EventsCompleted);
     }
 
+    // The HUD's item popup: an item given shows its name, a plus and the key of the menu it goes to; an item taken
+    // away shows a minus and no key.
+    [Fact]
+    public void AnItemGivenPopsUpOnTheHudWithItsNameAndTheKeyOfItsMenu()
+    {
+        StartNight();
+        var hud = new GameObject("ItemNotifications");
+        hud.SetActive(false);
+        var notification = new ItemGetController.Notification
+        {
+            Reference = UI(hud, "Notification").AddComponent<ItemNotification>(),
+            buttonPrompt = UI(hud, "Prompt"),
+            animationController = hud.AddComponent<Animator>(),
+            nameUI = UI(hud, "Name").AddComponent<TMPro.TextMeshProUGUI>(),
+            operationUI = UI(hud, "Operation").AddComponent<TMPro.TextMeshProUGUI>(),
+            amountUI = UI(hud, "Amount").AddComponent<TMPro.TextMeshProUGUI>(),
+            icon = UI(hud, "Icon").AddComponent<Image>(),
+        };
+        var menu = UI(notification.buttonPrompt, "Menu").AddComponent<TMPro.TextMeshProUGUI>();
+        Set(notification.buttonPrompt.AddComponent<ItemNotifButtonPrompt>(), "menuText", menu);
+        Set(hud.AddComponent<ItemGetController>(), "notifications", new[] { notification });
+        hud.SetActive(true);
+
+        var reward = new Interaction.Reward { Give = Interaction.Reward.Type.Item, Identifier = "Flashlight", Item = "Flashlight" };
+        TalkTo(new GameObject("Desk"), new Interaction { Dialogue = { Line("A flashlight.") }, Rewards = { reward } });
+        Assert.Equal(1, GameSave.Current.GetOwnedAmount("Flashlight"));
+        Assert.Equal(("Flashlight", "+"), (notification.nameUI.text, notification.operationUI.text));
+        Assert.True(notification.icon.enabled);
+        Assert.True(notification.buttonPrompt.activeSelf);
+        Assert.Equal("View Inventory", menu.text);
+
+        ItemGetController.ExplicitInventoryChange("Battery", -1);
+        Assert.Equal(("Battery", "-"), (notification.nameUI.text, notification.operationUI.text));
+        Assert.False(notification.buttonPrompt.activeSelf);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void AChoiceWhoseConditionsFailOrWhoseTimeRanOutCantBePicked()
     {
@@ -342,6 +379,41 @@ public class StoryTests : WorldTest
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // The phone's keypad starts on 5; calling 911 earns Who You Gonna Call?
+    [Fact]
+    public void Dialling911EarnsWhoYouGonnaCall()
+    {
+        StartNight("Mechanic_PhoneDialing");
+        BuildKeptManagers();
+        MechanicPhoneDialing.OpenPhone();
+        Host.Frames(10, 0.1f);
+        void Step(float x, float y)
+        {
+            InputHost.Press(move, new Vector2(x, y));
+            Host.Frame(0.1f);
+            InputHost.Release(move);
+        }
+        Step(1f, 0f);
+        Step(0f, -1f);
+        Tap(interact);
+        Step(0f, 1f);
+        Step(0f, 1f);
+        Step(-1f, 0f);
+        Step(-1f, 0f);
+        Tap(interact);
+        Tap(interact);
+        Assert.Equal("911", ((TMPro.TextMeshPro)Get(MechanicPhoneDialing.Instance, "PhoneDialField")).text);
+        Tap(Key("PhoneCall"));
+        Host.Frames(20, 0.1f);
+        Assert.True(AchievementManager.HasAchievement("Who You Gonna Call?"));
+        Tap(Key("Cancel"));
+        Host.Frames(2, 0.1f);
+        Tap(Key("Cancel"));
+        Host.Frames(5, 0.1f);
+        AssertNoExceptions();
+        Assert.True(MechanicPhoneDialing.Instance == null);
+    }
+
     // A cutscene's scene: its timeline, which ends the cutscene when it stops, and the controller that goes on to the
     // next cutscene, or to the skip's scene when the player holds the skip key.
     // Phone Guy's phone in the room: his recorded call (6 s) with its three subtitle lines, at 0, 2 and 4 s, and
@@ -471,6 +543,9 @@ public class StoryTests : WorldTest
         Host.Frames(5, 0.1f);
         Assert.Equal(0f, progress.fillAmount);
         Assert.True(IsLoaded("Cine_Intro"));
+
+        for (int i = 0; i < 10; i++) Tap(interact);     // an impatient player
+        Assert.True(AchievementManager.HasAchievement("Impatient"));
 
         InputHost.Press(skipKey);
         Host.Frames(21, 0.1f);

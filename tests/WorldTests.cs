@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -357,6 +358,7 @@ public class WorldTests : WorldTest
     {
         GlobalSave.Current.SetInt(StarSystem.STARS_SAVE_ID, 3);
         var prefab = Host.Prefab("Music Area", typeof(AltMusicHandler));
+        prefab.GetComponent<AltMusicHandler>().altMusicLocation = prefab;
         foreach (var (field, name) in new[] { ("m_OriginalMusic", "Original"), ("m_AltMusic", "Alternative") })
         {
             var music = Child(prefab, name).AddComponent<MixedAudioPlayer>();
@@ -391,6 +393,111 @@ public class WorldTests : WorldTest
         kitchen.OnSwitchToggleLight();
         Assert.True(LocationManager.Instance.IsRoomLit("Kitchen"));
         Assert.False(ambience.HasActiveSound());
+    }
+
+    static RectTransform Rect(string name, Transform parent) => (RectTransform)new GameObject(name, typeof(RectTransform)) { transform = { parent = parent } }.transform;
+
+    // The pause menu's inventory page (inactive): a grid of nine slots, the selector, the item's name and picture, and the
+    // sketchbook that it opens.
+    static InventorySystemScript InventoryPage()
+    {
+        var panel = new GameObject("Inventory", typeof(RectTransform));
+        panel.SetActive(false);
+        var inventory = panel.AddComponent<InventorySystemScript>();
+        panel.AddComponent<ProtottypeItemUI>();
+        var content = Rect("Content", panel.transform);
+        inventory.ContentPanel = content;
+        for (int i = 0; i < 9; i++)
+        {
+            var slot = Rect("Slot" + i, content);
+            slot.gameObject.AddComponent<InventoryItemDrop>();
+            Rect("Count", slot).gameObject.AddComponent<UnityEngine.UI.Text>();
+            inventory.ListSlots.Add(slot.gameObject);
+        }
+        inventory.PrefabItemIcon = Host.Prefab("ItemIcon", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(Draggable));
+        inventory.UIDescriptionImage = Rect("Picture", panel.transform).gameObject;
+        inventory.UIDescriptionImage.AddComponent<UnityEngine.UI.Image>();
+        inventory.UIDescriptionText = Rect("Description", panel.transform).gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        inventory.ItemName = Rect("Name", panel.transform).gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        foreach (string rect in new[] { "_ItemSelector", "_ItemSelector_Hover", "_ItemActivateButton" })
+            Set(inventory, rect, Rect(rect, panel.transform));
+        Set(inventory, "interactKey", Rect("Key", panel.transform).gameObject);
+        panel.AddComponent<UnityEngine.UI.ScrollRect>().content = content;
+        Set(inventory, "snapScroller", panel.AddComponent<SnapScrolling>());
+        var sketchbook = Rect("Sketchbook", panel.transform).gameObject;
+        sketchbook.SetActive(false);
+        Set(inventory, "SketchbookPanel", sketchbook.AddComponent<SketchbookPanel>());
+        return inventory;
+    }
+
+    static void Owns(params string[] items)
+    {
+        foreach (string item in items)     // as a save holds them
+            GameSave.Current.GetOwnedItems()[item] = new GameSave.SavedItem { amount = 1, sprite = item };
+    }
+
+    // The inventory: the items owned, each as the item database describes it (its menu name, whether it can be used
+    // from there); Interact uses the selected one, and the sketchbook opens.
+    [Fact]
+    public void TheInventoryShowsTheItemsOwnedAndInteractUsesTheSelectedOne()
+    {
+        StartNight();
+        Owns("Flashlight", "Sketchbook");
+        var inventory = InventoryPage();
+        inventory.gameObject.SetActive(true);
+
+        Assert.Equal(new[] { ("Sketchbook", true), ("Flashlight", false) },
+            inventory.InventoryItems.Select(item => (item.ItemName, item.InInventoryUsable)));
+        Assert.Equal("Sketchbook", inventory.ItemName.text);
+        Tap(interact);
+        Assert.True(((SketchbookPanel)Get(inventory, "SketchbookPanel")).gameObject.activeSelf);
+        AssertNoErrors();
+    }
+
+    // Using an item on a thing that needs one: Interact by it opens the item slider on the items owned, and Interact
+    // again uses the one selected.
+    [Fact]
+    public void AnItemIsUsedOnAThingThatNeedsItFromTheItemSlider()
+    {
+        StartNight();
+        Owns("Ticket");
+        var slider = InventorySlider.Instance;
+        var page = InventoryPage();
+        page.gameObject.SetActive(true);
+        Set(slider, "_Inventory", page);
+        var item = Host.Prefab("SliderItem", typeof(RectTransform));
+        var view = item.AddComponent<ItemInteractable>();
+        Set(view, "imageComponent", item.AddComponent<UnityEngine.UI.Image>());
+        Set(view, "textMeshProUGUIcomponent", Rect("Name", item.transform).gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+        Set(slider, "itemToInstatiate", item);
+        Set(slider, "_NameLabel", new GameObject("Name").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(slider, "_ItemCount", new GameObject("Count").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(slider, "_QIcon", new GameObject("Q"));
+        Set(slider, "_EIcon", new GameObject("E"));
+
+        var counter = new GameObject("PrizeCounter");
+        counter.transform.position = new Vector3(0.8f, 0f, 0.5f);
+        var interactable = counter.AddComponent<InteractableCommon>();
+        interactable.GetInteractions.Add(new Interaction
+        {
+            Conditions = { new Interaction.Condition { Requires = Interaction.Condition.Type.OwnsItem, Identifier = "Ticket" } },
+            Dialogue = { new TextBox.Message { speaker = oswald, text = "One prize, please." } },
+        });
+        InRange(interactable);
+        var managed = counter.GetComponent<ManagedInteractable>();
+        Rect("Icon", managed.InteractionPrompt.transform);
+        int used = 0;
+        managed.onCorrectItemEvents.Add(new InventorySliderUseItemEvents { ItemID = "Ticket", useItemEvent = Event(() => used++) });
+        Set(counter.GetComponent<ProximityTrigger>(), "InvokeAtStart", true);
+        Host.Frames(5, 0.02f);
+
+        Tap(interact);
+        Assert.True(slider.SliderActive());
+        Assert.Equal("Ticket", slider.SelectedItem().ItemId);
+        Host.Frames(5, 0.02f);
+        Tap(interact);
+        Assert.Equal(1, used);
+        Assert.False(slider.SliderActive());
         AssertNoErrors();
     }
 }
