@@ -60,7 +60,7 @@ public static class Program
         return Run(Console.WriteLine) ? 0 : 1;
     }
 
-    // Assets that the scenes reference: the input actions, the audio mixer and the sound database.
+    // Assets that the scenes reference: the input actions and the audio mixer's music source.
     // Art and sound are blank placeholders.
     static void MakeAssets()
     {
@@ -79,19 +79,8 @@ public static class Program
             .With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow")
             .With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
 
-        // The mixer and its groups ship with the game's data; the music source is a prefab of the scene's.
+        // The mixer and its groups, and the sound database, ship with the game's data; the music source is a prefab of the scene's.
         Wire.Set(AudioMixerReferenceScript.Instance, "MusicPrefab", Host.Prefab("Music", typeof(AudioSource)));
-
-        var music = ScriptableObject.CreateInstance<AudioClipCollectionScript>();
-        Wire.Set(music, "AudioClips", new System.Collections.Generic.List<AudioClipInfo>
-        {
-            new AudioClipInfo { Name = "Main Menu", Clips = new[] { new AudioClipWeightWrapper(Clip("Main Menu", 120f)) } },
-        });
-        var database = ScriptableObject.CreateInstance<SoundDatabaseDataScript>();
-        Wire.Set(database, "GameMusicCollection", music);
-        foreach (var collection in new[] { "EnvironmentSoundCollection", "HidingMinigameSoundCollection", "LoopCollection" })
-            Wire.Set(database, collection, ScriptableObject.CreateInstance<AudioClipCollectionScript>());
-        Host.AddResource(nameof(SoundDatabaseDataScript), database);
     }
 
     static AudioClip Clip(string name, float length)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
@@ -12,11 +13,12 @@ public class HidingTests : WorldTest
 
     protected override string[] MoreKeys => new[] { "MinigameLWest", "MinigameRWest", "MinigameREast", "MinigameRNorth", "HoldBreath" };
 
-    // The first night starts in the kitchen; the main scene also holds the audio manager, and Bonnie her lure music.
+    // The first night starts in the kitchen; the main scene also holds the audio manager with its music source, and
+    // Bonnie her lure music.
     void Night()
     {
         StartNight();
-        new GameObject("AudioManager").AddComponent<AudioManager>();
+        Set(new GameObject("AudioManager").AddComponent<AudioManager>(), "m_audioSrcPrefab", Host.Prefab("Music", typeof(AudioSource)));
         var bonnie = Object.FindObjectOfType<SpringBonnie>(true);
         Set(bonnie, "luredMusic", bonnie.gameObject.AddComponent<MixedAudioPlayer>());
     }
@@ -156,7 +158,7 @@ public class HidingTests : WorldTest
         Assert.True(game == null);
         Assert.True(oswald.IsHidden);
         Assert.Contains("OSH_Night1_Event_HidingMinigame", GameSave.Current.TasksCompleted);
-        AssertNoErrors();
+        AssertNoExceptions();
     }
 
     [Fact]
@@ -165,15 +167,23 @@ public class HidingTests : WorldTest
         var heard = new List<string>();
         HeartGameInCloset(heard);
         float start = Time.time;
+        var beats = new List<string>();
         while (heard.Count == 0 && Time.time < start + 30f)
+        {
             Host.Frame(Dt);
+            string beat = AudioManager.Instance.ChaseMusic;
+            if (beats.LastOrDefault() != beat && Object.FindObjectsOfType<AudioSource>().Any(source => source.isPlaying && source.clip.name == beat))
+                beats.Add(beat);
+        }
 
-        // Two hearts go past at 6.6 and 9.6 seconds (10 - 6 - 6 points): the game ends 5 seconds after.
+        // Two hearts go past at 6.6 and 9.6 seconds (10 - 6 - 6 points): the game ends 5 seconds after. Oswald's
+        // heartbeat, played as the chase music from the sound database, goes from calm to fast as the score falls.
         Assert.Equal(new[] { "found" }, heard);
+        Assert.Equal(new[] { "Heartbeat (Calm)", "Heartbeat (Fast)" }, beats);
         Assert.InRange(Time.time - start, 14.5f, 14.7f);
         Assert.DoesNotContain("OSH_Night1_Event_HidingMinigame", GameSave.Current.TasksCompleted);
         Assert.Contains("OSH_Night1_Event_HidingMinigame", GameSave.Current.EventsCompleted);
-        AssertNoErrors();
+        AssertNoExceptions();
     }
 
     [Fact]
@@ -197,7 +207,7 @@ public class HidingTests : WorldTest
         // Far off -6, within 90 units -3, within 40 +1, within 14 +4, from 10 points.
         Assert.Equal(new[] { 4f, 1f, 2f, 6f }, scores);
         Assert.Empty(heard);
-        AssertNoErrors();
+        AssertNoExceptions();
     }
 
     // The table game: Oswald, under a table with his flashlight, blinds Bonnie when she peeks under it (she always

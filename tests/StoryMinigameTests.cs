@@ -276,12 +276,6 @@ public class StoryMinigameTests : MinigameTest
     HeartbeatMinigameScript MakeHeartbeatGame(out HeartCatcher catcher, out UnityEvent spotSafe, out UnityEvent spotFound)
     {
         MakeInput("MinigameRSouth");
-        var clips = new List<AudioClipInfo>();
-        foreach (string pace in new[] { "Fast", "Normal", "Calm" })
-            clips.Add(new AudioClipInfo { Name = $"Heartbeat ({pace})", Clips = new[] { new AudioClipWeightWrapper(new AudioClip { name = pace, length = 1f }) } });
-        Fields(ScriptableObject.CreateInstance<SoundDatabaseDataScript>(), ("HidingMinigameSoundCollection",
-            Fields(ScriptableObject.CreateInstance<AudioClipCollectionScript>(), ("AudioClips", clips))));
-
         var root = Inactive("HeartbeatGame");
         var game = root.AddComponent<HeartbeatMinigameScript>();
         catcher = Add<HeartCatcher>("Catcher", root.transform);

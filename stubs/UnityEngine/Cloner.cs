@@ -140,14 +140,23 @@ namespace UnityEngine
         }
 
         // Unity's serializer never leaves a serialized field of the game's empty: a string is "", an array or a list
-        // is empty, a [Serializable] class (a UnityEvent…) is a new one. A new component or asset gets them so.
+        // is empty, a [Serializable] class (a UnityEvent…) is a new one, and a [Serializable] struct's fields are so
+        // too. A new component or asset gets them so.
         internal static void FillSerializedDefaults(object target, int depth = 0)
         {
             if (depth > 5) return;
             foreach (var f in SerializedFields(target.GetType()))
             {
-                if (f.DeclaringType.Assembly == typeof(Object).Assembly || f.GetValue(target) != null) continue;
+                if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
                 Type type = f.FieldType;
+                if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.Assembly != typeof(Object).Assembly && IsSerializable(type))
+                {
+                    object boxed = f.GetValue(target);
+                    FillSerializedDefaults(boxed, depth + 1);
+                    f.SetValue(target, boxed);
+                    continue;
+                }
+                if (f.GetValue(target) != null) continue;
                 object value = null;
                 if (type == typeof(string)) value = "";
                 else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);

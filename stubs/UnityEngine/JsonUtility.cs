@@ -20,9 +20,12 @@ namespace UnityEngine
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                             members.Add(f);
-                // An asset that the data refers to (a sprite, a clip…) is written in place, with the name it has.
+                // An asset that the data refers to (a sprite, a clip…) is written in place, with the name it has
+                // (and a clip with its length, the imported sound's data that the stand-in keeps).
                 if (typeof(Object).IsAssignableFrom(objectType) && !typeof(ScriptableObject).IsAssignableFrom(objectType) && !typeof(Component).IsAssignableFrom(objectType))
                     members.Add(typeof(Object).GetProperty(nameof(Object.name)));
+                if (objectType == typeof(AudioClip))
+                    members.Add(typeof(AudioClip).GetProperty(nameof(AudioClip.length)));
                 return members;
             }
 
