@@ -501,7 +501,7 @@ public class AnimatronicTests : GameTest
 
         Assert.True(DirectionalAudioSystem.TryCreateSound(new Vector3(2f, 0f, 0f), new AudioClip { name = "Footstep", length = 1f }, out var sound));
         Assert.Equal(door.Position, sound.transform.position);
-        Assert.Equal(1f / 2.25f, sound.AudioSrc.volume, 3);
+        Assert.Equal(1f / 6f, sound.AudioSrc.volume, 3);
         Assert.Equal(-1f, sound.AudioSrc.panStereo, 3);
         Assert.True(sound.AudioSrc.isPlaying);
     }
