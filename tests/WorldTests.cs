@@ -22,6 +22,31 @@ public class WorldTests : WorldTest
         Assert.True(GameSave.Current.GetExploredRoom("Kitchen"));
     }
 
+    // The HUD's heart monitor, once the night has readied the heart rate system, draws the shipped wave for Oswald's
+    // heart rate point by point (its six points, at 70 beats a minute in half a second, after a second's wait).
+    [Fact]
+    public void TheHeartMonitorDrawsTheShippedWaveForOswaldsHeartRate()
+    {
+        StartNight();
+        new GameObject("HeartRateSystem").AddComponent<HeartRateSystem>();
+        var monitor = new GameObject("ECG");
+        monitor.SetActive(false);
+        var ecg = monitor.AddComponent<Electrocardiography>();
+        var drawn = Child(monitor, "Drawn").AddComponent<LineRenderer>();
+        Set(ecg, "LRBuffer", Child(monitor, "Drawing").AddComponent<LineRenderer>());
+        Set(ecg, "LRStay", drawn);
+        Set(ecg, "ecgSFX", monitor.AddComponent<MixedAudioPlayer>());
+        int waves = 0;
+        ecg.OnHeartDrawEnd = Event(() => waves++);
+        monitor.SetActive(true);
+        HeartRateUtility.Initialize();
+        Host.Frames(100, 1f / 60);
+
+        Assert.Equal(1, waves);
+        Assert.Equal(6, drawn.positionCount);
+        AssertNoExceptions();
+    }
+
     // The saved level is the loaded night's, as a story beat of night one checks it and a continued game reads it.
     [Fact]
     public void TheNightsLevelIsSavedAndItsStoryBeatsMatchIt()
