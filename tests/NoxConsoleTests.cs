@@ -72,6 +72,34 @@ public class NoxConsoleTests : GameTest
         Assert.Equal("6", GameSave.Current.DayNumber);
     }
 
+    // A jump state puts the save at a quest's objective, with what the objectives before it leave in the save, and
+    // loads the level's main scene from the shipped level data.
+    [Fact]
+    public void AJumpStateLoadsTheLevelAtTheNamedObjective()
+    {
+        Host.SetScenes(null, "OSH_Night1_MainScene");
+        GameLoader.CurrentSaveSlot = 0;
+        GameLoader.GameSaves[0] = new GameSave("1.0");
+        GameSave.Current.EventsCompleted.Add("Old");
+        var quest = ScriptableObject.CreateInstance<Quest>();
+        Set(quest, "identifier", "OSH/Night1");
+        var container = ScriptableObject.CreateInstance<JumpStateDebug.JumpStateContainer>();
+        var start = new JumpStateDebug.JumpStateObjective { identifier = "START" };
+        start.data.eventsCompleted.Add("NoteRead");
+        container.stateList.Add(new JumpStateDebug.JumpStateQuest { quest = quest, levelDatabasePrefix = "OSH_Night1",
+            questDataList = { start, new JumpStateDebug.JumpStateObjective { identifier = "FIND_KEY", questObjectiveID = 1 } } });
+        var jump = new GameObject("JumpState").AddComponent<JumpState>();
+        Set(jump, "_container", container);
+        jump.SetObjectiveIdentifier("FIND_KEY");
+
+        jump.Jump();
+        Host.Frames(20, 0.1f);
+        Assert.Equal(2, GameSave.Current.LevelID);
+        Assert.Equal(new[] { "NoteRead" }, GameSave.Current.EventsCompleted);
+        Assert.Equal("OSH/Night1", GameSave.Current.TrackingQuest);
+        Assert.Equal("OSH_Night1_MainScene", SceneManager.GetActiveScene().name);
+    }
+
     [Fact]
     public void ReadyscareArmsTheNextJumpscareHookOnce()
     {
