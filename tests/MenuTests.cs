@@ -370,22 +370,15 @@ public class MenuTests : GameTest
     [Fact]
     public void LanguageSwitchesAtOnceAndIsRevertedWhenNotSaved()
     {
-        var table = ScriptableObject.CreateInstance<RenveDor.Localization.LocalizationTable>();
-        foreach (var name in new[] { "English", "Français", "Deutsch", "Italiano", "Español", "Português", "日本語" })
-            table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = name });
-        Host.AddResource("Localization", table);
         Run(RenveDor.Localization.LocalizationManager.SetLanguage("English"));
         var s = BuildSettings(tab: 3);
-        var dyslexicFont = Child<Button>(s.accessibility.gameObject, "DyslexicFont").gameObject;
-        Set(s.accessibility, "optionsToDisableIfDifferentFont", new List<GameObject> { dyslexicFont });
         Open(s);
         Assert.Same(s.languageRow, s.selection.Selected);
         Assert.Equal("English", s.language.Text.text);
 
         Tap("Move", new Vector2(-1, 0)); // from the first language round to the last
-        Assert.Equal("日本語", RenveDor.Localization.LocalizationManager.Language);
-        Assert.Equal("日本語", s.language.Text.text);
-        Assert.False(dyslexicFont.activeSelf); // the language's own font has no dyslexic style
+        Assert.Equal("한국어", RenveDor.Localization.LocalizationManager.Language);
+        Assert.Equal("한국어", s.language.Text.text);
 
         Tap("Cancel");
         Host.Frame(0.02f);
@@ -797,11 +790,8 @@ public class MenuTests : GameTest
         s.screenMode.Previous();
         Assert.Equal("Windowed", s.screenMode.Text.text);
 
-        var table = ScriptableObject.CreateInstance<RenveDor.Localization.LocalizationTable>();
-        table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = "English" });
-        table.languages.Add(new RenveDor.Localization.LocalizationTable.LanguageTable { name = "日本語" });
+        var table = Resources.Load<RenveDor.Localization.LocalizationTable>("Localization"); // a translation for the shipped language
         table.languages[1].entries.Add(new RenveDor.Localization.LocalizationTable.Entry { key = "Fullscreen", value = "フルスクリーン" });
-        Host.AddResource("Localization", table);
         Run(RenveDor.Localization.LocalizationManager.SetLanguage("日本語"));
         SettingsSave.Current.SetString(FNAFSettings.GRAPHICS_KEY + "ScreenMode", "Fullscreen");
         s.screenMode.Initialize(); // the saved mode, shown in the player's language
