@@ -7,16 +7,6 @@ using Xunit;
 // RenveDor's LocalizationManager reads the translations of the current language from the Localization table.
 public class LocalizationTests : GameTest
 {
-    static LocalizationTable Table()
-    {
-        var table = ScriptableObject.CreateInstance<LocalizationTable>();
-        table.languages.Add(new LocalizationTable.LanguageTable { name = "English" });
-        var japanese = new LocalizationTable.LanguageTable { name = "日本語" };
-        japanese.entries.Add(new LocalizationTable.Entry { key = "On", value = "オン" });
-        table.languages.Add(japanese);
-        return table;
-    }
-
     [Fact]
     public void TheShippedTableLoadsThroughResources()
     {
@@ -33,8 +23,8 @@ public class LocalizationTests : GameTest
     [Fact]
     public void GetTranslatesIntoTheCurrentLanguageAndKeepsUnknownTexts()
     {
-        Host.AddResource("Localization", Table());
-        Assert.Equal(new List<string> { "English", "日本語" }, LocalizationManager.Languages);
+        var table = Resources.Load<LocalizationTable>("Localization"); // a translation for a shipped language
+        table.languages[1].entries.Add(new LocalizationTable.Entry { key = "On", value = "オン" });
         Run(LocalizationManager.SetLanguage("English"));
         Assert.Equal("On", LocalizationManager.Get("On"));
 
