@@ -228,11 +228,6 @@ public class AnimatronicTests : GameTest
         gameObject.SetActive(true);
     }
 
-    static AISettingScript.AIBehaviourByStates.AIActionGroup Actions(params AIActionInfo[] actions) => new AISettingScript.AIBehaviourByStates.AIActionGroup
-    {
-        ActionClusters = new[] { new AISettingScript.AIBehaviourByStates.AIActions { chance = 1f, Behaviours = actions } }
-    };
-
     // The player is in a room: the room the location shows, and the one the floor under Oswald names.
     protected Room PlayerIn(string room, Vector3 position)
     {
@@ -266,15 +261,6 @@ public class AnimatronicTests : GameTest
         Set(Location, "currentLocationConfig", location);
 
         Assert.True(SingletonSO<AISettingScript>.Instance.TryAcquireDefaultSettings(out var setting));
-        setting.Normal.PatrolSpeed = 4f;
-        setting.Normal.SearchSpeed = 4f;
-        setting.Normal.ChaseSpeedNormal = 3f;
-        setting.Normal.BehaviourStates.Patrol = Actions(AIActions.GoToTargetRoom.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f), AIActions.PatrolRoomDone.GetEndOfAction());
-        setting.Normal.BehaviourStates.Idle = Actions(AIActions.Idle.GetDuration(2f), AIActions.PatrolRoomDone.GetEndOfAction());
-        setting.Normal.BehaviourStates.Lured = Actions(AIActions.GoToNoise.GetEndOfAction(), AIActions.PurifyNoise.GetEndOfAction());
-        setting.Normal.BehaviourStates.Chase = Actions(AIActions.IdleScream.GetDuration(0.5f), AIActions.GoToPlayer.GetEndOfAction());
-        setting.Normal.BehaviourStates.Search = Actions(AIActions.GoToNearHidingSpot.GetEndOfAction(), AIActions.IdleLookAround.GetDuration(2f));
-        setting.Normal.BehaviourStates.Alerted = Actions(AIActions.Alerted.GetDuration(1f), AIActions.GoToPlayer.GetEndOfAction());
         Bonnie.UpdateSettings(setting);
 
         Bonnie.EnableAI();
