@@ -475,7 +475,7 @@ public class AnimatronicTests : GameTest
             distances = nodes.Select((other, j) => new DistanceToNode { name = other, value = Math.Abs(i - j) == 1 ? 1 : 0 }).ToArray() }).ToArray());
         var location = Asset<LocationConfigScript>();
         location.pathfindingData = paths;
-        Set(Location, "currentNightConfig", Asset<NightInfoDataScript>());
+        Set(Location, "currentNightConfig", Resources.Load<NightInfoDataScript>("Night Info Data/PIZ_Night2_Settings"));
         Set(Location, "currentLocationConfig", location);
         Set(Location, "pathfinder", new Pathfinding(nodes.Length));
         LocationManager.GeneratePathfindingResult("Kitchen Past");
