@@ -612,7 +612,7 @@ public class LocationManager : SingletonMB<LocationManager>
 		GameSave.Current.LocationShort = prefixInfo.LocationShort;
 		GameSave.Current.Location = prefixInfo.Location;
 		GameSave.Current.TimePrefix = time[0];
-		GameSave.Current.DayNumber = time[^1];
+		GameSave.Current.DayNumber = string.Concat(time[1..]);
 
 		// determine rich presence
 		if (SingletonMB<LocationManager>.Instance.LocationPrefix.Contains("Episode"))
