@@ -659,6 +659,29 @@ public class AnimatronicTests : GameTest
         Assert.Equal(1, darkRoomScares);
     }
 
+    // A scene's jumpscare comes from the game's prefab collection before the main camera and holds Oswald until it is gone.
+    [Fact]
+    public void AScenesJumpscareHoldsOswaldUntilItIsGone()
+    {
+        Build();
+        new GameObject("JumpscareManager").AddComponent<JumpscareManager>();
+        var trigger = new GameObject("Jumpscare Trigger").AddComponent<JumpscareCommands>();
+        int ended = 0;
+        trigger.OnJumpscareEnded.AddListener(() => ended++);
+        Host.Frame(0.02f);
+
+        trigger.SpawnJumpscare("GameOverJumpscare");
+        Host.Frames(5, 0.02f);
+        var jumpscare = GameObject.Find("GameOverJumpscare(Clone)");
+        Assert.Equal(Camera.main.transform.position + Vector3.forward * 10f, jumpscare.transform.position);
+        Assert.False(Player.GetComponent<OswaldController>().process);
+        Assert.Equal(0, ended);
+        UnityEngine.Object.Destroy(jumpscare);
+        Host.Frames(2, 0.02f);
+        Assert.Equal(1, ended);
+        Assert.True(Player.GetComponent<OswaldController>().process);
+    }
+
     [Fact]
     public void EnvironmentJumpscareShowsWaitsPlaysItsAnimationAndEnds()
     {

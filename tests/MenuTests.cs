@@ -36,7 +36,7 @@ public class MenuTests : GameTest
 
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = asset.AddActionMap("Player");
-        foreach (var name in new[] { "Select", "Cancel", "Pause", "Reset", "TabNext", "TabPrevious" })
+        foreach (var name in new[] { "Select", "Cancel", "Pause", "Reset", "TabNext", "TabPrevious", "ViewInventory" })
             actions[name] = map.AddAction(name, InputActionType.Button);
         foreach (var name in new[] { "Move", "UINavigation" })
             actions[name] = map.AddAction(name, InputActionType.Value);
@@ -512,6 +512,24 @@ public class MenuTests : GameTest
         menu.ExitGameCall(); // the prompt's "yes"
         Host.Frame(0.02f);
         Assert.True(Application.isQuitting);
+    }
+
+    // The inventory key opens the pause menu on its inventory tab, whose loader brings in the inventory from the game's
+    // prefab collection.
+    [Fact]
+    public void TheInventoryKeyOpensTheInventoryTabWithTheInventory()
+    {
+        Level();
+        var menu = BuildPauseMenu(new GameObject("Settings", typeof(RectTransform)));
+        Host.AddResource("Prefabs/Inventory", Host.Prefab("Inventory"));
+        var tab = ((PauseMenu.PausePanelData)Get(menu, "_InventoryPanel")).panel;
+        tab.AddComponent<InventoryLoader>();
+        Host.Frames(130, 0.02f);
+
+        Tap("ViewInventory");
+        Host.Frame(0.02f);
+        Assert.True(tab.activeInHierarchy);
+        Assert.NotNull(tab.transform.Find("Inventory(Clone)"));
     }
 
     [Fact]

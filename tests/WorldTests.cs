@@ -279,6 +279,21 @@ public class WorldTests : WorldTest
         AssertNoErrors();
     }
 
+    // A scene's QTE loader has the game's prefab collection load the QTE button as the scene starts.
+    [Fact]
+    public void TheQTELoaderLoadsTheQTEButtonAsTheSceneStarts()
+    {
+        StartNight();
+        var button = Host.Prefab("QTEButton");
+        Host.AddResource("Prefabs/QTEButton", button);
+        new GameObject("QTELoader").AddComponent<QTELoader>().callAutomatically = true;
+        Host.Frame(0.02f);
+        var loaded = ((System.Array)Get(PrefabCollectionScript.Instance, "PrefabDataCollection")).Cast<object>()
+            .Select(entry => ((UnityEngine.AddressableAssets.AssetReference)Get(entry, "assetRef")).Asset);
+        Assert.Contains(button, loaded);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void SmashEventPassesOnceItsScoreIsHighEnoughBeforeItRunsOut()
     {
@@ -322,6 +337,22 @@ public class WorldTests : WorldTest
         Assert.Equal(26f, GameSave.Current.Insanity);
         Assert.Equal(battery - 75f, GameSave.Current.Battery, 0);
         AssertNoErrors();
+    }
+
+    // At high insanity, a minute without input brings the idle glitch from the game's prefab collection.
+    [Fact]
+    public void AMinuteIdleAtHighInsanityBringsTheIdleGlitch()
+    {
+        GameSave.Current.Insanity = 90f;
+        StartNight();
+        Host.AddResource("Prefabs/IdleGlitch", Host.Prefab("IdleGlitch"));
+        new GameObject("InsanityFX").AddComponent<InsanitySystemFXHandler>();
+        Host.Frames(590, 0.1f);
+        Assert.Null(GameObject.Find("IdleGlitch(Clone)"));
+        Host.Frames(20, 0.1f);
+        Assert.NotNull(GameObject.Find("IdleGlitch(Clone)"));
+        Assert.True(GameSave.Current.SpawnedIdleGlitch);
+        AssertNoExceptions();
     }
 
     [Fact]
