@@ -428,6 +428,7 @@ namespace UnityEngine
         internal static void Frame(float deltaTime)
         {
             InFrame = true;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
             try
             {
                 Time.BeginFrame(deltaTime);
@@ -459,6 +460,7 @@ namespace UnityEngine
                 ForEachBehaviour("Update");
                 RunCoroutines(Phase.Update);
                 RunInvokes();
+                MainThreadContext.Instance.Run();
                 foreach (var t in tickers.ToArray()) if (!t.m_Destroyed) t.EngineUpdate();
                 foreach (var hook in updateHooks.ToArray()) hook();
                 ForEachBehaviour("LateUpdate");
@@ -501,6 +503,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             delayedDestroys.Clear();
             scheduled.Clear();
+            MainThreadContext.Instance.Clear();
             fixedAccumulator = 0f;
             foreach (var hook in resetHooks.ToArray()) hook();
         }
