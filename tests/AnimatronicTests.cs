@@ -986,6 +986,27 @@ public class AnimatronicTests : GameTest
         Assert.True(Bonnie.IsPatrollingMode);
     }
 
+    // Chica's patrol goes with the save: the continued night finds her where she was, not at its start.
+    [Fact]
+    public void AContinuedNightFindsChicaWhereTheSaveLeftHer()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Storage Past", "Stage Past", AIPostPatrolDecision.Idle);
+        Run(60f, () => ChicaAI.CurrentRoom == "Kitchen Past");
+        Vector3 where = Chica.Position;
+        GameLoader.SaveGame(true);
+
+        Build();
+        Continue();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Storage Past", "Stage Past", AIPostPatrolDecision.Idle);
+        Assert.Equal(where, Chica.Position);
+        Run(0.1f);
+        Assert.Equal("Kitchen Past", ChicaAI.CurrentRoom);
+        Assert.True(ChicaAI.IsPatrollingMode);
+    }
+
     // A kid's patrol goes with the save: the continued night finds it where it was, not on the night's first path.
     [Fact]
     public void AContinuedNightFindsTheNpcWhereTheSaveLeftIt()

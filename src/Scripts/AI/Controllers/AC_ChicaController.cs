@@ -178,11 +178,29 @@ public class ChicaController : AnimatronicController<ChicaController>
 	private void OnEnable ()
 	{
 		OnChicaScream.AddListener (CheckForAchievement);
+		GameLoader.OnSaveGameStarted += SaveState;
 	}
 
 	private void OnDisable ()
 	{
 		OnChicaScream.RemoveListener (CheckForAchievement);
+		GameLoader.OnSaveGameStarted -= SaveState;
+	}
+
+	// The save keeps what TryRun restores on the loaded night.
+	private void SaveState ()
+	{
+		if (!AIEnabled || Uninitialized)
+			return;
+
+		string level = LocationManager.LoadedNightConfig.prefixData;
+		GameSave.Current.Chica_SetAIState (level, GetQueuedAIState ());
+		GameSave.Current.Chica_SetAIPosition (level, GetChica.Position);
+		GameSave.Current.Chica_SetSavePatrolPath (level, m_generatedPatrolPath.ToSavableFormat ());
+		GameSave.Current.Chica_SetPatrolPathIndex (level, m_patrolPathIndex);
+		GameSave.Current.Chica_SetNextPatrolState (level, m_doNextPatrol, m_doNextPatrolTeleport, m_doNextPatrolIdentifier);
+		GameSave.Current.Chica_SetQueuedActions (level, QueuedActions);
+		GameSave.Current.Chica_SetCurrentActionDuration (level, CurrentActionDuration);
 	}
 	
 
