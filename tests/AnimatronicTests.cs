@@ -948,7 +948,7 @@ public class AnimatronicTests : GameTest
         Assert.Equal((2, 2), (offs, ons));
     }
 
-    // A generator that was off when the game saved is still off when the game continues.
+    // A generator that was off when the game saved is still off when the game continues; powered back, it is on.
     [Fact]
     public void TheGeneratorsStateGoesWithTheSave()
     {
@@ -963,6 +963,14 @@ public class AnimatronicTests : GameTest
         PizzeriaGenerator();
         Run(0.1f);
         Assert.False(GeneratorSystem.IsActive);
+        GeneratorSystem.Instance.DoGeneratorPowered();
+        GameLoader.SaveGame(true);
+
+        Build();
+        Continue();
+        PizzeriaGenerator();
+        Run(0.1f);
+        Assert.True(GeneratorSystem.IsActive);
     }
 
     // Spring Bonnie's patrol goes with the save: the continued night finds her where she was, not at its start.
