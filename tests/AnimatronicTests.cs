@@ -971,7 +971,7 @@ public class AnimatronicTests : GameTest
         Assert.Equal((2, 2), (offs, ons));
     }
 
-    // A generator that was off when the game saved is still off when the game continues.
+    // A generator that was off when the game saved is still off when the game continues; powered back, it is on.
     [Fact]
     public void TheGeneratorsStateGoesWithTheSave()
     {
@@ -986,6 +986,14 @@ public class AnimatronicTests : GameTest
         PizzeriaGenerator();
         Run(0.1f);
         Assert.False(GeneratorSystem.IsActive);
+        GeneratorSystem.Instance.DoGeneratorPowered();
+        GameLoader.SaveGame(true);
+
+        Build();
+        Continue();
+        PizzeriaGenerator();
+        Run(0.1f);
+        Assert.True(GeneratorSystem.IsActive);
     }
 
     // Spring Bonnie's patrol goes with the save: the continued night finds her where she was, not at its start.
@@ -1007,6 +1015,27 @@ public class AnimatronicTests : GameTest
         Assert.Equal("Kitchen Past", Bonnie.CurrentRoom);
         Assert.Equal(where, Spring.Position);
         Assert.True(Bonnie.IsPatrollingMode);
+    }
+
+    // Chica's patrol goes with the save: the continued night finds her where she was, not at its start.
+    [Fact]
+    public void AContinuedNightFindsChicaWhereTheSaveLeftHer()
+    {
+        Build();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Storage Past", "Stage Past", AIPostPatrolDecision.Idle);
+        Run(60f, () => ChicaAI.CurrentRoom == "Kitchen Past");
+        Vector3 where = Chica.Position;
+        GameLoader.SaveGame(true);
+
+        Build();
+        Continue();
+        PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
+        StartNight("Storage Past", "Stage Past", AIPostPatrolDecision.Idle);
+        Assert.Equal(where, Chica.Position);
+        Run(0.1f);
+        Assert.Equal("Kitchen Past", ChicaAI.CurrentRoom);
+        Assert.True(ChicaAI.IsPatrollingMode);
     }
 
     // A kid's patrol goes with the save: the continued night finds it where it was, not on the night's first path.
