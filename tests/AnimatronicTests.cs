@@ -913,9 +913,11 @@ public class AnimatronicTests : GameTest
         Assert.False(qte.enabled);
     }
 
-    // The game's saves are read back from their files, as on continue.
-    static void Continue()
+    // The game saves; the continued game starts in a scene built anew and reads its saves back from their files.
+    void SaveAndContinue()
     {
+        GameLoader.SaveGame(true);
+        Build();
         IEnumerator loading = GameLoader.LoadAllAsync();
         while (loading.MoveNext()) { }
     }
@@ -979,18 +981,14 @@ public class AnimatronicTests : GameTest
         PizzeriaGenerator();
         Run(0.1f);
         GeneratorSystem.Instance.DoGeneratorShutdown();
-        GameLoader.SaveGame(true);
+        SaveAndContinue();
 
-        Build();
-        Continue();
         PizzeriaGenerator();
         Run(0.1f);
         Assert.False(GeneratorSystem.IsActive);
         GeneratorSystem.Instance.DoGeneratorPowered();
-        GameLoader.SaveGame(true);
+        SaveAndContinue();
 
-        Build();
-        Continue();
         PizzeriaGenerator();
         Run(0.1f);
         Assert.True(GeneratorSystem.IsActive);
@@ -1005,10 +1003,8 @@ public class AnimatronicTests : GameTest
         StartNight("Stage Past");
         Run(16f, () => Bonnie.CurrentRoom == "Kitchen Past" && Bonnie.GetCurrentAction == AIActions.IdleLookAround);
         Vector3 where = Spring.Position;
-        GameLoader.SaveGame(true);
+        SaveAndContinue();
 
-        Build();
-        Continue();
         PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
         StartNight("Stage Past");
         Run(0.1f);
@@ -1026,10 +1022,8 @@ public class AnimatronicTests : GameTest
         StartNight("Storage Past", "Stage Past", AIPostPatrolDecision.Idle);
         Run(60f, () => ChicaAI.CurrentRoom == "Kitchen Past");
         Vector3 where = Chica.Position;
-        GameLoader.SaveGame(true);
+        SaveAndContinue();
 
-        Build();
-        Continue();
         PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
         StartNight("Storage Past", "Stage Past", AIPostPatrolDecision.Idle);
         Assert.Equal(where, Chica.Position);
@@ -1046,10 +1040,8 @@ public class AnimatronicTests : GameTest
         PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
         StartNight("Stage Past");
         Vector3 where = Kid("Storage Past").NPC.Position;
-        GameLoader.SaveGame(true);
+        SaveAndContinue();
 
-        Build();
-        Continue();
         PlayerIn("Office Past", new Vector3(40f, 0f, 0f));
         StartNight("Stage Past");
         var kid = Kid("Stage Past");
@@ -1065,9 +1057,8 @@ public class AnimatronicTests : GameTest
         PlayerIn("Kitchen Past", new Vector3(12f, 0f, 3f));
         StartNight("Stage Past");
         PurpleBonnie();
-        GameLoader.SaveGame(true);
+        SaveAndContinue();
 
-        Continue();
         Assert.Equal(PurpleBonnieState.Idling, GameSave.Current.PurpleBonnie_GetAIState("PIZ_Night2"));
     }
 }
