@@ -27,6 +27,7 @@ public class AnimatronicTests : GameTest
     protected NoiseSystem Noise;
     protected GameObject Jumpscare;
     protected Dictionary<string, Transform> Rooms = new Dictionary<string, Transform>();
+    const string ChaseMusic = "FNAF OST - Endless Terror (bonnie chase)";
 
     public AnimatronicTests(ITestOutputHelper output)
     {
@@ -145,7 +146,9 @@ public class AnimatronicTests : GameTest
         objectives.SetActive(false);
         Set(Add<ObjectiveSystem>(objectives), "textRef", objectives.AddComponent<TMPro.TextMeshProUGUI>());
         objectives.SetActive(true);
-        Add<AudioManager>(new GameObject("AudioManager"));
+        var audio = new GameObject("AudioManager");
+        Set(Add<AudioManager>(audio), "m_audioSrcPrefab", Host.Prefab("Music", typeof(AudioSource)));
+        Add<ModifiedChaseMusic>(audio);
         Add<DirectionalAudioSystem>(new GameObject("DirectionalAudio"));
         Add<BaseInsanitySystem>(new GameObject("Insanity"));
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
@@ -187,7 +190,7 @@ public class AnimatronicTests : GameTest
         Set(Spring, "doorInteraction", Add<AnimatronicDoorInteraction>(new GameObject("Door Interaction")));
 
         Bonnie = Add<BonnieController>(new GameObject("BonnieController"));
-        Set(Bonnie, "chase_music", "Chase");
+        Set(Bonnie, "chase_music", ChaseMusic);
 
         Chica = Body<Chica>("Chica", out var chicaAnimator);
         foreach (var name in new[] { "passiveIdleSFX", "passiveMoveSFX", "passiveLuredSFX", "chicaGlitchSFX" })
@@ -580,10 +583,15 @@ public class AnimatronicTests : GameTest
         Run(2f, () => Bonnie.IsChasingMode);
         Assert.True(Bonnie.IsChasingMode);
         Assert.Equal(1, chased);
-        Assert.True(SingletonMB<AudioManager>.Instance.IsChaseMusic("Chase"));
+        Assert.True(SingletonMB<AudioManager>.Instance.IsChaseMusic(ChaseMusic));
+        Host.Frame(0.05f);
+        var music = SingletonMB<AudioManager>.Instance.CachedChasedMusic();      // louder as Bonnie nears
+        float far = music.volume;
+        Assert.Equal(Mathf.Clamp(1f - Vector3.Distance(Spring.Position, Player.Position) / 4f, 0.3f, 1f), far, 2);
 
         Run(5f, () => GameManager.IsOswaldCaptured);
         Assert.True(GameManager.IsOswaldCaptured);
+        Assert.True(music.volume > far);
         Assert.False(Bonnie.enabled);
         Assert.Equal("default_graboswald", Spring.StopAnimName);
         Host.Frame(0.05f);

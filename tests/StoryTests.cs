@@ -544,7 +544,9 @@ public class StoryTests : WorldTest
         Assert.Equal(0f, progress.fillAmount);
         Assert.True(IsLoaded("Cine_Intro"));
 
-        for (int i = 0; i < 10; i++) Tap(interact);     // an impatient player
+        for (int i = 0; i < 9; i++) Tap(interact);      // an impatient player: the tenth press awards it
+        Assert.False(AchievementManager.HasAchievement("Impatient"));
+        Tap(interact);
         Assert.True(AchievementManager.HasAchievement("Impatient"));
 
         InputHost.Press(skipKey);

@@ -376,6 +376,32 @@ public class WorldTests : WorldTest
         AssertNoErrors();
     }
 
+    // The night's HUD, as the shipped night sets it: the item bar, the objectives and the noise gauge show, and the
+    // shown gauge lets noise build up.
+    [Fact]
+    public void TheShippedNightShowsTheItemBarObjectivesAndNoiseGauge()
+    {
+        StartNight();
+        var hud = new GameObject("MainHUD");
+        hud.SetActive(false);
+        hud.AddComponent<CanvasGroup>();
+        var handler = hud.AddComponent<MainHUDHandler>();
+        var parts = new[] { "items", "objectives", "noiseGauge" }.Select(part =>
+        {
+            var group = Child(hud, part).AddComponent<CanvasGroup>();
+            Set(handler, part, group);
+            return group;
+        }).ToArray();
+        hud.SetActive(true);
+        Host.Frames(10, 0.1f);
+
+        Assert.Equal((true, true, true, false), handler.GetStateVisibility());
+        Assert.All(parts, part => Assert.Equal(1f, part.alpha));
+        NoiseSystem.Instance.AddNoise(10f, oswald.Position, "Kitchen");
+        Assert.True(NoiseSystem.Instance.NoiseLevel > 0f);
+        AssertNoExceptions();
+    }
+
     bool withCat;
     GameObject cat;
 
