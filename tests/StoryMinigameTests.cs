@@ -582,18 +582,24 @@ public class StoryMinigameTests : MinigameTest
         Host.Frame(Dt);
     }
 
-    [Fact]
-    public void PhoneIsWonByDialingBackEachRoundsNumbersAndAFlawlessRunIsAQuickMemory()
+    // Each round, two numbers then three, watched and dialled back.
+    void DialBackEachRound(PhoneMinigame game)
     {
-        var game = MakePhone(out var firstMiss);
-        int misses = 0;
-        firstMiss.AddListener(() => misses++);
         foreach (int digits in new[] { 2, 3 })
         {
             var shown = WatchNumbers(game);
             Assert.Equal(digits, shown.Count);
             shown.ForEach(number => Dial(game, number));
         }
+    }
+
+    [Fact]
+    public void PhoneIsWonByDialingBackEachRoundsNumbersAndAFlawlessRunIsAQuickMemory()
+    {
+        var game = MakePhone(out var firstMiss);
+        int misses = 0;
+        firstMiss.AddListener(() => misses++);
+        DialBackEachRound(game);
         Host.Frames(150, Dt);
 
         Assert.Equal(0, misses);
@@ -615,12 +621,7 @@ public class StoryMinigameTests : MinigameTest
         Assert.Equal(1, misses);
 
         game.OnJumpscareDone();
-        foreach (int digits in new[] { 2, 3 })
-        {
-            shown = WatchNumbers(game);
-            Assert.Equal(digits, shown.Count);
-            shown.ForEach(number => Dial(game, number));
-        }
+        DialBackEachRound(game);
         Host.Frames(150, Dt);
 
         Assert.Equal(1, misses);
