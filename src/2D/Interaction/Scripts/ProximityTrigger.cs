@@ -110,7 +110,7 @@ public class ProximityTrigger : MonoBehaviour
 
     private bool checkTrigger()
     {
-        if (triggerDistance != 0 && Vector3.Distance(AdventurePC.Instance.Position, transform.position) < triggerDistance)
+        if (triggerDistance != 0 && Vector3.Distance(AdventurePC.Instance.Position, transform.position) < triggerDistance && isInArc())
         {
             return true;
         }
@@ -125,6 +125,19 @@ public class ProximityTrigger : MonoBehaviour
             }
         }
         return false;
+    }
+    private bool isInArc()
+    {
+        if (triggerArc <= 0)
+            return true;
+        if (!myNPC)
+            myNPC = GetComponent<AdventureNPC>();
+        if (!myNPC)
+            return true;
+        Vector2Int v = new AbsoluteDirection(myNPC.FacingDirection).GetVector;
+        Vector3 toPC = AdventurePC.Instance.Position - transform.position;
+        toPC.y = 0;
+        return Vector3.Angle(new Vector3(v.x, 0, v.y), toPC) <= triggerArc / 2.0f;
     }
     protected virtual void OnDrawGizmosSelected()
     {
