@@ -210,11 +210,11 @@ public class MiniGame_RoadCrossing : Minigame_PointsArcadeGame<RoadCrossingGameD
                         var gridX = NoxLibrary.Mathn.RoundToInt(gridXFloat);
 
                         //Get the left grid that we're checking against the unrounded gridX
-                        var numerator = (_PlayerMovementDistance * Mathf.Floor(gridX));
-                        var roundedDownGridVal = _Player.transform.position.x - (numerator + _PlayerMovementDistance);
+                        var numerator = (_PlayerMovementDistance * Mathf.Floor(gridXFloat));
+                        var roundedDownGridVal = _Player.transform.position.x - numerator;
 
                         //Get the right grid that we're checking against the unrounded gridX
-                        var roundedUpGridVal = _Player.transform.position.x - (numerator - _PlayerMovementDistance);
+                        var roundedUpGridVal = (numerator + _PlayerMovementDistance) - _Player.transform.position.x;
 
                         //Check closest table to the grid movement snapping
                         if(roundedDownGridVal > roundedUpGridVal)
