@@ -30,9 +30,10 @@ public class AudioHandler : MonoBehaviour
         MasterSlider.value = SettingsSave.Current.GetFloat("FNAF/Settings/Audio/Master", 1f);
         MusicSlider.value = SettingsSave.Current.GetFloat("FNAF/Settings/Audio/Music", 1f);
         SFXSlider.value = SettingsSave.Current.GetFloat("FNAF/Settings/Audio/SFX", 1f);
+        _isAltMusic = SettingsSave.Current.GetInt("AltMusic", 0) == 1;
         if (altMusicValue != null)
         {
-            altMusicValue.text = SettingsSave.Current.GetInt("AltMusic", 0) == 1 ? "ON" : "OFF";
+            altMusicValue.text = _isAltMusic ? "ON" : "OFF";
         }
     }
 
