@@ -35,7 +35,7 @@ public class PlayerController : SingletonInputListener<PlayerController>
 
                 AdventurePC.Instance.Move(movement);
             }
-            else if (MoveInput == default)
+            else
                 AdventurePC.Instance.Stop();
         }
     }
