@@ -22,6 +22,8 @@ public class ContrastHandler : MonoBehaviour
     {
         CurrentColorContrast = SettingsSave.Current.GetFloat(COLORMODEKEY, ColorContrastDefaultValue);
         colorContrastSlider.value = CurrentColorContrast;
+        OnColorContrastValueChanged(CurrentColorContrast);
+        HasAnyChanged = false;
     }
 
     private void OnEnable()
