@@ -130,7 +130,7 @@ public class HidingV2Script : BaseMinigame
 
     void Update()
     {
-        if (!Duration.Run() && !isGameOver)
+        if (!Duration.Run() && !isGameOver && !hasGameEnded)
         {
             MinigameSuccess();
         }
@@ -167,7 +167,7 @@ public class HidingV2Script : BaseMinigame
     public void MinigameFailure()
     {
         _isHeartbeatMinigameActive = false;
-        GameCanvas.SetActive(false);
+        if (GameCanvas != null) GameCanvas.SetActive(false);
         hasGameEnded = true;
         isGameOver = true;
         SingletonMB<AudioManager>.Instance?.PausePlayingMusic();
