@@ -34,6 +34,7 @@ public class HeartSlotV2Script : MonoBehaviour
     bool leftBeat = false;
     bool halfBeat = true;
     int blackHitCount = 0;
+    bool failureSent = false;
 
     public UnityEvent OnHeartInRangeWhite;
     public UnityEvent OnHeartInRangeBlack;
@@ -102,8 +103,9 @@ public class HeartSlotV2Script : MonoBehaviour
                 HeartPathSpawnerScript.DecreaseDelay(blackHit);
                 OnDetectFailed?.Invoke();
                 PlayBeat();
-                if (blackHitCount >= 2)
+                if (blackHitCount >= 2 && !failureSent && !BaseMinigame.ActiveMinigameSuccess)
                 {
+                    failureSent = true;
                     hidingV2Script.MinigameFailure();
                 }
         }
