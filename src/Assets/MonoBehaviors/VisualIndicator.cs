@@ -152,6 +152,7 @@ public class VisualIndicator : SingletonMB<VisualIndicator>
 
     private Vector3 FindDoorToTrackedRoom()
     {
+        if (LocationManager.Instance.VisibleRoom == null) return Vector3.zero;
         foreach (var door in LocationManager.Instance.VisibleRoom.InteractableDoors)
         {
             if (door.name.Contains(_trackedRoom, System.StringComparison.OrdinalIgnoreCase))
