@@ -56,7 +56,7 @@ public class ChicaControllerUtility : MonoBehaviour
         Vector3 position;
         if (NavMeshLocations.TryGetPositionOfRoom(roomName, out position))
         {
-            SingletonMB<BonnieController>.Instance?.ClearDoorActions();
+            SingletonMB<ChicaController>.Instance?.ClearDoorActions();
 
             if (NavMesh.SamplePosition(position, out NavMeshHit navMeshHit, 10.0f, NavMesh.AllAreas))
             {
@@ -73,7 +73,7 @@ public class ChicaControllerUtility : MonoBehaviour
     /// <param name="obj"></param>
     public static void TeleportToObject(GameObject obj)
     {
-        SingletonMB<BonnieController>.Instance?.ClearDoorActions();
+        SingletonMB<ChicaController>.Instance?.ClearDoorActions();
 
         Vector3 position = Vector3.zero;
         if (NavMesh.SamplePosition(obj.transform.position, out NavMeshHit navMeshHit, 10.0f, NavMesh.AllAreas))
