@@ -429,6 +429,7 @@ public class FreddyBlock : MonoBehaviour
         // This is to disable freddy peek while dialogue is occurring
         if(TextBox.Instance.IsDialogueActive())
         {
+            StartCoroutine(StartPeekCooldown());
             return;
         }
 
