@@ -90,7 +90,7 @@ public class TicketGiver : MonoBehaviour
                     }
                     else
                     {
-                        evaluatedTickets = Thresholds[i - 1].tickets;
+                        evaluatedTickets = minimumIfPoints;
                         break;
                     }
                 }
