@@ -28,9 +28,10 @@ public class AdaptiveLowPass : MonoBehaviour
         clampedDistance = Mathf.Clamp(Distance(), minDistance, maxDistance);
 
         //lerp between both max and min based on distance
-        cutOffFrequency = Mathf.Lerp(maximumCutOffFreq, minimumCutOffFreq, clampedDistance);
+        cutOffFrequency = Mathf.Lerp(maximumCutOffFreq, minimumCutOffFreq, Mathf.InverseLerp(minDistance, maxDistance, clampedDistance));
 
         //apply
-        filter.MuffleFilter.cutoffFrequency = cutOffFrequency;
+        if (filter.MuffleFilter != null)
+            filter.MuffleFilter.cutoffFrequency = cutOffFrequency;
     }
 }
