@@ -8,9 +8,10 @@ public class DirectionalAudioCommands : MonoBehaviour
         DirectionalAudioHook directionalAudioHook = GetComponent<DirectionalAudioHook>();
         if (directionalAudioHook is not null)
         {
-            if (directionalAudioHook.singleInstance && !directionalAudioHook.managedAudioSource)
+            if (directionalAudioHook.singleInstance)
             {
-                directionalAudioHook.managedAudioSource = DirectionalAudioSystem.SpawnAudio(transform.position, directionalAudioHook.clip, directionalAudioHook.loop);
+                if (!directionalAudioHook.managedAudioSource || !directionalAudioHook.managedAudioSource.IsActive())
+                    directionalAudioHook.managedAudioSource = DirectionalAudioSystem.SpawnAudio(transform.position, directionalAudioHook.clip, directionalAudioHook.loop);
                 return;
             }
 
