@@ -54,7 +54,7 @@ public class RoomPersistentNoiseHandler : MonoBehaviour
                 
                 if (mode == PersistentNoiseAudio.Mode.Activation)
                 {
-                    ActiveAudio.OnExpirationEvent = () => {TryCreatePersistentNoise(AudioShit, PersistentNoiseAudio.Mode.Activation);};
+                    ActiveAudio.OnExpirationEvent = () => {TryCreatePersistentNoise(AudioShit, PersistentNoiseAudio.Mode.Loop);};
                 }
                 
                 if (mode == PersistentNoiseAudio.Mode.Loop)
