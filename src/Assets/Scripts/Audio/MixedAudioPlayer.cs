@@ -460,8 +460,11 @@ public class MixedAudioPlayer : MonoBehaviour
 	public void PlayAudio(AudioClip clip)
 	{
 		var stored = mixedAudio.Clip;
+		var storedUsage = clipUsage;
 		mixedAudio.Clip = clip;
+		clipUsage = AudioClipMode.AudioClip;
 		PlayAudio();
+		clipUsage = storedUsage;
 		mixedAudio.Clip = stored;
 	}
 
