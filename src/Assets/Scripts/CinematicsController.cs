@@ -186,7 +186,7 @@ public class CinematicsController : SingletonInputListener<CinematicsController>
             SkipAnimation.Play("Stay");
             SkipProgress.fillAmount = SkipHoldCurrent;
             
-            if (SkipHoldCurrent >= 1) {
+            if (SkipHoldCurrent >= 1 && !SkipTriggered) {
                 SkipTriggered = true;                
                 EndCinematic();
                 onSkipSucess?.Invoke();
