@@ -98,7 +98,7 @@ namespace ZALRIVAN
 				if (m_waypointNeedle >= m_waypoints.Length)
 					result |= WaypointEndResultTypes.RESULT_LOOPING_WAYPOINT_DONE;
 
-				m_waypointNeedle = (m_waypointNeedle + m_waypoints.Length) % m_waypoints.Length;
+				m_waypointNeedle = m_waypoints.Length > 0 ? (m_waypointNeedle + m_waypoints.Length) % m_waypoints.Length : 0;
 
 				result |= WaypointEndResultTypes.RESULT_POINT_REACHED;
 			}
