@@ -81,7 +81,7 @@ public class DirectionalAudioSystem : SingletonMB<DirectionalAudioSystem>
             {
                 Transform doorParent = raycast.collider.transform.Find("Doors");
 
-                if (doorParent != null && doorParent != null)
+                if (doorParent != null && SingletonMB<LocationManager>.Instance.VisibleRoom)
                 {
                     int leastFromPlace = int.MaxValue;
                     Dictionary<string, float> pathDict = new Dictionary<string, float>();
@@ -201,7 +201,7 @@ public class DirectionalAudioSystem : SingletonMB<DirectionalAudioSystem>
             {
                 Transform doorParent = raycast.collider.transform.Find("Doors");
 
-                if (doorParent != null && doorParent != null)
+                if (doorParent != null && SingletonMB<LocationManager>.Instance.VisibleRoom)
                 {
                     int leastFromPlace = int.MaxValue;
                     Dictionary<string, float> pathDict = new Dictionary<string, float>();
@@ -459,13 +459,30 @@ public class DirectionalAudioSystem : SingletonMB<DirectionalAudioSystem>
 
         if (clip)
         {
+            // If audio mix not exist, then use SFX mix.
+            if (mix == null)
+            {
+                mix = m_sfxMix;
+            }
+
+            if (mix)
+            {
+                managedSource.AudioSrc.pitch = mix.Pitch;
+                volume = mix.Volume * volume;
+            }
+
+            if (attributes.HasFlag(SND_ATTR.ATTR_FLGPTCH))
+            {
+                managedSource.AudioSrc.pitch = Mathf.Clamp(Random.Range(managedSource.AudioSrc.pitch - 0.2f, managedSource.AudioSrc.pitch + 0.2f), -3.0f, 3.0f);
+            }
+
             if (attributes.HasFlag(SND_ATTR.ATTR_UNSCALED))
             {
-                managedSource.SetNewLifetime(mix != null ? clip.length / mix.Pitch : clip.length, true);
+                managedSource.SetNewLifetime(clip.length / Mathf.Abs(managedSource.AudioSrc.pitch), true);
             }
             else
             {
-                managedSource.SetNewLifetime(mix != null ? clip.length / mix.Pitch : clip.length, false);
+                managedSource.SetNewLifetime(clip.length / Mathf.Abs(managedSource.AudioSrc.pitch), false);
             }
 
             managedSource.Identifier = clip.name;
@@ -487,23 +504,6 @@ public class DirectionalAudioSystem : SingletonMB<DirectionalAudioSystem>
             else
             {
                 managedSource.AudioSrc.outputAudioMixerGroup = isMusic ? SingletonSO<AudioMixerReferenceScript>.Instance.GetMusicGroup : SingletonSO<AudioMixerReferenceScript>.Instance.GetSFXGroup;
-            }
-
-            // If audio mix not exist, then use SFX mix.
-            if (mix == null)
-            {
-                mix = m_sfxMix;
-            }
-
-            if (mix)
-            {
-                managedSource.AudioSrc.pitch = mix.Pitch;
-                volume = mix.Volume * volume;
-            }
-
-            if (attributes.HasFlag(SND_ATTR.ATTR_FLGPTCH))
-            {
-                managedSource.AudioSrc.pitch = Mathf.Clamp(Random.Range(managedSource.AudioSrc.pitch - 0.2f, managedSource.AudioSrc.pitch + 0.2f), -3.0f, 3.0f);
             }
 
             managedSource.AudioSrc.volume = volume;
