@@ -12,6 +12,11 @@ public class BatteryPanelUI : MonoBehaviour
         OswaldController.OnReloadingFlashlight.AddListener(SetBatteryPanelActiveState);
     }
 
+    private void OnDestroy()
+    {
+        OswaldController.OnReloadingFlashlight.RemoveListener(SetBatteryPanelActiveState);
+    }
+
     private void Update()
     {
         reloadTimerFill.fillAmount = FlashlightSystem.StopTimingInput() / FlashlightSystem.RELOAD_DURATION;
