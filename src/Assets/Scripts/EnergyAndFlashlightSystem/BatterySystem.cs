@@ -117,7 +117,7 @@ public class BatterySystem : SingletonMB<BatterySystem>
             float thresholdValue = threshold.Key;
             UnityEvent action = threshold.Value;
             // Use system value instead of parameter value
-            if (this.BatteryPercentage <= thresholdValue && previousPercentage > thresholdValue && action != null)
+            if (this.BatteryPercentage <= thresholdValue && previousPercentage > thresholdValue && action != null && action != OnBatteryDrained)
             {
                 action.Invoke();
             }
@@ -131,7 +131,13 @@ public class BatterySystem : SingletonMB<BatterySystem>
 
     public void DrainBatteryByBar()
     {
-        DrainBattery(BatterySystem.BATTERY_PER_BAR);
+        float originalBattery = currentBattery;
+        currentBattery = Mathf.Max(0f, currentBattery - BatterySystem.BATTERY_PER_BAR);
+
+        if (IsBatteryEmpty && originalBattery != currentBattery)
+        {
+            OnBatteryDrained?.Invoke();
+        }
     }
 
     public void DrainBattery()
