@@ -42,9 +42,13 @@ namespace ZALRIVAN.ParallaxSystem
 
 			Transform Setting = null;
 
-			// destroy all existing children
+			// destroy all existing children that hold no parallax layer
 			for (int i = transform.childCount; i > 0; --i)
-				DestroyImmediate(transform.GetChild(i - 1).gameObject);
+			{
+				Transform child = transform.GetChild(i - 1);
+				if (child.GetComponentInChildren<ParallaxLayer>(true) == null)
+					DestroyImmediate(child.gameObject);
+			}
 
 			if (Setting == null)
 				Setting = new GameObject("Settings").transform;
