@@ -219,7 +219,7 @@ public class HidingGameTiming : MonoBehaviour
     public virtual void NoGame()
     {
         EyeIndicator.gameObject.SetActive(false);
-        GameMechanic.Clear();
+        GameMechanic?.Clear();
         GameController.ClearSearchFeedback();
     }
 
@@ -336,7 +336,7 @@ public class HidingGameTiming : MonoBehaviour
             ScreenShake.Shake(ShakeMagnitude);
         }
 
-        GameMechanic.Clear();
+        GameMechanic?.Clear();
         GameController.ClearSearchFeedback();
         EyeIndicator.gameObject.SetActive(false);
 
@@ -351,7 +351,7 @@ public class HidingGameTiming : MonoBehaviour
         Tutorial?.MinigameWon();
         yield return new WaitForSeconds(GetSecondsAtEnd());
 
-        if (GameMechanic.HasFailed)
+        if (GameMechanic != null && GameMechanic.HasFailed)
         {
             StartCoroutine(Failure());
             yield break;
@@ -376,6 +376,7 @@ public class HidingGameTiming : MonoBehaviour
         if (immediateWinning)
         {
             StartCoroutine(Success());
+            hasGameEnded = true;
         }
     }
 }
