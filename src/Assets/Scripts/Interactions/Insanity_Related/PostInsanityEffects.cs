@@ -274,7 +274,7 @@ public class InsanitySystemFXHandler : MonoBehaviour
 
         bool enteredRoomsReached = _roomEnterCount >= triggerRooms;
 
-        if (UnityEngine.Random.value < triggerChance && !enteredRoomsReached)
+        if (UnityEngine.Random.value >= triggerChance || !enteredRoomsReached)
         {
             Debug.Log("INSANITY EFFECTS: GENERATED CHANCE NOT HIGH ENOUGH, OR NOT ENOUGH ROOMS ENTERED");
             return;
