@@ -202,6 +202,10 @@ public class TutorialScreen : SingletonInputListener<TutorialScreen>
         foreach (Image img in images)
         {
             img.sprite = null;
+            foreach (Transform child in img.transform)
+            {
+                Destroy(child.gameObject);
+            }
             img.gameObject.SetActive(img.enabled = false);
         }
         description.text = string.Empty;
