@@ -20,7 +20,13 @@ public class JumpscareCommands : MonoBehaviour
 
 
         // listens for when the jumpscare ended or was destroyed by itself
-        this.InvokeDelayed(new WaitUntil(() => SingletonMB<JumpscareManager>.Instance?.HasActiveJumpscare == false), () =>
+        bool jumpscareStarted = false;
+        this.InvokeDelayed(new WaitUntil(() =>
+        {
+            bool? active = SingletonMB<JumpscareManager>.Instance?.HasActiveJumpscare;
+            if (active == true) jumpscareStarted = true;
+            return jumpscareStarted && active == false;
+        }), () =>
         {
             OnJumpscareEnded?.Invoke();
             if(!DontMutateController) (SingletonMB<PlayerController>.Instance as OswaldController).SetProcess(true);
