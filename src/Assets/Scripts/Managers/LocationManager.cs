@@ -517,7 +517,7 @@ public class LocationManager : SingletonMB<LocationManager>
 		switch (room.Split(' ').Last())
 		{
 			// clears the string
-			case "Nght":
+			case "Night":
 			case "Day":
 				room = room.Remove(room.Length - (room.Split(' ').Last().Length + 1), room.Split(' ').Last().Length + 1);
 				break;
@@ -1001,6 +1001,9 @@ public class LocationManager : SingletonMB<LocationManager>
 									if (GameSave.Current.TryGetPositionInScene(room.gameObject.scene.name, out var savedPosition))
 									{
 										SpawnPlayerToScenePosition = false;
+
+										// teleport the player to the last saved position
+										GameManager.SpawnPlayerAt(savedPosition, moveDirection: dir, true);
 										usedSavedPosition = true;
 									}
 								}
