@@ -170,6 +170,7 @@ public class ShmupMinigame : BaseMinigame
                     }
                     else
                     {
+                        if (!IsDebugMode) MinigameSuccess();
                         OnSuccessEvent?.Invoke();
                     }
                 });
