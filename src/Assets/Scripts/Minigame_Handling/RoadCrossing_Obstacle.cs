@@ -108,7 +108,7 @@ public class RoadCrossing_Obstacle : MonoBehaviour
                 {
                     _Coll.enabled = true;
                 }
-                else if(_Coll.enabled)
+                else if(_Coll.enabled && !Mathf.Approximately(_Manager.PlayerY, transform.position.y))
                 {
                     _Coll.enabled = false;
                 }
