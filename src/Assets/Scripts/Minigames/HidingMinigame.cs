@@ -163,7 +163,7 @@ public class HidingMinigame : BaseMinigame
 	public static void BeginMinigame(float yOffset)
     {
         BeginMinigame();
-        if (ActiveMinigame.GetComponent<HidingMinigame>() is HidingMinigame hm)
+        if (ActiveMinigame != null && ActiveMinigame.GetComponent<HidingMinigame>() is HidingMinigame hm)
         {
             hm.container.localPosition += Vector3.up * yOffset;
         }
@@ -526,6 +526,10 @@ public class HidingMinigame : BaseMinigame
 
     protected virtual void MoveHearts () 
     {
+        // Moving hearts can be destroyed early by main game code.
+        MovingHearts.RemoveAll((item) => item.transform == null);
+        NearbyHearts.RemoveAll((item) => item.transform == null);
+
         var destroyPile = new List<MovingHeart>();
 
         for (int i = 0; i < MovingHearts.Count; i++)
@@ -557,12 +561,6 @@ public class HidingMinigame : BaseMinigame
             MovingHearts.Remove(destroyPile[i]);
             NearbyHearts.Remove(destroyPile[i]);
             GameObject.Destroy(destroyPile[i].transform.gameObject);
-        }
-
-        if (destroyPile.Count > 0)
-        {
-            // Moving hearts can be destroyed early by main game code.
-            destroyPile.RemoveAll((item) => item.transform == null);
         }
     }
 
