@@ -24,8 +24,8 @@ public class TableGameTiming : HidingGameTiming
         7f,
     });
 
-    [SerializeField] public bool isFirstTimeTutorial { get; private set; }
-    [SerializeField] public bool hasFlashlight { get; private set; }
+    [field: SerializeField] public bool isFirstTimeTutorial { get; private set; }
+    [field: SerializeField] public bool hasFlashlight { get; private set; }
     [SerializeField] private int NoFlashlightBonnieIterations = 1;
 
     [Header("Tutorial")]

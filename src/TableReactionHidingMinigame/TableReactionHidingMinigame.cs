@@ -40,7 +40,7 @@ public class TableReactionHidingMinigame : MechanicHidingMinigame
     [SerializeField] private bool blindTimeInTutorial;
     [SerializeField] private bool wereSpecialCasesSet;
     [SerializeField] private bool flashedOnTimeNoBattery;
-    [SerializeField] public bool isTutorial { get; private set; }
+    [field: SerializeField] public bool isTutorial { get; private set; }
     [SerializeField] private bool m_hasBlinded;
     [SerializeField] private bool isKillInitiated;
 

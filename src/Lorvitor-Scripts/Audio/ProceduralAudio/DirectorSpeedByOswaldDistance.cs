@@ -6,7 +6,7 @@ public class DirectorSpeedByOswaldDistance : MonoBehaviour
     [SerializeField] private FloatRange SpeedRange = new FloatRange(0.3f, 1.0f);
 
     [SerializeField] private PlayableDirector playableDirector;
-    [SerializeField] private Transform Player => AdventurePC.Instance?.transform;
+    private Transform Player => AdventurePC.Instance?.transform;
 
     [SerializeField] private Transform Min;
     [SerializeField] private Transform Max;

@@ -128,7 +128,7 @@ public class Oswald : AdventurePC
     public FlashlightState CurrentFlaslightState;
 
     #region Property Properties
-    [SerializeField] private GameObject m_flashlight => m_flashlightManager.Flashlight;
+    private GameObject m_flashlight => m_flashlightManager.Flashlight;
 
     public float Heartbeat
     {

@@ -102,7 +102,7 @@ public class PhoneMinigame : BaseMinigame {
         public List<GameObject> InputField;
     }
 
-    [SerializeField] private List<GameObject> InputFields => StagedInputFields[InputFieldIndex].InputField;
+    private List<GameObject> InputFields => StagedInputFields[InputFieldIndex].InputField;
 
     protected void Start() {
 

@@ -11,7 +11,7 @@ public class MinigameFlashlightReload : MonoBehaviour
 
     [SerializeField] private bool isInputDown;
     [SerializeField] private bool isHoldCommited;
-    [SerializeField] private float HeldLength {
+    private float HeldLength {
         get {
             return Time.time - StartTime;
         }
