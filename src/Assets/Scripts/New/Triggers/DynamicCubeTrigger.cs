@@ -35,7 +35,7 @@ public class DynamicCubeTrigger : AdditionalTrigger
 
     private bool IsWithinBounds(Vector3 point)
     {
-        Vector3 localPoint = transform.InverseTransformPoint(point) - offset;
+        Vector3 localPoint = Quaternion.Inverse(transform.rotation) * (point - (transform.position + offset));
         Vector3 halfBounds = cuboidBounds / 2f;
         
         return Mathf.Abs(localPoint.x) <= halfBounds.x && 
