@@ -39,7 +39,7 @@ public class Logbook : MonoBehaviour
 
     public void SetScrollBarDown()
     {
-        scrollbar.verticalScroller.value = 0;
+        templateBox.transform.parent.GetComponentInParent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition = 0;
     }
 
     private void OnDisable()
