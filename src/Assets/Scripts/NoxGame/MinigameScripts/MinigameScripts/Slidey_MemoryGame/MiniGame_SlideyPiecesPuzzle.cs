@@ -352,7 +352,7 @@ public class MiniGame_SlideyPiecesPuzzle : BaseMinigame
 
     private IEnumerator MoveSelectedTile(string Coords, string EmptyCoords)//to make it easier to track swaps, I create two references
     {
-        _CurrentGameState = GameState.notActive;
+        _CurrentGameState = GameState.paused;
         _GridDictionary[EmptyCoords].tile.transform.SetParent(_GridDictionary[Coords].tileRoot);
         _GridDictionary[EmptyCoords].tile.anchoredPosition = Vector2.zero;
 
