@@ -52,7 +52,8 @@ public class MiniGame_SlideyTimer : MonoBehaviour
 
     public void StopTimer(bool won)
     {
-        ArcadeHighscore.Instance?.TrySetHighScore(elapsedTime);
+        if (won)
+            ArcadeHighscore.Instance?.TrySetHighScore(elapsedTime);
 
         timerRunning = false;
 
