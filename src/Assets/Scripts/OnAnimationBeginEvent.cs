@@ -12,6 +12,11 @@ public class OnAnimationBeginEvent : MonoBehaviour
         animRef?.onAnyActionBegin?.AddListener(OnAnimBegin);
     }
 
+    private void OnDisable()
+    {
+        animRef?.onAnyActionBegin?.RemoveListener(OnAnimBegin);
+    }
+
     //kinda ugly temp specific use, probably conflicts with future logic. please dont abuse.
     public void OnAnimBegin(string key)
     {
