@@ -189,7 +189,7 @@ public class SpaceShooter_Ai : MonoBehaviour
 
         int Cycle = 3;
 
-        _ = TargetPos.Value;
+        TargetPos = TargetPos ?? positionToMoveTo;
 
         positionToMoveTo = TargetPos.Value;
 
@@ -261,9 +261,9 @@ public class SpaceShooter_Ai : MonoBehaviour
             }
             else if (j == 1)
             {
-                while (Vector2.Distance(transform.position, Parent.position) > 0.025f)
+                while (Vector2.Distance(transform.position, Parent != null ? Parent.position : positionToMoveTo) > 0.025f)
                 {
-                    transform.position = Vector2.MoveTowards(transform.position, Parent.position, _MoveSpeed * Time.deltaTime);
+                    transform.position = Vector2.MoveTowards(transform.position, Parent != null ? Parent.position : positionToMoveTo, _MoveSpeed * Time.deltaTime);
                     yield return null;
                 }
 
