@@ -386,6 +386,7 @@ public class InventorySystemScript : SingletonMB<InventorySystemScript>
     {
         Vector2 ChildTempOBJ_SizeDelta = new Vector2(ListSlots[1].GetComponent<RectTransform>().sizeDelta.x - 18, ListSlots[1].GetComponent<RectTransform>().sizeDelta.y - 18);
 
+        int activatedUpTo = 8;
         for (int i = 0; i < InventoryItems.Count; i++)
         {
             int slotIndex = InventoryItems[i].ItemIndex == -1 ? FindEmptySlotIndex() : InventoryItems[i].ItemIndex;
@@ -406,7 +407,7 @@ public class InventorySystemScript : SingletonMB<InventorySystemScript>
                 draggableComponent.RefreshPosition();
                 ListSlots[slotIndex].GetComponent<InventoryItemDrop>().itemObj = draggableComponent;
             }
-            ListSlots[i].GetComponentInChildren<Text>().text = InventoryItems[i].ShowQuantity && InventoryItems[i].ItemCount != 1 ? InventoryItems[i].ItemCount.ToString() : "";
+            ListSlots[slotIndex].GetComponentInChildren<Text>().text = InventoryItems[i].ShowQuantity && InventoryItems[i].ItemCount != 1 ? InventoryItems[i].ItemCount.ToString() : "";
 
             currentItem.GetComponent<Image>().sprite = InventoryItems[i].Icon;
 
@@ -414,8 +415,9 @@ public class InventorySystemScript : SingletonMB<InventorySystemScript>
             if (i >= 9 || slotIndex >= 9)
             {
                 int tempI = i > slotIndex ? i : slotIndex;
-                for (int h = 8; h < tempI; h++)
+                for (int h = activatedUpTo; h <= tempI; h++)
                 {
+                    activatedUpTo = h + 1;
                     ListSlots[h].SetActive(true);
 
                     float ContentSizeDelta_Height = 0f;
@@ -445,7 +447,9 @@ public class InventorySystemScript : SingletonMB<InventorySystemScript>
     public void UpdateSlotData(int Index, Draggable draggable)
     {
 
-        InventoryItems[Index].ItemIndex = Index;
+        InventorySelectItems slotItem = InventoryItems.Find(x => x.identifier == draggable.ItemID);
+        if (slotItem != null)
+            slotItem.ItemIndex = Index;
 
     }
 
@@ -560,15 +564,15 @@ public class InventorySystemScript : SingletonMB<InventorySystemScript>
             _ItemActivateButton.SetAsLastSibling();
     }
 
-    public void MoveSelector_ExitHover() => _ItemSelector_Hover.SetActive(false);
+    public void MoveSelector_ExitHover() => _ItemSelector_Hover.gameObject.SetActive(false);
 
     private bool _AllowInput = true;
     private bool _IsProcessingInput = false;
     private bool OnMoveInput(InputAction.CallbackContext context)
     {
-        if (_AllowInput || _IsProcessingInput 
-            || gameObject.activeInHierarchy
-            || !SingletonMB<PauseMenu>.Instance.pausePanelClosing)
+        if (_AllowInput && !_IsProcessingInput 
+            && gameObject.activeInHierarchy
+            && !SingletonMB<PauseMenu>.Instance.pausePanelClosing)
         {
             if ((context.canceled))
                 return false;
