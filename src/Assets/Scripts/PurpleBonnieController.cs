@@ -307,6 +307,7 @@ public class PurpleBonnieController : SingletonMB<PurpleBonnieController>, IAnim
         switch (m_currentState)
         {
             case PurpleBonnieState.Idling:
+                m_queuedActions.Clear();
                 this.PurpleBonnie.m_jumpscareProximityTrigger[HidingSpotTypeIndex].enabled = false;
                 this.PurpleBonnie.m_hidingSprite[HidingSpotTypeIndex].SetActive(false);
                 this.PurpleBonnie.gameObject.SetActive(false);
@@ -656,9 +657,10 @@ public class PurpleBonnieController : SingletonMB<PurpleBonnieController>, IAnim
                     break;
 
                 case ZALRIVAN.AI.AIActions.HideInHidingSpot:
-                    this.PurpleBonnie.gameObject.transform.position = m_hidingSpot.transform.position;
+                    if (m_hidingSpot != null)
+                        this.PurpleBonnie.gameObject.transform.position = m_hidingSpot.transform.position;
 
-                    if (m_hidingSpot.spriteTransform != null)
+                    if (m_hidingSpot != null && m_hidingSpot.spriteTransform != null)
                     {
                         this.PurpleBonnie.m_sprite[HidingSpotTypeIndex].gameObject.transform.position = m_hidingSpot.spriteTransform.position;
                         this.PurpleBonnie.m_sprite[HidingSpotTypeIndex].gameObject.transform.localRotation = m_hidingSpot.spriteTransform.localRotation;
