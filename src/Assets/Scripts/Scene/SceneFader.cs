@@ -323,13 +323,13 @@ public class SceneFader : SingletonInputListener<SceneFader>
     public void FadeOut(float animationTime)
     {
         LeanTween.cancel(maskTransform);
-        LeanTween.color(maskTransform, Color.black, GetFadeOutAnimationTime).setIgnoreTimeScale(true);
+        LeanTween.color(maskTransform, Color.black, animationTime).setIgnoreTimeScale(true);
     }
 
     public void FadeIn(float animationTime)
     {
         LeanTween.cancel(maskTransform);
-        LeanTween.color(maskTransform, Color.clear, GetFadeInAnimationTime).setIgnoreTimeScale(true);
+        LeanTween.color(maskTransform, Color.clear, animationTime).setIgnoreTimeScale(true);
     }
 
     public void FadeIn(float fadeOutAnimationTime, float fadeInDelay, float fadeInAnimationTime)
