@@ -14,7 +14,7 @@ public class AnimatronicsManagerGuardDuty : SingletonMB<AnimatronicsManagerGuard
 
     public Dictionary<GameObject, AnimatronicsStatus> animatronicsState = new Dictionary<GameObject, AnimatronicsStatus>();
 
-    public Color newColor = new Color(54, 1, 6);
+    public Color newColor = new Color32(54, 1, 6, 255);
 
     [HideInInspector]
     public enum AnimatronicsStatus
