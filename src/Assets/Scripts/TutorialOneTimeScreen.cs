@@ -39,7 +39,7 @@ public class TutorialOneTimeScreen : SingletonInputListener<TutorialOneTimeScree
 	{
 		if (TrulyDontConsumeActionWhenMatched)
 		{
-			if ((ctx.action != null && InputAllowed && ActionToListen.ToString().Equals(ctx.action.name)) || AnyAction)
+			if ((ctx.action != null && InputAllowed && ActionToListen.ToString().Equals(ctx.action.name)) || (AnyAction && InputAllowed))
 			{
 				if (ctx.started)
 				{
@@ -53,7 +53,7 @@ public class TutorialOneTimeScreen : SingletonInputListener<TutorialOneTimeScree
 			}
 			return true;
         }
-		if ((ctx.started && (ctx.action != null && InputAllowed && ActionToListen.ToString().Equals(ctx.action.name))) || (AnyAction && ctx.started))
+		if ((ctx.started && (ctx.action != null && InputAllowed && ActionToListen.ToString().Equals(ctx.action.name))) || (AnyAction && InputAllowed && ctx.started))
 		{
 			OnActionMatched?.Invoke();
 			if (!string.IsNullOrEmpty(pathToOpen))
