@@ -113,7 +113,7 @@ public class PauseMenuSketchesData : ScriptableObject
             uniqueSpritesByPrefix[prefix] = new List<Sketch>();
         }
 
-        while (uniqueSpritesByPrefix.Any(kvp => kvp.Value.Count < requiredCount))
+        while (sketchPool.Count > 0 && uniqueSpritesByPrefix.Any(kvp => kvp.Value.Count < requiredCount))
         {
             Sketch randomSprite = GetRandomSketch(sketchPool);
 
@@ -245,6 +245,7 @@ public class PauseMenuSketchesData : ScriptableObject
             }
         }
 
+        if (sketchList.Count == 0) return null;
         Sketch chosenSketch = sketchList[UnityEngine.Random.Range(0, sketchList.Count)];
         chosenSketch.isUsed = true;
         return chosenSketch.sprite;
