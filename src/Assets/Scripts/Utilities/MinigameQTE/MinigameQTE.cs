@@ -190,7 +190,7 @@ public class MinigameQTE : MonoBehaviour
 
         FailFeedback.ShakeIt();
 
-        if (hideOnFail)
+        if (hideOnFail && !canMisinput)
         {
             StartCoroutine(DelayAndFinish(() => FailFeedback.isDone));
         }
