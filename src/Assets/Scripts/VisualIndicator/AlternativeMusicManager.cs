@@ -78,6 +78,7 @@ public class AlternativeMusicManager : SingletonMB<AlternativeMusicManager>
                 }
                 else if (!string.IsNullOrEmpty(storedMainPanelText))
                 {
+                    mainPanel.SetActive(true);
                     mainTitleText.text = storedMainPanelText;
                     storedMainPanelText = string.Empty;
                 }
