@@ -190,7 +190,7 @@ public class CreakyDoorMinigame : BaseMinigame
 
 	protected bool IsOswaldWithinGoal()
 	{
-		return RangeHelper.Contains(new FloatRange(goalInfo.transform.anchoredPosition.x - goalInfo.transform.sizeDelta.x, goalInfo.transform.anchoredPosition.x + goalInfo.transform.sizeDelta.x), oswaldInfo.transform.anchoredPosition.x);
+		return RangeHelper.Contains(new FloatRange(goalInfo.transform.anchoredPosition.x - goalInfo.transform.sizeDelta.x * 0.5f, goalInfo.transform.anchoredPosition.x + goalInfo.transform.sizeDelta.x * 0.5f), oswaldInfo.transform.anchoredPosition.x);
 	}
 
 	public override bool OnInteractInput(InputAction.CallbackContext ctx)
