@@ -435,6 +435,7 @@ public class MechanicPhoneDialing: SingletonInputListener<MechanicPhoneDialing>
         if (Mode == PhoneMode.Dialing && PlayerCombination.InputCount > 0)
         {
             DelayToCall.Expire();
+            StartCoroutine(StartCalling());
         }
         else
         {
@@ -785,9 +786,10 @@ public class MechanicPhoneDialing: SingletonInputListener<MechanicPhoneDialing>
         {
             WaitForSecond.Run();
             yield return null;
-        } while (WaitForSecond.isRunning || Mode == PhoneMode.CallingEnd);
+        } while (WaitForSecond.isRunning && Mode != PhoneMode.CallingEnd);
 
-        PhoneNumberDialed?.Invoke($"{sb}");
+        if (Mode != PhoneMode.CallingEnd)
+            PhoneNumberDialed?.Invoke($"{sb}");
 
         TryCheckNumberReceivedInvalid();
 
