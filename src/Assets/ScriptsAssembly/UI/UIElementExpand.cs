@@ -56,6 +56,7 @@ public class UIElementExpand : MonoBehaviour
 
         if (elapsed >= duration)
         {
+            expand = false;
             OnExpandEnd?.Invoke();
             if (DestroyOnEnd)
             {
