@@ -55,6 +55,7 @@ public class UIImageAlpha : MonoBehaviour
 
         if (elapsed >= duration)
         {
+            doAlpha = false;
             OnAlphaChangeEnd?.Invoke();
             if (DestroyOnEnd)
             {
