@@ -300,8 +300,11 @@ public class BaseInsanitySystem : SingletonMB<BaseInsanitySystem>
 
 public Vector3 SnakeStyleDrifting(bool isMoving, float velocityX = 0f, float velocityY = 0f, float velocityZ = 0f)
 {
-    _xVelocitySpeed = velocityX;
-    _zVelocitySpeed = velocityZ;
+    if(_fluc_coroutine == null)
+    {
+        _xVelocitySpeed = velocityX;
+        _zVelocitySpeed = velocityZ;
+    }
 
     if(isMoving)
     {
@@ -318,7 +321,7 @@ public Vector3 SnakeStyleDrifting(bool isMoving, float velocityX = 0f, float vel
     }
     else
     {
-        StopCoroutine(_fluc_coroutine);
+        if(_fluc_coroutine != null) StopCoroutine(_fluc_coroutine);
         _fluc_coroutine = null;
     }
 
