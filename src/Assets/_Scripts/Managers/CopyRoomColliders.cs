@@ -29,7 +29,7 @@ public class CopyRoomColliders : MonoBehaviour
                     this.transform.GetChild(i).gameObject.SetActive(CollidersOroginal[this.transform.GetChild(i).name].activeSelf);
                     CollidersOroginal[this.transform.GetChild(i).name].transform.CopyValuesTo(this.transform.GetChild(i));
                     BoxCollider box = CollidersOroginal[this.transform.GetChild(i).name].GetComponent<BoxCollider>();
-                    if(box is null)
+                    if(box == null)
                         continue;
                     box.CopyValuesTo(this.transform.GetChild(i).GetComponent<BoxCollider>());
                 }
