@@ -286,7 +286,7 @@ public class SpeedrunTimerMB : MonoBehaviour
 			}
 			else if (sceneName.Equals("CreditsScene"))
 			{
-				Display(GlobalSave.Current.GetInt(SpeedrunTimerMB.SPEEDRUNTIMERKEY, 0) == 1);
+				Display(currentDisplayModeIndex > 0);
 				End();
 				return;
 			}
