@@ -90,6 +90,11 @@ public class AspectRatioOrthoSizeScript : SingletonSO<AspectRatioOrthoSizeScript
             return result;
         }
 
+        if (aspectratio == DEFAULT_ASPECT_RATIO)
+        {
+            return DEFAULT_ORTHO_SIZE;
+        }
+
         return AcquireOrthoCameraValue(DEFAULT_ASPECT_RATIO);
     }
 
