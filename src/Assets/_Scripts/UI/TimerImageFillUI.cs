@@ -10,12 +10,14 @@ public class TimerImageFillUI : Image
     public bool PlayOnAwake;
 
     Timer timer;
+    bool endInvoked;
 
     public UnityEvent OnTimerBegin;
     public UnityEvent OnTimerEnd;
     public void Play()
     {
         timer.Reset();
+        endInvoked = false;
         OnTimerBegin?.Invoke();
     }
 
@@ -38,7 +40,11 @@ public class TimerImageFillUI : Image
         fillAmount = 1f - timer.normalizedElapsed;
         
         if (!timer.Run()) {
-            OnTimerEnd?.Invoke();
+            if (!endInvoked)
+            {
+                endInvoked = true;
+                OnTimerEnd?.Invoke();
+            }
         }
     }
 }
