@@ -64,6 +64,8 @@ public class AtariLineEffectController : MonoBehaviour
 
     public void StopError()
     {
+        material.SetInt(IsError, 0);
+
         if (_errorRoutine != null)
         {
             StopCoroutine(_errorRoutine);
