@@ -245,6 +245,7 @@ public class BasketBallMinigame : BaseMinigame
 
     protected virtual void MinigameSuccess()
     {
+        base.MinigameSuccess();
         ActiveMinigameSuccess = true;
 
         GameSave.Current.TasksCompleted.Add(EVENT_IDENTIFIER);

@@ -151,6 +151,7 @@ public class BowlingBallMinigame : BaseMinigame
 
     protected virtual void MinigameSuccess()
     {
+        base.MinigameSuccess();
         ActiveMinigameSuccess = true;
 
         GameSave.Current.TasksCompleted.Add(EVENT_IDENTIFIER);
