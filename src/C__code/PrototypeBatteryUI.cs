@@ -32,7 +32,7 @@ public class PrototypeBatteryUI : MonoBehaviour
 
         var num = currentBattery / divide;
 
-        int i = num > 0 ? 1 : 0;
+        int i = num > 0 ? Mathf.CeilToInt(num) : 0;
 
         batteryCount.text = i.ToString();
         if (gaugeAnimator != null && gaugeAnimator.gameObject.activeInHierarchy)
