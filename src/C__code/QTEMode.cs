@@ -45,7 +45,6 @@ public class QTEMode : MonoBehaviour
 
     private void UpdateText()
     {
-        gameObject.SetActive(false);
         bool isSinglePressMode = QTEModeLoader.Instance.IsSinglePressMode();
         
         toggleText.text = isSinglePressMode ? "Simplified" : "Default";
