@@ -47,13 +47,12 @@ public class QTEModeLoader : MonoBehaviour
         {
             qteModeSettings.SinglePressMode = false; // Default value
         }
-        qteModeSettings.SinglePressMode = false;
     }
 
     public void SaveQTEMode()
     {
         bool isSinglePressMode = qteModeSettings.SinglePressMode;
-        SettingsSave.Current.SetInt(QTEMode, 0);
+        SettingsSave.Current.SetInt(QTEMode, isSinglePressMode ? 1 : 0);
         GameLoader.TrySaveSettings();
     }
 }
