@@ -68,7 +68,7 @@ public class WallTypeCheck : MonoBehaviour
 
             if (_ValuesAltered)
             {
-                yield return _WallCheckCo = StartCoroutine(ResetAfterPeriod());
+                yield break;
             }
             else
             {
