@@ -37,6 +37,6 @@ public static class HintsManager
         hintText = null;
 
         Quest trackedQuest = QuestManager.TrackingQuest;
-        return trackedQuest && trackedQuest.TryGetCurrentObjective(out Quest.Objective objective) && TryGetQuestHints(trackedQuest.Identifier, out QuestHintsSO questHints) && (questHints.TryGetHint(objective.Identifier, out hintText) || questHints.TryGetHint(objective.Identifier, GameSave.Current.CurrentSubObjective, out hintText));
+        return trackedQuest && trackedQuest.TryGetCurrentObjective(out Quest.Objective objective) && TryGetQuestHints(trackedQuest.Identifier, out QuestHintsSO questHints) && (questHints.TryGetHint(objective.Identifier, GameSave.Current.CurrentSubObjective, out hintText) || questHints.TryGetHint(objective.Identifier, out hintText));
     }
 }
