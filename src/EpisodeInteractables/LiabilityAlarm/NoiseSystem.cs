@@ -618,7 +618,7 @@ public class NoiseSystem : SingletonMB<NoiseSystem>
 
         #region Lure Conditions
 
-        if (GetCurrentNoise > IGNORE_AT_LURE && !NoiseReachedBonnie && SingletonMB<BonnieController>.Instance.CanRedirectLure)
+        if (GetCurrentNoise > IGNORE_AT_LURE && !NoiseReachedBonnie && SingletonMB<BonnieController>.Instance && SingletonMB<BonnieController>.Instance.CanRedirectLure)
         {
             if(noisyRoom != room)
             {
