@@ -34,10 +34,11 @@ public class AudioLooping : SingletonMB<AudioLooping>
         CurrentMusic = newclip;
             return;
         }
+        CurrentMusic = newclip;
     }
 
     public bool IsPlaying()
     {
-        return CurrentMusic.Clip != null;
+        return CurrentMusic != null && CurrentMusic.Clip != null;
     }
 }
