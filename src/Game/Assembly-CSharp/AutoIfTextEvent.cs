@@ -21,7 +21,7 @@ public class AutoIfTextEvent : MonoBehaviour
         if (textToListen)
         {
             this.InvokeDelayed(
-                new WaitUntil(() => stringToWatch.Equals(nightID.text, System.StringComparison.CurrentCultureIgnoreCase)), 
+                new WaitUntil(() => stringToWatch.Equals(textToListen.text, System.StringComparison.CurrentCultureIgnoreCase)), 
                 () =>
                 OnStringMatched?.Invoke());
         }
