@@ -27,6 +27,12 @@ public class CanvasUpdateOnPausedTag : MonoBehaviour
         MechanicPhoneDialing.PhoneClosed.AddListener(ResetCoroutine);
     }
 
+    private void OnDestroy()
+    {
+        MechanicPhoneDialing.PhoneOpened.RemoveListener(StopToggleCoroutine);
+        MechanicPhoneDialing.PhoneClosed.RemoveListener(ResetCoroutine);
+    }
+
     private void OnEnable()
     {
         ResetCoroutine();
