@@ -13,8 +13,11 @@ public class SetParentToMainObject : MonoBehaviour
     
     private void OnEnable() 
     {   
-        // Stores the original parent transform when the game object is enabled
-        _originalParent = this.transform.parent;    
+        // Stores the original parent transform the first time the game object is enabled
+        if (_originalParent == null)
+        {
+            _originalParent = this.transform.parent;
+        }
     }
 
     // Changes the parent of the game object to the main game object (GameManager)
