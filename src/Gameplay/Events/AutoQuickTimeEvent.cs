@@ -106,7 +106,7 @@ public class AutoQuickTimeEvent : MonoBehaviour, IQuickTimeHandle
 
     private void Update()
     {
-        if (QTEModeLoader.Instance.IsSinglePressMode() && SingletonMB<QuickTimeController>.Instance.ActiveQTESmash.IsAcceptable)
+        if (QTEModeLoader.Instance.IsSinglePressMode() && SingletonMB<QuickTimeController>.Instance.ActiveQTESmash?.IsAcceptable == true)
         {
             if (success)
             {
@@ -123,6 +123,7 @@ public class AutoQuickTimeEvent : MonoBehaviour, IQuickTimeHandle
             MoveBackEvent?.SetActive(true);
             enabled = false;
             Debug.Log("QTE SINGLEPRESSED ACCETABLE");
+            return;
         }
 
         if (durationTimer != null)
