@@ -10,7 +10,7 @@ public class ManagedEvents : MonoBehaviour
     {
         foreach (var activeEvent in ActiveEvents)
         {
-            if (activeEvent)
+            if (activeEvent && !activeEvent.InteractableDuringChase)
             {
                 activeEvent.gameObject.SetActive(!isChased);
             }
