@@ -325,7 +325,8 @@ public class ManagedInteractable : MonoBehaviour
     //Checks if the item is required to examine the whole object
     public bool CheckItemRequired()
     {
-        ActiveInteractables.Add(this);
+        if (!ActiveInteractables.Contains(this))
+            ActiveInteractables.Add(this);
         
         reference = GetComponent<AdventureInteractable>();
         if (overrideItemRequiredState)
