@@ -34,7 +34,7 @@ public class HidingMinigameTest : MonoBehaviour
     {
         if(_selected == null) return;
         int sliderInt = (int)IntSlider.value;
-        if (sliderInt > 0 && sliderInt < 4) GameSave.Current.Difficulty_HidingMinigames = sliderInt;
+        if (GameSave.Current != null && sliderInt > 0 && sliderInt < 4) GameSave.Current.Difficulty_HidingMinigames = sliderInt;
         guiConsoleCommands.HidingMiniGameStart(_selected);
         onStartMinigame?.Invoke();
     }
