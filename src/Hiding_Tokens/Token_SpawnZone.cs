@@ -70,6 +70,9 @@ public class TokenSpawnZone : MonoBehaviour
 
 	public float GetArea()
 	{
+		if (Type == Shape.CIRCLE)
+			return Mathf.PI * radius * radius;
+
 		return length * width;
 	}
 
