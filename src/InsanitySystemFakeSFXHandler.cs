@@ -51,8 +51,20 @@ public class InsanitySystemFakeSFXHandler : MonoBehaviour
 
     private IEnumerator PlayingSFX(InsanityLevels level)
     {
+        int eligibleCount = 0;
+        for (int i = 0; i < _soundBank.Count; i++)
+        {
+            if ((int)_soundBank[i].level <= (int)level)
+            {
+                eligibleCount++;
+            }
+        }
+        if (eligibleCount == 0)
+        {
+            yield break;
+        }
         int random = Random.Range(0, _soundBank.Count);
-        while (random == _lastPlayed || (int)_soundBank[random].level > (int)level)
+        while ((random == _lastPlayed && eligibleCount > 1) || (int)_soundBank[random].level > (int)level)
         {
             random = Random.Range(0, _soundBank.Count);
             yield return null;
