@@ -40,16 +40,18 @@ public class BoxProximityTrigger : ProximityTrigger
 		CalculateBoundingBox();
 		// Hidden wait until because some (boss) triggers are initialised before AdventurePC is initialised
 		this.InvokeDelayed(new WaitUntil(() => AdventurePC.Instance), () =>
-			IsInTrigger = AdventurePC.Instance && boundingBox.Contains(AdventurePC.Instance.Position));
+		{
+			IsInTrigger = AdventurePC.Instance && boundingBox.Contains(AdventurePC.Instance.Position);
 
-		if (InvokeAtStart && IsInTrigger && OswaldConditionMet)
-		{
-			onTriggerEnter?.Invoke();
-		}
-		else if (InvokeAtStart && !IsInTrigger && OswaldConditionMet)
-		{
-			onTriggerExit?.Invoke();
-		}
+			if (InvokeAtStart && IsInTrigger && OswaldConditionMet)
+			{
+				onTriggerEnter?.Invoke();
+			}
+			else if (InvokeAtStart && !IsInTrigger && OswaldConditionMet)
+			{
+				onTriggerExit?.Invoke();
+			}
+		});
 	}
 
 	// Update is called once per frame
