@@ -36,11 +36,10 @@ public class AudioPlayOnRandomDelay : MonoBehaviour
         {
             if(UnityEngine.Random.value > chancePercentage / 100)
             {
-                AudioPlayEvent?.Invoke();
                 return;
             }
-
-            AudioPlayEvent?.Invoke();
         }
+
+        AudioPlayEvent?.Invoke();
     }
 }
