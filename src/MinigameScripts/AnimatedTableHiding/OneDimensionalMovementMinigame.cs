@@ -27,7 +27,7 @@ public class OneDimensionalMovementMinigame : MonoBehaviour
         if(currentVelocity_unitScale != newVelocity_unitScale){
             timeOfInput = Time.time;            
         }
-        if(Mathf.Sign(currentVelocity_unitScale) != Mathf.Sign(newVelocity_unitScale)){
+        if(newVelocity_unitScale != 0 && Mathf.Sign(currentVelocity_unitScale) != Mathf.Sign(newVelocity_unitScale)){
             currentVelocity_unitScale = 0;
         }
 
