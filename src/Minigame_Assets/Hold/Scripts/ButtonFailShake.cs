@@ -24,6 +24,8 @@ public class ButtonFailShake : MonoBehaviour
 
     public bool isDone = false;
 
+    private bool isShaking = false;
+
     void OnValidate()
     {
         if (!MyTransform)
@@ -38,7 +40,11 @@ public class ButtonFailShake : MonoBehaviour
 
     public void ShakeIt()
     {
-        startPosition = MyTransform.localPosition;
+        if (!isShaking)
+        {
+            startPosition = MyTransform.localPosition;
+        }
+        isShaking = true;
         StopAllCoroutines();
         StartCoroutine(FailShakeButton());
     }
@@ -80,6 +86,7 @@ public class ButtonFailShake : MonoBehaviour
             CanvasGroup.alpha = 0;
         }
 
+        isShaking = false;
         isDone = true;
     }
 
