@@ -70,7 +70,7 @@ public class ToyCarGraphics_Depreciated : MonoBehaviour
     {
         IsHandDown = false;
         carIndex++;
-        currentSpeed = 1;
+        currentSpeed = speed;
 
         setCar();
 
