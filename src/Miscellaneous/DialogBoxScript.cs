@@ -439,10 +439,11 @@ public class TextBox : SingletonInputListener<TextBox>
             Show(dialogueElements.Current);
             return true;
         }
-        else if (!CinematicsController.Instance || CinematicsController.Instance.DisableSkip)
+        else if (currentDialogue != null && (!CinematicsController.Instance || CinematicsController.Instance.DisableSkip))
         {
             if (GameSave.TryGetCurrent(out _))
                 GameSave.Current.AddDayDialogue(new Dialogue(currentDialogue));
+            currentDialogue = null;
         }
 
         return false;
@@ -475,6 +476,8 @@ public class TextBox : SingletonInputListener<TextBox>
                     (speaker.HasSpeaker ? speaker.Speaker : dialogueElement.speaker).PlayAnimationOnce(
                         speaker.GetCorrectedAnimation(dialogueElement.playOnceAnimation),
                         speaker.GetCorrectedAnimation(dialogueElement.returnAnimation));
+
+                dialogueElement.onPlayEvent?.Invoke();
 
                 if (dialogueElement.playAudio)
                 {
