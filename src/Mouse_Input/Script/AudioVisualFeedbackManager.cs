@@ -81,8 +81,8 @@ public class AudioVisualFeedbackManager : MonoBehaviour
 		
 		public void Play()
 		{
-			Sound?.PlayAudio();
-			Animator?.SetBool(animationBool, animationValue);
+			if (Sound != null) Sound.PlayAudio();
+			if (Animator != null) Animator.SetBool(animationBool, animationValue);
 		}
 
 		public void Stop()
