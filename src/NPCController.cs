@@ -606,8 +606,9 @@ public class NPCController : MonoBehaviour, IAnimatronicController
 
     private void PatrolPathSetup()
     {
-        foreach (var patrolPath in LocationManager.LoadedNpcConfig.ConfiguredNPCPaths)
+        for (int i = 0; i < LocationManager.LoadedNpcConfig.ConfiguredNPCPaths.Count; i++)
         {
+            var patrolPath = LocationManager.LoadedNpcConfig.ConfiguredNPCPaths[i];
             if (patrolPath.nPCName != gameObject.name)
             {
                 continue;
@@ -621,6 +622,11 @@ public class NPCController : MonoBehaviour, IAnimatronicController
             else
             {
                 m_generatedPatrolPath = new ZALRIVAN.GeneratedPatrolPath(nPCInfo.patrolPaths);
+            }
+
+            if (i == m_patrolPathIndex)
+            {
+                break;
             }
         }
     }
@@ -1508,7 +1514,7 @@ public class NPCController : MonoBehaviour, IAnimatronicController
         yield return new WaitForSeconds(knobDelay);
         GetCurrentRoomEntranceDoor()?.OpenDoor();
 
-        if (SoundDatabaseDataScript.TryGetAudioByType(AudioDatabaseType.Environment, "Door Open", out AudioClip clip))
+        if (SoundDatabaseDataScript.TryGetAudioByType(AudioDatabaseType.Environment, "Door Open", out AudioClip clip) && GetCurrentRoomEntranceDoor() != null)
         {
             DirectionalAudioSystem.TryCreateSound(GetCurrentRoomEntranceDoor().transform.position, clip);
         }
