@@ -171,6 +171,8 @@ public class BreathingSystem : SingletonMB<BreathingSystem>
                 isProcessingHoldBreath = false;
                 isHoldingBreath = false;
                 isGasping = true;
+                OnReleaseBreath?.Invoke();
+                SingletonMB<AudioManager>.Instance?.BreathingMinigameSnapshot();
             }
 
             yield return null;
