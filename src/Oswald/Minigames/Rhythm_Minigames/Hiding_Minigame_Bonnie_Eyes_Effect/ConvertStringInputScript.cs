@@ -42,7 +42,7 @@ public class ConvertStringInputScript : MonoBehaviour, IControlsChangedHandle
             TMP_Text text = GetComponent<TMP_Text>();
             if (text != null)
             {
-                if (TargetGameInputOverrides == null)
+                if (TargetGameInputOverrides == null || TargetGameInputOverrides.Length == 0)
                 {
                     text.text =
                         $"<button={TargetGameInput}>";
