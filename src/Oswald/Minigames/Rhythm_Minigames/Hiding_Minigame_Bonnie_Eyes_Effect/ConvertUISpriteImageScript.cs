@@ -108,6 +108,7 @@ public class ConvertUISpriteImageScript : MonoBehaviour, IControlsChangedHandle
     private void UpdateFoundOverrides()
     {
         // find the input action
+        currentControlScheme = GameInput.CurrentControlScheme;
         string targetInputString;
         if (TargetGameInputOverrides != null && TargetGameInputOverrides.Length >= 1)
         {
@@ -161,7 +162,7 @@ public class ConvertUISpriteImageScript : MonoBehaviour, IControlsChangedHandle
         }
         else
         {
-            bindingDisplayStringId = cachedInputAction
+            bindingDisplayStringId = cachedInputAction?
                 .GetBindingDisplayString(InputBinding.DisplayStringOptions.DontUseShortDisplayNames, currentControlScheme);
         }
     }
