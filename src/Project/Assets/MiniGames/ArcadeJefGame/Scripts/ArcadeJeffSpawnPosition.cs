@@ -41,6 +41,6 @@ public class ArcadeJeffSpawnPosition : MonoBehaviour
 	{
 		Vector3 newX = AdventurePC.Instance.transform.position;
 		newX.x -= x;
-		nodeLeft.transform.position = newX;
+		nodeRight.transform.position = newX;
 	}
 }
