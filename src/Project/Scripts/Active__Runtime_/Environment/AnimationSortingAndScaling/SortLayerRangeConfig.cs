@@ -72,7 +72,7 @@ public class SortLayerRangeConfig : SingletonSO<SortLayerRangeConfig>
     // get the index of the range on the objects position
     int index = layerByRange.FindLastIndex(a => a.range <= z_value);
 
-    if (index >= 0 - offset)
+    if (index >= 0 - offset && index + offset < layerByRange.Count)
     {
       // Default to use the layer of the z index
       index += offset;
@@ -100,7 +100,7 @@ public class SortLayerRangeConfig : SingletonSO<SortLayerRangeConfig>
       float distance = (maximumRange - minimumRange) / layerByRange.Count;
       
       for (int i = 0; i < layerByRange.Count; i++)
-        layerByRange[i] = new SortLayerRangeInfo(layerByRange[i].targetLayer, i * distance);
+        layerByRange[i] = new SortLayerRangeInfo(layerByRange[i].targetLayer, minimumRange + i * distance);
     }
   }
 }
