@@ -99,6 +99,7 @@ public class InteractableVent : AdventureInteractable
     }
 }
 
+[System.Serializable]
 public class VentConnectionHandle
 {
     public VentConnectionHandle(string p1, string p2)
