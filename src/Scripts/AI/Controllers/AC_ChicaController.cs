@@ -1593,7 +1593,7 @@ public class ChicaController : AnimatronicController<ChicaController>
 			case ZALRIVAN.AI.AIActions.SearchHidingSpot :
 			{
 				AllowedToUseDoor = true;
-				if (SingletonMB<PurpleBonnieController>.Instance && Vector3.Distance (m_activeSearchTag.Position, SingletonMB<PurpleBonnieController>.Instance.PurpleBonnie.Position) <= 0.5f)
+				if (m_activeSearchTag != null && SingletonMB<PurpleBonnieController>.Instance && Vector3.Distance (m_activeSearchTag.Position, SingletonMB<PurpleBonnieController>.Instance.PurpleBonnie.Position) <= 0.5f)
 				{
 					Debug.Log ("Cancelled Search, Purple Bonnie is here");
 				}
