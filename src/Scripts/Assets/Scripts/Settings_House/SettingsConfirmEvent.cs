@@ -156,6 +156,8 @@ public class SettingsConfirmEvent : MonoBehaviour
             spriteSizeManager.Save();
         if (hintRate)
             hintRate.Save();
+        if (qteMode)
+            qteMode.Save();
         if (audioModeToggle)
             audioModeToggle.Save();
         if (speedrunTimerController)
@@ -196,6 +198,7 @@ public class SettingsConfirmEvent : MonoBehaviour
         contrastHandler.Revert();
         spriteSizeManager.LoadSettings();
         hintRate.Load();
+        qteMode.Revert();
         audioModeToggle.Load();
         if (speedrunTimerController)
             speedrunTimerController.HasAnyChanged = false;
