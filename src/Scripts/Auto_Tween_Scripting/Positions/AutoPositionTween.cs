@@ -96,6 +96,9 @@ public class AutoPositionTween : MonoBehaviour
                 }
             }
 
+            if (DestAsSelf)
+                dist = ignoreZ ? Vector3.Distance(zeroZ(Object.transform.position), zeroZ(transform.position)) : Vector3.Distance(Object.transform.position, transform.position);
+
             if (dist < closestDistance)
             {
                 onTweenEnd?.Invoke();
