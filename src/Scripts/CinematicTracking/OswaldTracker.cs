@@ -253,9 +253,16 @@ public class OswaldTracker : MonoBehaviour
 
         if (FollowX)
             target.x = FollowProperty.GetXClampedValue(RoundToNearestPixel(target.x));
+        else
+            target.x = Control.position.x;
+
+        if (!FollowY)
+            target.y = Control.position.y;
 
         if (FollowZ)
             target.z = HeightProperty.GetZClampedValue(RoundToNearestPixel(target.z));
+        else
+            target.z = Control.position.z;
 
         if (FollowX || FollowY || FollowZ )
         {
