@@ -29,7 +29,7 @@ public class ConditionalButtonNavigation : MonoBehaviour
     {
         Navigation nav = button.navigation;
         nav.selectOnUp = selectOnUpButton;
-        nav.selectOnDown = selectOnDownButton;
+        nav.selectOnDown = conditionalTargetButton;
         button.navigation = nav;
     }
 }
