@@ -28,7 +28,7 @@ public class NightInfoDataScript : ScriptableObject
     public PrefixDataInfo(string dat)
     {
       string[] t = dat.Split('_', StringSplitOptions.None);
-      if (t != null)
+      if (t.Length > 1)
       {
         LocationShort = t[0];
         Location = ZALRIVAN.LocationConstants.ShortStringToComplete(LocationShort);
