@@ -26,7 +26,7 @@ public class NpcInfoDataScript : ScriptableObject
     public PrefixDataInfo(string dat)
     {
       string[] t = dat.Split('_', StringSplitOptions.None);
-      if (t != null)
+      if (t != null && t.Length > 1)
       {
         LocationShort = t[0];
         Location = ZALRIVAN.LocationConstants.ShortStringToComplete(LocationShort);
