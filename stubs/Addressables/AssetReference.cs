@@ -15,6 +15,8 @@ namespace UnityEngine.AddressableAssets
 
         public bool IsValid() => Asset;
 
+        public AsyncOperationHandle<Object> OperationHandle => new AsyncOperationHandle<Object>(Asset);
+
         public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() where TObject : Object
         {
             var asset = Resources.Load<TObject>(m_AssetGUID);
@@ -34,6 +36,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public TObject Result { get; }
+
+        public TObject WaitForCompletion() => Result;
 
         public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
     }

@@ -28,7 +28,7 @@ public class PrefabCollectionScript : SingletonSO<PrefabCollectionScript>
 
     if (prefabAssetRef is not null) 
       return prefabAssetRef.IsValid() 
-        ? (GameObject)prefabAssetRef.Asset 
+        ? (GameObject)await prefabAssetRef.OperationHandle.Task 
         : await prefabAssetRef.LoadAssetAsync<GameObject>().Task;
     return null;
   }
@@ -39,8 +39,8 @@ public class PrefabCollectionScript : SingletonSO<PrefabCollectionScript>
 
     if (prefabAssetRef is not null)
       return prefabAssetRef.IsValid()
-        ? (GameObject)prefabAssetRef.Asset
-        : prefabAssetRef.LoadAssetAsync<GameObject>().Result;
+        ? (GameObject)prefabAssetRef.OperationHandle.WaitForCompletion()
+        : prefabAssetRef.LoadAssetAsync<GameObject>().WaitForCompletion();
     return null;
   }
 
