@@ -1312,7 +1312,7 @@ public class Oswald : AdventurePC
 
         if (FlashtlightEquipped)
         {
-            if (SingletonMB<BonnieController>.Instance.IsChasingMode && !IsStumbling)
+            if (SingletonMB<BonnieController>.Instance && SingletonMB<BonnieController>.Instance.IsChasingMode && !IsStumbling)
                 return ACTION_CATEGORY_WITHFLASHLIGHT_TERRIFIED + "_" + newAction;
 
             if (IsOswaldScared && !IsStumbling)
@@ -1673,7 +1673,7 @@ public class Oswald : AdventurePC
         navigationAgent.enabled = true;
         IsHideAutoMove = true;
         AutoMoveTargetHidingSpot = hidingSpot;
-        HidingTargetPosition = hidingSpot.AnimStartPosition.localPosition;
+        HidingTargetPosition = hidingSpot.AnimStartPosition.position;
     }
 
     public void StartAutoMoveToDoorknob(InteractableDoor interactableDoor)
