@@ -60,7 +60,7 @@ namespace ZALRIVAN.AI
         }
         public AIAction GetCurrentAction()
         {
-            return queued_actions?[0] ?? null;
+            return HasQueuedActions ? queued_actions[0] : null;
         }
         public AIAction[] GetActions()
         {

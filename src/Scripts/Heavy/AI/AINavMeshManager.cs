@@ -98,7 +98,7 @@ namespace ZALRIVAN.AI
         {
             foreach (AI ai in ListOfAIs)
             {
-                if(ai.navmesh_agent.isOnOffMeshLink && ai.navmesh_agent.hasPath && (AIActions)ai.GetCurrentAction() != AIActions.UsingDoor)
+                if(ai.navmesh_agent.isOnOffMeshLink && ai.navmesh_agent.hasPath && (ai.GetCurrentAction() == null || (AIActions)ai.GetCurrentAction() != AIActions.UsingDoor))
                 {
                     if(Physics.Raycast(ai.navmesh_agent.path.corners[0], Vector3.down, out var hit, 3, RoomLayer))
                     {
