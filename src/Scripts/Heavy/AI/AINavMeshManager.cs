@@ -8,14 +8,20 @@ namespace ZALRIVAN.AI
 {
     public class AINavMeshManager : SingletonMB<AINavMeshManager>
     {
-        private LayerMask FloorLayer = (1 << LayerMask.NameToLayer("Floor"));
-        private LayerMask RoomLayer = (1 << LayerMask.NameToLayer("Room"));
+        private LayerMask FloorLayer;
+        private LayerMask RoomLayer;
         private List<AI> ListOfAIs = new List<AI>();
         private Dictionary<string, AI> LUT = new Dictionary<string, AI>();
         
         public void CreateAI(GameObject obj, string id, AIAction[] actions = null)
         {
-            ListOfAIs.Add(new AI(obj, id, actions));
+            _Add_AI(obj, id, actions);
+        }
+
+        private void Start()
+        {
+            FloorLayer = (1 << LayerMask.NameToLayer("Floor"));
+            RoomLayer = (1 << LayerMask.NameToLayer("Room"));
         }
 
         public bool TryGetAI(string id, out AI ai, bool supressError = true)
