@@ -8,15 +8,18 @@ namespace ZALRIVAN.AI
     public class AIAction_GoToTargetRoomBlind : AIAction
     {
         [SerializeField] protected int id = 26;
+        private string room;
 
         public AIAction_GoToTargetRoomBlind(AI ai, string room)
         {
             this.ai = ai;
+            this.room = room;
             this.ai.target_room = room;
         }
         public AIAction_GoToTargetRoomBlind(AI ai, string room, float duration)
         {
             this.ai = ai;
+            this.room = room;
             this.ai.target_room = room;
             this.timer = new Timer(duration, 1, false);
         }
@@ -27,6 +30,7 @@ namespace ZALRIVAN.AI
             ai.navmesh_agent.isStopped = true;
             timer?.Reset();
 
+            ai.target_room = room;
             NavMeshLocations.TryGetPositionOfRoom(ai.target_room, out ai.target_position);
             ai.target_position = NavMeshAIHelper.GrabNearestPosition(ai.target_position);
 
