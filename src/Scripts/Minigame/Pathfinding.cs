@@ -59,7 +59,7 @@ public class Pathfinding
 
     public bool HasResult()
     {
-        return result.src >= 0;
+        return result.initialized && result.src >= 0;
     }
 
     // Funtion that implements Dijkstra's single source shortest path algorithm for a graph represented using adjacency matrix representation
