@@ -31,6 +31,15 @@ public class RespawnTarget : MonoBehaviour
 
     public void Despawn()
     {
-        trans.SetActive(false);
+        if (rb2d)
+        {
+            rb2d.gameObject.SetActive(false);
+        }
+        else if (trans)
+        {
+            trans.SetActive(false);
+        }
+
+        OnDespawn?.Invoke();
     }
 }
