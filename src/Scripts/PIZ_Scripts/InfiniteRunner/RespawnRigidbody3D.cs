@@ -29,6 +29,15 @@ public class RespawnRigidbody3D : MonoBehaviour
 
     public void Despawn()
     {
-        trans.SetActive(false);
+        if (rb)
+        {
+            rb.gameObject.SetActive(false);
+        }
+        else if (trans)
+        {
+            trans.SetActive(false);
+        }
+
+        OnDespawn?.Invoke();
     }
 }
