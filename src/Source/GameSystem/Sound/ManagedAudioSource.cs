@@ -49,7 +49,10 @@ public class ManagedAudioSource : MonoBehaviour
         {
             m_audioSrc.loop = flag;
         }
-        m_lifetime.SetSpeed(flag ? 0 : 1);
+        if (m_lifetime != null)
+        {
+            m_lifetime.SetSpeed(flag ? 0 : 1);
+        }
     }
 
     private void OnEnable()
@@ -59,7 +62,7 @@ public class ManagedAudioSource : MonoBehaviour
 
     private void OnDisable()
     {
-        OnDisableEvent?.Invoke(new AudioDestroyInfo { identifier = AudioIdentifier, identifierDone = DoneAudioIdentifier, remainingTime = AudioSrc.clip == null ? 0 : Lifetime.timeRemaining, time = AudioSrc.timeSamples });
+        OnDisableEvent?.Invoke(new AudioDestroyInfo { identifier = AudioIdentifier, identifierDone = DoneAudioIdentifier, remainingTime = AudioSrc.clip == null || Lifetime == null ? 0 : Lifetime.timeRemaining, time = AudioSrc.timeSamples });
         Time = 0;
     }
 
@@ -75,7 +78,10 @@ public class ManagedAudioSource : MonoBehaviour
         AudioSrc.clip = null;
         AudioSrc.timeSamples = 0;
         AudioSrc.Stop();
-        Lifetime.Reset();
+        if (Lifetime != null)
+        {
+            Lifetime.Reset();
+        }
         gameObject.SetActive(false);
         if (SingletonMB<DirectionalAudioSystem>.Instance)
         {
