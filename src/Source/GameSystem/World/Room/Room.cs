@@ -136,10 +136,12 @@ public class Room : MonoBehaviour
         if ((m_lightOn != null && flag) && GeneratorFlag == true)
         {
             m_lightOn.SetActive(true);
+            if (m_lightOff != null) m_lightOff.SetActive(false);
         }
         else if (m_lightOff != null)
         {
             m_lightOff.SetActive(true);
+            if (m_lightOn != null) m_lightOn.SetActive(false);
         }
 
         for (int i = 0; i < RoomLightEvents.ActiveEventHandlers.Count; i++)
@@ -154,10 +156,12 @@ public class Room : MonoBehaviour
         if (m_lightOn != null && flag && GeneratorFlag == true)
         {
             m_lightOn.SetActive(true);
+            if (m_lightOff != null) m_lightOff.SetActive(false);
         }
         else if (m_lightOff != null)
         {
             m_lightOff.SetActive(true);
+            if (m_lightOn != null) m_lightOn.SetActive(false);
         }
     }
     public void OnSwitchToggleLight()
