@@ -1104,6 +1104,7 @@ public class AudioManager : SingletonMB<AudioManager>
         for (int i = 0; i < transform.childCount; i++)
         {
             if (transform.GetChild(i).name.Contains("is playing") ||
+                transform.GetChild(i).name.Contains("low focus mode") ||
                 transform.GetChild(i).name.Contains("Audio_"))
             {
                 if (transform.GetChild(i).gameObject
