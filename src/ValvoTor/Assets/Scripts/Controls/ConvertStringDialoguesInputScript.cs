@@ -16,6 +16,8 @@ public class ConvertStringDialoguesInputScript : MonoBehaviour, IControlsChanged
     [SerializeField] bool AutoConvertOnEnable;
     [SerializeField] ButtonActionPair[] ButtonActionPairs;
 
+    private readonly System.Collections.Generic.Dictionary<object, string> originalTexts = new System.Collections.Generic.Dictionary<object, string>();
+
     private void OnEnable()
     {
         if (AutoConvertOnEnable)
@@ -51,11 +53,15 @@ public class ConvertStringDialoguesInputScript : MonoBehaviour, IControlsChanged
             {
                 foreach (var message in item.Dialogue)
                 {
-                    string unTransformedText = message.text;
+                    if (!originalTexts.TryGetValue(message, out string unTransformedText))
+                    {
+                        unTransformedText = message.text;
+                        originalTexts[message] = unTransformedText;
+                    }
                     message.text = LocalizationManager.Get(unTransformedText);
                     foreach (ButtonActionPair pair in ButtonActionPairs)
                     {
-                        var v1 = $"<sprite name=\"{pair.stringButton}>\">";
+                        var v1 = $"<sprite name=\"{pair.stringButton}\">";
                         var v2 = $"<button={pair.action}>";
                         message.text = message.text.Replace(v1, v2);
                     }
