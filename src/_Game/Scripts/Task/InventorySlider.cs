@@ -87,7 +87,9 @@ public class InventorySlider : SingletonMB<InventorySlider> {
     IEnumerator InitializeItemList()
     {
         _Initializing = true;
+        var currentInteractable = _CurrentInteractable;
         SetItemSliderEmptyInventory();
+        _CurrentInteractable = currentInteractable;
         _Inventory.InitializeInventory();
 
         yield return new WaitUntil(()=>!InventorySystem.InventoryUpdating);
