@@ -62,6 +62,8 @@ public class LostBallRecall : MonoBehaviour
         {
             yield return null;
 
+            if (isTurnResolved) yield break;
+
             oldBallPosition = currentBallPosition;
             currentBallPosition = Ball.transform.position;
 
