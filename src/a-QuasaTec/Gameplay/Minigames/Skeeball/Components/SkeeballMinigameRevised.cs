@@ -110,7 +110,8 @@ public class SkeeballMinigameRevised : BaseMinigame
 
         Ball.gameObject.SetActive(false);
 
-        StartCoroutine(BeginNewTurnDelayed(0, true));
+        if (RemainingBalls > 0) StartCoroutine(BeginNewTurnDelayed(0, true));
+        else GameCompleted(true);
     }
 
 
