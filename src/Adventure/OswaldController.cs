@@ -228,6 +228,7 @@ public class OswaldController : PlayerController
         else
         {
             reloadingBattery = false;
+            FlashlightSystem.isHoldingInput = false;
             hasStartedNoBatteryDialogue = false;
         }
 
