@@ -45,16 +45,16 @@ public class PhoneDirectory : ScriptableObject
     {
         bool validNameFound = false;
         string key = "";
-        RelatedContact closureDetect = new() { Name = "", IsWorking = false };
+        RelatedContact foundContact = new() { Name = "", IsWorking = false };
         
         
-        foreach (var clsr in KnownNumbers)
+        foreach (var entry in KnownNumbers)
         {
-            if(clsr.Value.Name == Name)
+            if(entry.Value.Name == Name)
             {
                 validNameFound = true;
-                closureDetect = clsr.Value;
-                key = clsr.Key;
+                foundContact = entry.Value;
+                key = entry.Key;
                 break;
             }
         }
@@ -65,7 +65,7 @@ public class PhoneDirectory : ScriptableObject
             string randomizedNumber = "555";
             randomizedNumber += Random.Range(1000, 9999);
             KnownNumbers.Remove(key);
-            KnownNumbers.Add(randomizedNumber, closureDetect);
+            KnownNumbers.Add(randomizedNumber, foundContact);
             return true;
         }
 

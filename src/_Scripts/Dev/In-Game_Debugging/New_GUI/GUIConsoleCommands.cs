@@ -283,14 +283,11 @@ public class GUIConsoleCommands : MonoBehaviour
 
     public void ToggleSceneAndVersionDisplay()
     {
-        var sceneDisplayInstance = (DevToolsCurrentVersionDisplay)FindObjectOfType<DevToolsCurrentVersionDisplay>(true);
-        var versionDisplayInstance = (DevToolsCurrentSceneDisplay)FindObjectOfType<DevToolsCurrentSceneDisplay>(true);
+        var versionDisplay = FindObjectOfType<DevToolsCurrentVersionDisplay>(true).gameObject;
+        var sceneDisplay = FindObjectOfType<DevToolsCurrentSceneDisplay>(true).gameObject;
 
-        var go1 = sceneDisplayInstance.gameObject;
-        var go2 = versionDisplayInstance.gameObject;
-
-        go1.SetActive(!go1.activeSelf);
-        go2.SetActive(!go2.activeSelf);
+        versionDisplay.SetActive(!versionDisplay.activeSelf);
+        sceneDisplay.SetActive(!sceneDisplay.activeSelf);
     }
 
     public void GeneratorTrip()

@@ -496,9 +496,9 @@ public class NavMeshLocations : SingletonMB<NavMeshLocations>
 		var currentLocation = SingletonMB<LocationManager>.Instance?.CurrentLocationName; //Our Current Room
 		// Pizzeria Past Doors Handling
 		var isPizzeriaPast = currentRoom.Contains("Past"); //Check if we are in pizzeria past
-		var isOsho7F = currentLocation == "Oswald's House" && currentRoom.Contains("Night"); // Did we go to oshos at night? Lets know
-		Debug.LogError($"Room to check against: {TargetRoomName} - Current Room: {currentRoom} - Is osh night?: {isOsho7F} - is piz past?: {isPizzeriaPast}");
-		if (isPizzeriaPast || isOsho7F)
+		var isOswaldsHouseAtNight = currentLocation == "Oswald's House" && currentRoom.Contains("Night"); // Did we go to oshos at night? Lets know
+		Debug.LogError($"Room to check against: {TargetRoomName} - Current Room: {currentRoom} - Is osh night?: {isOswaldsHouseAtNight} - is piz past?: {isPizzeriaPast}");
+		if (isPizzeriaPast || isOswaldsHouseAtNight)
 		{
 			for (var i = 0; i < offMeshLinksPast.Count; i++) //Iterate through the Pizzeria Past Off Mesh Links 
 			{
