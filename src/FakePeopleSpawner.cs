@@ -93,12 +93,12 @@ public class FakePeopleSpawner : MonoBehaviour
 
     private void ShuffleActors()
     {
-        for (int num = _childrenGO.Length - 1; num > 0; num--)
+        for (int i = _childrenGO.Length - 1; i > 0; i--)
         {
-            int num2 = UnityEngine.Random.Range(0, num);
-            Transform transform = _childrenGO[num];
-            _childrenGO[num] = _childrenGO[num2];
-            _childrenGO[num2] = transform;
+            int j = UnityEngine.Random.Range(0, i);
+            Transform swapped = _childrenGO[i];
+            _childrenGO[i] = _childrenGO[j];
+            _childrenGO[j] = swapped;
         }
     }
 

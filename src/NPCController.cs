@@ -216,13 +216,13 @@ public class NPCController : MonoBehaviour, IAnimatronicController
             return false;
         }
 
-        string a = "Initializing NPC Controller";
+        string initLog = "Initializing NPC Controller";
 
 
-        a += "\nAttempting to initialize...";
+        initLog += "\nAttempting to initialize...";
         if (GameSave.Current.NPC_HasAIState(LocationManager.LoadedNpcConfig.prefixData))
         {
-            a += "\nNPC save state detected! loading save state";
+            initLog += "\nNPC save state detected! loading save state";
 
             m_generatedPatrolPath = ZALRIVAN.GeneratedPatrolPath.LoadFromSave(GameSave.Current.NPC_GetSavePatrolPath(LocationManager.LoadedNpcConfig.prefixData));
 
@@ -287,7 +287,7 @@ public class NPCController : MonoBehaviour, IAnimatronicController
         }
         else
         {
-            a += "\nSetting up new patrol state";
+            initLog += "\nSetting up new patrol state";
             PatrolPathSetup();
             m_currentRoom = m_generatedPatrolPath.TargetRoomName;
 
@@ -313,9 +313,9 @@ public class NPCController : MonoBehaviour, IAnimatronicController
             //end of new patrol path init
         }
         ;
-        Log.Message(a);
+        Log.Message(initLog);
 
-        a = string.Empty;
+        initLog = string.Empty;
 
         return true;
     }

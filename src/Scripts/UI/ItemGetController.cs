@@ -85,15 +85,15 @@ public class ItemGetController : MonoBehaviour
         tempNotif.Reference.gameObject.SetActive(true);
         tempNotif.animationController.SetTrigger("Begin");
 
-        ItemIconDatabase iSing = ItemIconDatabase.Instance;
-        iSing.TryGetMenu(itemID, out string extractedText);
+        ItemIconDatabase iconDatabase = ItemIconDatabase.Instance;
+        iconDatabase.TryGetMenu(itemID, out string extractedText);
         if (extractedText == "")
             extractedText = itemID;
 
         tempNotif.nameUI.text = LocalizationManager.Get(extractedText);
         tempNotif.Reference.Activate(extractedText);
 
-        iSing.TryGetSprite(itemID, out Sprite spr);
+        iconDatabase.TryGetSprite(itemID, out Sprite spr);
         if (!spr)
         {
             tempNotif.icon.enabled = false;
@@ -107,7 +107,7 @@ public class ItemGetController : MonoBehaviour
         if (amount > 0)
         {
             tempNotif.operationUI.text = "+";
-            ItemIconDatabase.SpriteData sprData = iSing.SpriteDatabase.Find((spr) => spr.Menu.Equals(extractedText));
+            ItemIconDatabase.SpriteData sprData = iconDatabase.SpriteDatabase.Find((spr) => spr.Menu.Equals(extractedText));
 
             tempNotif.buttonPrompt.SetActive(!sprData.shouldNotShowCheckItemPopup);
             if (!sprData.shouldNotShowCheckItemPopup)

@@ -456,19 +456,19 @@ public class LocationManager : SingletonMB<LocationManager>
 	/// <returns></returns>
 	public bool IsCurrentRoomLit()
 	{
-		bool flag = true;
+		bool isLit = true;
 		if (SingletonMB<LocationManager>.Instance != null)
 		{
 			if (SingletonMB<LocationManager>.Instance.LocationPrefix.Contains("PIZ_Night") && SingletonMB<GeneratorSystem>.Instance != null)
 			{
-				flag = SingletonMB<GeneratorSystem>.Instance.m_IsActive;
+				isLit = SingletonMB<GeneratorSystem>.Instance.m_IsActive;
 			}
 			else if (SingletonMB<LocationManager>.Instance.LocationPrefix.Contains("OSH_Night"))
 			{
-				flag = SingletonMB<LocationManager>.Instance.VisibleRoomIsLit;
+				isLit = SingletonMB<LocationManager>.Instance.VisibleRoomIsLit;
 			}
 		}
-		return flag;
+		return isLit;
 	}
 
 	/// <summary>

@@ -5,7 +5,7 @@ public class ECGCamera : MonoBehaviour
 {
     [SerializeField] Canvas CurrentCanvas;
     private bool hasCinematic;
-    private float CGAval;
+    private float canvasAlpha;
     // Update is called once per frame
     void Update()
     {
@@ -13,9 +13,9 @@ public class ECGCamera : MonoBehaviour
     }
     void HandleIconVisibility()
     {
-        CGAval = (AdventurePC.Instance == null) ? 0 : 1;
+        canvasAlpha = (AdventurePC.Instance == null) ? 0 : 1;
 
         UnityEngine.Debug.LogError((object)hasCinematic);
-        gameObject.GetComponent<CanvasGroup>().alpha = CGAval;
+        gameObject.GetComponent<CanvasGroup>().alpha = canvasAlpha;
     }
 }

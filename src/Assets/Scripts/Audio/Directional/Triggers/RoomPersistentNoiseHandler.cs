@@ -6,7 +6,7 @@ public class RoomPersistentNoiseHandler : MonoBehaviour
     private ManagedAudioSource m_ActiveAudio => ActiveAudio;
     public static ManagedAudioSource ActiveAudio;
     static List<ManagedAudioSource> ActiveSources;
-    PersistentNoiseAudio AudioShit;
+    PersistentNoiseAudio LastNoiseAudio;
     protected void Start()
     {
     }
@@ -14,7 +14,7 @@ public class RoomPersistentNoiseHandler : MonoBehaviour
     /// <param name="mode">When determining which audio to get from the info, this determines the category as well as if the clip is a loop, or not.</param>
     public virtual bool TryCreatePersistentNoise(PersistentNoiseAudio newAudio, PersistentNoiseAudio.Mode mode = PersistentNoiseAudio.Mode.Activation)
     {
-        AudioShit = newAudio;
+        LastNoiseAudio = newAudio;
         if (!NoiseSystem.PersistentNoiseAudioInfo.IsEmpty)
         {
             if (ActiveAudio?.IsActive() ?? false)
@@ -54,12 +54,12 @@ public class RoomPersistentNoiseHandler : MonoBehaviour
                 
                 if (mode == PersistentNoiseAudio.Mode.Activation)
                 {
-                    ActiveAudio.OnExpirationEvent = () => {TryCreatePersistentNoise(AudioShit, PersistentNoiseAudio.Mode.Loop);};
+                    ActiveAudio.OnExpirationEvent = () => {TryCreatePersistentNoise(LastNoiseAudio, PersistentNoiseAudio.Mode.Loop);};
                 }
                 
                 if (mode == PersistentNoiseAudio.Mode.Loop)
                 {
-                    ActiveAudio.OnExpirationEvent = () => {TryCreatePersistentNoise(AudioShit, PersistentNoiseAudio.Mode.Loop);};
+                    ActiveAudio.OnExpirationEvent = () => {TryCreatePersistentNoise(LastNoiseAudio, PersistentNoiseAudio.Mode.Loop);};
                 }
             }
             else if (desiredTag == string.Empty && mode == PersistentNoiseAudio.Mode.Deactivation && ActiveAudio && ActiveAudio.AudioSrc.loop)

@@ -258,9 +258,9 @@ public class MiniGame_SlideyPiecesPuzzle : BaseMinigame
             {
                 int tmp = numbers[t];
                 int r = Random.Range(0, numbers.Length);
-                int flag = numbers[r];
+                int swapped = numbers[r];
                 numbers[r] = tmp;
-                numbers[t] = flag;
+                numbers[t] = swapped;
 
             }
         }
