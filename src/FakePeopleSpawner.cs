@@ -105,7 +105,7 @@ public class FakePeopleSpawner : MonoBehaviour
     private void SpawnActor(Transform actor, int id = 0)
     {
         Vector3 position = _spawnPos;
-        position.x += (float)id * _groupSpacing;
+        position.x += id * _groupSpacing;
         position.z = _leftDoor.position.z + UnityEngine.Random.Range(0f - _zPosSpread, _zPosSpread);
         actor.position = position;
         actor.SetActive(true);

@@ -315,8 +315,6 @@ public class NPCController : MonoBehaviour, IAnimatronicController
         ;
         Log.Message(initLog);
 
-        initLog = string.Empty;
-
         return true;
     }
 

@@ -14,52 +14,27 @@ public class LeadThemAudioManager : MonoBehaviour
     {
         if (SingletonMB<LeadThemMiniGameMamager>.Instance.childCounter == 1)
         {
-            UnityEvent unityEvent = this.onChild1Get;
-            if (unityEvent != null)
-            {
-                unityEvent.Invoke();
-            }
+            this.onChild1Get?.Invoke();
         }
         if (SingletonMB<LeadThemMiniGameMamager>.Instance.childCounter == 2)
         {
-            UnityEvent unityEvent2 = this.onChild2Get;
-            if (unityEvent2 != null)
-            {
-                unityEvent2.Invoke();
-            }
+            this.onChild2Get?.Invoke();
         }
         if (SingletonMB<LeadThemMiniGameMamager>.Instance.childCounter == 3)
         {
-            UnityEvent unityEvent3 = this.onChild3Get;
-            if (unityEvent3 != null)
-            {
-                unityEvent3.Invoke();
-            }
+            this.onChild3Get?.Invoke();
         }
         if (SingletonMB<LeadThemMiniGameMamager>.Instance.childCounter == 4)
         {
-            UnityEvent unityEvent4 = this.onChild4Get;
-            if (unityEvent4 != null)
-            {
-                unityEvent4.Invoke();
-            }
+            this.onChild4Get?.Invoke();
         }
         if (SingletonMB<LeadThemMiniGameMamager>.Instance.childCounter == 5)
         {
-            UnityEvent unityEvent5 = this.onChild5Get;
-            if (unityEvent5 != null)
-            {
-                unityEvent5.Invoke();
-            }
+            this.onChild5Get?.Invoke();
         }
         if (SingletonMB<LeadThemMiniGameMamager>.Instance.childCounter == 6)
         {
-            UnityEvent unityEvent6 = this.onChild6Get;
-            if (unityEvent6 == null)
-            {
-                return;
-            }
-            unityEvent6.Invoke();
+            this.onChild6Get?.Invoke();
         }
     }
 

@@ -50,7 +50,7 @@ public class TicketGiver : MonoBehaviour
 
         public override int evaluate(int points)
         {
-            int evaluatedPoints = (int)((float)points * pointToTicketRatio);
+            int evaluatedPoints = (int)(points * pointToTicketRatio);
             if (evaluatedPoints < minimumIfPoints && points != 0)
             {
                 evaluatedPoints = minimumIfPoints;

@@ -14,7 +14,7 @@ public class DebugVolume : MonoBehaviour
             float val = 0.0f;
             SingletonSO<AudioMixerReferenceScript>.Instance.GetMainMixer.GetFloat("MasterVolume", out val);
 
-            return val = VolumeConversion.DecibelToLinear(val);
+            return VolumeConversion.DecibelToLinear(val);
         }
     }
 
@@ -25,7 +25,7 @@ public class DebugVolume : MonoBehaviour
             float val = 0.0f;
             SingletonSO<AudioMixerReferenceScript>.Instance.GetMainMixer.GetFloat("MasterVolume", out val);
 
-            return val = VolumeConversion.DecibelToLinear(val);
+            return VolumeConversion.DecibelToLinear(val);
         }
     }
 
@@ -36,7 +36,7 @@ public class DebugVolume : MonoBehaviour
             float val = 0.0f;
             SingletonSO<AudioMixerReferenceScript>.Instance.GetMainMixer.GetFloat("SFXVolume", out val);
 
-            return val = VolumeConversion.DecibelToLinear(val);
+            return VolumeConversion.DecibelToLinear(val);
         }
     }
 }

@@ -15,7 +15,7 @@ public class ECGCamera : MonoBehaviour
     {
         canvasAlpha = (AdventurePC.Instance == null) ? 0 : 1;
 
-        UnityEngine.Debug.LogError((object)hasCinematic);
+        UnityEngine.Debug.LogError(hasCinematic);
         gameObject.GetComponent<CanvasGroup>().alpha = canvasAlpha;
     }
 }

@@ -39,8 +39,8 @@ public class Inventory : MonoBehaviour
 				return room;
 			}
 		}
-		GameObject gameObject2 = (room = null);
-		return gameObject2;
+		room = null;
+		return false;
 	}
 
 	public void SetPlayerLocationAtRoom(GameObject obj)

@@ -496,7 +496,7 @@ public class PhoneMinigame : BaseMinigame {
             MoveCooldown.Reset();
         }
         if (mouseIsActive) {
-            Physics.Raycast(Camera.main.ScreenPointToRay((Vector2)Mouse.current.position.ReadValue()), out RaycastHit hitInfo);
+            Physics.Raycast(Camera.main.ScreenPointToRay(Mouse.current.position.ReadValue()), out RaycastHit hitInfo);
             var clickTransform = hitInfo.transform;
             if (clickTransform != default && clickTransform != null) {
                 if (clickTransform.GetComponent<IClickable>() != default 
@@ -514,7 +514,7 @@ public class PhoneMinigame : BaseMinigame {
     private Vector2 pospos => Mouse.current.position.ReadValue();
 
     public void OnMouseClick() {
-        Physics.Raycast(Camera.main.ScreenPointToRay((Vector2)Mouse.current.position.ReadValue()), out RaycastHit hitInfo);
+        Physics.Raycast(Camera.main.ScreenPointToRay(Mouse.current.position.ReadValue()), out RaycastHit hitInfo);
         var clickTransform = hitInfo.transform;
         if (clickTransform != default && clickTransform != null) {
             if (clickTransform.GetComponent<IClickable>() != default && int.TryParse(clickTransform.name, out int number)) {

@@ -461,10 +461,10 @@ public class MiniGame_CometShooter : Minigame_PointsArcadeGame<CometShooterGameD
     {
         var allowedComets = _GameData.allowedComets * 10f;
         int spawnedMedPercentage =
-            (int)Mathn.RoundToInt(_GameData.level2Percentage / allowedComets * 10);
+            Mathn.RoundToInt(_GameData.level2Percentage / allowedComets * 10);
 
         int spawnedLargePercentage =
-            (int)Mathn.RoundToInt(_GameData.level3Percentage / allowedComets * 10);
+            Mathn.RoundToInt(_GameData.level3Percentage / allowedComets * 10);
 
 
         for (int n = 0; n < _GameData.allowedComets; n++)

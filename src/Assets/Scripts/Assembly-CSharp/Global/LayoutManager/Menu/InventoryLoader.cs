@@ -40,7 +40,7 @@ public class InventoryLoader : SingletonMB<InventoryLoader>
 		if ((bool)gameObject)
 		{
 			ClearInventory();
-			LoadedInventory = Object.Instantiate(gameObject, ((Component)this).transform.position, Quaternion.identity, ((Component)this).transform);
+			LoadedInventory = Object.Instantiate(gameObject, transform.position, Quaternion.identity, transform);
 		}
 		else
 		{
