@@ -175,7 +175,7 @@ public class BatterySystem : SingletonMB<BatterySystem>
         thresholdEvents.Add(25f, OnBatteryLow);
         thresholdEvents.Add(50f, OnBatteryMid);
         thresholdEvents.Add(75f, OnBatteryHigh);
-        thresholdEvents.Add(100f, OnBatteryFull);
+        thresholdEvents.Add(BATTERY_MAX, OnBatteryFull);
 
         batteryDifficultyDecayMultiplier = GameSave.Current.Difficulty_GoodBattery ? 1f : 1.5f;
     }

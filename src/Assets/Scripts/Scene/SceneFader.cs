@@ -71,7 +71,7 @@ public class SceneFader : SingletonInputListener<SceneFader>
 
     public const float QuickFadeDefaultValue = 0.4f;
 
-    public static float QuickFadeValue = .4f, QuickFadeValueIn = .4f, QuickFadeValueOut = .4f;
+    public static float QuickFadeValue = QuickFadeDefaultValue, QuickFadeValueIn = QuickFadeDefaultValue, QuickFadeValueOut = QuickFadeDefaultValue;
 
     public float FadeTime => animationTime;
     public static string GetUsedSceneName => SceneManager.GetActiveScene().name;

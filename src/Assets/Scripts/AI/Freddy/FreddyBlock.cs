@@ -11,13 +11,13 @@ public class FreddyBlock : MonoBehaviour
     [SerializeField]
     private bool useDebugValues = default;
     [SerializeField]
-    private float peekChance = 10f;             // Chance for Freddy to peek (Between 0 - 100)
+    private float peekChance = PEEK_CHANCE;             // Chance for Freddy to peek (Between 0 - 100)
     [SerializeField]
-    private float peekDuration = 3f;            // Duration for Freddy to stay on the door (in seconds)
+    private float peekDuration = PEEK_DURATION;            // Duration for Freddy to stay on the door (in seconds)
     [SerializeField]
-    private float peekMinInterval = 25f;        // Minimum interval for Freddy to peek (in seconds)
+    private float peekMinInterval = PEEK_MIN_INTERVAL;        // Minimum interval for Freddy to peek (in seconds)
     [SerializeField]
-    private float peekMaxInterval = 40f;        // Maximum interval to peek (in seconds)
+    private float peekMaxInterval = PEEK_MAX_INTERVAL;        // Maximum interval to peek (in seconds)
 
     [SerializeField]
     private UnityEvent OnStartPeek;

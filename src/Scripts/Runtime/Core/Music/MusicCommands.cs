@@ -31,7 +31,7 @@ public class MusicCommands
     public string name;
 
     [Range(MIN_VOLUME, MAX_VOLUME)]
-    public float volume = 100f;
+    public float volume = MAX_VOLUME;
 
     private bool AudioInfoUsable => mode != Mode.None && mode != Mode.Clear;
 

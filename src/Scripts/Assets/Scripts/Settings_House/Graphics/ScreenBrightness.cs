@@ -9,7 +9,7 @@ using System.Collections;
 public class ScreenBrightness : SingletonInputListener<ScreenBrightness>
 {
     public const string FIRST_TIME_FLAG = "FNAF" + "/Flags/" + "FirstTimeBrightness";
-    private float oldBrightnessValue = 0.1f;
+    private float oldBrightnessValue = DEFAULT_BRIGHTNESS_VALUE;
     private bool _confirmed = false;
     private bool canInteractWithSlider = true;
 
