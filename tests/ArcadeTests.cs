@@ -224,6 +224,24 @@ public class ArcadeTests : GameTest
     }
 
     [Fact]
+    public void ALostLastBallEndsTheSkeeballGame()
+    {
+        SkeeballMinigameRevised game = null;
+        Load("Minigame_SkeeBall", () =>
+        {
+            Essentials();
+            game = MakeSkeeball(1, out _);
+            GameObject.Find("Hole").SetActive(false);      // this lane has no hole: the ball is lost
+            Add<LostBallRecall>(Go("Recall"), "playZone", new Bounds(new Vector3(0, 0, 10), new Vector3(40, 4, 30)), "Ball", GameObject.Find("Ball"));
+        });
+        Run(2.5f);
+        Press("HoldBreath");
+        Press("HoldBreath");
+        Run(8f);
+        Assert.True(((MinigameEndscreenControl)Get(game, "EndscreenControl")).gameObject.activeSelf);
+    }
+
+    [Fact]
     public void LeavingEarlyPaysNoTicketsAndRatesKeepToTheirBounds()
     {
         TicketGiver giver = null;
@@ -363,6 +381,29 @@ public class ArcadeTests : GameTest
         Assert.Equal(3, GameSave.Current.GetOwnedAmount("Ticket"));
     }
 
+    [Fact]
+    public void AWonBasketBallGamePaysTickets()
+    {
+        BasketBallMinigame game = null;
+        Load("Minigame_BasketBall", () =>
+        {
+            Essentials();
+            var root = Go("BasketBall", null, false);
+            var counter = Ui<TextMeshProUGUI>("Counter");
+            Ui<TextMeshProUGUI>("Shown").transform.SetParent(counter.transform, false);
+            game = Add<BasketBallMinigame>(root, "MovingHoops", Go("Hoops").AddComponent<HorizontalMover>(), "MovingGauge", Go("Gauge").AddComponent<HorizontalMover>(),
+                "BallRB2D", Go("Ball").AddComponent<Rigidbody2D>(), "lbl_counter", counter);
+            root.SetActive(true);
+        });
+        Run(1.5f);
+        game.AddScore(3);          // the six hoops scored
+        game.AddScore(3);
+        Run(4f);                   // the game is won and ends: on to the arcade room
+        Load("Arcade", () => MakeTicketGiver().gameObject.SetActive(true));
+        Run(0.1f);
+        Assert.Equal(5, GameSave.Current.GetOwnedAmount("Ticket"));
+    }
+
     // A music box of the game's music: until its alternative music is unlocked it shows how to unlock it, then the
     // choice between the two.
     [Fact]
@@ -383,6 +424,21 @@ public class ArcadeTests : GameTest
         box.SetActive(true);
         Assert.True(choice.gameObject.activeSelf);
         Assert.False(hint.activeSelf);
+    }
+
+    // The reward for every music unlocked: the music box, then the main panel with the text; the game waits for both.
+    [Fact]
+    public void TheMainPanelOfTheMusicBoxShowsItsTextAndThenLetsTheGameGoOn()
+    {
+        var m = AlternativeMusic(null);
+        AlternativeMusicManager.DisplayAlternativeMusicMainPanel("All musics unlocked");
+        Assert.Equal(0f, Time.timeScale);
+        Press("Interact");
+        Assert.True(((GameObject)Get(m, "mainPanel")).activeSelf);
+        Assert.Equal("All musics unlocked", ((TMP_Text)Get(m, "mainTitleText")).text);
+        Press("Interact");
+        Assert.False(((GameObject)Get(m, "mainPanel")).activeSelf);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     // The space shooter: the ship below the enemies' row, which is where they appear; they hold still.
