@@ -763,6 +763,27 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void TheQTEModeChosenIsSavedAndRestoredAndThePanelCloses()
+    {
+        var s = BuildSettings(tab: 3);
+        Open(s);
+        var qte = s.root.GetComponentInChildren<QTEMode>(true);
+        qte.QTEModeChange();
+        Assert.True(qte.gameObject.activeSelf);
+        Tap("Cancel");
+        Host.Frame(0.02f);
+        Assert.True(s.prompt.activeSelf);
+        Tap("Select");
+        Host.Frame(0.02f);
+        Assert.False(s.prompt.activeSelf);
+        Assert.False(s.root.activeSelf);
+        Assert.Equal(1, SettingsSave.Current.GetInt(QTEModeLoader.QTEMode, 0));
+        QTEModeLoader.Instance.SetSinglePressMode(false);
+        QTEModeLoader.Instance.LoadQTEMode();
+        Assert.True(QTEModeLoader.Instance.IsSinglePressMode());
+    }
+
+    [Fact]
     public void CancelBacksOutOfTheJumpscareViewerThenLeavesTheExtras()
     {
         var root = new GameObject("Extras", typeof(RectTransform));

@@ -379,6 +379,39 @@ public class StoryTests : WorldTest
         Assert.Equal(1f, Time.timeScale);
     }
 
+    [Fact]
+    public void HangingUpWhileANumberThatAnswersRingsEndsTheCallUnansweredAndThePhoneCanBePutAway()
+    {
+        StartNight("Mechanic_PhoneDialing");
+        BuildKeptManagers();
+        var listener = new GameObject("PhoneListener").AddComponent<MechanicPhoneDialingListener>();
+        listener.NumberToMatch = "58";
+        int answered = 0;
+        listener.OnPhoneNumberDialed.AddListener(() => answered++);
+        MechanicPhoneDialing.OpenPhone();
+        Host.Frames(10, 0.1f);
+        var phone = MechanicPhoneDialing.Instance;
+        Tap(interact);
+        InputHost.Press(move, new Vector2(0f, -1f));
+        Host.Frame(0.1f);
+        InputHost.Release(move);
+        Tap(interact);
+
+        Tap(Key("PhoneCall"));
+        Host.Frame(0.1f);
+        phone.EndCall();
+        Host.Frames(20, 0.1f);
+        Assert.Equal(0, answered);
+        Assert.Equal("Call ended.", ((TMPro.TextMeshPro)Get(phone, "PhoneStatusLabel")).text);
+        Tap(Key("Cancel"));
+        Host.Frames(2, 0.1f);
+        Tap(Key("Cancel"));
+        Host.Frames(5, 0.1f);
+        AssertNoExceptions();
+        Assert.True(MechanicPhoneDialing.Instance == null);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     // The phone's keypad starts on 5; calling 911 earns Who You Gonna Call?
     [Fact]
     public void Dialling911EarnsWhoYouGonnaCall()
@@ -767,5 +800,20 @@ public class StoryTests : WorldTest
         AssertNoExceptions();
         Assert.True(textBox.IsInView);
         Assert.EndsWith("The key must be somewhere in the kitchen.", ((TMPro.TextMeshProUGUI)Get(textBox, "messageTMP")).text);
+    }
+
+    [Fact]
+    public void ASingleLineShownBeforeAnyDialogueClosesWhenAdvanced()
+    {
+        StartNight();
+        typeof(TextBox).GetField("currentDialogue", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        TextBox.Show(Line("Hello."), true, true);
+        Host.Frames(2, 0.02f);
+        Tap(interact);
+        Tap(interact);
+        Tap(interact);
+        Host.Frames(5, 0.02f);
+        Assert.False(textBox.IsInView);
+        AssertNoErrors();
     }
 }
