@@ -315,6 +315,49 @@ public class WorldTests : WorldTest
         AssertNoErrors();
     }
 
+    // In single-press mode a smash event is won by a press, and reported once; a single event waits for its press.
+    [Fact]
+    public void InSinglePressModeOnePressWinsASmashEventOnceAndASingleEvent()
+    {
+        StartNight();
+        QTEModeLoader.Instance.SetSinglePressMode(true);
+        var heard = new List<string>();
+
+        Spawner(AutoQuickTimeEventSpawner.QTEType.Smash, heard).Spawn();
+        for (int i = 0; i < 6 && heard.Count == 0; i++)
+            Tap(interact);
+        Host.Frames(10, 0.02f);
+        Assert.Equal(new[] { "success" }, heard);
+
+        Spawner(AutoQuickTimeEventSpawner.QTEType.Single, heard).Spawn();
+        Host.Frames(60, 0.02f);
+        Tap(interact);
+        Host.Frames(3, 0.02f);
+        Assert.Equal(new[] { "success", "success" }, heard);
+        QTEModeLoader.Instance.SetSinglePressMode(false);
+        AssertNoErrors();
+    }
+
+    // A shmup played in the night and won (its minute survived, no enemy left) records its task in the save.
+    [Fact]
+    public void AShmupWonInTheNightRecordsItsTaskInTheSave()
+    {
+        StartNight();
+        var shmup = new GameObject("Shmup");
+        shmup.SetActive(false);
+        var game = shmup.AddComponent<ShmupMinigame>();
+        Set(game, "gamecenter", Child(shmup, "Center"));
+        Set(game, "enemyCenter", Child(shmup, "EnemyArea"));
+        int won = 0;
+        Set(game, "OnSuccessEvent", Event(() => won++));
+        shmup.SetActive(true);
+        Host.Frames(620, 0.1f);
+
+        Assert.Equal(1, won);
+        Assert.Contains("OSH_Night1_Event_ShmupMinigame", GameSave.Current.TasksCompleted);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void TheDarkRaisesInsanityEveryTenSecondsUntilTheFlashlightIsOn()
     {
@@ -536,8 +579,8 @@ public class WorldTests : WorldTest
         AssertNoErrors();
     }
 
-    // Using an item on a thing that needs one: Interact by it opens the item slider on the items owned, and Interact
-    // again uses the one selected.
+    // Using an item on a thing that needs one: Interact by it opens the item slider (clearing the placeholder it
+    // starts with) on the items owned, and Interact again uses the one selected.
     [Fact]
     public void AnItemIsUsedOnAThingThatNeedsItFromTheItemSlider()
     {
@@ -556,6 +599,8 @@ public class WorldTests : WorldTest
         Set(slider, "_ItemCount", new GameObject("Count").AddComponent<TMPro.TextMeshProUGUI>());
         Set(slider, "_QIcon", new GameObject("Q"));
         Set(slider, "_EIcon", new GameObject("E"));
+        // the scene's slider holds a placeholder item, which its Awake finds
+        Set(slider, "_AllItems", new List<ItemInteractable> { Object.Instantiate(item).GetComponent<ItemInteractable>() });
 
         var counter = new GameObject("PrizeCounter");
         counter.transform.position = new Vector3(0.8f, 0f, 0.5f);
