@@ -159,7 +159,10 @@ public class AnimatronicTests : GameTest
         new GameObject("Text").AddComponent<Febucci.UI.TextAnimatorPlayer>().transform.SetParent(textBox.transform);
         var content = new GameObject("Content");
         content.SetActive(false);
-        Set(Add<TextBox>(textBox), "content", content);
+        var box = Add<TextBox>(textBox);
+        Set(box, "content", content);
+        Set(box, "textBoxAnimator", Add<Animator>(textBox));
+        Set(box, "continueButton", new GameObject("Continue"));
         textBox.SetActive(true);
         Noise = Add<NoiseSystem>(new GameObject("NoiseSystem"));
         Set(Noise, "chaseEffect", Add<ChaseEffectManager>(new GameObject("ChaseEffect")));
@@ -743,7 +746,7 @@ public class AnimatronicTests : GameTest
         var door = Add<InteractableDoor>(doorObject);
         Set(door, "customAnimator", Add<VFXPlayer>(doorObject));
         door.enterAnimFacing = InteractableDoor.EnterAnimFacing.E;
-        StartNight("Stage Past");
+        StartNight("Stage Past", bonnieThen: AIPostPatrolDecision.Idle);
         Set(Location, "currentNightConfig", Resources.Load<NightInfoDataScript>("Night Info Data/PIZ_Night4_Settings"));
         GameSave.Current.EventsCompleted.Add("OnEntryFirstTime");
 
@@ -782,6 +785,14 @@ public class AnimatronicTests : GameTest
         Assert.False(door.IsUnusable);
         Assert.True(((GameObject)Get(peek, "end")).activeSelf);
         Assert.False(jumpscare.activeSelf);
+
+        // Freddy does not peek during a dialogue, but does again once it is over and his interval has passed.
+        TextBox.Show(new[] { new TextBox.Message { text = "hi" } });
+        Run(31f);
+        Assert.False(door.IsUnusable);
+        TextBox.Instance.Hide();
+        Run(31f, () => door.IsUnusable);
+        Assert.True(door.IsUnusable);
     }
 
     // Purple Bonnie with her controller, run by the location: idle until the room has hiding spots.
@@ -841,6 +852,23 @@ public class AnimatronicTests : GameTest
         Assert.True(table.activeSelf);
         Assert.False(purpleObject.activeSelf);
         Assert.False(trigger.enabled);
+    }
+
+    // With Purple Bonnie out, Chica searching where Oswald was, with no hiding spot there, still searches.
+    [Fact]
+    public void ChicaSearchesWhereOswaldWasWithNoHidingSpotWhilePurpleBonnieIsOut()
+    {
+        Build();
+        PlayerIn("Kitchen Past", new Vector3(11f, 0f, 0.5f));
+        StartNight("Stage Past", "Kitchen Past", AIPostPatrolDecision.Idle);
+        PurpleBonnie();
+        Run(0.2f);
+        ChicaAI.SearchAtPlayerPosition();
+        var actions = new List<AIActions>();
+        Run(10f, () => { actions.Add(ChicaAI.GetCurrentAction); return false; });
+
+        Assert.Contains(AIActions.SearchHidingSpot, actions);
+        Assert.Empty(errors);
     }
 
     // A kid of the night with its controller, run by the location on a patrol path to the room.

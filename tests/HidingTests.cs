@@ -161,6 +161,30 @@ public class HidingTests : WorldTest
         AssertNoExceptions();
     }
 
+    // The heartbeat game is won once when its time runs out; lost without a canvas, it still reports the loss.
+    [Fact]
+    public void HeartbeatGameIsWonOnceWhenItsTimeRunsOutAndLostEvenWithoutACanvas()
+    {
+        Night();
+        var lost = new GameObject("V2").AddComponent<HidingV2Script>();
+        int fails = 0;
+        lost.OnMinigameFailed.AddListener(() => fails++);
+        lost.MinigameFailure();
+        Assert.Equal(1, fails);
+        Assert.Contains(BaseMinigame.EVENT_IDENTIFIER, GameSave.Current.EventsCompleted);
+
+        Object.Destroy(lost.gameObject);
+        Host.Frame(Dt);
+
+        var game = new GameObject("V2").AddComponent<HidingV2Script>();
+        game.Duration = new LazyMagic.LazyClasses.Timer(0.5f, 1);
+        int wins = 0;
+        game.OnMinigameWin.AddListener(() => wins++);
+        Host.Frames(60, Dt);
+        Assert.Equal(1, wins);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void HeartGameIsLostFiveSecondsAfterMissedHeartsBringTheScoreToZero()
     {
@@ -377,6 +401,25 @@ public class HidingTests : WorldTest
         InputHost.Release(keys["HoldBreath"]);
         Host.Frames(40, Dt);
         Assert.False(BreathingSystem.Instance.isHoldingBreath);
+        timing.OnAnimationEnd();
+        Host.Frames(70, Dt);
+
+        Assert.Equal(new[] { "won" }, heard);
+        AssertNoErrors();
+    }
+
+    // A hiding game without a mechanic of its own is won once Bonnie has passed by.
+    [Fact]
+    public void HidingGameWithoutAMechanicIsWonOnceBonnieHasPassed()
+    {
+        var heard = new List<string>();
+        Night();
+        var prefab = Host.Prefab("BreathingGame");
+        HidingGame<BreathGameMechanics>(prefab, out var template);
+        Set(template, "GameMechanic", null);
+        var timing = PlayInCloset(prefab, heard).GetComponentInChildren<HidingGameTiming>();
+        Host.Frames(125, Dt);
+        Assert.True(timing.IsBonnieOnScreen);
         timing.OnAnimationEnd();
         Host.Frames(70, Dt);
 
