@@ -38,7 +38,7 @@ public class InsanitySystemFakeSFXHandler : MonoBehaviour
     {
         for (int i = 0; i < _audioPlayers.Count; i++)
         {
-            if ((int)_audioPlayers[i].level <= (int)level)
+            if (_audioPlayers[i].level <= level)
             {
                 _audioPlayers[i].audioPlayer.PlayLoop();
             }
@@ -54,7 +54,7 @@ public class InsanitySystemFakeSFXHandler : MonoBehaviour
         int eligibleCount = 0;
         for (int i = 0; i < _soundBank.Count; i++)
         {
-            if ((int)_soundBank[i].level <= (int)level)
+            if (_soundBank[i].level <= level)
             {
                 eligibleCount++;
             }
@@ -64,7 +64,7 @@ public class InsanitySystemFakeSFXHandler : MonoBehaviour
             yield break;
         }
         int random = Random.Range(0, _soundBank.Count);
-        while ((random == _lastPlayed && eligibleCount > 1) || (int)_soundBank[random].level > (int)level)
+        while ((random == _lastPlayed && eligibleCount > 1) || _soundBank[random].level > level)
         {
             random = Random.Range(0, _soundBank.Count);
             yield return null;

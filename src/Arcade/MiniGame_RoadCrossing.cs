@@ -207,7 +207,6 @@ public class MiniGame_RoadCrossing : Minigame_PointsArcadeGame<RoadCrossingGameD
                     {
                         //Get the current x position on the grid
                         var gridXFloat = (_Player.transform.position.x)/_PlayerMovementDistance;
-                        var gridX = NoxLibrary.Mathn.RoundToInt(gridXFloat);
 
                         //Get the left grid that we're checking against the unrounded gridX
                         var numerator = (_PlayerMovementDistance * Mathf.Floor(gridXFloat));

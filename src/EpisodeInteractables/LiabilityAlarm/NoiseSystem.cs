@@ -43,7 +43,7 @@ public class NoiseSystem : SingletonMB<NoiseSystem>
 
         if (SpringBonnie.CurrentRoom == SingletonMB<LocationManager>.Instance.CurrentRoom.name) return true;
 
-        var adjs = NavMeshLocations.TryGetAdjacentRooms(SpringBonnie.CurrentRoom, out var rooms);
+        NavMeshLocations.TryGetAdjacentRooms(SpringBonnie.CurrentRoom, out var rooms);
         if (rooms is null)
             return false;
 
@@ -69,7 +69,7 @@ public class NoiseSystem : SingletonMB<NoiseSystem>
 
         if (Chica.CurrentRoom == SingletonMB<LocationManager>.Instance.CurrentRoom.name) return true;
 
-        var adjs = NavMeshLocations.TryGetAdjacentRooms(Chica.CurrentRoom, out var rooms);
+        NavMeshLocations.TryGetAdjacentRooms(Chica.CurrentRoom, out var rooms);
         if (rooms is null) return false;
 
         var result = false;

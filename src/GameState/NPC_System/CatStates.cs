@@ -96,7 +96,6 @@ public class CatState_Idle : CatState_Base
 
     private void FaceNoiseMaker()
     {
-        Vector3 vec3t = NoiseSystem.NoisePosition;
         _context.LookAt(NoiseSystem.NoisePosition);
         if (!isSfxPlayed)
         {

@@ -558,7 +558,6 @@ public class FreddyBlock : MonoBehaviour
 
         // This is to determine which animation to play based on door direction.
         Vector3 animPlayerPos = selectedDoor.GetCustomAnimator.transform.position;
-        var anim = selectedDoor.GetCustomAnimator;
 
         switch (selectedDoor.enterAnimFacing)
         {

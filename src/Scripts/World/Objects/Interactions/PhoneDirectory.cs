@@ -61,7 +61,6 @@ public class PhoneDirectory : ScriptableObject
 
         if (validNameFound == true)
         {
-            validNameFound = false;
             string randomizedNumber = "555";
             randomizedNumber += Random.Range(1000, 9999);
             KnownNumbers.Remove(key);
