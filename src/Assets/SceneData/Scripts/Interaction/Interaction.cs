@@ -649,7 +649,7 @@ public class Interaction
 		{
 			if (Choices)
 			{
-				Choices.Execute((Dialogue ?? new List<TextBox.Message>()).LastOrDefault(), ExecuteMessages);
+				Choices.Execute(Dialogue?.LastOrDefault(), ExecuteMessages);
 			}
 			else
 			{
