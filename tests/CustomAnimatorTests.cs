@@ -50,4 +50,30 @@ public class CustomAnimatorTests : GameTest
         animator.SetDirection(animator.Direction == "West" ? "E" : "S");
         Assert.Equal(AbsoluteDirection.East, animator.FacingDirection);
     }
+
+    // A begin event fires when its action begins; an action with no event begins without one.
+    [Fact]
+    public void ABeginEventFiresOnlyForTheActionKeyedToIt()
+    {
+        var errors = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+        Application.logMessageReceived += onLog;
+        var go = new GameObject("Door");
+        go.SetActive(false);
+        var animator = go.AddComponent<CustomAnimator>();
+        Set(animator, "actions", new List<CustomAnimator.AnimationAction> { Action("open", 3, false), Action("shut", 2, false) });
+        var onBegin = go.AddComponent<OnAnimationBeginEvent>();
+        onBegin.animRef = animator;
+        onBegin.KeyOnEvents = new SerializableDictionary<string, UnityEvent> { { "open", new UnityEvent() } };
+        int opened = 0;
+        onBegin.KeyOnEvents["open"].AddListener(() => opened++);
+        go.SetActive(true);
+
+        animator.SetAction("shut");
+        Assert.Equal(0, opened);
+        animator.SetAction("open");
+        Assert.Equal(1, opened);
+        Application.logMessageReceived -= onLog;
+        Assert.Empty(errors);
+    }
 }

@@ -532,6 +532,20 @@ public class MenuTests : GameTest
         Assert.NotNull(tab.transform.Find("Inventory(Clone)"));
     }
 
+    // A cutout image draws with one material, its mask's stencil test inverted, however often the UI rebuilds, and with
+    // a new one once its own material changes.
+    [Fact]
+    public void ACutoutImageKeepsOneMaterialThatInvertsItsMasksStencil()
+    {
+        var cutout = new GameObject("Hole", typeof(RectTransform)).AddComponent<CutoutEffect>();
+        var material = cutout.materialForRendering;
+        Assert.Same(material, cutout.materialForRendering);
+        Assert.Equal((int)CompareFunction.NotEqual, material.GetFloat("_StencilComp"));
+
+        cutout.material = new Material(material) { name = "Masked" };
+        Assert.Equal("Masked", cutout.materialForRendering.name);
+    }
+
     [Fact]
     public void FinishingTheGameUnlocksWhatWasSeenInTheExtras()
     {

@@ -579,6 +579,70 @@ public class WorldTests : WorldTest
         AssertNoErrors();
     }
 
+    // An item's menu that the prefab collection doesn't hold opens nothing and leaves the menus free: the inventory
+    // opens next.
+    [Fact]
+    public void AnItemMenuThatIsNotInTheCollectionLeavesTheNextMenuFreeToOpen()
+    {
+        StartNight();
+        Host.AddResource("Prefabs/Inventory", Host.Prefab("Inventory"));
+        var menus = new GameObject("MenuController").AddComponent<MenuController>();
+        Owns("Ticket");
+        MenuControllerUtility.OpenItemMenu("Ticket");
+        Host.Frame(0.1f);
+        Assert.False(menus.HasActiveMenu);
+
+        Assert.True(menus.OpenMenu("Inventory"));
+        Host.Frame(0.1f);
+        Assert.True(menus.HasActiveMenu);
+        Assert.NotNull(GameObject.Find("Inventory(Clone)"));
+    }
+
+    // The Lorvetia games won in the night record each its own task.
+    [Fact]
+    public void BoilingWaterAndDecapitationWonInTheNightRecordTheirOwnTasks()
+    {
+        StartNight();
+        var boilingGirl = new GameObject("GreyGirl");
+        var boiling = new GameObject("Boiling");
+        boiling.SetActive(false);
+        var boilingGame = boiling.AddComponent<BoilingMain>();
+        Set(boilingGame, "GreyGirlObject", boilingGirl);
+        Set(boilingGame, "LivesLabel", Child(boiling, "Lives").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(boilingGame, "BoilingWaterMovement", Child(boiling, "Water").AddComponent<MovingFloor>());
+        boiling.SetActive(true);
+        Host.Frame(0.1f);
+        boilingGame.ReachedTheEnd();
+        var decapitationGirl = new GameObject("GreyGirl");
+        var decapitation = new GameObject("Decapitation");
+        decapitation.SetActive(false);
+        var decapitationGame = decapitation.AddComponent<DecapitationMain>();
+        Set(decapitationGame, "GreyGirlObject", decapitationGirl);
+        Set(decapitationGame, "LivesLabel", Child(decapitation, "Lives").AddComponent<TMPro.TextMeshProUGUI>());
+        decapitation.SetActive(true);
+        Host.Frame(0.1f);
+        decapitationGame.ReachedTheEnd();
+
+        Assert.Equal(new[] { "OSH_Night1_Event_AtariBoilingWater", "OSH_Night1_Event_AtariDecapitation" },
+            GameSave.Current.TasksCompleted.Where(task => task.Contains("Atari")));
+    }
+
+    // The music's speed by Oswald's distance, placed with no director to drive, leaves the night running.
+    [Fact]
+    public void AMusicSpeedByDistanceWithNoDirectorLeavesTheNightRunning()
+    {
+        StartNight();
+        var speed = new GameObject("MusicSpeed");
+        speed.SetActive(false);
+        var bySpeed = speed.AddComponent<DirectorSpeedByOswaldDistance>();
+        Set(bySpeed, "Min", Child(speed, "Min").transform);
+        Set(bySpeed, "Max", Child(speed, "Max").transform);
+        ((Transform)Get(bySpeed, "Max")).position = new Vector3(10f, 0f, 0f);
+        speed.SetActive(true);
+        Host.Frames(10, 0.1f);
+        AssertNoErrors();
+    }
+
     // Using an item on a thing that needs one: Interact by it opens the item slider (clearing the placeholder it
     // starts with) on the items owned, and Interact again uses the one selected.
     [Fact]

@@ -20,7 +20,7 @@ public class OnAnimationBeginEvent : MonoBehaviour
     //kinda ugly temp specific use, probably conflicts with future logic. please dont abuse.
     public void OnAnimBegin(string key)
     {
-        if (animRef.IsPlaying && animRef?.PlayInReverse == false)
-            KeyOnEvents?[key]?.Invoke();
+        if (animRef.IsPlaying && animRef?.PlayInReverse == false && KeyOnEvents != null && KeyOnEvents.TryGetValue(key, out UnityEvent onBegin))
+            onBegin?.Invoke();
     }
 }

@@ -16,6 +16,9 @@ public class SkipSplash : MonoBehaviour
 
     void Start()
     {
-        OnSkip?.Invoke();
+        if (GlobalSave.Current.GetInt(GUIConsoleCommands.SKIP_SPLASH_KEY, 0) == 1)
+            OnSkip?.Invoke();
+        else
+            OnNotSkip?.Invoke();
     }
 }

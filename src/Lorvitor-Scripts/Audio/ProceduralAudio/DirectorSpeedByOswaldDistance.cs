@@ -46,9 +46,8 @@ public class DirectorSpeedByOswaldDistance : MonoBehaviour
                 return;
 
             this.CurrentSpeed = this.DesiredSpeed;
+            this.playableDirector.playableGraph.GetRootPlayable(0).SetSpeed(this.CurrentSpeed);
         }
-        
-        this.playableDirector.playableGraph.GetRootPlayable(0).SetSpeed(this.CurrentSpeed);
     }
 
     private float EaseIn(float t)

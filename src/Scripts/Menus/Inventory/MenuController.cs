@@ -74,6 +74,7 @@ public class MenuController : SingletonInputListener<MenuController>
         switch (MenuCmdBuffer)
         {
             case MenuCommandBuffer.Open:
+                MenuCmdBuffer = MenuCommandBuffer.None;
                 GameObject externalPrefab = await PrefabCollectionScript.Instance.TryGetPrefabAsync(MenuStrBuffer);
                 if (externalPrefab && !GameManager.Instance.Oswald.IsOnFlashlightTransition)
                 {
@@ -92,8 +93,8 @@ public class MenuController : SingletonInputListener<MenuController>
                     MenuCbkBuffer?.Invoke();
 
                     OnMenuOpened?.Invoke(MenuStrBuffer);
+                    HasActiveMenu = true;
                 }
-                HasActiveMenu = true;
                 MenuCbkBuffer = null;
                 MenuStrBuffer = string.Empty;
                 MenuCmdBuffer = MenuCommandBuffer.None;

@@ -65,7 +65,7 @@ public class BoilingMain : BaseMinigame
     protected virtual void Start()
     {
         if (!IsDebugMode)
-            EVENT_IDENTIFIER = SingletonMB<LocationManager>.Instance.LocationPrefix.Combine("Event_AtariElectrocution", '_');
+            EVENT_IDENTIFIER = SingletonMB<LocationManager>.Instance.LocationPrefix.Combine("Event_AtariBoilingWater", '_');
 
         GreyGirl = Player.CreatePlayerFrom(GreyGirlObject, 16);
 

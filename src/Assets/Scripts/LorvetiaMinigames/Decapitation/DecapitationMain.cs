@@ -44,7 +44,7 @@ public class DecapitationMain : BaseMinigame
     protected virtual void Start()
     {
         if (!IsDebugMode)
-            EVENT_IDENTIFIER = SingletonMB<LocationManager>.Instance.LocationPrefix.Combine("Event_AtariElectrocution", '_');
+            EVENT_IDENTIFIER = SingletonMB<LocationManager>.Instance.LocationPrefix.Combine("Event_AtariDecapitation", '_');
 
         GreyGirl = Player.CreatePlayerFrom(GreyGirlObject, 16);
 

@@ -580,7 +580,7 @@ public class AudioManager : SingletonMB<AudioManager>
     [System.Obsolete("This method is deprecated, use PauseCurrentMusic instead")]
     public void UnpauseMusic(int channel)
     {
-        PausePlayingMusic();
+        ResumePlayingMusic();
     }
 
     [System.Obsolete("This method is deprecated, use PauseCurrentMusic instead")]
