@@ -11,10 +11,11 @@ public class CutoutEffect : Image
     {
         get 
         {
-            if (cutoutMaterial != null && cutoutSource == base.materialForRendering)
+            Material baseMaterial = base.materialForRendering;
+            if (cutoutMaterial != null && cutoutSource == baseMaterial)
                 return cutoutMaterial;
-            cutoutSource = base.materialForRendering;
-            Material material = new Material(base.materialForRendering);
+            cutoutSource = baseMaterial;
+            Material material = new Material(baseMaterial);
             material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
             return cutoutMaterial = material;
         }
